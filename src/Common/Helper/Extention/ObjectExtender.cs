@@ -1,0 +1,48 @@
+using System;
+using System.Globalization;
+
+namespace Common.Helper.Extention
+{
+    /// <summary>
+    /// Conversions of the values that come from data rows, controls and settings. A null, a
+    /// DBNull or a value that does not convert reads as 0 (or as null for the *OrNull forms).
+    /// </summary>
+    public static class ObjectExtender
+    {
+        public static int ToInt(this object value)
+        {
+            return value.ToIntOrNull() ?? 0;
+        }
+
+        public static int? ToIntOrNull(this object value)
+        {
+            long? result = value.ToLongOrNull();
+            return (int?)result;
+        }
+
+        public static long ToLong(this object value)
+        {
+            return value.ToLongOrNull() ?? 0;
+        }
+
+        public static long? ToLongOrNull(this object value)
+        {
+            if (value == null || value is DBNull)
+                return null;
+
+            if (value is string text)
+            {
+                return long.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out long parsed) ? parsed : null;
+            }
+
+            try
+            {
+                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+
+namespace Common.Helper
+{
+    /// <summary>
+    /// Writes the client's errors to a log file in the client's folder, one line per entry.
+    /// </summary>
+    public static class Logger
+    {
+        private static readonly object _lock = new object();
+
+        public static string LogFile { get; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Client.log");
+
+        public static void Error(Exception ex, int eventId = 0, string source = null)
+        {
+            write("ERROR", $"[{eventId}]{(source == null ? "" : " " + source)} {ex}");
+        }
+
+        public static void Error(string message)
+        {
+            write("ERROR", message);
+        }
+
+        private static void write(string level, string message)
+        {
+            try
+            {
+                lock (_lock)
+                {
+                    File.AppendAllText(LogFile, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {level} {message}{Environment.NewLine}");
+                }
+            }
+            catch (IOException)
+            {
+                // A log that cannot be written must not stop the client.
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace StandardHelper.Enum
+{
+    public enum CashSetting
+    {
+        RTMODEL,
+        RTIP,
+        RTPORT,
+        RTWITHCASHDRAWER,
+        POSENABLED,
+        POSTYPE,
+        POSIP,
+        POSPORT,
+        POSIDTERMINAL,
+        POSIDCASH,
+        POSEXTERNALTICKET,
+        POSTIMEOUT,
+    }
+}
