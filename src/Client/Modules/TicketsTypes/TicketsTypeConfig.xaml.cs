@@ -4,7 +4,6 @@ using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Model.Settings;
 using Client.ObjectProviders;
 using Client.Modules.TicketsTypes.Wizard;
 using Client.Services;
@@ -18,9 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.CustomDateColums;
+using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.Factory;
 using CR_ClientManagerService;
 
 namespace Client.Modules.TicketsTypes

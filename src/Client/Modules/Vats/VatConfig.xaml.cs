@@ -7,7 +7,6 @@ using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.Internal;
-using Helper;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

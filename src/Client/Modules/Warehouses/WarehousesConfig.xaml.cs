@@ -19,7 +19,6 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.CustomControl.DataGridFilterer;
 using VisualApplicationFramework.Controls.Virtualization;
 using CR_ClientManagerService;
 namespace Client.Modules.Warehouses

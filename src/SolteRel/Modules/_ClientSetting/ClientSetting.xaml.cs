@@ -3,7 +3,6 @@ using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model.Filter;
-using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Items;
 using NerpLabels._Labels;
 using StandardHelper.Enum;

@@ -3,6 +3,7 @@ using Common.Enum;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
+using GlobalProperties = Common.GlobalProperties;
 using Client.Services;
 using System;
 using VisualApplicationFramework;

@@ -3,7 +3,7 @@ using Common.GlobalProperties;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
-using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using System;
 using System.Windows;
 using System.Windows.Controls;

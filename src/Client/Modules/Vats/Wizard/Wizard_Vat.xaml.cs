@@ -1,4 +1,3 @@
-using Client.Helper;
 using Client.Services;
 using Common.Helper;
 using Common.Helper.Extention;

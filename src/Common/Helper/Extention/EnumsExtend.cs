@@ -7,7 +7,7 @@ namespace Common.Helper.Extention
     /// Conversions of the values that come from data rows, controls and settings. A null, a
     /// DBNull or a value that does not convert reads as 0 (or as null for the *OrNull forms).
     /// </summary>
-    public static class ObjectExtender
+    public static class EnumsExtend
     {
         public static int ToInt(this object value)
         {

@@ -1,0 +1,7 @@
+namespace Common.Model
+{
+    public class CashBarrierModel : Models
+    {
+        public string CashName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.Model.Filter
+{
+    public class TicketsTypeFilter : GenericFilter
+    {
+        /// <summary>
+        /// Null or empty does not filter.
+        /// </summary>
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Common.Model.Filter
+{
+    public class WarehouseFilter : GenericFilter
+    {
+        public WarehouseFilter(bool isExport = false, bool fillServers = false) : base(isExport, fillServers)
+        {
+        }
+
+        /// <summary>
+        /// Null or empty does not filter.
+        /// </summary>
+        public string Warehouse { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Enum;
+
+namespace Common.Model
+{
+    public class ItemModel : Models
+    {
+        public ItemsType ItemsType { get; set; }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace Common.Model
+{
+    /// <summary>
+    /// The base of every record the server sends and takes back: its key, the audit fields, the
+    /// slave servers it is mapped to, and the two flags the client's grids and wizards keep on it.
+    /// </summary>
+    public class Models
+    {
+        /// <summary>
+        /// The record's key; 0 for a record that the server has not stored yet.
+        /// </summary>
+        public long ID { get; set; }
+
+        /// <summary>
+        /// Ticked in the grid's check box column; the multi-row delete and the slave assignment
+        /// read the ticked rows.
+        /// </summary>
+        public bool Selected { get; set; }
+
+        /// <summary>
+        /// Set when the user changes the record in a wizard.
+        /// </summary>
+        public bool IsChanged { get; set; }
+
+        public string UpdateBy { get; set; }
+
+        public DateTime? UpdateDate { get; set; }
+
+        /// <summary>
+        /// The slave servers the record is sent to (edited on a master server's server map tab).
+        /// </summary>
+        public ServerMapModel[] ServerMaps { get; set; }
+    }
+}

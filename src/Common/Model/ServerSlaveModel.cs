@@ -1,0 +1,7 @@
+namespace Common.Model
+{
+    public class ServerSlaveModel : Models
+    {
+        public string Name { get; set; }
+    }
+}

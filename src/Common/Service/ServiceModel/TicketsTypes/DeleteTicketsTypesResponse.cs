@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.TicketsTypes
+{
+    public class DeleteTicketsTypesResponse : ResponseBase
+    {
+    }
+}

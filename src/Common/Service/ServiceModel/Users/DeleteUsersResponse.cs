@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Users
+{
+    public class DeleteUsersResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Users
+{
+    public class GetUsersCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

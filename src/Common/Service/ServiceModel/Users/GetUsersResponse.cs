@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Users
+{
+    public class GetUsersResponse : ResponseBase
+    {
+        public UserModel[] Users { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Vats
+{
+    public class DeleteVatsResponse : ResponseBase
+    {
+    }
+}

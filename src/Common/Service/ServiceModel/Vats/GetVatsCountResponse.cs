@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Vats
+{
+    public class GetVatsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Warehouse.Response
+{
+    public class DeleteWarehousesResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Warehouse.Response
+{
+    public class GetWarehousesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

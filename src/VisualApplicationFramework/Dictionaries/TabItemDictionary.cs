@@ -1,0 +1,15 @@
+using System;
+
+namespace VisualApplicationFramework
+{
+    /// <summary>
+    /// Keys of the styles for tab items; <see cref="CiD.GetStyle{TDictionary}(TDictionary)"/> gives the
+    /// style (TabItem) of a key. 0 (default) is the plain look; keys may be combined with |, and
+    /// where two set the same property, the one declared later wins.
+    /// </summary>
+    [Flags]
+    public enum TabItemDictionary
+    {
+        WizardTab = 1
+    }
+}

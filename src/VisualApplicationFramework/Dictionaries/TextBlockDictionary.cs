@@ -1,0 +1,16 @@
+using System;
+
+namespace VisualApplicationFramework
+{
+    /// <summary>
+    /// Keys of the styles for text blocks; <see cref="CiD.GetStyle{TDictionary}(TDictionary)"/> gives the
+    /// style (TextBlock) of a key. 0 (default) is the plain look; keys may be combined with |, and
+    /// where two set the same property, the one declared later wins.
+    /// </summary>
+    [Flags]
+    public enum TextBlockDictionary
+    {
+        DefaultTextBlock = 1,
+        Message = 2
+    }
+}

@@ -1,0 +1,140 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace VisualApplicationFramework
+{
+    /// <summary>
+    /// The window every page opened from Home derives from. SuperMain lays it out: a title bar
+    /// (TopBlock) with the page's image and title, and the area below (DetailBlock) that the page
+    /// fills. AfterLoad runs once the window is loaded; OnDispose runs when it closes and
+    /// OnFinalize when it is collected.
+    /// </summary>
+    public abstract class PageAncestral : Window
+    {
+        #region Members
+
+        private bool _loaded;
+
+        #endregion Members
+
+        #region Constructors
+
+        /// <param name="namePage">The name Home opens the page under.</param>
+        protected PageAncestral(string namePage)
+        {
+            NamePage = namePage;
+
+            Loaded += pageLoaded;
+            Closed += pageClosed;
+        }
+
+        ~PageAncestral()
+        {
+            OnFinalize();
+        }
+
+        #endregion Constructors
+
+        #region Properties
+
+        /// <summary>
+        /// The name Home opens the page under.
+        /// </summary>
+        public string NamePage { get; private set; }
+
+        /// <summary>
+        /// The title bar: the page's image and title. Created by SuperMain.
+        /// </summary>
+        public DockPanel TopBlock { get; private set; }
+
+        /// <summary>
+        /// The page's working area below the title bar. Created by SuperMain.
+        /// </summary>
+        public DockPanel DetailBlock { get; private set; }
+
+        #endregion Properties
+
+        #region Protected
+
+        /// <summary>
+        /// Gives window its title and icon and replaces its content with the title bar
+        /// (TopBlock) above an empty DetailBlock that takes the rest of the window.
+        /// </summary>
+        protected void SuperMain(Window window, string title, byte[] image)
+        {
+            ImageSource imageSource = ImageSourceFactory.FromBytes(image);
+
+            window.Title = title;
+            if (imageSource != null)
+                window.Icon = imageSource;
+
+            DockPanel root = new DockPanel { LastChildFill = true };
+
+            TopBlock = new DockPanel { LastChildFill = false, Margin = new Thickness(5) };
+            DockPanel.SetDock(TopBlock, Dock.Top);
+            if (imageSource != null)
+            {
+                Image titleImage = new Image { Source = imageSource, Width = 32, Height = 32, Margin = new Thickness(0, 0, 8, 0) };
+                DockPanel.SetDock(titleImage, Dock.Left);
+                TopBlock.Children.Add(titleImage);
+            }
+            TextBlock titleText = new TextBlock
+            {
+                Text = title,
+                FontSize = 18,
+                FontWeight = FontWeights.Bold,
+                VerticalAlignment = VerticalAlignment.Center,
+            };
+            DockPanel.SetDock(titleText, Dock.Left);
+            TopBlock.Children.Add(titleText);
+            root.Children.Add(TopBlock);
+
+            DetailBlock = new DockPanel { LastChildFill = true, Margin = new Thickness(5) };
+            root.Children.Add(DetailBlock);
+
+            window.Content = root;
+        }
+
+        /// <summary>
+        /// Runs once, when the window has been loaded.
+        /// </summary>
+        protected virtual void AfterLoad(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Runs when the window closes: the page lets go of what it holds.
+        /// </summary>
+        protected abstract void OnDispose();
+
+        /// <summary>
+        /// Runs when the closed window is collected.
+        /// </summary>
+        protected abstract void OnFinalize();
+
+        #endregion Protected
+
+        #region Private
+
+        private void pageLoaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded comes again when the window is shown again; the page is built only once.
+            if (_loaded)
+                return;
+
+            _loaded = true;
+            AfterLoad(sender, e);
+        }
+
+        private void pageClosed(object sender, EventArgs e)
+        {
+            Loaded -= pageLoaded;
+            Closed -= pageClosed;
+            OnDispose();
+        }
+
+        #endregion Private
+    }
+}
