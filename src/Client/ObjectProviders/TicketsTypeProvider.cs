@@ -1,44 +1,17 @@
-using System.Collections.Generic;
 using Client.Services;
 using Common.Model;
 using Common.Model.Filter;
 using VisualApplicationFramework;
-using VisualApplicationFramework.Controls.Virtualization;
 
 namespace Client.ObjectProviders
 {
     /// <summary>
-    /// Feeds a list page's grid with the ticket types that match the page's filter, read through the
-    /// filter delegate at every fetch.
+    /// The ticket types that match the page's filter.
     /// </summary>
-    public class TicketsTypeProvider : IItemsProvider<TicketsTypeModel>
+    public class TicketsTypeProvider : ServiceProvider<TicketsTypeModel, TicketsTypeFilter>
     {
-        private readonly Service _service;
-        private readonly GetFilter _getFilter;
-
-        public TicketsTypeProvider(Service service, GetFilter getFilter)
+        public TicketsTypeProvider(Service service, GetFilter getFilter) : base(getFilter, service.GetTicketsTypesCount, service.GetTicketsTypes)
         {
-            _service = service;
-            _getFilter = getFilter;
-        }
-
-        /// <summary>
-        /// 0 when the call fails.
-        /// </summary>
-        public int FetchCount()
-        {
-            return _service.GetTicketsTypesCount((TicketsTypeFilter)_getFilter());
-        }
-
-        /// <summary>
-        /// Null when the call fails.
-        /// </summary>
-        public IList<TicketsTypeModel> FetchRange(int startIndex, int count)
-        {
-            TicketsTypeFilter filter = (TicketsTypeFilter)_getFilter();
-            filter.Skip = startIndex;
-            filter.Take = count;
-            return _service.GetTicketsTypes(filter);
         }
     }
 }

@@ -1,44 +1,17 @@
-using System.Collections.Generic;
 using Client.Services;
 using Common.Model;
 using Common.Model.Filter;
 using VisualApplicationFramework;
-using VisualApplicationFramework.Controls.Virtualization;
 
 namespace Client.ObjectProviders
 {
     /// <summary>
-    /// Feeds a list page's grid with the warehouses that match the page's filter, read through the
-    /// filter delegate at every fetch.
+    /// The warehouses that match the page's filter.
     /// </summary>
-    public class WarehousesProvider : IItemsProvider<WarehouseModel>
+    public class WarehousesProvider : ServiceProvider<WarehouseModel, WarehouseFilter>
     {
-        private readonly Service _service;
-        private readonly GetFilter _getFilter;
-
-        public WarehousesProvider(Service service, GetFilter getFilter)
+        public WarehousesProvider(Service service, GetFilter getFilter) : base(getFilter, service.GetWarehousesCount, service.GetWarehouses)
         {
-            _service = service;
-            _getFilter = getFilter;
-        }
-
-        /// <summary>
-        /// 0 when the call fails.
-        /// </summary>
-        public int FetchCount()
-        {
-            return _service.GetWarehousesCount((WarehouseFilter)_getFilter());
-        }
-
-        /// <summary>
-        /// Null when the call fails.
-        /// </summary>
-        public IList<WarehouseModel> FetchRange(int startIndex, int count)
-        {
-            WarehouseFilter filter = (WarehouseFilter)_getFilter();
-            filter.Skip = startIndex;
-            filter.Take = count;
-            return _service.GetWarehouses(filter);
         }
     }
 }

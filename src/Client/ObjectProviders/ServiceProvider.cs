@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using Common.Model.Filter;
+using VisualApplicationFramework;
+using VisualApplicationFramework.Controls.Virtualization;
+
+namespace Client.ObjectProviders
+{
+    /// <summary>
+    /// Feeds a list page's grid through the Service: the filter is read through the page's
+    /// delegate at every fetch, and a page of rows is asked for by setting its Skip and Take.
+    /// The count is 0 and the page null when the call fails.
+    /// </summary>
+    public abstract class ServiceProvider<TModel, TFilter> : IItemsProvider<TModel> where TFilter : GenericFilter
+    {
+        private readonly GetFilter _getFilter;
+        private readonly Func<TFilter, int> _count;
+        private readonly Func<TFilter, TModel[]> _get;
+
+        protected ServiceProvider(GetFilter getFilter, Func<TFilter, int> count, Func<TFilter, TModel[]> get)
+        {
+            _getFilter = getFilter;
+            _count = count;
+            _get = get;
+        }
+
+        public int FetchCount()
+        {
+            return _count((TFilter)_getFilter());
+        }
+
+        public IList<TModel> FetchRange(int startIndex, int count)
+        {
+            TFilter filter = (TFilter)_getFilter();
+            filter.Skip = startIndex;
+            filter.Take = count;
+            return _get(filter);
+        }
+    }
+}
