@@ -61,6 +61,8 @@ namespace NerpLabels._Labels
         public static string FiscalPrinter => "Fiscal printer";
         public static string General => "General";
         public static string GeneralSetting => "General setting";
+        public static string HalfAllowed => "Half allowed";
+        public static string HalfNotAllowed => "Half not allowed";
         public static string Info => "Info";
         public static string Information => "Information";
         public static string IpAddress => "Ip address";
