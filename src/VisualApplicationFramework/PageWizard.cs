@@ -52,14 +52,7 @@ namespace VisualApplicationFramework
             Width = 800;
             Height = 600;
             ShowInTaskbar = false;
-            // A window that has never been shown cannot be an owner.
-            if (owner != null && owner.IsLoaded)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            else
-                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            WindowPlacement.CenterOn(this, owner);
 
             Style style = CiD.GetStyle(windowsDictionary);
             if (style != null)

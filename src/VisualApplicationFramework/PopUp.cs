@@ -29,14 +29,7 @@ namespace VisualApplicationFramework
             ShowInTaskbar = false;
             MinWidth = 300;
 
-            // A window that has never been shown cannot be an owner.
-            if (owner != null && owner.IsLoaded)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            else
-                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            WindowPlacement.CenterOn(this, owner);
 
             Style style = CiD.GetStyle(windowsDictionary);
             if (style != null)

@@ -1,6 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using Client.ObjectProviders;
 using Client.Services;
 using Common.Enum;
@@ -24,7 +22,7 @@ namespace SolteRel.Tests
 
         public ServiceTests()
         {
-            _server = StandInServer.Start(freePort());
+            _server = StandInServer.Start(ClientManagerServiceTests.freePort());
             _client = new ClientManagerService("user", "secret", $"127.0.0.1:{_server.Port}", 45);
             Assert.True(_client.Connect().GetAwaiter().GetResult());
             _service = new Service(_client);
@@ -89,15 +87,6 @@ namespace SolteRel.Tests
             Assert.Equal(0, provider.FetchCount());
             Assert.Null(provider.FetchRange(0, 100));
             Assert.Equal(2, filterReads);
-        }
-
-        private static int freePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

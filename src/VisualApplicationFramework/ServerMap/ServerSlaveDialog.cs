@@ -26,13 +26,7 @@ namespace VisualApplicationFramework.ServerMap
             Width = 350;
             Height = 400;
             ShowInTaskbar = false;
-            if (owner != null && owner.IsLoaded)
-            {
-                Owner = owner;
-                WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            else
-                WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            WindowPlacement.CenterOn(this, owner);
 
             DockPanel main = new DockPanel { Margin = new Thickness(10), LastChildFill = true };
 
