@@ -35,7 +35,7 @@ namespace VisualApplicationFramework
         /// <param name="model">The model the step edits.</param>
         /// <param name="title">The step's title, shown by the wizard.</param>
         /// <param name="stepType">The buttons the step offers, and EDIT for a stored model.</param>
-        protected AncestralStepWizard(object model, string title, StepType stepType)
+        protected AncestralStepWizard(object model, string title, StepType stepType = StepType.SAVE)
         {
             Model = model;
             Title = title;
@@ -108,6 +108,24 @@ namespace VisualApplicationFramework
         public abstract AncestralStepWizard GetPreviousStepPage();
 
         #endregion Overridable
+
+        #region Windows
+
+        /// <summary>
+        /// Closes the wizard without saving and asks the page that opened it to open the window
+        /// of type window, with parameters for its constructor after the page name (the page does
+        /// it in OpenAfterWizard).
+        /// </summary>
+        protected void OpenWindowsAfterClose(Type window, object[] parameters)
+        {
+            if (PageWizard is PageWizard pageWizard)
+            {
+                pageWizard.WindowAfterClose = (window, parameters);
+                pageWizard.DialogResult = false;
+            }
+        }
+
+        #endregion Windows
 
         #region Server map
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
 
@@ -29,8 +30,11 @@ namespace VisualApplicationFramework
             { typeof(TabItemDictionary), typeof(TabItem) },
             { typeof(TextBlockDictionary), typeof(TextBlock) },
             { typeof(TextBoxDictionary), typeof(TextBox) },
+            { typeof(TreeViewItemDictionary), typeof(TreeViewItem) },
             { typeof(WindowsDictionary), typeof(Window) },
             { typeof(WrapPanelDictionary), typeof(WrapPanel) },
+            { typeof(GridDictionary), typeof(Grid) },
+            { typeof(BorderDictionary), typeof(Border) },
         };
 
         /// <summary>
@@ -85,16 +89,41 @@ namespace VisualApplicationFramework
             { TextBoxDictionary.WizardTextBox, new[] { setter(FrameworkElement.WidthProperty, 250.0) } },
             { TextBoxDictionary.Action, new[] { setter(FrameworkElement.WidthProperty, 160.0) } },
             { TextBoxDictionary.Right, new[] { setter(FrameworkElement.WidthProperty, 250.0), setter(TextBox.TextAlignmentProperty, TextAlignment.Right) } },
+            { TextBoxDictionary.Multiline, new[] { setter(FrameworkElement.WidthProperty, 350.0), setter(FrameworkElement.MinHeightProperty, 120.0), setter(TextBoxBase.AcceptsReturnProperty, true), setter(TextBox.TextWrappingProperty, TextWrapping.Wrap), setter(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Auto) } },
 
             { WindowsDictionary.DefaultPopUp, new[] { setter(Control.FontSizeProperty, 13.0) } },
             { WindowsDictionary.WithMeWindow, new[] { setter(FrameworkElement.WidthProperty, 900.0), setter(FrameworkElement.HeightProperty, 650.0) } },
             { WindowsDictionary.WizProcurement_VatType, new[] { setter(FrameworkElement.WidthProperty, 800.0), setter(FrameworkElement.HeightProperty, 600.0) } },
             { WindowsDictionary.ItemDiscovery, new[] { setter(FrameworkElement.WidthProperty, 1000.0), setter(FrameworkElement.HeightProperty, 700.0) } },
+            { WindowsDictionary.EnumModuleDictionary, new[] { setter(FrameworkElement.WidthProperty, 1000.0), setter(FrameworkElement.HeightProperty, 700.0) } },
+            { WindowsDictionary.Discovery, new[] { setter(FrameworkElement.WidthProperty, 900.0), setter(FrameworkElement.HeightProperty, 600.0) } },
 
             { WrapPanelDictionary.WizardPanel, new[] { setter(FrameworkElement.MarginProperty, new Thickness(10)) } },
             { WrapPanelDictionary.SummaryStyle, new[] { setter(FrameworkElement.MarginProperty, new Thickness(4)) } },
             { WrapPanelDictionary.Standard, new[] { setter(FrameworkElement.MarginProperty, new Thickness(6)) } },
             { WrapPanelDictionary.StandardWithLeftMargin, new[] { setter(FrameworkElement.MarginProperty, new Thickness(16, 4, 4, 4)) } },
+
+            // Items of the tree pages.
+            { TreeViewItemDictionary.Standard, new[] { setter(Control.PaddingProperty, new Thickness(2)), setter(Control.FontSizeProperty, 13.0) } },
+            { TreeViewItemDictionary.Restaurant, new[] { setter(Control.PaddingProperty, new Thickness(4)), setter(Control.FontSizeProperty, 15.0) } },
+            { TreeViewItemDictionary.TreeViewStandardThin, new[] { setter(Control.PaddingProperty, new Thickness(0)), setter(Control.FontSizeProperty, 12.0) } },
+
+            // The frames of the alerts, coloured by level, and the assistant's messages.
+            { TextBlockDictionary.AlertsLevelCritico, new[] { setter(TextBlock.ForegroundProperty, Brushes.Firebrick), setter(TextBlock.FontWeightProperty, FontWeights.Bold) } },
+            { TextBlockDictionary.AlertsLevelAvviso, new[] { setter(TextBlock.ForegroundProperty, Brushes.DarkOrange), setter(TextBlock.FontWeightProperty, FontWeights.Bold) } },
+            { TextBlockDictionary.AlertsLevelInfo, new[] { setter(TextBlock.ForegroundProperty, Brushes.SteelBlue), setter(TextBlock.FontWeightProperty, FontWeights.Bold) } },
+            { GridDictionary.Pie, new[] { setter(FrameworkElement.WidthProperty, 220.0), setter(FrameworkElement.HeightProperty, 220.0) } },
+            { BorderDictionary.AlertCardCritico, new[] { setter(Border.BorderBrushProperty, Brushes.Firebrick), setter(Border.BorderThicknessProperty, new Thickness(2)), setter(FrameworkElement.MarginProperty, new Thickness(4)), setter(Border.PaddingProperty, new Thickness(6)) } },
+            { BorderDictionary.AlertCardAvviso, new[] { setter(Border.BorderBrushProperty, Brushes.DarkOrange), setter(Border.BorderThicknessProperty, new Thickness(2)), setter(FrameworkElement.MarginProperty, new Thickness(4)), setter(Border.PaddingProperty, new Thickness(6)) } },
+            { BorderDictionary.AlertCardInfo, new[] { setter(Border.BorderBrushProperty, Brushes.SteelBlue), setter(Border.BorderThicknessProperty, new Thickness(2)), setter(FrameworkElement.MarginProperty, new Thickness(4)), setter(Border.PaddingProperty, new Thickness(6)) } },
+            { BorderDictionary.AlertCardDone, new[] { setter(Border.BorderBrushProperty, Brushes.LightGray), setter(Border.BorderThicknessProperty, new Thickness(1)), setter(FrameworkElement.MarginProperty, new Thickness(4)), setter(Border.PaddingProperty, new Thickness(6)) } },
+            { BorderDictionary.RiquadroAvvisiRosso, new[] { setter(Border.BorderBrushProperty, Brushes.Firebrick), setter(Border.BorderThicknessProperty, new Thickness(3)), setter(Border.BackgroundProperty, Brushes.White), setter(Border.PaddingProperty, new Thickness(10)) } },
+            { BorderDictionary.RiquadroAvvisiBlu, new[] { setter(Border.BorderBrushProperty, Brushes.SteelBlue), setter(Border.BorderThicknessProperty, new Thickness(3)), setter(Border.BackgroundProperty, Brushes.White), setter(Border.PaddingProperty, new Thickness(10)) } },
+            { BorderDictionary.AlertBadgeCritico, new[] { setter(Border.BackgroundProperty, Brushes.Firebrick), setter(Border.CornerRadiusProperty, new CornerRadius(8)) } },
+            { BorderDictionary.AlertBadgeAvviso, new[] { setter(Border.BackgroundProperty, Brushes.DarkOrange), setter(Border.CornerRadiusProperty, new CornerRadius(8)) } },
+            { BorderDictionary.AlertBadgeInfo, new[] { setter(Border.BackgroundProperty, Brushes.SteelBlue), setter(Border.CornerRadiusProperty, new CornerRadius(8)) } },
+            { BorderDictionary.GenericAssistantQuestion, new[] { setter(Border.BackgroundProperty, Brushes.AliceBlue), setter(Border.CornerRadiusProperty, new CornerRadius(6)), setter(FrameworkElement.MarginProperty, new Thickness(60, 4, 4, 4)), setter(Border.PaddingProperty, new Thickness(8)) } },
+            { BorderDictionary.GenericAssistantAnswer, new[] { setter(Border.BackgroundProperty, Brushes.WhiteSmoke), setter(Border.CornerRadiusProperty, new CornerRadius(6)), setter(FrameworkElement.MarginProperty, new Thickness(4, 4, 60, 4)), setter(Border.PaddingProperty, new Thickness(8)) } },
         };
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Common.Model.Internal;
+using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
 
 namespace VisualApplicationFramework
@@ -65,7 +66,7 @@ namespace VisualApplicationFramework
             return wrapPanel;
         }
 
-        public static StackPanel AddStackPanel(this FrameworkElement parent, StackPanelDictionary stackPanelDictionary)
+        public static StackPanel AddStackPanel(this FrameworkElement parent, StackPanelDictionary stackPanelDictionary = default)
         {
             StackPanel stackPanel = new StackPanel();
             applyStyle(stackPanel, stackPanelDictionary);
@@ -85,9 +86,10 @@ namespace VisualApplicationFramework
         /// Adds a group box with <paramref name="header"/> as its header; its content is the next
         /// control added to it.
         /// </summary>
-        public static GroupBox AddGroupBox(this FrameworkElement parent, string header)
+        public static GroupBox AddGroupBox(this FrameworkElement parent, string header, GroupBoxDictionary groupBoxDictionary = default)
         {
             GroupBox groupBox = new GroupBox { Header = header, Margin = new Thickness(4) };
+            applyStyle(groupBox, groupBoxDictionary);
             addToParent(parent, groupBox);
             return groupBox;
         }
@@ -100,19 +102,31 @@ namespace VisualApplicationFramework
         /// Adds a button showing <paramref name="img"/> (the bytes of an image file) followed by
         /// <paramref name="text"/>.
         /// </summary>
-        public static Button AddButton(this FrameworkElement parent, string text, byte[] img,
+        public static ButtonCust AddButton(this FrameworkElement parent, string text, byte[] img,
             ButtonDictionary buttonDictionary = default,
             ImageDictionary imageDictionary = default,
             LabelDictionary labelDictionary = default)
         {
-            StackPanel content = new StackPanel { Orientation = Orientation.Horizontal };
-
             Image image = new Image { Source = ImageSourceFactory.FromBytes(img), Width = 20, Height = 20 };
             applyStyle(image, imageDictionary);
-            content.Children.Add(image);
-            content.Children.Add(AddLabel(null, text, labelDictionary));
 
-            Button button = new Button { Content = content, Margin = new Thickness(3) };
+            ButtonCust button = new ButtonCust(image, AddLabel(null, text, labelDictionary)) { Margin = new Thickness(3) };
+            applyStyle(button, buttonDictionary);
+            addToParent(parent, button);
+            return button;
+        }
+
+        /// <summary>
+        /// Adds a button that shows only <paramref name="img"/> (the bytes of an image file).
+        /// </summary>
+        public static ButtonCust AddButton(this FrameworkElement parent, byte[] img,
+            ButtonDictionary buttonDictionary = default,
+            ImageDictionary imageDictionary = default)
+        {
+            Image image = new Image { Source = ImageSourceFactory.FromBytes(img), Width = 20, Height = 20 };
+            applyStyle(image, imageDictionary);
+
+            ButtonCust button = new ButtonCust(image, null) { Margin = new Thickness(3) };
             applyStyle(button, buttonDictionary);
             addToParent(parent, button);
             return button;
@@ -173,33 +187,58 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// Adds a check box whose content is the caption <paramref name="text"/>.
+        /// Adds a check box whose content is the caption <paramref name="text"/>; with
+        /// <paramref name="isHorizontal"/> false the caption stands above the box instead.
+        /// <paramref name="notTouchable"/> makes it show its state only (the user cannot change
+        /// it), <paramref name="hasThreeState"/> lets it take the third (null) state, and
+        /// <paramref name="isChecked"/> sets the state it starts in.
         /// </summary>
         public static CheckBox AddCheckBox(this FrameworkElement parent, string text,
             LabelDictionary labelDictionary = default,
-            CheckBoxDictionary checkBoxDictionary = default)
+            CheckBoxDictionary checkBoxDictionary = default,
+            bool isHorizontal = true,
+            bool notTouchable = false,
+            bool hasThreeState = false,
+            bool? isChecked = null)
         {
             CheckBox checkBox = new CheckBox
             {
-                Content = AddLabel(null, text, labelDictionary),
                 VerticalContentAlignment = VerticalAlignment.Center,
-                Margin = new Thickness(3)
+                Margin = new Thickness(3),
+                IsThreeState = hasThreeState
             };
+            if (notTouchable)
+            {
+                checkBox.IsHitTestVisible = false;
+                checkBox.Focusable = false;
+            }
+            if (isChecked.HasValue)
+                checkBox.IsChecked = isChecked;
             applyStyle(checkBox, checkBoxDictionary);
-            addToParent(parent, checkBox);
+
+            if (isHorizontal)
+            {
+                checkBox.Content = AddLabel(null, text, labelDictionary);
+                addToParent(parent, checkBox);
+            }
+            else
+                addWithCaption(parent, text, labelDictionary, checkBox);
             return checkBox;
         }
 
-        public static DoubleUpDown AddDoubleUpDown(this FrameworkElement parent, string text)
+        public static DoubleUpDown AddDoubleUpDown(this FrameworkElement parent, string text,
+            DoubleUpDownDictionary doubleUpDownDictionary = default,
+            LabelDictionary labelDictionary = default)
         {
             DoubleUpDown doubleUpDown = new DoubleUpDown { MinWidth = 150 };
-            addWithCaption(parent, text, default, doubleUpDown);
+            applyStyle(doubleUpDown, doubleUpDownDictionary);
+            addWithCaption(parent, text, labelDictionary, doubleUpDown);
             return doubleUpDown;
         }
 
         public static IntegerUpDown AddIntegerUpDownBase(this FrameworkElement parent, string text,
-            IntegerUpDownDictionary integerUpDownDictionary,
-            LabelDictionary labelDictionary)
+            IntegerUpDownDictionary integerUpDownDictionary = default,
+            LabelDictionary labelDictionary = default)
         {
             IntegerUpDown integerUpDown = new IntegerUpDown { MinWidth = 150 };
             applyStyle(integerUpDown, integerUpDownDictionary);
@@ -236,14 +275,23 @@ namespace VisualApplicationFramework
         /// </summary>
         public static KeyValue[] AddSourceEnum(this ItemsControl itemsControl, Type enumType, int[] values = null)
         {
-            KeyValue[] items = Enum.GetValues(enumType)
+            KeyValue[] items = GetSourceEnum(enumType, values);
+
+            AddSource(itemsControl, items, nameof(KeyValue.Value), nameof(KeyValue.Display));
+            return items;
+        }
+
+        /// <summary>
+        /// The members of <paramref name="enumType"/> (only <paramref name="values"/> when given)
+        /// as Display/Value pairs, for a combo box or a combo box column.
+        /// </summary>
+        public static KeyValue[] GetSourceEnum(Type enumType, int[] values = null)
+        {
+            return Enum.GetValues(enumType)
                 .Cast<object>()
                 .Select(member => new KeyValue { Display = Enum.GetName(enumType, member), Value = Convert.ToInt32(member) })
                 .Where(item => values == null || values.Contains(item.Value))
                 .ToArray();
-
-            AddSource(itemsControl, items, nameof(KeyValue.Value), nameof(KeyValue.Display));
-            return items;
         }
 
         #endregion Sources
@@ -254,7 +302,7 @@ namespace VisualApplicationFramework
         // does not bring extension methods into scope that way; these overloads (same work, a
         // narrower first parameter) are what such calls find.
 
-        public static Button AddButton(Panel parent, string text, byte[] img,
+        public static ButtonCust AddButton(Panel parent, string text, byte[] img,
             ButtonDictionary buttonDictionary = default,
             ImageDictionary imageDictionary = default,
             LabelDictionary labelDictionary = default)

@@ -44,6 +44,11 @@ namespace VisualApplicationFramework
 
             main.Children.Add(filterBar);
 
+            // The picker's own filters (addCustomFilter) go below the filter bar.
+            _filterPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            DockPanel.SetDock(_filterPanel, Dock.Top);
+            main.Children.Add(_filterPanel);
+
             #endregion Filter bar
 
             #region Buttons
@@ -107,6 +112,11 @@ namespace VisualApplicationFramework
         /// </summary>
         protected DataGridCheckBoxColumnCustom SelectorColumn { get; set; }
 
+        /// <summary>
+        /// The panel below the filter bar that holds the picker's own filters.
+        /// </summary>
+        protected StackPanel _filterPanel;
+
         #endregion Properties
 
         #region Public
@@ -134,6 +144,16 @@ namespace VisualApplicationFramework
             Style style = CiD.GetStyle(windowStyle);
             if (style != null)
                 Style = style;
+
+            addCustomFilter(_filterPanel);
+        }
+
+        /// <summary>
+        /// Adds the picker's own filters to stackPanel (the panel below the filter bar); called by
+        /// DiscoveryInit, so what the picker loaded before it is there to fill them.
+        /// </summary>
+        protected virtual void addCustomFilter(StackPanel stackPanel)
+        {
         }
 
         /// <summary>

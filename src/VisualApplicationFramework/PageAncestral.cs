@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Common.GlobalProperties;
+using Common.Helper;
 
 namespace VisualApplicationFramework
 {
@@ -54,7 +57,71 @@ namespace VisualApplicationFramework
         /// </summary>
         public DockPanel DetailBlock { get; private set; }
 
+        /// <summary>
+        /// True when the page is opened as a modal dialog over another page.
+        /// </summary>
+        public bool IsDialog { get; set; }
+
         #endregion Properties
+
+        #region Public
+
+        /// <summary>
+        /// Builds the page now (AfterLoad), before it is shown; for a page shown as a dialog. It
+        /// is built only once, so the Loaded that follows does not build it again.
+        /// </summary>
+        public void AfterLoadManually()
+        {
+            pageLoaded(this, null);
+        }
+
+        /// <summary>
+        /// Opens the page of type page, registered under namePage in GlobalProperty.OpenWindows;
+        /// a page already open under that name is brought forward instead. The page's constructor
+        /// takes namePage first, then parameter in order. Returns the window, or null when it
+        /// could not be opened (the failure is logged).
+        /// </summary>
+        public Window ShowWindows(Type page, string namePage, params object[] parameter)
+        {
+            try
+            {
+                Dictionary<string, Window> openWindows = GlobalProperty.Instance().OpenWindows;
+                if (openWindows.TryGetValue(namePage, out Window openWindow))
+                {
+                    if (openWindow.WindowState == WindowState.Minimized)
+                        openWindow.WindowState = WindowState.Normal;
+                    openWindow.Activate();
+                    return openWindow;
+                }
+
+                List<object> parameters = new List<object> { namePage };
+                parameters.AddRange(parameter ?? new object[0]);
+                Window window = (Window)Activator.CreateInstance(page, parameters.ToArray());
+                openWindows.Add(namePage, window);
+                window.Show();
+                return window;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Opens the window that a step of pageWizard asked for when it closed the wizard
+        /// (AncestralStepWizard.OpenWindowsAfterClose); nothing when it asked for none.
+        /// </summary>
+        public void OpenAfterWizard(PageWizard pageWizard)
+        {
+            if (pageWizard?.WindowAfterClose is (Type window, object[] parameters))
+            {
+                pageWizard.WindowAfterClose = null;
+                ShowWindows(window, window.Name, parameters);
+            }
+        }
+
+        #endregion Public
 
         #region Protected
 
@@ -132,6 +199,12 @@ namespace VisualApplicationFramework
         {
             Loaded -= pageLoaded;
             Closed -= pageClosed;
+
+            // The page leaves the open windows under its name, so ShowWindows opens it anew.
+            Dictionary<string, Window> openWindows = GlobalProperty.Instance().OpenWindows;
+            if (openWindows.TryGetValue(NamePage ?? string.Empty, out Window registered) && registered == this)
+                openWindows.Remove(NamePage);
+
             OnDispose();
         }
 

@@ -12,7 +12,7 @@ using Microsoft.Win32;
 using NerpLabels._Labels;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
-using VisualApplicationFramework.Controls.Virtualization;
+using VisualApplicationFramework.Controls.CustomControl;
 
 namespace VisualApplicationFramework
 {

@@ -33,8 +33,18 @@ namespace VisualApplicationFramework
         protected DataGridColumnButtonCustom _btnEditRow;
         protected DataGridColumnButtonCustom _btnDeleteRow;
 
+        /// <summary>
+        /// The summary panel CreateSummary added; null on a page without one.
+        /// </summary>
+        protected WrapPanel _wrapSummary;
+
         private WrapPanel _wrapButtons;
         private WrapPanel _wrapFilter;
+
+        /// <summary>
+        /// Scrolls the filter panel; a page with many filters limits its height.
+        /// </summary>
+        protected ScrollViewer _filterScrollView;
         private Button _btnAssignServerSlave;
 
         #endregion Controls
@@ -65,6 +75,14 @@ namespace VisualApplicationFramework
             SuperMain(this, title, image);
         }
 
+        /// <summary>
+        /// The same, with the page's image as a bitmap (the pages Home opens with a logo).
+        /// </summary>
+        protected PageAncestralNavigator(string title, System.Drawing.Bitmap logo, string namePage, CanAdd CanAdd, CanDelete CanDelete, bool showSummary = false)
+            : this(title, toBytes(logo), namePage, CanAdd, CanDelete, showSummary)
+        {
+        }
+
         #endregion Constructors
 
         #region Page building
@@ -82,7 +100,8 @@ namespace VisualApplicationFramework
             CreateButton(_wrapButtons);
 
             _wrapFilter = new WrapPanel();
-            GroupBox filterBox = new GroupBox { Header = Labels.Filter, Content = _wrapFilter, Margin = new Thickness(0, 0, 0, 5) };
+            _filterScrollView = new ScrollViewer { Content = _wrapFilter, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+            GroupBox filterBox = new GroupBox { Header = Labels.Filter, Content = _filterScrollView, Margin = new Thickness(0, 0, 0, 5) };
             DockPanel.SetDock(filterBox, Dock.Top);
             DetailBlock.Children.Add(filterBox);
             CreateFastTabFilter(_wrapFilter);
@@ -124,6 +143,7 @@ namespace VisualApplicationFramework
             WrapPanel wrapSummary = new WrapPanel { Margin = new Thickness(0, 5, 0, 0) };
             DockPanel.SetDock(wrapSummary, Dock.Bottom);
             DetailBlock.Children.Add(wrapSummary);
+            _wrapSummary = wrapSummary;
             return wrapSummary;
         }
 
@@ -162,6 +182,14 @@ namespace VisualApplicationFramework
         /// needs them, so the base page has nothing more to do.
         /// </summary>
         protected virtual void SelectorHandler(object sender, RoutedEventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Added by pages to their grid's SelectionChanged; the row buttons follow the selected
+        /// row by themselves (DataGridColumnButtonCustom), so the base page has nothing more to do.
+        /// </summary>
+        protected virtual void gridView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
         }
 
@@ -215,6 +243,21 @@ namespace VisualApplicationFramework
         #endregion Slave servers
 
         #region Private
+
+        /// <summary>
+        /// The bitmap as the bytes of a PNG file; null for no bitmap.
+        /// </summary>
+        private static byte[] toBytes(System.Drawing.Bitmap bitmap)
+        {
+            if (bitmap == null)
+                return null;
+
+            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
 
         /// <summary>
         /// Hides the add button when this page may not add, and the delete buttons (top and per

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Common.Helper.Extention;
 using NerpLabels._Labels;
 using VisualApplicationFramework.Wizard;
 
@@ -43,6 +44,14 @@ namespace VisualApplicationFramework
         /// A step that may not save keeps the save button disabled.</param>
         /// <param name="readOnly">True shows the steps without the save button.</param>
         /// <param name="windowsDictionary">The window's style.</param>
+        /// <summary>
+        /// The same, with the logo as the bytes of an image file.
+        /// </summary>
+        public PageWizard(Window owner, AncestralStepWizard stepWizard, string title, byte[] logo, CanSave canSave, bool readOnly = false, WindowsDictionary windowsDictionary = default)
+            : this(owner, stepWizard, title, logo == null || logo.Length == 0 ? null : logo.ToBitmap(), canSave, readOnly, windowsDictionary)
+        {
+        }
+
         public PageWizard(Window owner, AncestralStepWizard stepWizard, string title, Bitmap logo, CanSave canSave, bool readOnly = false, WindowsDictionary windowsDictionary = default)
         {
             _canSave = canSave;
@@ -116,6 +125,12 @@ namespace VisualApplicationFramework
         /// knows to load its view again.
         /// </summary>
         public bool RefreshView { get; set; }
+
+        /// <summary>
+        /// The window a step asked to open once the wizard has closed: its type and the
+        /// parameters of its constructor after the page name; null for none.
+        /// </summary>
+        public (Type Window, object[] Parameters)? WindowAfterClose { get; set; }
 
         #endregion Properties
 

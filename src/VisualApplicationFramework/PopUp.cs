@@ -7,21 +7,34 @@ namespace VisualApplicationFramework
 {
     /// <summary>
     /// The framework's message box: a modal window with a message, a caption and sign that follow
-    /// its <see cref="TypePopUp"/>, and OK (or Yes and No) buttons.
+    /// its <see cref="TypePopUp"/>, and OK (or Yes and No) buttons. A caller may add its own
+    /// controls (a choice to make) to <see cref="ControlWrapPanel"/>, shown above the buttons.
     /// </summary>
     public class PopUp : Window
     {
         #region Constructors
 
         /// <summary>
+        /// A warning that tells the user what to correct: <paramref name="caption"/> is the
+        /// message, styled by <paramref name="label"/> and <paramref name="windowStyle"/>.
+        /// </summary>
+        public PopUp(LabelDictionary label, string caption, WindowsDictionary windowStyle)
+            : this(TypePopUp.Warning, caption, null, default, label, windowStyle)
+        {
+        }
+
+        /// <summary>
         /// Builds the popup; nothing is shown until <see cref="ShowEx"/> or ShowDialog. With an
         /// owner the popup opens centred on it, otherwise centred on the screen. The dictionaries
-        /// style the message, the caption and the window; default keeps the plain look.
+        /// style the message, the caption and the window; default keeps the plain look. An
+        /// <paramref name="img"/> (the bytes of an image file) is shown beside the message in place
+        /// of the sign.
         /// </summary>
         public PopUp(TypePopUp typePopUp, string message, Window owner = null,
             TextBlockDictionary textBlockDictionary = default,
             LabelDictionary LabelDictionary = default,
-            WindowsDictionary windowsDictionary = default)
+            WindowsDictionary windowsDictionary = default,
+            byte[] img = null)
         {
             Title = caption(typePopUp);
             SizeToContent = SizeToContent.WidthAndHeight;
@@ -46,6 +59,10 @@ namespace VisualApplicationFramework
             DockPanel.SetDock(buttons, Dock.Bottom);
             main.Children.Add(buttons);
 
+            ControlWrapPanel = new WrapPanel { Margin = new Thickness(0, 10, 0, 0) };
+            DockPanel.SetDock(ControlWrapPanel, Dock.Bottom);
+            main.Children.Add(ControlWrapPanel);
+
             if (typePopUp == TypePopUp.YesNo)
             {
                 buttons.Children.Add(button(Labels.Yes, isYes: true));
@@ -63,7 +80,13 @@ namespace VisualApplicationFramework
             }
 
             string mark = sign(typePopUp);
-            if (mark != null)
+            if (img != null)
+            {
+                Image image = new Image { Source = ImageSourceFactory.FromBytes(img), Width = 48, Height = 48, Margin = new Thickness(0, 0, 12, 0), VerticalAlignment = VerticalAlignment.Top };
+                DockPanel.SetDock(image, Dock.Left);
+                main.Children.Add(image);
+            }
+            else if (mark != null)
             {
                 TextBlock txtSign = new TextBlock
                 {
@@ -93,6 +116,24 @@ namespace VisualApplicationFramework
         }
 
         #endregion Constructors
+
+        #region Properties
+
+        /// <summary>
+        /// The panel above the buttons where a caller adds its own controls; empty otherwise.
+        /// </summary>
+        public WrapPanel ControlWrapPanel { get; private set; }
+
+        /// <summary>
+        /// Whether <see cref="ControlWrapPanel"/> shows.
+        /// </summary>
+        public Visibility ControlWrapPanelVisibility
+        {
+            get { return ControlWrapPanel.Visibility; }
+            set { ControlWrapPanel.Visibility = value; }
+        }
+
+        #endregion Properties
 
         #region Public
 

@@ -26,6 +26,76 @@ namespace VisualApplicationFramework
         OkOnly = 3,
 
         /// <summary>A question: Yes (dialog result true) and No buttons.</summary>
-        YesNo = 4
+        YesNo = 4,
+
+        // Other names the pages use for the same popups.
+        Close = Error,
+        _1Button_INV = Error,
+        Alert = Warning,
+        Advice = Warning,
+        Info = Information,
+        Question = YesNo,
+        Normal = OkOnly,
+        OwnedSelection = OkOnly,
+        Confirmation = YesNo,
+        Content = YesNo,
+        Error_Image_White = Error,
+        adviceError = Error,
+        OnlyText = OkOnly,
+        White_Wrap = OkOnly,
+        General = OkOnly,
+        Controls_YesNo = YesNo,
+        QUESTION = YesNo,
+        Warning_YesNo = YesNo,
+        okQ = YesNo,
+
+        // Names of the customer, supplier, payment, order and promotion pages (a popup with controls to fill is a YesNo one: Yes confirms them).
+        OK = OkOnly,
+        CLOSE = Close,
+        YESNO = YesNo,
+        Input = YesNo,
+        Success = Information,
+        Request = YesNo,
+        ALERT = Warning,
+        AlertOK = Warning,
+        AlertYesNo = YesNo,
+        CHECK = Information,
+        COMBO = YesNo,
+        Custom = YesNo,
+        Done = Information,
+        GENERIC_ERROR = Error,
+        GENERIC_FAULT = Error,
+        GENERIC_INFORMATIVE = Information,
+        GENERIC_QUESTION_YES_NO = YesNo,
+        INFORMATION = Information,
+        NewNote = YesNo,
+        OK_Icon_Info_Message_Animate = Information,
+        Wait = OkOnly,
+        YesNo_Icon_Info_Message_Animate = YesNo,
+        attention = Warning,
+        info = Information,
+        question = YesNo,
+        questionYesNo = YesNo,
+
+        // Names of the configuration pages (a popup with controls to fill is a YesNo one: Yes confirms them).
+        AcceptOnly = Error,
+        AllErrors = Error,
+        Erorr = Error,
+        FAIL = Error,
+        Ko = Error,
+        tpError = Error,
+        Attention = Warning,
+        WARNINGOK = Warning,
+        W200xH100 = Warning,
+        W400xH300 = YesNo,
+        yesno = YesNo,
+
+        // Names of the scheduled execution, server configuration and assistant pages.
+        Exp = Error,
+        Right = Information,
+        NO_NO = YesNo,
+
+        // Names of the document and import buffer pages (a popup with controls to fill is a YesNo one: Yes confirms them).
+        Edit = YesNo,
     }
 }

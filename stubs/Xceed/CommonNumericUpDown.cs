@@ -34,6 +34,11 @@ namespace Xceed.Wpf.Toolkit
 
         public T? Maximum { get; set; }
 
+        /// <summary>
+        /// How Value is shown (a .NET number format such as "C2"); empty shows it as it is.
+        /// </summary>
+        public string FormatString { get; set; }
+
         #endregion Properties
 
         #region UpDownBase override
@@ -56,7 +61,8 @@ namespace Xceed.Wpf.Toolkit
                 return true;
             }
 
-            bool done = T.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out T number);
+            // The currency symbol is let through, so a value shown with a "C" format reads back.
+            bool done = T.TryParse(text, NumberStyles.Number | NumberStyles.AllowCurrencySymbol, CultureInfo.CurrentCulture, out T number);
             value = number;
             return done;
         }
@@ -64,7 +70,7 @@ namespace Xceed.Wpf.Toolkit
         protected override string ConvertValueToText()
         {
             // G15 hides the binary rounding of stepped decimals (0.11 rather than 0.11000000000000001).
-            return Value?.ToString("G15", CultureInfo.CurrentCulture) ?? "";
+            return Value?.ToString(string.IsNullOrEmpty(FormatString) ? "G15" : FormatString, CultureInfo.CurrentCulture) ?? "";
         }
 
         protected override void OnTextCommitted()

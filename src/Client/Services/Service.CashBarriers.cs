@@ -1,3 +1,4 @@
+using Common.Model;
 using Common.Model.Filter;
 using Common.Service.ServiceModel.CashBarrier;
 
@@ -14,6 +15,30 @@ namespace Client.Services
         public GetCashBarriersResponse GetCashBarriers(CashBarrierFilter filter)
         {
             return post(new GetCashBarriersRequest(filter));
+        }
+
+        /// <summary>
+        /// How many tills match the filter; 0 when the call fails.
+        /// </summary>
+        public int GetCashBarriersCount(CashBarrierFilter filter)
+        {
+            return post(new GetCashBarriersCountRequest(filter))?.Count ?? 0;
+        }
+
+        /// <summary>
+        /// The server's answer; its Result is false when the tills were not deleted.
+        /// </summary>
+        public DeleteCashBarriersResponse DeleteCashBarriers(CashBarrierModel[] cashBarriers)
+        {
+            return post(new DeleteCashBarriersRequest(cashBarriers)) ?? new DeleteCashBarriersResponse();
+        }
+
+        /// <summary>
+        /// The server's answer with the till as stored; its Result is false when the save failed.
+        /// </summary>
+        public AddOrUpdateCashBarrierResponse AddOrUpdateCashBarrier(CashBarrierModel cashBarrier)
+        {
+            return post(new AddOrUpdateCashBarrierRequest(cashBarrier)) ?? new AddOrUpdateCashBarrierResponse();
         }
 
         #endregion CashBarriers

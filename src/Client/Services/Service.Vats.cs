@@ -12,9 +12,17 @@ namespace Client.Services
         /// The VAT rates that match the filter (one page of them when the filter carries one),
         /// or null when the call fails.
         /// </summary>
-        public VatModel[] GetVats(VatFilter filter)
+        public VatModel[] GetVats(VatFilter filter = null)
         {
-            return post(new GetVatsRequest(filter))?.Vats;
+            return post(new GetVatsRequest(filter ?? new VatFilter()))?.Vats;
+        }
+
+        /// <summary>
+        /// Every VAT rate, or null when the call fails.
+        /// </summary>
+        public VatModel[] GetVats()
+        {
+            return GetVats(new VatFilter());
         }
 
         /// <summary>

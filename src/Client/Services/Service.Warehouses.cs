@@ -13,9 +13,17 @@ namespace Client.Services
         /// The warehouses that match the filter (one page of them when the filter carries one),
         /// or null when the call fails.
         /// </summary>
-        public WarehouseModel[] GetWarehouses(WarehouseFilter filter)
+        public WarehouseModel[] GetWarehouses(WarehouseFilter filter = null)
         {
-            return post(new GetWarehousesRequest(filter))?.Warehouses;
+            return post(new GetWarehousesRequest(filter ?? new WarehouseFilter()))?.Warehouses;
+        }
+
+        /// <summary>
+        /// Every warehouse, or null when the call fails.
+        /// </summary>
+        public WarehouseModel[] GetWarehouses()
+        {
+            return GetWarehouses(new WarehouseFilter());
         }
 
         /// <summary>

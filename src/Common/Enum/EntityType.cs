@@ -12,5 +12,19 @@ namespace Common.Enum
         /// </summary>
         arcTire,
         TicketsType,
+        CUSTOMERS,
+        Supplier,
+        /// <summary>
+        /// Sale and purchase promotions.
+        /// </summary>
+        TableSellpromo,
+        RestaurantIngredient,
+        PaymentMethods,
+        PAYMENT_TYPE,
+        POS_PriceGroups,
+        Department,
+        CashCategory,
+        CashBarrier,
+        Balances,
     }
 }

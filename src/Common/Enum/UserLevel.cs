@@ -9,5 +9,6 @@ namespace Common.Enum
         View = 1,
         All = 2,
         Administrator = 3,
+        Admin = Administrator,
     }
 }

@@ -37,5 +37,11 @@ namespace Common.GlobalProperties
         public bool PosExternalTicket { get; set; }
         public int PosTimeout { get; set; }
         public bool PrintOrderRecapOnSplit { get; set; }
+
+        /// <summary>
+        /// The animation the pages show while they load (the bytes of an image file); the art is
+        /// missing, so it is the blank placeholder.
+        /// </summary>
+        public byte[] DefaultLoadBitmap => global::NerpLabels._Labels.BlankImage.Png;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using StandardHelper.Models.Internal;
 
 namespace Common.Model
 {
@@ -29,5 +30,25 @@ namespace Common.Model
         public int MaxTableDevices { get; set; }
 
         public int MaxTotemDevices { get; set; }
+
+        public LicenseType LicenseType { get; set; }
+
+        /// <summary>
+        /// True when the licence includes the back office (customers, suppliers, management, imports).
+        /// </summary>
+        public bool HasBackend()
+        {
+            return LicenseType == LicenseType.Backend;
+        }
+
+        public bool HasRetail()
+        {
+            return RetailEnabled;
+        }
+
+        public bool HasRestaurant()
+        {
+            return RestaurantEnabled;
+        }
     }
 }

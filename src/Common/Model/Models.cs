@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 
 namespace Common.Model
 {
@@ -6,8 +7,10 @@ namespace Common.Model
     /// The base of every record the server sends and takes back: its key, the audit fields, the
     /// slave servers it is mapped to, and the two flags the client's grids and wizards keep on it.
     /// </summary>
-    public class Models
+    public class Models : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         /// <summary>
         /// The record's key; 0 for a record that the server has not stored yet.
         /// </summary>
@@ -24,6 +27,10 @@ namespace Common.Model
         /// </summary>
         public bool IsChanged { get; set; }
 
+        public string CreatedBy { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
         public string UpdateBy { get; set; }
 
         public DateTime? UpdateDate { get; set; }
@@ -32,5 +39,18 @@ namespace Common.Model
         /// The slave servers the record is sent to (edited on a master server's server map tab).
         /// </summary>
         public ServerMapModel[] ServerMaps { get; set; }
+
+        /// <summary>
+        /// Set on a record built from an imported file, so the server stores it as an import.
+        /// </summary>
+        public bool _IsImport { get; set; }
+
+        /// <summary>
+        /// Tells the controls bound to the record that its values changed, so a grid row shows them again.
+        /// </summary>
+        public void DataChanged()
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
+        }
     }
 }

@@ -16,6 +16,11 @@ namespace Common.Model
 
         public bool IsServerClient { get; set; }
 
+        /// <summary>
+        /// The logged-in user, with the level the menus are built by.
+        /// </summary>
+        public UserModel User { get; set; }
+
         public string ServerDirectory { get; set; }
     }
 }

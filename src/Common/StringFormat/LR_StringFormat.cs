@@ -14,11 +14,75 @@ namespace Common.StringFormat
         }
 
         /// <summary>
+        /// The same format, for string.Format with the amount as {0}.
+        /// </summary>
+        public static string Currency
+        {
+            get { return "{0:" + CurrencyToString + "}"; }
+        }
+
+        /// <summary>
         /// The same format, for a grid column's binding.
         /// </summary>
         public static string CurrencyDateGridColumn
         {
             get { return CurrencyToString; }
+        }
+
+        /// <summary>
+        /// A number with two decimals, for a grid column's binding.
+        /// </summary>
+        public static string Numeric2Digit
+        {
+            get { return "N2"; }
+        }
+
+        /// <summary>
+        /// A date as year, month and day.
+        /// </summary>
+        public static string YearMonthDay
+        {
+            get { return "yyyy/MM/dd"; }
+        }
+
+        /// <summary>
+        /// A date with its time to the second.
+        /// </summary>
+        public static string YearMonthDayHourMinutSec
+        {
+            get { return "yyyy/MM/dd HH:mm:ss"; }
+        }
+
+        /// <summary>
+        /// A fraction as a percentage with two decimals (0.22 shows as 22.00 %).
+        /// </summary>
+        public static string Percentage
+        {
+            get { return "P2"; }
+        }
+
+        /// <summary>
+        /// A number with two decimals, without thousands separators.
+        /// </summary>
+        public static string Numeric_0_00
+        {
+            get { return "0.00"; }
+        }
+
+        /// <summary>
+        /// A whole number.
+        /// </summary>
+        public static string NumericInt
+        {
+            get { return "N0"; }
+        }
+
+        /// <summary>
+        /// A date with a two-digit year.
+        /// </summary>
+        public static string Year2MonthDay
+        {
+            get { return "yy/MM/dd"; }
         }
     }
 }

@@ -10,6 +10,18 @@ namespace VisualApplicationFramework
     [Flags]
     public enum IntegerUpDownDictionary
     {
-        Program = 1
+        Program = 1,
+
+        // Keys without a style of their own: the plain look.
+        BasicStyle = 0,
+        IntegerUpDown_Standard = 0,
+        StackPanelPageWizard = 0,
+        Normal = 0,
+        IntegerUpDown0 = 0,
+        Default = 0,
+        Base = 0,
+
+        // Keys of the customer, supplier, accounting, rate, payment, order and promotion pages (no style of their own).
+        Standard = 0,
     }
 }

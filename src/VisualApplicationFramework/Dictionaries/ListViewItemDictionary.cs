@@ -10,6 +10,12 @@ namespace VisualApplicationFramework
     [Flags]
     public enum ListViewItemDictionary
     {
-        Default = 1
+        Default = 1,
+
+        // Keys without a style of their own: the plain look.
+        EmptyItem = 0,
+
+        // Keys of the customer, supplier, accounting, rate, payment, order and promotion pages (no style of their own).
+        Standard = 0,
     }
 }

@@ -10,6 +10,18 @@ namespace VisualApplicationFramework
     [Flags]
     public enum ScrollViewDictionary
     {
-        Vertical = 1
+        Vertical = 1,
+
+        // Keys without a style of their own: the plain look.
+        NoBorder = 0,
+
+        // Keys of the customer, supplier, accounting, rate, payment, order and promotion pages (no style of their own).
+        OnlyVertical = 0,
+        ScrollViewStandard = 0,
+
+        // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
+        AlwaysBoth = 0,
+        Bottom = 0,
+        Top = 0,
     }
 }

@@ -11,6 +11,39 @@ namespace VisualApplicationFramework
     public enum StackPanelDictionary
     {
         BigItems = 1,
-        WrapPanel = 2
+        WrapPanel = 2,
+
+        // Keys without a style of their own: the plain look.
+        Container = 0,
+        DashBordLeftItem = 0,
+        ParentStackPanelIngredients = 0,
+        StackPanel01 = 0,
+        Vertical = 0,
+        StackPanel10 = 0,
+        BaseWithMargins = 0,
+        ControlLbPopUp = 0,
+        ControlTpWrapPanelWithPreviousNext = 0,
+        Front = 0,
+        Header = 0,
+        Standard = 0,
+        VerButtonTabControl = 0,
+        WrapHorizontal = 0,
+
+        // Keys of the customer, supplier, accounting, rate, payment, order and promotion pages (no style of their own).
+        FieldInline = 0,
+        Margin0_10_0_0 = 0,
+        MarginLeft10_5_10_0 = 0,
+        StandardFIeld = 0,
+        TabContent = 0,
+        VerticalRightStretch = 0,
+
+        // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
+        Conversation = 0,
+        DetailRight = 0,
+        Legend = 0,
+        Popup = 0,
+        Spacing10 = 0,
+        h35 = 0,
+        h55 = 0,
     }
 }

@@ -30,5 +30,63 @@ namespace VisualApplicationFramework.Wizard
         ServerMap = EDIT,
         HasTabServerMap = EDIT,
         Right = EDIT,
+
+        Ok = SAVE,
+        Information = SAVE,
+        SINGLE_FORM = SAVE,
+        Without = SAVE,
+        OnlyNext = SAVE,
+        Next = SAVE,
+        Finish = SAVE,
+
+        Cancel = NONE,
+        NoSpecific = NONE,
+        NEW = NONE,
+        Insert = NONE,
+
+        Page = EDIT,
+        Delete = EDIT,
+        Update = EDIT,
+        Edit = EDIT,
+        End = EDIT,
+
+        DefaultPageWithDrawingServerSlave = SAVE,
+        First = SAVE,
+        Ending = SAVE,
+        Base = SAVE,
+        INFO = SAVE,
+        Assortment = SAVE,
+        FinishEnabled = SAVE,
+
+        NoneStep = NONE,
+        ADD = NONE,
+        Add = NONE,
+        BackDisabled = NONE,
+        Aucun = NONE,
+
+        ShowEnableToView = EDIT,
+        Center = EDIT,
+        Last = EDIT,
+        View = EDIT,
+        EPIMODIFICATION = EDIT,
+        FinishHide = EDIT,
+        Divers = EDIT,
+
+        New = SAVE,
+        Copy = EDIT,
+        IDS = EDIT,
+        WizardCloseCancel = NONE,
+
+        // Names of the customer, supplier and accounting-account wizards.
+        DrawingPage = SAVE,
+        Validation = SAVE,
+        Operation = SAVE,
+        Rollback = EDIT,
+        WIZARD_ACCOUNTING_ACCOUNTING = SAVE,
+
+        // Names of the scheduled execution wizard.
+        SnapsToDevice = NONE,
+        Validate = SAVE,
+        Back = PREVIOUS,
     }
 }

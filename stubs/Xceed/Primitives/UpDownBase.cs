@@ -24,6 +24,7 @@ namespace Xceed.Wpf.Toolkit.Primitives
             new FrameworkPropertyMetadata(default(T), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, onValueChanged));
 
         private readonly TextBox _textBox;
+        private readonly TextBlock _watermark;
 
         // True while Value is being set from the typed text, so the text is not rewritten under
         // the user's cursor.
@@ -61,6 +62,18 @@ namespace Xceed.Wpf.Toolkit.Primitives
 
             Grid.SetRowSpan(_textBox, 2);
             grid.Children.Add(_textBox);
+
+            // The watermark lies over the empty text box and lets the clicks through to it.
+            _watermark = new TextBlock
+            {
+                Foreground = Brushes.Gray,
+                VerticalAlignment = VerticalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Right,
+                Margin = new Thickness(2, 0, 4, 0),
+                IsHitTestVisible = false
+            };
+            Grid.SetRowSpan(_watermark, 2);
+            grid.Children.Add(_watermark);
             Grid.SetColumn(btnUp, 1);
             grid.Children.Add(btnUp);
             Grid.SetColumn(btnDown, 1);
@@ -87,7 +100,34 @@ namespace Xceed.Wpf.Toolkit.Primitives
             set { SetValue(ValueProperty, value); }
         }
 
+        /// <summary>
+        /// The value the box takes when the user empties its text.
+        /// </summary>
+        public T DefaultValue { get; set; }
+
+        /// <summary>
+        /// Shown in the box while its text is empty (a hint such as the value it would get).
+        /// </summary>
+        public object Watermark
+        {
+            get { return _watermark.Text; }
+            set
+            {
+                _watermark.Text = value?.ToString();
+                showWatermark();
+            }
+        }
+
         #endregion Properties
+
+        #region Events
+
+        /// <summary>
+        /// Value changed (by typing, the buttons or code); OldValue and NewValue are the values.
+        /// </summary>
+        public event RoutedPropertyChangedEventHandler<object> ValueChanged;
+
+        #endregion Events
 
         #region Abstract
 
@@ -126,21 +166,31 @@ namespace Xceed.Wpf.Toolkit.Primitives
             UpDownBase<T> upDown = (UpDownBase<T>)d;
             if (!upDown._valueFromText)
                 upDown._textBox.Text = upDown.ConvertValueToText();
+            upDown.ValueChanged?.Invoke(upDown, new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue));
+        }
+
+        private void showWatermark()
+        {
+            _watermark.Visibility = string.IsNullOrEmpty(_textBox.Text) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void textBoxTextChanged(object sender, TextChangedEventArgs e)
         {
-            if (TryConvertTextToValue(_textBox.Text, out T value))
+            showWatermark();
+            T value;
+            if (string.IsNullOrWhiteSpace(_textBox.Text))
+                value = DefaultValue;
+            else if (!TryConvertTextToValue(_textBox.Text, out value))
+                return;
+
+            _valueFromText = true;
+            try
             {
-                _valueFromText = true;
-                try
-                {
-                    Value = value;
-                }
-                finally
-                {
-                    _valueFromText = false;
-                }
+                Value = value;
+            }
+            finally
+            {
+                _valueFromText = false;
             }
         }
 

@@ -1,10 +1,10 @@
 using Common.Helper;
-using Common.Helper.Abstract;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Service.ServiceHelper;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using ReportManager;
 using ReportManager.Enum;
 using StandardHelper.Models.Filter;

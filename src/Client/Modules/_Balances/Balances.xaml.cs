@@ -9,7 +9,6 @@ using Common.BindingConverter;
 using Common.Enum;
 using Common.Helper.Extention;
 using Common.Model;
-using Common.Model.Ancestral;
 using Common.Model.Filter;
 using CR_ClientManagerService;
 using MessageDictonary = Common.MessageDictionary.MessageDictonaryManager;

@@ -101,7 +101,7 @@ namespace Client.Modules._CashBarriers
         {
             // The navigator loads 100 rows per page through the provider, which reads its criteria
             // from GetFilter.
-            _virtualNavigator = new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<Common.Model.CashBarrierModel>(_provider, InitColumnsBinding, takePage: 100, true, Search);
+            _virtualNavigator = new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<Common.Model.CashBarrierModel>(_provider, InitColumnsBinding, pageSize: 100, true, Search);
 
             this.DetailBlock.Children.Add(_virtualNavigator);
         }
@@ -119,7 +119,7 @@ namespace Client.Modules._CashBarriers
             gridView.Columns.Add(new DataGridColumnTxt("_WarehouseName", NerpLabels._Labels.Labels.Warehouse, new DataGridLength(1, DataGridLengthUnitType.Star)));
             gridView.Columns.Add(new DataGridColumnTxt("CashCode", NerpLabels._Labels.Labels.CashCode, new DataGridLength(1, DataGridLengthUnitType.Star), true));
             gridView.Columns.Add(new DataGridColumnTxt("Enabled", NerpLabels._Labels.Labels.Enabled, new DataGridLength(1, DataGridLengthUnitType.Star)));
-            gridView.Columns.Add(new DataGridColumnTxt("State",NerpLabels._Labels.Labels.State, new DataGridLength(1, DataGridLengthUnitType.Star), bindingConvEnumToText: new Common.BindingConverter.BindConvEnumToText(typeof(Common.Enum.State))));
+            gridView.Columns.Add(new DataGridColumnTxt("State",NerpLabels._Labels.Labels.State, new DataGridLength(1, DataGridLengthUnitType.Star), converter: new Common.BindingConverter.BindConvEnumToText(typeof(Common.Enum.State))));
 
             _btnEditRow = new DataGridColumnButtonCustom(NerpLabels._Labels.Labels.Edit_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel));
 

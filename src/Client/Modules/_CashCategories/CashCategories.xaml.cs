@@ -8,7 +8,6 @@ using _Labels = NerpLabels._Labels;
 using SolteRel.Utility;
 using Common.Helper;
 using VisualApplicationFramework.Controls.CustomControl;
-using Common.Helper.PopUps;
 using Common.Model;
 using Common.MessageDictionary;
 using Common.Enum;

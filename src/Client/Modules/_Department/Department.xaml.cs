@@ -1,18 +1,14 @@
-using Client.Broadcaster;
 using Client.ObjectProviders;
 using Client.Services;
 using Client.Modules._Department.Wizard;
-using Common.Broadcasters.Report;
 using CR_ClientManagerService;
 using SolteRel.Utility;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
+using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using Common.DataBridge;
 using Common.Model.Filter;
 using Common.Enum;
-using Common.Helper.Permissions;
-using Common.Interface;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Helper;
@@ -107,7 +103,7 @@ public partial class Department : PageAncestralNavigator
         // 100 is passed to the repeater together with the provider; multi-select is required
         // because the top delete button and server-slave assignment both work on the selected
         // rows.
-        _virtualNavigator = new (_provider , InitColumnsBinding,100, enableMultiSelect: true, Search);
+        _virtualNavigator = new (_provider , InitColumnsBinding,100, multiSelect: true, Search);
         DetailBlock.Children.Add(_virtualNavigator);        
     }
 
@@ -307,7 +303,7 @@ public partial class Department : PageAncestralNavigator
     private DepartmentModel? addOrUpdate(AncestralStepWizard ancestralStepWizard, Bitmap logo)
     {
         PageWizard pageWizard = new (this, ancestralStepWizard, Labels.Vats, 
-            logo, UtilityModules.CanSave, windowsD: WindowsDictionary.WhitePanelWizard);
+            logo, UtilityModules.CanSave, windowsDictionary: WindowsDictionary.WhitePanelWizard);
 
         var dialogResult = pageWizard.ShowDialog();
         // ShowDialog returns bool?, and the cast assumes a value is present once the dialog has

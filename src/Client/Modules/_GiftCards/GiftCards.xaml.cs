@@ -3,18 +3,12 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.Globalization;
-using VisualApplicationFramework.Window;
 using Client.ObjectProviders;
-using Client.PropertyPassingData.Case;
-using Client.PropertyPassingData.GiftCard;
 using Client.Services;
 using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
-using Common.Model.EntityModel;
 using Common.Model.Filter;
-using Common.Model.SPModels;
 using Common.Service.ServiceModel.GiftCard;
 using Common.StringFormat;
 using _Labels = NerpLabels._Labels.Labels;
@@ -360,7 +354,7 @@ namespace Client.Modules._GiftCards
         /// </summary>
         private GiftCardsModel addOrUpdate(AncestralStepWizard ancestralStepWizard, System.Drawing.Bitmap logo)
         {
-            PageWizard pageWizard = new PageWizard(this, ancestralStepWizard, _Labels.GiftCard, logo, CanSave: new CanSave(SolteRel.Utility.UtilityModules.CanSave), statusBar: WindowsDictionary.B035_B01_Red);
+            PageWizard pageWizard = new PageWizard(this, ancestralStepWizard, _Labels.GiftCard, logo, canSave: new CanSave(SolteRel.Utility.UtilityModules.CanSave), windowsDictionary: WindowsDictionary.B035_B01_Red);
             // Not topmost, so the wizard does not stay above other applications.
             pageWizard.Topmost = false;
             // ShowDialog returns a nullable bool; Value is false for cancel and for a closed

@@ -10,7 +10,6 @@ using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.StringFormat;
-using Common.Helper.Tools;
 using Common.Model;
 using Common.Model.Filter;
 using CR_ClientManagerService;
@@ -19,8 +18,6 @@ using CynerenLabels._Labels;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.CustomControl.CustomButton;
-using VisualApplicationFramework.Controls.CustomControl.TimesPicker;
 using Client.Modules._Documents.Wizard;
 
 namespace Client.Modules._GiftCards

@@ -14,6 +14,7 @@ using Common.StringFormat;
 using CR_ClientManagerService;
 using SolteRel.Utility;
 using CynerenLabels._Labels;
+using _Labels = CynerenLabels._Labels;
 using StandardHelper.Enum;
 using System;
 using System.Collections.Generic;
@@ -222,7 +223,7 @@ namespace Client.Modules._ImportBuffer
         {
             // Kept so save can commit a pending edit on this grid.
             _dataGridLine = gridView;
-            MessageDictionary messageDictonaryManager = global::Common.MessageDictionary.MessageDictonaryManager.Instance();
+            var messageDictonaryManager = global::Common.MessageDictionary.MessageDictonaryManager.Instance();
             // The Selected check column drives GetSelectedRow, which Delete and Change state act
             // on.
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "",new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView, base.SelectorHandler, 0, null, null, false));

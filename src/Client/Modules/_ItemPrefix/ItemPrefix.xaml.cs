@@ -1,7 +1,5 @@
-using Client.Model;
 using Client.ObjectProviders;
 using Client.Services;
-using Client.WizardPages;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
@@ -10,9 +8,6 @@ using Common.Model;
 using Common.Model.Filter;
 using Common.Service;
 using Common.Service.ServiceModel.Numerations.Response;
-using SolteRel.Model;
-using SolteRel.Printing;
-using SolteRel.Printing.PrintPage;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,11 +18,9 @@ using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.CustomControl.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Excel;
+using CustomDateColums = VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using static NerpLabels._Labels.Labels;
-using ChoiceFast = Client.WizardPages.ChoiceFast;
 
 namespace Client.Modules._ItemPrefix
 {
@@ -91,18 +84,18 @@ namespace Client.Modules._ItemPrefix
 
         protected override void CreateFastTabFilter(WrapPanel wrapPanel)
         {
-            _cmbType = VisualApplicationFramework.CiD.AddComboBox(wrapPanel, ItemTypeNumeration, labelWidth: LabelDictionary.Width140);
+            _cmbType = VisualApplicationFramework.CiD.AddComboBox(wrapPanel, ItemTypeNumeration, labelDictionary: LabelDictionary.Width140);
             CiD.AddSourceEnum(_cmbType, typeof(NumerationType));
-            _txtPrefix = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, Prefix, labelWidth: LabelDictionary.Width140);
-            _txtSuffix = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, Suffix, labelWidth: LabelDictionary.Width140);
-            _txtName = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, NerpLabels._Labels.Labels.Name, labelWidth: LabelDictionary.Width140);
+            _txtPrefix = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, Prefix, labelDictionary: LabelDictionary.Width140);
+            _txtSuffix = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, Suffix, labelDictionary: LabelDictionary.Width140);
+            _txtName = VisualApplicationFramework.CiD.AddTextBox(wrapPanel, NerpLabels._Labels.Labels.Name, labelDictionary: LabelDictionary.Width140);
             _chkCashOperation = VisualApplicationFramework.CiD.AddCheckBox(wrapPanel, CashOperation,
-                labelWidth: LabelDictionary.Width140, threeState: true);
+                labelDictionary: LabelDictionary.Width140, hasThreeState: true);
             _chkCashOperation.IsThreeState = true;
             // Cash operation starts indeterminate (null), so the filter matches both values of the
             // flag.
             _chkCashOperation.IsChecked = null;
-            _chkClosed = VisualApplicationFramework.CiD.AddCheckBox(wrapPanel, NerpLabels._Labels.Labels.Closed, labelWidth: LabelDictionary.Width140, threeState: true);
+            _chkClosed = VisualApplicationFramework.CiD.AddCheckBox(wrapPanel, NerpLabels._Labels.Labels.Closed, labelDictionary: LabelDictionary.Width140, hasThreeState: true);
             _chkClosed.IsThreeState = true;
             // Closed starts as false, so closed sequences are hidden until the user changes this
             // box.
@@ -114,7 +107,7 @@ namespace Client.Modules._ItemPrefix
             // Pages hold 100 rows. Search is handed over as the starting method, so the repeater
             // can start the first query itself.
             _virtualNavigator = new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<NumerationsModel>(_provider, InitColumnsBinding,
-                100, pagingModeEnabled: true, new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<NumerationsModel>.StartingMethods(Search));
+                100, multiSelect: true, new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<NumerationsModel>.StartingMethods(Search));
             DetailBlock.Children.Add(_virtualNavigator);
         }
 
@@ -159,14 +152,14 @@ namespace Client.Modules._ItemPrefix
             _btnEditRow = new DataGridColumnButtonCustom(
                 NerpLabels._Labels.Labels.Edit_Img,
                 new DataGridLength(50, DataGridLengthUnitType.Pixel),
-                dimension: ButtonDictionary.ImageW16H16);
+                buttonDictionary: ButtonDictionary.ImageW16H16);
             gridView.Columns.Add(_btnEditRow);
             _btnEditRow.OnClick += btnEditRow;
 
             _btnDeleteRow = new DataGridColumnButtonCustom(
                 NerpLabels._Labels.Labels.Delete_Img,
                 new DataGridLength(50, DataGridLengthUnitType.Pixel),
-                dimension: ButtonDictionary.ImageW16H16);
+                buttonDictionary: ButtonDictionary.ImageW16H16);
             gridView.Columns.Add(_btnDeleteRow);
             _btnDeleteRow.OnClick += btnDeleteRow;
 

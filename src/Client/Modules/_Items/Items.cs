@@ -2,7 +2,6 @@
 
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Virtualization;
 using CR_ClientManagerService;
 using Common.Enum;
 using Common.Helper.Extention;
@@ -33,10 +32,6 @@ using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using VisualApplicationFramework.Progress_Bar;
-using MessageBox = Common.MessageDictionary.MessageBox;
-using Brushes = Common.Cost.Brushes;
-using Common.Service.ServiceModel.Items.Response;
-using Common.Service.ServiceModel.Items.Request;
 using Common.Service.ServiceModel.Items;
 using Common.Service.ServiceModel.ItemLists;
 using Client.Modules._ItemLeadgerEntry;
@@ -1000,7 +995,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "TemplateItems";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						string csvString = "";
 						// The header order defines the column indexes read by the import worker (0
@@ -1044,7 +1039,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.FilterIndex = 1;
 					openFileDialog.RestoreDirectory = false;
 					openFileDialog.Multiselect = true;
-					if (openFileDialog.ShowDialog() == DialogResult.OK)
+					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						_importFilePath = String.Join(",", openFileDialog.FileNames);
 					}
@@ -1087,7 +1082,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "ErrorList";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						// The raw lines are written exactly as they were read, so the saved file
 						// has no header. It has to be given one before re-import, because the
@@ -1327,7 +1322,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "TemplateBarcodes";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						string csvString = "";
 						csvString += "ItemCode;"; //0
@@ -1345,7 +1340,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.FilterIndex = 1;
 					openFileDialog.RestoreDirectory = false;
 					openFileDialog.Multiselect = true;
-					if (openFileDialog.ShowDialog() == DialogResult.OK)
+					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						_importFilePath = String.Join(",", openFileDialog.FileNames);
 					}
@@ -1381,7 +1376,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "ErrorList";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						File.WriteAllLines(saveFileDialog.FileName, _errorLine);
 					}
@@ -1499,7 +1494,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "TemplateSupplierReferences";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						string csvString = "";
 						csvString += "ItemCode;"; //0
@@ -1519,7 +1514,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.FilterIndex = 1;
 					openFileDialog.RestoreDirectory = false;
 					openFileDialog.Multiselect = true;
-					if (openFileDialog.ShowDialog() == DialogResult.OK)
+					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						_importFilePath = String.Join(",", openFileDialog.FileNames);
 					}
@@ -1555,7 +1550,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "ErrorList";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						File.WriteAllLines(saveFileDialog.FileName, _errorLine);
 					}
@@ -1669,7 +1664,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "TemplateItemPrice";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						string csvString = "";
 						csvString += "ItemCode;"; //0
@@ -1687,7 +1682,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.FilterIndex = 1;
 					openFileDialog.RestoreDirectory = false;
 					openFileDialog.Multiselect = true;
-					if (openFileDialog.ShowDialog() == DialogResult.OK)
+					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						_importFilePath = String.Join(",", openFileDialog.FileNames);
 					}
@@ -1723,7 +1718,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "ErrorList";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						File.WriteAllLines(saveFileDialog.FileName, _errorLine);
 					}
@@ -1833,7 +1828,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "TemplateItemPlu";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						string csvString = "";
 						csvString += "ItemCode;"; //0
@@ -1854,7 +1849,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.FilterIndex = 1;
 					openFileDialog.RestoreDirectory = false;
 					openFileDialog.Multiselect = true;
-					if (openFileDialog.ShowDialog() == DialogResult.OK)
+					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						_importFilePath = String.Join(",", openFileDialog.FileNames);
 					}
@@ -1890,7 +1885,7 @@ public partial class Items : PageAncestralNavigator
 					saveFileDialog.RestoreDirectory = false;
 					saveFileDialog.FileName = "ErrorList";
 
-					if (saveFileDialog.ShowDialog() == DialogResult.OK)
+					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
 						File.WriteAllLines(saveFileDialog.FileName, _errorLine);
 					}

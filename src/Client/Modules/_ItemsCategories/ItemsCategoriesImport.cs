@@ -7,8 +7,6 @@ using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using CR_ClientManagerService;
-using Nerp.Modules;
-using Nerp.Modules._Export;
 using SolteRel.Utility;
 using _Labels = NerpLabels._Labels.Labels;
 using System;

@@ -3,7 +3,6 @@ using Client.ObjectProviders;
 using Client.Services;
 using Common;
 using Common.Enum;
-using Common.Helper.CiD;
 using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
@@ -110,7 +109,7 @@ namespace Client.Modules._PaymentMethods
         {
 
             // Pages hold 100 rows; StartingMethods runs a first Search so the grid fills on open.
-            _virtualNavigator = new VirtualRepeater<PaymentMethodsModel>(_provider, InitColumnsBinding, 100, true, StartingMethods: () => Search());
+            _virtualNavigator = new VirtualRepeater<PaymentMethodsModel>(_provider, InitColumnsBinding, 100, true, methodOpen: () => Search());
             DetailBlock.Children.Add(_virtualNavigator);
         }
 
@@ -121,8 +120,8 @@ namespace Client.Modules._PaymentMethods
             gridView.Columns.Add(
                new DataGridCheckBoxColumnCustom(
                 "Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel),
-                sortable: false, isReadOnly: true,
-                parentControl: gridView, onSelect: SelectorHandler
+                false, true,
+                gridView, SelectorHandler
                 ));
 
             gridView.Columns.Add(
@@ -132,7 +131,7 @@ namespace Client.Modules._PaymentMethods
             gridView.Columns.Add(
                 new DataGridColumnTxt(nameof(PaymentMethodsModel.FattElettPaymentType), Labels.FattElettPaymentType,
                           new DataGridLength(1, DataGridLengthUnitType.Star), isReadOnly: true,
-                          bindConv: new Common.BindingConverter.BindConvEnumToText(typeof(FattElettPaymentType)))
+                          converter: new Common.BindingConverter.BindConvEnumToText(typeof(FattElettPaymentType)))
                 );
 
             // The edit and delete row buttons act on CurrentItem, not on the checkbox selection.

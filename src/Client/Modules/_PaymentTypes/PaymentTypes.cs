@@ -1,11 +1,9 @@
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Utility;
 using Common;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
-using Common.Interfaces;
 using Common.Model;
 using Common.Model.Filter;
 using CR_ClientManagerService;

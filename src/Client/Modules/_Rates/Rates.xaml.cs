@@ -27,7 +27,6 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.Navigator;
 using static SolteRel.Utility.UtilityModules;
 using Microsoft.Reporting.WinForms;
 using System.Windows.Media;

@@ -84,7 +84,7 @@ namespace Client.Modules._RestaurantFormats
             // The grid loads through the provider in pages of at most 100 items and uses Search as
             // its start action, so the grid's own reload goes through the same button-locking
             // path.
-            _virtualNavigator = new VirtualRepeater<RestaurantFormatModel>(_provider, InitColumnsBinding, maxItems: 100, canCreateContextMenu: true, start: Search);
+            _virtualNavigator = new VirtualRepeater<RestaurantFormatModel>(_provider, InitColumnsBinding, 100, true, Search);
             DetailBlock.Children.Add(_virtualNavigator);
         }
 

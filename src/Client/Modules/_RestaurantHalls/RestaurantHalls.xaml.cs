@@ -22,8 +22,6 @@ using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using Common.MessageDictionary;
-using Common.Model.GetColumns;
-using static Common.Model.GetColumns.getReservationsIVAsByExchange;
 
 namespace Client.Modules._RestaurantHalls
 {
@@ -90,14 +88,14 @@ namespace Client.Modules._RestaurantHalls
 
         protected override void CreateVirtualNavigator()
         {
-            // Loads 100 rows per page. autoLoad and startingMethod run Search as soon as the grid
-            // is created.
+            // Loads 100 rows per page; the ticked rows are the selection, and methodOpen runs
+            // Search as soon as the grid is shown.
             _virtualNavigator = new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<RestaurantHallModel>(
                                                            _provider,
                                                            new VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<RestaurantHallModel>.InitColumnsBinding(InitColumnsBinding),
                                                            pageSize: 100,
-                                                           autoLoad: true,
-                                                           startingMethod: Search);
+                                                           multiSelect: true,
+                                                           methodOpen: Search);
             DetailBlock.Children.Add(_virtualNavigator);
         }
 

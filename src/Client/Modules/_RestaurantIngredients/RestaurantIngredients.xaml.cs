@@ -1,4 +1,3 @@
-using Client.Attributes;
 using CR_ClientManagerService;
 using Client.Modules._RestaurantIngredients.Wizard;
 using Client.ObjectProviders;
@@ -17,9 +16,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Client.Modules._Schedulings;
-using Client.Modules._Schedulings.Wizards;
-using Client.Templates;
 using Common.StringFormat;
 using Microsoft.Win32;
 using SolteRel;
@@ -100,7 +96,7 @@ namespace Client.Modules._RestaurantIngredients
         protected override void CreateVirtualNavigator()
         {
             _virtualNavigator = new VirtualRepeater<RestaurantIngredientModel>(_provider,
-                InitColumnsBinding, filterExpressions: new VirtualRepeater<RestaurantIngredientModel>.StartingMethods(Search));
+                InitColumnsBinding, 100, true, new VirtualRepeater<RestaurantIngredientModel>.StartingMethods(Search));
             DetailBlock.Children.Add(_virtualNavigator);
         }
 
@@ -263,7 +259,7 @@ namespace Client.Modules._RestaurantIngredients
                 else
                 {
                     var popUpError = new PopUp(TypePopUp._1Button_INV,
-                        _Labels.DeleteError, this, owner: WindowsDictionary.PopUp);
+                        _Labels.DeleteError, this, windowsDictionary: WindowsDictionary.PopUp);
                     popUpError.ShowEx();
                 }
         }
@@ -301,7 +297,7 @@ namespace Client.Modules._RestaurantIngredients
             else
             {
                 var popUpError = new PopUp(TypePopUp._1Button_INV,
-                    _Labels.DeleteError, this, owner: WindowsDictionary.PopUp);
+                    _Labels.DeleteError, this, windowsDictionary: WindowsDictionary.PopUp);
                 popUpError.ShowEx();
             }
         }
@@ -350,7 +346,7 @@ namespace Client.Modules._RestaurantIngredients
                     if (model == null)
                     {
                         var popUp = new PopUp(TypePopUp._1Button_INV,
-                            _Labels.AddOrUpdateError, this, owner: WindowsDictionary.PopUp);
+                            _Labels.AddOrUpdateError, this, windowsDictionary: WindowsDictionary.PopUp);
                         popUp.ShowEx();
                     }
                     else return model;
@@ -361,7 +357,7 @@ namespace Client.Modules._RestaurantIngredients
                     // The dialog was confirmed, but it produced no RestaurantIngredientModel to
                     // save.
                     var popUp = new PopUp(TypePopUp._1Button_INV,
-                        _Labels.AddOrUpdateError, this, owner: WindowsDictionary.PopUp);
+                        _Labels.AddOrUpdateError, this, windowsDictionary: WindowsDictionary.PopUp);
                     popUp.ShowEx();
                 }
             return null;

@@ -7,7 +7,6 @@ using System.Linq;
 using VisualApplicationFramework;
 using System.Windows;
 using System.Windows.Controls;
-using VisualApplicationFramework.Configuration;
 using VisualApplicationFramework.Controls.CustomControl;
 
 namespace Client.Modules._RestaurantOrder
@@ -40,7 +39,7 @@ namespace Client.Modules._RestaurantOrder
 
         protected override void createButton(WrapPanel wrapPanel)
         {
-            _btnRefresh = CiD.AddButton(wrapPanel, _Labels.Search, _Labels.Search_Img, size: ButtonDictionary.LayoutButtonMain, sizeImg: ImageDictionary.LayoutButtonMain);
+            _btnRefresh = CiD.AddButton(wrapPanel, _Labels.Search, _Labels.Search_Img, buttonDictionary: ButtonDictionary.LayoutButtonMain, imageDictionary: ImageDictionary.LayoutButtonMain);
             _btnRefresh.Click += (s, e) => loadOrders();
         }
 
@@ -87,7 +86,7 @@ namespace Client.Modules._RestaurantOrder
             DockPanel card = CiD.AddDockPanel(border);
             card.Margin = new Thickness(4);
 
-            ButtonCust btnCollect = CiD.AddButton(card, _Labels.CollectOrder, _Labels.CashBarrier_Img, size: ButtonDictionary.LayoutButtonMain, sizeImg: ImageDictionary.LayoutButtonMain);
+            ButtonCust btnCollect = CiD.AddButton(card, _Labels.CollectOrder, _Labels.CashBarrier_Img, buttonDictionary: ButtonDictionary.LayoutButtonMain, imageDictionary: ImageDictionary.LayoutButtonMain);
             btnCollect.Height = 56;
             btnCollect.FontSize = 16;
             btnCollect.Click += (s, e) => collect(order);

@@ -1,16 +1,12 @@
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Utility;
 using CR_ClientManagerService;
 using Common.Helper.Extention;
-using Common.Helper.Printer;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
-using CustomControl;
 using SolteRel.Utility;
 using NerpLabels._Labels;
-using ReportManager.StructurePrint.Printer;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

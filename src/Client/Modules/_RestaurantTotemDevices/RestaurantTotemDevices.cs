@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Client.ObjectProviders;
 using Client.Services;
 using SolteRel.Utility;
-using Common.Enums;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;

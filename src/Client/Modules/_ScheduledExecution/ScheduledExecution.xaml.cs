@@ -15,11 +15,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework.Controls;
+using Controls = VisualApplicationFramework.Controls;
 using SolteRel.Utility;
 using CR_ClientManagerService;
 using Client.ObjectProviders;
 using VisualApplicationFramework.Controls.Virtualization;
-using CommonGC;
 using VisualApplicationFramework.Controls.CustomControl;
 
 namespace Client.Modules._ScheduledExecution

@@ -1,9 +1,7 @@
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
-using Common.Interfaces;
 using Common.Model;
-using Common.Model.EventArgs;
 using Common.Model.Filter;
 using _Labels = NerpLabels._Labels.Labels;
 using System;
@@ -15,7 +13,6 @@ using System.Windows.Input;
 using VisualApplicationFramework;
 using static VisualApplicationFramework.CiD;
 using Common.Helper.Extention;
-using Common.Model.Services;
 using Common.Service.ServiceModel.Avvisi;
 
 namespace Client.Modules._ServerConfig
@@ -1067,7 +1064,7 @@ namespace Client.Modules._ServerConfig
                     // is shown and alerts are not attempted.
                     if (_serverConfigModel == null)
                     {
-                        new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, ownerWin: this).ShowEx();
+                        new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, this).ShowEx();
                         return false;
                     }
                     // The server configuration is already stored at this point. A failure here
@@ -1077,7 +1074,7 @@ namespace Client.Modules._ServerConfig
                     {
                         return false;
                     }
-                    new PopUp(TypePopUp.Right, _Labels.SaveDone, ownerWin: this).ShowEx();
+                    new PopUp(TypePopUp.Right, _Labels.SaveDone, this).ShowEx();
                 }
                 else
                 {
@@ -1092,7 +1089,7 @@ namespace Client.Modules._ServerConfig
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, ownerWin: this).ShowEx();
+                new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, this).ShowEx();
                 return false;
             }
         }
@@ -1117,7 +1114,7 @@ namespace Client.Modules._ServerConfig
             });
             if (errore != null)
             {
-                new PopUp(TypePopUp.Error, string.Format(_Labels.AlertsSettingsNotSaved , errore), ownerWin: this).ShowEx();
+                new PopUp(TypePopUp.Error, string.Format(_Labels.AlertsSettingsNotSaved , errore), this).ShowEx();
                 return false;
             }
             // The flag is reset only after a successful alert save, so a failed attempt still
@@ -1148,12 +1145,12 @@ namespace Client.Modules._ServerConfig
             {
                 if (_cmbCeDiPriceGroup.SelectedValue == null)
                 { 
-                    new PopUp(TypePopUp.Error, _Labels.CediPriceGroupNotValid, ownerWin: this).ShowEx();
+                    new PopUp(TypePopUp.Error, _Labels.CediPriceGroupNotValid, this).ShowEx();
                     return false;
                 }
                 if (_cmbCeDiSupplier.SelectedValue == null)
                 {
-                    new PopUp(TypePopUp.Error, _Labels.CediSupplierNotValid, ownerWin: this).ShowEx();
+                    new PopUp(TypePopUp.Error, _Labels.CediSupplierNotValid, this).ShowEx();
                     return false;
                 }
             }
@@ -1165,7 +1162,7 @@ namespace Client.Modules._ServerConfig
                 && _intAvvisiLottiImportanti?.Value != null
                 && _intAvvisiLottiImportanti.Value <= _intAvvisiLottiCritici.Value)
             {
-                new PopUp(TypePopUp.Error, _Labels.AlertSetWarningAfterCritical, ownerWin: this).ShowEx();
+                new PopUp(TypePopUp.Error, _Labels.AlertSetWarningAfterCritical, this).ShowEx();
                 return false;
             }
 

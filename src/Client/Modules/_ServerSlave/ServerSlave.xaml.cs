@@ -1,7 +1,6 @@
 using Client.Modules._ServerSlave.Wizard;
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Utility;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.GlobalProperties;

@@ -5,7 +5,6 @@ using Common;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
-using Common.Initialize;
 using Common.Model;
 using Common.Model.Filter;
 using Common.StringFormat;

@@ -1,16 +1,14 @@
-using ClientModule.Services;
 using CR_ClientManagerService;
 using Common;
-using Common.Config;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.StringFormat;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Model.House_and_More;
 using Common.Model.View;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,7 +22,6 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.Filter;
 using VisualApplicationFramework.Controls.Virtualization;
 using static VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<Common.Model.View.ViewItemModel>;
 
@@ -39,7 +36,7 @@ namespace ClientModule.CS_ObjectProviders.Discovery
         /// Builds the item pick dialog. pricegroupId and warehouseId are kept for every query and
         /// passed on unchanged, null included.
         /// </summary>
-        public DiscoveryItem(SelectionMode selectionMode, ClientManagerService clientManager, string startFilter, long? pricegroupId, long? warehouseId)
+        public DiscoveryItem(SelectionMode selectionMode, ClientManagerService clientManager, string startFilter = null, long? pricegroupId = null, long? warehouseId = null)
         {
             InitializeComponent();
             _client = clientManager;

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using ClientModule.CS_ObjectProviders;
-using Common.Collections;
-using Common.Enums;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.MessageDictionary;
@@ -15,7 +13,6 @@ using Common.Helper;
 using System.Windows.Threading;
 
 using System.Windows.Data;
-using ClientModule.CS_ObjectProviders.Pages;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;
 using VisualApplicationFramework.Controls.CustomControl;

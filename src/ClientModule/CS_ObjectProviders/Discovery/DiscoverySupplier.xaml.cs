@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using Common;
-using Common.Config;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -13,9 +13,7 @@ using Common.StringFormat;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.Filter;
 using VisualApplicationFramework.Controls.Virtualization;
-using static VisualApplicationFramework.Controls.CustomControl.VirtualRepeater<Common.Model.House_and_More.ItemModel>;
 using Client.ObjectProviders;
 using Client.Services;
 using Common.Model.Filter;
@@ -24,10 +22,7 @@ using Common.MessageDictionary;
 using Common.Helper;
 using Common.Helper.Extention;
 using System;
-using CR_ClientManagerService.Helpers;
-using VisualApplicationFramework.Controls.DropDown;
 using CR_ClientManagerService;
-using ClientModule.Services;
 using Common.Model.View;
 
 namespace ClientModule.CS_ObjectProviders.Discovery

@@ -5,6 +5,11 @@ namespace Common.Helper.Extention
 {
     public static class ByteArrayExtender
     {
+        public static bool IsNullOrEmpty(this byte[] bytes)
+        {
+            return bytes == null || bytes.Length == 0;
+        }
+
         /// <summary>
         /// The image that the bytes (a PNG, JPEG, BMP...) hold.
         /// </summary>

@@ -20,6 +20,15 @@ namespace Common.Helper.Extention
             return (int?)result;
         }
 
+        /// <summary>
+        /// The member of T whose number the value holds (a combo box's SelectedValue), or null.
+        /// </summary>
+        public static T? ToEnumOrNull<T>(this object value) where T : struct, System.Enum
+        {
+            int? number = value.ToIntOrNull();
+            return number.HasValue ? (T)System.Enum.ToObject(typeof(T), number.Value) : null;
+        }
+
         public static long ToLong(this object value)
         {
             return value.ToLongOrNull() ?? 0;

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Common.Helper.Extention
 {
     public static class StringExtender
@@ -8,6 +10,34 @@ namespace Common.Helper.Extention
         public static bool IsNullOrEmpties(this string value)
         {
             return string.IsNullOrWhiteSpace(value);
+        }
+
+        /// <summary>
+        /// The number the text holds (with a dot for decimals), or null when it holds none.
+        /// </summary>
+        public static double? ToDoubleOrNull(this string value)
+        {
+            return double.TryParse(value?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double parsed) ? parsed : null;
+        }
+
+        /// <summary>
+        /// The number the text holds (with a dot for decimals), or 0 when it holds none.
+        /// </summary>
+        public static double ToDouble(this string value)
+        {
+            return value.ToDoubleOrNull() ?? 0;
+        }
+
+        /// <summary>
+        /// True when the text is an IPv4 address in dotted form (four numbers 0-255).
+        /// </summary>
+        public static bool IsIPv4(this string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.Split('.').Length != 4)
+                return false;
+
+            return System.Net.IPAddress.TryParse(value, out System.Net.IPAddress address)
+                && address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork;
         }
     }
 }

@@ -1,3 +1,5 @@
+using Common.Enum;
+
 namespace Common.Model.Filter
 {
     public class ServerSlaveFilter : GenericFilter
@@ -10,5 +12,15 @@ namespace Common.Model.Filter
         /// Every slave server, not one page of them.
         /// </summary>
         public bool All { get; set; }
+
+        /// <summary>
+        /// Null or empty does not filter.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Null does not filter.
+        /// </summary>
+        public ServerType? ServerType { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace Common.Model.Filter
         /// Null or empty does not filter.
         /// </summary>
         public string Warehouse { get; set; }
+
+        /// <summary>
+        /// Every warehouse, not one page of them.
+        /// </summary>
+        public bool All { get; set; }
     }
 }

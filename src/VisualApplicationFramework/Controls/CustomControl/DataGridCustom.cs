@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 
 namespace VisualApplicationFramework.Controls.CustomControl
@@ -17,6 +18,18 @@ namespace VisualApplicationFramework.Controls.CustomControl
             SelectionMode = DataGridSelectionMode.Single;
             SelectionUnit = DataGridSelectionUnit.FullRow;
             HeadersVisibility = DataGridHeadersVisibility.Column;
+        }
+
+        /// <summary>
+        /// Empties the filters of the columns and shows every row again.
+        /// </summary>
+        public void ClearFilter()
+        {
+            foreach (IColumnFilter column in Columns.OfType<IColumnFilter>())
+                column.ClearFilter();
+
+            CommitEdit(DataGridEditingUnit.Row, true);
+            Items.Filter = null;
         }
     }
 }

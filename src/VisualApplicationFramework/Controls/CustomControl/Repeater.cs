@@ -49,7 +49,7 @@ namespace VisualApplicationFramework.Controls.CustomControl
         /// <param name="methodInit">Adds the grid's columns.</param>
         /// <param name="singleSelection">True: the selection is the grid's current row; false: it
         /// is the rows ticked in the "Selected" column.</param>
-        public Repeater(List<T> source, InitColumnsBinding methodInit, bool singleSelection)
+        public Repeater(List<T> source, InitColumnsBinding methodInit, bool singleSelection = false)
         {
             _singleSelection = singleSelection;
 

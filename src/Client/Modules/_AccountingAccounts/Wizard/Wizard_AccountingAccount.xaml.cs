@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Common;
 using Common.GlobalProperties;
 using Common.Model;
-using Common.Model.Reports;
 using Common.StringFormat;
 using Microsoft.Win32;
 using CynerenLabels._Labels;

@@ -1,14 +1,10 @@
-using Application.VisualApplicationFramework.Controls.CustomControl;
+using VisualApplicationFramework.Controls.CustomControl;
 using Client.Services;
-using Client.ServicesWcfReportClient;
 using Common;
-using Common.Defaults;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
-using Common.Helper.Security;
-using Common.ListMap;
 using Common.Model;
 using Common.Model.Filter;
 using System;
@@ -50,7 +46,7 @@ namespace Client.Modules._Balances.Wizard
         private Xceed.Wpf.Toolkit.IntegerUpDown _intMaxPlu;
         private Xceed.Wpf.Toolkit.IntegerUpDown _intBalanceGroup;
 
-        private Application.VisualApplicationFramework.Controls.CustomControl.IpTextBox _ipxIpBalance;
+        private VisualApplicationFramework.Controls.CustomControl.IpTextBox _ipxIpBalance;
 
         private PriceGroupsModel[] _priceGroups;
 

@@ -1,5 +1,4 @@
 using Common;
-using Common.Ancestor;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.GlobalProperties;

@@ -15,7 +15,6 @@ using Common.StringFormat;
 using Common.Model.Filter;
 using System.Windows.Controls;
 using Common.GlobalProperties;
-using Common.Helper.PopUps;
 using VisualApplicationFramework.Controls.CustomControl;
 using System.Windows.Media;
 

@@ -8,24 +8,19 @@ using Common.Model;
 using System.Threading.Tasks;
 using Common.Model.Filter;
 using StandardHelper.Helper.DTO;
-using Common.RequestResult;
 using Common.Enum;
 using System.Windows;
 using VisualApplicationFramework.Wizard;
 using System.Windows.Data;
 using Common.StringFormat;
 using Client.ObjectProviders;
-using Client.Modules._Customer;
 using Common.Helper.Extention;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using Client.Modules._Articles.CRUD.Popup;
 using System.Linq;
-using VisualApplicationFramework.Controls.BindingAndDelegate;
 using CR_ClientManagerService;
-using Common.Prints;
 using NerpLabels._Labels;
-using Client.Modules.Shared;
+using _Labels = NerpLabels._Labels;
 using Client.Services;
 
 namespace Client.Modules._Customers.Wizard
@@ -103,9 +98,7 @@ namespace Client.Modules._Customers.Wizard
                     Dispatcher?.Invoke(() =>
                     {
 
-                        // nameof is resolved at compile time, so First() is never run here and an
-                        // empty nations array does not throw at this point.
-                        CiD.AddSource(_cmbNation, nations, nameof(nations.First().Nation), nameof(nations.First().NationTranslate));
+                        CiD.AddSource(_cmbNation, nations, nameof(NationModel.Nation), nameof(NationModel.NationTranslate));
 
                         // The country is selected only after the source is set; setting
                         // SelectedValue earlier would find no matching item. A new customer starts
@@ -324,7 +317,7 @@ namespace Client.Modules._Customers.Wizard
                 {
                     PopUp popup = new PopUp(TypePopUp.Input, _Labels.Labels.SelectCity);
                     ComboBox comboBox = CiD.AddComboBox(popup.ControlWrapPanel, _Labels.Labels.City);
-                    CiD.AddSource(comboBox, caps, nameof(caps[0].City), "City");
+                    CiD.AddSource(comboBox, caps, nameof(CapTableModel.City), "City");
                     popup.ShowEx();
                     if (popup.DialogResult == true)
                     {

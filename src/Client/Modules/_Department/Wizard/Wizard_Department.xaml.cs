@@ -12,11 +12,9 @@ using Common.Model.Filter;
 using StandardHelper.Enum;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Wizard;
-using VisualApplicationFramework.Wizard.ClassicWizard;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
 using System.Windows.Controls;
-using VisualApplicationFramework.TypeForUse;
 using CR_ClientManagerService;
 using _Labels = NerpLabels._Labels.Labels;
 using System.Windows.Controls.Primitives;
@@ -104,17 +102,17 @@ public partial class Wizard_Department : AncestralStepWizard
         CiD.AddSourceEnum(_cmbItemType, typeof(ItemsType));
         CiD.AddBinding(_cmbItemType, nameof(DepartmentModel.ItemsType),
             Selector.SelectedValueProperty, _currModel,
-            eConverter: new BindConvKeyValueCmb(typeof(ItemsType)));
+            converter: new BindConvKeyValueCmb(typeof(ItemsType)));
         _cmbSellType = CiD.AddComboBox(wrpL1, _Labels.SellType);
         CiD.AddSourceEnum(_cmbSellType, typeof(SellType));
         CiD.AddBinding(_cmbSellType, nameof(DepartmentModel.ItemSellType),
             Selector.SelectedValueProperty, _currModel,
-            eConverter: new BindConvKeyValueCmb(typeof(SellType)));
+            converter: new BindConvKeyValueCmb(typeof(SellType)));
         _cmbCostEnhancement = CiD.AddComboBox(wrpL1, _Labels.CostEnhancement);
         CiD.AddSourceEnum(_cmbCostEnhancement, typeof(CostEnhancement));
         CiD.AddBinding(_cmbCostEnhancement, nameof(DepartmentModel.CostEnhancement),
             Selector.SelectedValueProperty, _currModel,
-            eConverter: new BindConvKeyValueCmb(typeof(CostEnhancement)));
+            converter: new BindConvKeyValueCmb(typeof(CostEnhancement)));
         _wrapCostEnhancement = CiD.AddWrapPanel(wrpL1);
         (_dblEnhancementCostParam, _lblCostEnhancementParam) = CiD.AddDoubleUpDownOutLabel(_wrapCostEnhancement!,
             _Labels.CostParam);

@@ -1,10 +1,3 @@
-using Client.GlobalProperties;
-using Client.Interfaces;
-using Client.Interfaces.LabelPdf_Interfaces;
-using Client.Interfaces.Label_Interfaces;
-using Client.LabelPdf_Format;
-using Client.Models;
-using Client.StringBarcode_Format;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.GlobalProperties;
@@ -14,12 +7,10 @@ using Common.Model.Filter;
 using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Customers;
 using Common.Service.ServiceModel.Items;
-using Common.Service.ServiceModel.Tools;
 using Common.StringFormat;
 using NerpLabels;
 using ReportManager;
 using StandardHelper.Enum;
-using StandardHelper.Enum.Import;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,11 +26,9 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.CustomControl.Tool;
-using VisualApplicationFramework.ImageHandler;
-using VisualApplicationFramework.StampViewer;
 using Xceed;
 using Client.Modules._ItemsCategories;
+using _Labels = CynerenLabels._Labels;
 
 namespace Client.Modules._Items.Wizard
 {

@@ -1,25 +1,17 @@
 using Client.Modules._Items;
-using Client.Modules._Items.Barcodes;
 using Client.Modules._ItemsCategories;
 using Common;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
 using Common.Model;
-using Common.Pagination;
-using Common.PropertyDictionary.CyvoBex.Entity;
-using Common.ReportDictionary;
-using Common.ReportDictionary.LabelsReportDictionary;
-using Common.WSReq;
 using NerpLabels._Labels;
 using ReportManager;
-using Service._Minimarket;
 using StandardHelper.Enum;
 using System;
 using System.Linq;
 using System.Windows;
 using VisualApplicationFramework;
-using NumberTextBox = Client.Modules._GenericInputModule.NumberTextBox;
 
 namespace Client.Modules._Items.Wizard
 {

@@ -134,9 +134,9 @@ namespace Client.Modules._Items.Wizard
         private Button _btnIngredientMoveDown;
         private HashSet<(long, int)> _pluDellArticolo;
         private HashSet<(long, int)> _pluConfermati;
-        private Dictionary<PluModel, (long, int)> _pluAccettati;
+        private Dictionary<PluModel, (long BalanceId, int Plu)> _pluAccettati;
         private RestaurantFormatModel[] _allFormats = Array.Empty<RestaurantFormatModel>();
-        private readonly List<(RestaurantFormatModel, DoubleUpDown)> _formatPriceFields = new List<(RestaurantFormatModel, DoubleUpDown)>();
+        private readonly List<(RestaurantFormatModel Format, DoubleUpDown Field)> _formatPriceFields = new List<(RestaurantFormatModel Format, DoubleUpDown Field)>();
         private readonly Dictionary<long, double?> _formatPriceDraft = new Dictionary<long, double?>();
 
         /// <summary>

@@ -1,17 +1,13 @@
-using Client.Modules._ItemsBom.Wizard;
 using Client.Modules._SellPromo.Wizard;
 using ClientModule.CS_ObjectProviders.Discovery;
 using Common.Enum;
 using Common.Helper;
+using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Service.ServiceModel.Items.Response;
 using Common.Service.ServiceModel.SellPromo.Request;
-using Common.Service.ServiceModel.WorkShifts.Request;
 using CR_ClientManagerService;
-using Microsoft.Reporting.Map.WebForms.BingMaps;
 using StandardHelper;
-using StandardHelper.WpfControls;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
@@ -23,7 +19,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.CustomControl.DoubleList;
 using _Labels = CynerenLabels._Labels;
 
 namespace Client.Modules._Items.Wizard

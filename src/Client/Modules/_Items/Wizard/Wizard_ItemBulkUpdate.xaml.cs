@@ -1,13 +1,10 @@
 using Client.Services;
-using Client.Utility;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;
-using Common.Service.ServiceModel.Items.Request;
-using Common.Service.ServiceModel.Items.Response;
 using CR_ClientManagerService;
 using CynerenLabels._Labels;
 using StandardHelper.Enum;

@@ -9,7 +9,6 @@ using Common.Model;
 using Common.Model.Filter;
 using Common.Model.Internal;
 using Common.Service.ServiceModel.Documents;
-using Common.Service.ServiceModel.Documents.Response;
 using Common.StringFormat;
 using CR_ClientManagerService;
 using LiveCharts;

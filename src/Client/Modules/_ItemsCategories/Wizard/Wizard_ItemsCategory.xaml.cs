@@ -11,7 +11,6 @@ using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Services;
 using NerpLabels._Labels;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls;

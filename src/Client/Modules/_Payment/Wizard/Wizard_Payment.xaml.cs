@@ -26,7 +26,6 @@ using ReportManager.Enum;
 using ReportManager.ReportModel.ReportModel;
 using Client.Services;
 using ClientModule.CS_ObjectProviders.Discovery;
-using Clients;
 using ClientModule.CS_ObjectProviders;
 using _Labels = NerpLabels._Labels.Labels;
 using System;

@@ -1,7 +1,6 @@
 using Client.Services;
 using Common.Enum;
 using Common.Helper;
-using Common.Helper.CiD;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;

@@ -5,7 +5,6 @@ using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using _Labels = NerpLabels._Labels.Labels;
-using Server.Schema.Schema.CashBarrier.Query;
 using ClientModule.CS_ObjectProviders.Discovery;
 using System;
 using System.Collections.Generic;
@@ -41,7 +40,7 @@ namespace Client.Modules._RestaurantHalls.Wizard
         private Xceed.Wpf.Toolkit.IntegerUpDown _intMaxPerItemPerCover;
 
         public Wizard_RestaurantHall(RestaurantHallModel model, string title, Service service, CR_ClientManagerService.ClientManagerService client)
-            : base(model, title, StepType.Next | (model.ID == 0 ? 0 : StepType.Finish))
+            : base(model, title, StepType.Next | (model.ID == 0 ? 0 : StepType.Edit))
         {
             InitializeComponent();
             _currModel = model;

@@ -221,6 +221,7 @@ namespace Client.Modules._RestaurantIngredients.Wizard
                     return false;
                 }
 
+                _currModel.Code = _txtCode.Text;
                 _currModel.Ingredient = _txtIngredient.Text;
                 _currModel.Description = _txtDescription.Text;
                 _currModel.Enabled = _chkEnabled.IsChecked.GetValueOrDefault(true);

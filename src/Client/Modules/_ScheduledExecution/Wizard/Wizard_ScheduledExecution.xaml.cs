@@ -8,7 +8,6 @@ using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
-using Common.Middleware.Filter;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;

@@ -19,7 +19,6 @@ using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Items.Response;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.SmartPopUps;
 using StandardHelper.Enum;
 using Common.Service.ServiceModel.SellPromo.Response;
 using Common.Service.ServiceModel.Documents;
@@ -30,7 +29,6 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using Common.StringFormat;
 using CR_ClientManagerService;
 using Common.Service.ServiceModel.Groups;
-using Common.Service.ServiceModel.Item;
 using Common.Service.ServiceModel.Documents.Response;
 using NerpLabels;
 

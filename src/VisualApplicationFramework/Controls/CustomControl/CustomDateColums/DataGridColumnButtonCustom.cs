@@ -27,6 +27,11 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 
         private readonly ImageSource _image;
         private readonly Style _buttonStyle;
+        private readonly string _bindingPath;
+        private readonly DependencyProperty _bindingProperty;
+        private readonly IValueConverter _converter;
+        private readonly object _converterParameter;
+        private readonly string _toolTip;
 
         #endregion Members
 
@@ -37,10 +42,26 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// <param name="buttonDictionary">Style of the buttons; default is the plain look.</param>
         /// <param name="visible">True shows the button on every row; false only on the current
         /// row and the row under the mouse.</param>
-        public DataGridColumnButtonCustom(byte[] image, DataGridLength width, ButtonDictionary buttonDictionary = default, bool visible = false)
+        /// <param name="bindingPath">A property of the row that <paramref name="bindingProperty"/> of each button is bound to
+        /// (e.g. its Visibility to a bool of the row, through <paramref name="converter"/>); null or empty for none.</param>
+        /// <param name="bindingProperty">The property of the buttons bound to <paramref name="bindingPath"/>.</param>
+        /// <param name="converter">Converts the row's value for the button; null for none.</param>
+        /// <param name="converterParameter">The parameter handed to <paramref name="converter"/>.</param>
+        /// <param name="toolTip">Tooltip of the buttons; null or empty for none.</param>
+        /// <param name="minWidth">The narrowest the column gets; 0 for the grid's default.</param>
+        public DataGridColumnButtonCustom(byte[] image, DataGridLength width, ButtonDictionary buttonDictionary = default, bool visible = false,
+            string bindingPath = null, DependencyProperty bindingProperty = null, IValueConverter converter = null, object converterParameter = null,
+            string toolTip = "", int minWidth = 0)
         {
             _image = ImageSourceFactory.FromBytes(image);
+            _bindingPath = bindingPath;
+            _bindingProperty = bindingProperty;
+            _converter = converter;
+            _converterParameter = converterParameter;
+            _toolTip = toolTip;
             Width = width;
+            if (minWidth > 0)
+                MinWidth = minWidth;
             IsReadOnly = true;
             CanUserSort = false;
             CanUserReorder = false;
@@ -70,6 +91,11 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             };
             if (_buttonStyle != null)
                 button.Style = _buttonStyle;
+            if (!string.IsNullOrEmpty(_toolTip))
+                button.ToolTip = _toolTip;
+            // A local binding wins over the style's setters and triggers.
+            if (!string.IsNullOrEmpty(_bindingPath) && _bindingProperty != null)
+                button.SetBinding(_bindingProperty, new Binding(_bindingPath) { Converter = _converter, ConverterParameter = _converterParameter });
             button.Click += buttonClick;
             return button;
         }

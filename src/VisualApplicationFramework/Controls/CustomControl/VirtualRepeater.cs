@@ -7,10 +7,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Threading;
-using VisualApplicationFramework.Controls.CustomControl;
+using VisualApplicationFramework.Controls.Virtualization;
 
-namespace VisualApplicationFramework.Controls.Virtualization
+namespace VisualApplicationFramework.Controls.CustomControl
 {
     /// <summary>
     /// A grid whose rows come from an IItemsProvider page by page: Refresh asks the provider for
@@ -32,7 +33,25 @@ namespace VisualApplicationFramework.Controls.Virtualization
         /// </summary>
         public delegate void StartingMethods();
 
+        public delegate void OnMouseDoubleClickEvent(object sender, MouseButtonEventArgs e);
+
+        public delegate void OnSelectionChangedEvent(object sender, SelectionChangedEventArgs e);
+
         #endregion Delegates
+
+        #region Events
+
+        /// <summary>
+        /// A double click on the grid; sender is the grid.
+        /// </summary>
+        public event OnMouseDoubleClickEvent OnMouseDoubleClick;
+
+        /// <summary>
+        /// The grid's current row changed; sender is the grid.
+        /// </summary>
+        public event OnSelectionChangedEvent OnSelectionChanged;
+
+        #endregion Events
 
         #region Members
 
@@ -68,7 +87,7 @@ namespace VisualApplicationFramework.Controls.Virtualization
         /// <param name="multiSelect">True: the selection is the rows ticked in the "Selected"
         /// column; false: it is the grid's current row.</param>
         /// <param name="methodOpen">Run once when the repeater is first shown; may be null.</param>
-        public VirtualRepeater(IItemsProvider<T> provider, InitColumnsBinding methodInit, int pageSize, bool multiSelect, StartingMethods methodOpen)
+        public VirtualRepeater(IItemsProvider<T> provider, InitColumnsBinding methodInit, int pageSize, bool multiSelect, StartingMethods methodOpen = null)
         {
             _provider = provider;
             _pageSize = pageSize;
@@ -79,6 +98,8 @@ namespace VisualApplicationFramework.Controls.Virtualization
             _grid.ItemsSource = _items;
             methodInit?.Invoke(_grid);
             _grid.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(gridScrollChanged));
+            _grid.MouseDoubleClick += (sender, e) => OnMouseDoubleClick?.Invoke(_grid, e);
+            _grid.SelectionChanged += (sender, e) => OnSelectionChanged?.Invoke(_grid, e);
 
             Content = _grid;
             Loaded += repeaterLoaded;

@@ -1,0 +1,106 @@
+using System;
+using Common.Helper;
+using Common.Service.ServiceModel;
+using Common.Service.ServiceModel.LettureIa;
+using ServiceStack;
+
+namespace Client.Services
+{
+    public partial class Service
+    {
+        #region LettureIa
+
+        /// <summary>
+        /// The AI credit, or null when the call fails.
+        /// </summary>
+        public SaldoIaResponse SaldoIa()
+        {
+            return post(new SaldoIaRequest());
+        }
+
+        /// <summary>
+        /// The AI readings from <paramref name="dal"/> to <paramref name="al"/> of one context
+        /// (null for all); null when the call fails, with the reason in <paramref name="errore"/>.
+        /// </summary>
+        public LetturaIaModel[] GetLettureIa(DateTime? dal, DateTime? al, string contesto, out string errore)
+        {
+            return postIa(new GetLettureIaRequest(dal, al, contesto), out errore)?.Letture;
+        }
+
+        /// <summary>
+        /// The assistant's answer to the question, or null when the call fails.
+        /// </summary>
+        public ChiediAssistenteIaResponse ChiediAssistenteIa(ChiediAssistenteIaRequest richiesta)
+        {
+            return post(richiesta);
+        }
+
+        /// <summary>
+        /// The questions put to the assistant from <paramref name="dal"/> to <paramref name="al"/>;
+        /// null when the call fails, with the reason in <paramref name="errore"/>.
+        /// </summary>
+        public DomandaAssistenteIaModel[] GetDomandeAssistenteIa(DateTime? dal, DateTime? al, out string errore)
+        {
+            return postIa(new GetDomandeAssistenteIaRequest(dal, al), out errore)?.Domande;
+        }
+
+        /// <summary>
+        /// The charts, analyses and files of the answers to these questions; null when the call
+        /// fails, with the reason in <paramref name="errore"/>.
+        /// </summary>
+        public DettaglioDomandaAssistenteIa[] GetDettagliDomandeAssistenteIa(Guid[] operationIds, out string errore)
+        {
+            return postIa(new GetDettagliDomandeAssistenteIaRequest(operationIds), out errore)?.Dettagli;
+        }
+
+        /// <summary>
+        /// The tables of the analyses; null when the call fails, with the reason in
+        /// <paramref name="errore"/> (left as it was when the call succeeds).
+        /// </summary>
+        public TabellaIa[] EsportaAnalisiIa(AnalisiIaModel[] analisi, ref string errore)
+        {
+            EsportaAnalisiIaResponse response = postIa(new EsportaAnalisiIaRequest(analisi), out string motivo);
+            if (response == null)
+            {
+                errore = motivo;
+            }
+            return response?.Tabelle;
+        }
+
+        /// <summary>
+        /// The order or promotion the analysis proposes; null when the call fails, with the reason
+        /// in <paramref name="errore"/>.
+        /// </summary>
+        public PreparaPropostaIaResponse PreparaPropostaIa(AnalisiIaModel analisi, out string errore)
+        {
+            return postIa(new PreparaPropostaIaRequest(analisi), out errore);
+        }
+
+        /// <summary>
+        /// Posts the request like post(); when it fails, <paramref name="errore"/> says why (the
+        /// exception's message, or that the server did not carry it out), otherwise it is null.
+        /// </summary>
+        private TResponse postIa<TResponse>(IReturn<TResponse> request, out string errore) where TResponse : ResponseBase
+        {
+            errore = null;
+            try
+            {
+                TResponse response = _client.EncryptedClient.Post(request);
+                if (response != null && response.Result)
+                {
+                    return response;
+                }
+                Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
+                errore = NerpLabels._Labels.Labels.OperationFailed;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, 0, request.GetType().Name);
+                errore = ex.Message;
+            }
+            return null;
+        }
+
+        #endregion LettureIa
+    }
+}

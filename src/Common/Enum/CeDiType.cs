@@ -1,0 +1,19 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// Where the server takes its imports from (the distribution centre's system or a device), and
+    /// the kind of client that logs in.
+    /// </summary>
+    public enum CeDiType
+    {
+        None = 0,
+        CDS,
+        CRAI,
+        Device,
+        Ergon,
+        LR,
+        SISA,
+        AndroidClient,
+        pda,
+    }
+}

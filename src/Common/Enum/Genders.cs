@@ -1,0 +1,12 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// A customer's gender; Empty when not given.
+    /// </summary>
+    public enum Genders
+    {
+        Empty,
+        Male,
+        Female,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// What a group gathers: items, suppliers, customers, price lists, or the items a selection
+    /// promotion applies to.
+    /// </summary>
+    public enum GroupsType
+    {
+        ProductGroup = 0,
+        SupplierGroup,
+        ClientGroup,
+        PriceListGroup,
+        SELECTION_GROUP,
+    }
+}

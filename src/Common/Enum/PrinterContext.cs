@@ -1,0 +1,10 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// What a restaurant printer prints.
+    /// </summary>
+    public enum PrinterContext
+    {
+        Line,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// Where the server imports the tills' sales from.
+    /// </summary>
+    public enum SellImportType
+    {
+        Exit
+    }
+}

@@ -1,0 +1,10 @@
+namespace Common.Enum
+{
+    /// <summary>
+    /// How the server exchanges data with a scale.
+    /// </summary>
+    public enum TypeOperation
+    {
+        None = 0
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Common.Model;
+using Common.Model.Internal;
+using Microsoft.Win32;
+using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
+
+namespace Common.Helper
+{
+    /// <summary>
+    /// Exports records to an Excel file (.xlsx): the fields to export are property paths of the
+    /// record type (KeyString.Key) with their column titles (KeyString.Value).
+    /// </summary>
+    public static class ExportToExcelHelper
+    {
+        #region Public
+
+        /// <summary>
+        /// Adds to list the properties of type that can be exported: the public readable ones
+        /// that are not hidden from browsing. With depth above 1 the properties of its record
+        /// properties are added too, as "Property.Inner", down to that many levels.
+        /// </summary>
+        public static void ListDescriptorTrue(List<KeyString> list, Type type, int depth = 1)
+        {
+            addDescriptors(list, type, "", depth);
+        }
+
+        /// <summary>
+        /// Writes rows to an Excel sheet named after title, one column per field under its title.
+        /// Without fileName the user picks the file; a closed dialog exports nothing.
+        /// </summary>
+        public static void ExportToExcel<T>(List<KeyString> fields, string title, IEnumerable<T> rows, string fileName = null)
+        {
+            if (string.IsNullOrEmpty(fileName))
+            {
+                SaveFileDialog dialog = new SaveFileDialog
+                {
+                    Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
+                    DefaultExt = ".xlsx",
+                    FileName = title,
+                };
+                if (dialog.ShowDialog() != true)
+                    return;
+                fileName = dialog.FileName;
+            }
+
+            IWorkbook workbook = new XSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet(sheetName(title));
+
+            IRow header = sheet.CreateRow(0);
+            for (int c = 0; c < fields.Count; c++)
+                header.CreateCell(c).SetCellValue(fields[c].Value);
+
+            int r = 1;
+            foreach (T row in rows ?? Enumerable.Empty<T>())
+            {
+                IRow excelRow = sheet.CreateRow(r++);
+                for (int c = 0; c < fields.Count; c++)
+                    setCell(excelRow.CreateCell(c), valueOf(row, fields[c].Key));
+            }
+
+            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                workbook.Write(stream);
+        }
+
+        #endregion Public
+
+        #region Private
+
+        private static void addDescriptors(List<KeyString> list, Type type, string prefix, int depth)
+        {
+            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(type))
+            {
+                if (!descriptor.IsBrowsable)
+                    continue;
+
+                string path = prefix + descriptor.Name;
+                if (typeof(Models).IsAssignableFrom(descriptor.PropertyType))
+                {
+                    if (depth > 1)
+                        addDescriptors(list, descriptor.PropertyType, path + ".", depth - 1);
+                    continue;
+                }
+                if (descriptor.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(descriptor.PropertyType))
+                    continue;
+
+                list.Add(new KeyString(path, path));
+            }
+        }
+
+        /// <summary>
+        /// The value at the property path ("A.B") of item; null when a step is missing.
+        /// </summary>
+        private static object valueOf(object item, string path)
+        {
+            object value = item;
+            foreach (string name in path.Split('.'))
+            {
+                if (value == null)
+                    return null;
+                PropertyInfo property = value.GetType().GetProperty(name);
+                value = property?.GetValue(value);
+            }
+            return value;
+        }
+
+        private static void setCell(ICell cell, object value)
+        {
+            switch (value)
+            {
+                case null:
+                    break;
+                case bool b:
+                    cell.SetCellValue(b);
+                    break;
+                case DateTime d:
+                    cell.SetCellValue(d.ToString("g"));
+                    break;
+                case byte _:
+                case short _:
+                case int _:
+                case long _:
+                case float _:
+                case double _:
+                case decimal _:
+                    cell.SetCellValue(Convert.ToDouble(value));
+                    break;
+                default:
+                    cell.SetCellValue(value.ToString());
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A sheet name Excel accepts: at most 31 characters, none of : \ / ? * [ ].
+        /// </summary>
+        private static string sheetName(string title)
+        {
+            string name = new string((title ?? "Sheet").Where(c => ":\\/?*[]".IndexOf(c) < 0).ToArray());
+            if (name.Length == 0)
+                name = "Sheet";
+            return name.Length > 31 ? name.Substring(0, 31) : name;
+        }
+
+        #endregion Private
+    }
+}

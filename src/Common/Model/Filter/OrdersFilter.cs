@@ -1,0 +1,9 @@
+namespace Common.Model.Filter
+{
+    public class OrdersFilter : GenericFilter
+    {
+        public OrdersFilter(bool isExport = false, bool fillServers = false) : base(isExport, fillServers)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.AccountingAccounts
+{
+    public class DeleteAccountingAccountResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.AccountingLeadgerEntry
+{
+    public class GetAccountingLeadgerEntriesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.AccountingLeadgerEntry
+{
+    public class GetAccountingLeadgerEntriesResponse : ResponseBase
+    {
+        public AccountingLeadgerEntryModel[] AccountingLeadgerEntries { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Avvisi
+{
+    public class AvvisiMostratiResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Balances
+{
+    public class AddOrUpdateBalanceResponse : ResponseBase
+    {
+        public BalanceModel BalanceModel { get; set; }
+    }
+}

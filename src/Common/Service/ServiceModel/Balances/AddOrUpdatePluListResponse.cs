@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Balances
+{
+    public class AddOrUpdatePluListResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Balances
+{
+    public class GetBalancesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.CashBarrier
+{
+    public class DeleteCashBarriersResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.CashCategories
+{
+    public class DeleteCashCategoriesResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Customers
+{
+    public class DeleteCustomersResponse : ResponseBase
+    {
+    }
+}

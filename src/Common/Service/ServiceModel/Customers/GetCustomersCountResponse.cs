@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Customers
+{
+    public class GetCustomersCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Customers
+{
+    public class GetCustomersResponse : ResponseBase
+    {
+        public CustomerModel[] Customers { get; set; }
+    }
+}

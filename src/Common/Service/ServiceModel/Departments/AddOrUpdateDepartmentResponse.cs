@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Departments
+{
+    public class AddOrUpdateDepartmentResponse : ResponseBase
+    {
+        public DepartmentModel DepartmentModel { get; set; }
+    }
+}

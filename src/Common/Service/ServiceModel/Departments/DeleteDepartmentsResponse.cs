@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Departments
+{
+    public class DeleteDepartmentsResponse : ResponseBase
+    {
+    }
+}

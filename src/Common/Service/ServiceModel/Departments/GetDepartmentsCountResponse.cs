@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Departments
+{
+    public class GetDepartmentsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Documents
+{
+    public class CanDeleteDocumentResponse : DocumentResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Events
+{
+    public class AddOrUpdateEventResponse : ResponseBase
+    {
+    }
+}

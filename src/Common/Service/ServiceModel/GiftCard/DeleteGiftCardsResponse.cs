@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.GiftCard
+{
+    public class DeleteGiftCardsResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.GiftCard
+{
+    public class GetGiftCardResponse : ResponseBase
+    {
+        public GiftCardsModel GiftCardModel { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.GiftCard
+{
+    public class GetGiftCardsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

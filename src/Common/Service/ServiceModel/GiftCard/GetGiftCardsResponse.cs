@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.GiftCard
+{
+    public class GetGiftCardsResponse : ResponseBase
+    {
+        public GiftCardsModel[] GiftCards { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Groups
+{
+    public class DeleteGroupsResponse : ResponseBase
+    {
+    }
+}

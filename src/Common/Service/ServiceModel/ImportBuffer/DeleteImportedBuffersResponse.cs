@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.ImportBuffer
+{
+    public class DeleteImportedBuffersResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.ImportBuffer
+{
+    public class UpdateImportedBuffersResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ImportMobile
+{
+    public class GetImportMobileDocumentsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ItemReferences
+{
+    public class GetViewItemReferencesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

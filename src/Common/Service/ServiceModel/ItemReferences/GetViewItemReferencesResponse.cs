@@ -1,0 +1,9 @@
+using Common.Model.View;
+
+namespace Common.Service.ServiceModel.ItemReferences
+{
+    public class GetViewItemReferencesResponse : ResponseBase
+    {
+        public ViewItemReferenceModel[] ViewItemReferences { get; set; }
+    }
+}

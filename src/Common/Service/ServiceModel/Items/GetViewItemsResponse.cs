@@ -1,0 +1,9 @@
+using Common.Model.View;
+
+namespace Common.Service.ServiceModel.Items
+{
+    public class GetViewItemsResponse : ResponseBase
+    {
+        public ViewItemModel[] ViewItems { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Service.ServiceHelper;
+
+namespace Common.Service.ServiceModel.Items
+{
+    public class ImportItemPluResponse : ResponseModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Items
+{
+    public class UpdateLotAndExpResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.ItemsCategories
+{
+    public class DeleteItemCategoryResponse : ResponseBase
+    {
+    }
+}

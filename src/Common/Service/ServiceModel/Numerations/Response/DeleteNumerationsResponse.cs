@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Numerations.Response
+{
+    public class DeleteNumerationsResponse : ResponseBase
+    {
+    }
+}

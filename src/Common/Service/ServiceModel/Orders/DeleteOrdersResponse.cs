@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Orders
+{
+    public class DeleteOrdersResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Orders
+{
+    public class GetOrdersCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Orders
+{
+    public class GetOrdersResponse : ResponseBase
+    {
+        public OrderModel[] Orders { get; set; }
+    }
+}

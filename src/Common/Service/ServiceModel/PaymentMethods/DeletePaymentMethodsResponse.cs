@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.PaymentMethods
+{
+    public class DeletePaymentMethodsResponse : ResponseBase
+    {
+    }
+}

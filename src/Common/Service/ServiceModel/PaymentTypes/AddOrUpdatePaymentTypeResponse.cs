@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.PaymentTypes
+{
+    public class AddOrUpdatePaymentTypeResponse : ResponseBase
+    {
+        public PaymentTypesModel PaymentTypeModel { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.PaymentTypes
+{
+    public class DeletePaymentTypeResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.PaymentTypes
+{
+    public class GetPaymentTypesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Payments
+{
+    public class ConfirmPaymentResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Payments
+{
+    public class GetPaymentsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.Payments
+{
+    public class GetPaymentsResponse : ResponseBase
+    {
+        public PaymentsModel[] Payments { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.PriceGroups
+{
+    public class DeletePriceGroupsResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Rates
+{
+    public class PaymentRateResponse : ResponseBase
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Common.Model;
+using Common.Service.ServiceModel.Restaurant.Response;
+using ServiceStack;
+
+namespace Common.Service.ServiceModel.Restaurant.Request
+{
+    /// <summary>
+    /// Stores the record: a new one when its ID is 0, otherwise the one with its ID.
+    /// </summary>
+    public class AddOrUpdateRestaurantWaiterDeviceRequest : IReturn<AddOrUpdateRestaurantWaiterDeviceResponse>
+    {
+        public AddOrUpdateRestaurantWaiterDeviceRequest(RestaurantWaiterDeviceModel restaurantWaiterDeviceModel)
+        {
+            RestaurantWaiterDeviceModel = restaurantWaiterDeviceModel;
+        }
+
+        public RestaurantWaiterDeviceModel RestaurantWaiterDeviceModel { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Restaurant.Response
+{
+    public class GetRestaurantFormatsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

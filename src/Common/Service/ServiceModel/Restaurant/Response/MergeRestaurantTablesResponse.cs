@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Restaurant.Response
+{
+    public class MergeRestaurantTablesResponse : ResponseBase
+    {
+    }
+}

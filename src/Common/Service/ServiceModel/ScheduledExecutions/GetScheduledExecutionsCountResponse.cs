@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ScheduledExecutions
+{
+    public class GetScheduledExecutionsCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.SellPromo.Response
+{
+    public class DeleteSellPromosResponse : ResponseBase
+    {
+    }
+}

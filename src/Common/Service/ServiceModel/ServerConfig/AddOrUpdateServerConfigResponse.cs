@@ -1,0 +1,9 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.ServerConfig
+{
+    public class AddOrUpdateServerConfigResponse : ResponseBase
+    {
+        public ServerConfigModel ServerConfig { get; set; }
+    }
+}

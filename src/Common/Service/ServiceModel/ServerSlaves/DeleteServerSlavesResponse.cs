@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.ServerSlaves
+{
+    public class DeleteServerSlavesResponse : ResponseBase
+    {
+    }
+}

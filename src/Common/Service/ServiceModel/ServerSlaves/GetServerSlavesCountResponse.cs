@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ServerSlaves
+{
+    public class GetServerSlavesCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Service.ServiceModel.Suppliers
+{
+    public class DeleteSuppliersResponse : ResponseBase
+    {
+    }
+}
