@@ -97,6 +97,8 @@ namespace VisualApplicationFramework
             { WindowsDictionary.ItemDiscovery, new[] { setter(FrameworkElement.WidthProperty, 1000.0), setter(FrameworkElement.HeightProperty, 700.0) } },
             { WindowsDictionary.EnumModuleDictionary, new[] { setter(FrameworkElement.WidthProperty, 1000.0), setter(FrameworkElement.HeightProperty, 700.0) } },
             { WindowsDictionary.Discovery, new[] { setter(FrameworkElement.WidthProperty, 900.0), setter(FrameworkElement.HeightProperty, 600.0) } },
+            // The alerts panel in the corner of the home window: no frame, as large as its content.
+            { WindowsDictionary.WindowsAvvisi, new[] { setter(Window.WindowStyleProperty, WindowStyle.None), setter(Window.ResizeModeProperty, ResizeMode.NoResize), setter(Window.SizeToContentProperty, SizeToContent.WidthAndHeight), setter(Window.ShowInTaskbarProperty, false) } },
 
             { WrapPanelDictionary.WizardPanel, new[] { setter(FrameworkElement.MarginProperty, new Thickness(10)) } },
             { WrapPanelDictionary.SummaryStyle, new[] { setter(FrameworkElement.MarginProperty, new Thickness(4)) } },

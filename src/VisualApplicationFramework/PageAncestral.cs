@@ -5,6 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Common.GlobalProperties;
 using Common.Helper;
+using Common.Model;
+using VisualApplicationFramework.Controls.CustomControl;
+using VisualApplicationFramework.Controls.Virtualization;
 
 namespace VisualApplicationFramework
 {
@@ -124,6 +127,17 @@ namespace VisualApplicationFramework
         #endregion Public
 
         #region Protected
+
+        /// <summary>
+        /// CiD.AddVirtualComboBox, for the pages that call it on themselves.
+        /// </summary>
+        protected VirtualComboBox<T> AddVirtualComboBox<T>(FrameworkElement parent, string text, IItemsProvider<T> provider, int pageSize,
+            string displayMemberPath, string selectedValuePath = "ID",
+            LabelDictionary style = default,
+            ComboboxDictionary comboboxDictionary = default) where T : Models
+        {
+            return CiD.AddVirtualComboBox(parent, text, provider, pageSize, displayMemberPath, selectedValuePath, style, comboboxDictionary);
+        }
 
         /// <summary>
         /// Gives window its title and icon and replaces its content with the title bar

@@ -65,11 +65,15 @@ namespace VisualApplicationFramework
 
             if (typePopUp == TypePopUp.YesNo)
             {
-                buttons.Children.Add(button(Labels.Yes, isYes: true));
+                Button_Yes = button(Labels.Yes, isYes: true);
+                buttons.Children.Add(Button_Yes);
                 buttons.Children.Add(button(Labels.No, isYes: false));
             }
             else
-                buttons.Children.Add(button(Labels.Ok, isYes: true));
+            {
+                Button_Yes = button(Labels.Ok, isYes: true);
+                buttons.Children.Add(Button_Yes);
+            }
 
             if (Title.Length > 0)
             {
@@ -123,6 +127,11 @@ namespace VisualApplicationFramework
         /// The panel above the buttons where a caller adds its own controls; empty otherwise.
         /// </summary>
         public WrapPanel ControlWrapPanel { get; private set; }
+
+        /// <summary>
+        /// The Yes button (OK on a popup without a choice), which closes it with result true.
+        /// </summary>
+        public Button Button_Yes { get; private set; }
 
         /// <summary>
         /// Whether <see cref="ControlWrapPanel"/> shows.

@@ -97,5 +97,11 @@ namespace VisualApplicationFramework
 
         // Names of the document and import buffer pages (a popup with controls to fill is a YesNo one: Yes confirms them).
         Edit = YesNo,
+        AlarmClock = Warning,
+        Negative = Error,
+        Positive = Information,
+        YellowCyan = Error,
+        INFO = Information,
+        INPUTRIGHT = YesNo,
     }
 }

@@ -79,6 +79,7 @@ namespace Client.Services
         /// <summary>
         /// Posts the request like post(); when it fails, <paramref name="errore"/> says why (the
         /// exception's message, or that the server did not carry it out), otherwise it is null.
+        /// A server that does not know the request (404) gives no answer and no reason.
         /// </summary>
         private TResponse postIa<TResponse>(IReturn<TResponse> request, out string errore) where TResponse : ResponseBase
         {
@@ -92,6 +93,12 @@ namespace Client.Services
                 }
                 Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
                 errore = NerpLabels._Labels.Labels.OperationFailed;
+            }
+            catch (WebServiceException ex) when (ex.StatusCode == 404)
+            {
+                // A server older than the request does not know it: no answer and no reason,
+                // which the pages show as a server to update.
+                Logger.Error(ex, 0, request.GetType().Name);
             }
             catch (Exception ex)
             {

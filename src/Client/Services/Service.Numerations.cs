@@ -1,6 +1,7 @@
 using Common.Enum;
 using Common.Model;
 using Common.Model.Filter;
+using Common.Service.ServiceModel.Documents;
 using Common.Service.ServiceModel.Numerations.Request;
 using Common.Service.ServiceModel.Numerations.Response;
 

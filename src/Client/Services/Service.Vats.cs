@@ -12,9 +12,9 @@ namespace Client.Services
         /// The VAT rates that match the filter (one page of them when the filter carries one),
         /// or null when the call fails.
         /// </summary>
-        public VatModel[] GetVats(VatFilter filter = null)
+        public VatModel[] GetVats(VatFilter filter)
         {
-            return post(new GetVatsRequest(filter ?? new VatFilter()))?.Vats;
+            return post(new GetVatsRequest(filter))?.Vats;
         }
 
         /// <summary>

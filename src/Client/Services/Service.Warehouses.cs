@@ -13,9 +13,9 @@ namespace Client.Services
         /// The warehouses that match the filter (one page of them when the filter carries one),
         /// or null when the call fails.
         /// </summary>
-        public WarehouseModel[] GetWarehouses(WarehouseFilter filter = null)
+        public WarehouseModel[] GetWarehouses(WarehouseFilter filter)
         {
-            return post(new GetWarehousesRequest(filter ?? new WarehouseFilter()))?.Warehouses;
+            return post(new GetWarehousesRequest(filter))?.Warehouses;
         }
 
         /// <summary>

@@ -26,5 +26,6 @@ namespace Common.Enum
         CashCategory,
         CashBarrier,
         Balances,
+        Item,
     }
 }

@@ -22,6 +22,11 @@ namespace Common.Helper
             write("ERROR", message);
         }
 
+        public static void Info(string message)
+        {
+            write("INFO", message);
+        }
+
         private static void write(string level, string message)
         {
             try

@@ -21,7 +21,7 @@ namespace Common.Model
 
         public string DocumentCode { get; set; }
 
-        public System.DateTime? Date { get; set; }
+        public System.DateTime Date { get; set; }
 
         public bool Confirmed { get; set; }
 
@@ -52,6 +52,18 @@ namespace Common.Model
         public double TotalNoVat { get; set; }
 
         public double Total { get; set; }
+
+        public double TotalDiscount { get; set; }
+
+        /// <summary>
+        /// What the goods of the document cost.
+        /// </summary>
+        public double TotalCost { get; set; }
+
+        /// <summary>
+        /// The margin of the document: its amount without VAT less what its goods cost.
+        /// </summary>
+        public double _totalMargin => TotalNoVat - TotalCost;
 
         /// <summary>
         /// What is left to pay of Total (filled when the documents are asked for payments).

@@ -19,6 +19,10 @@ namespace VisualApplicationFramework
         btnCommand = 64,
 
         // Keys without a style of their own: the plain look.
+        ButtonWizard = 0,
+        ButtonDelete = 0,
+        ButtonCustomer = 0,
+        Sfondo = 0,
         ButtonStd = 0,
         ButtonTransparent = 0,
         Button_21_Standard = 0,

@@ -13,6 +13,7 @@ namespace VisualApplicationFramework
         UseUnchecked = 1,
 
         // Keys without a style of their own: the plain look.
+        Sfondo = 0,
         CheckBox_Standard = 0,
         CustomerData = 0,
         FilterCheckBox = 0,

@@ -14,6 +14,7 @@ namespace VisualApplicationFramework
         Action = 2,
 
         // Keys without a style of their own: the plain look.
+        Sfondo = 0,
         COMBOBOX_LARGE = 0,
         ComboBox_Standard = 0,
         Combobox01 = 0,

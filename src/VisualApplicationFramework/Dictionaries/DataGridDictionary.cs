@@ -13,6 +13,7 @@ namespace VisualApplicationFramework
         NORMAL = 0,
 
         // Keys without a style of their own: the plain look.
+        DataGridWizardWithColumnWidth = 0,
         For_AncestralListe = 0,
         Complete = 0,
         Detail = 0,

@@ -12,6 +12,7 @@ namespace VisualApplicationFramework
         DatePicker01 = 0,
 
         // Keys without a style of their own: the plain look.
+        Sfondo = 0,
         G00 = 0,
         DTP_DEFAULT = 0,
         None = 0,

@@ -14,6 +14,9 @@ namespace VisualApplicationFramework
         WithMeImage = 2,
 
         // Keys without a style of their own: the plain look.
+        ImageButtonWizard = 0,
+        BasicImage = 0,
+        Sfondo = 0,
         ButtonIntegratedImage = 0,
         CategoryImages = 0,
         Image_21 = 0,

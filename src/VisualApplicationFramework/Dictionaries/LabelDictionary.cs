@@ -21,6 +21,14 @@ namespace VisualApplicationFramework
         Large = 256,
 
         // Keys without a style of their own: the plain look.
+        LabelAutorizationViewGroups = 0,
+        BasicLabelWizard = 0,
+        BasicLabelButton = 0,
+        BasicLabel = 0,
+        PageClientReach = 0,
+        LabelNormal = 0,
+        Sfondo = 0,
+        LabelButton = 0,
         FILTER = 0,
         BasicStyleWide = 0,
         Button_Label_10 = 0,

@@ -13,6 +13,7 @@ namespace VisualApplicationFramework
         Default = 1,
 
         // Keys without a style of their own: the plain look.
+        BasicListViewItemExtended = 0,
         EmptyItem = 0,
 
         // Keys of the customer, supplier, accounting, rate, payment, order and promotion pages (no style of their own).

@@ -14,6 +14,8 @@ namespace VisualApplicationFramework
         WrapPanel = 2,
 
         // Keys without a style of their own: the plain look.
+        BasicStackPanel = 0,
+        BasicBorder = 0,
         Container = 0,
         DashBordLeftItem = 0,
         ParentStackPanelIngredients = 0,

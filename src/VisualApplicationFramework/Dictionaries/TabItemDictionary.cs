@@ -13,6 +13,8 @@ namespace VisualApplicationFramework
         WizardTab = 1,
 
         // Keys without a style of their own: the plain look.
+        BasicSingleTabItem = 0,
+        BasicTabItemHeight300 = 0,
         BasicStyle = 0,
         LATERAL_LEFT = 0,
         MenuTabPageMain = 0,

@@ -14,6 +14,11 @@ namespace VisualApplicationFramework
         Message = 2,
 
         // Keys without a style of their own: the plain look.
+        TextBlockProductAKASearch = 0,
+        BasicTextBlock = 0,
+        Header = 0,
+        TextMedium = 0,
+        TextNormal = 0,
         Button_Label = 0,
         Button_Label_Wrap = 0,
         First = 0,

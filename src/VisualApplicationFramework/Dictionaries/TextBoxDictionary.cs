@@ -16,6 +16,10 @@ namespace VisualApplicationFramework
         Multiline = 8,
 
         // Keys without a style of their own: the plain look.
+        TextBoxWizard = 0,
+        TextBoxID = 0,
+        NonNumberOnly = 0,
+        Sfondo = 0,
         BasicStyle = 0,
         CustomerData = 0,
         Default = 0,

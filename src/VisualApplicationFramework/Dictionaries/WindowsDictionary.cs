@@ -16,9 +16,12 @@ namespace VisualApplicationFramework
         ItemDiscovery = 8,
         EnumModuleDictionary = 16,
         Discovery = 32,
+        WindowsAvvisi = 64,
         DISCOVERY = Discovery,
 
         // Keys without a style of their own: the plain look.
+        PopUpWithButton = 0,
+        Header = 0,
         Normal = 0,
         PopUp = 0,
         Std_POPUP = 0,

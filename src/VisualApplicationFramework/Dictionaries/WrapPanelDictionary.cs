@@ -16,6 +16,7 @@ namespace VisualApplicationFramework
         StandardWithLeftMargin = 8,
 
         // Keys without a style of their own: the plain look.
+        BasicWrapPanel = 0,
         ChildWrapPanel = 0,
         FormatPrices = 0,
         Image_21_Wrap_ImgBossNero = 0,

@@ -19,6 +19,7 @@ namespace VisualApplicationFramework.Wizard
         EDIT = 8,
 
         None = NONE,
+        Other = NONE,
         Empty = NONE,
         Left = NONE,
 

@@ -24,6 +24,8 @@ namespace Xceed.Wpf.Toolkit.Primitives
             new FrameworkPropertyMetadata(default(T), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, onValueChanged));
 
         private readonly TextBox _textBox;
+        private readonly RepeatButton _btnUp;
+        private readonly RepeatButton _btnDown;
         private readonly TextBlock _watermark;
 
         // True while Value is being set from the typed text, so the text is not rewritten under
@@ -52,6 +54,8 @@ namespace Xceed.Wpf.Toolkit.Primitives
             RepeatButton btnUp = stepButton("\u25B2");
             btnUp.Click += (sender, e) => OnIncrement();
             RepeatButton btnDown = stepButton("\u25BC");
+            _btnUp = btnUp;
+            _btnDown = btnDown;
             btnDown.Click += (sender, e) => OnDecrement();
 
             Grid grid = new Grid();
@@ -98,6 +102,20 @@ namespace Xceed.Wpf.Toolkit.Primitives
         {
             get { return (T)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
+        }
+
+        /// <summary>
+        /// True shows Value without letting the user change it.
+        /// </summary>
+        public bool IsReadOnly
+        {
+            get { return _textBox.IsReadOnly; }
+            set
+            {
+                _textBox.IsReadOnly = value;
+                _btnUp.IsEnabled = !value;
+                _btnDown.IsEnabled = !value;
+            }
         }
 
         /// <summary>
@@ -196,6 +214,9 @@ namespace Xceed.Wpf.Toolkit.Primitives
 
         private void textBoxPreviewKeyDown(object sender, KeyEventArgs e)
         {
+            if (_textBox.IsReadOnly)
+                return;
+
             if (e.Key == Key.Up)
             {
                 OnIncrement();

@@ -16,7 +16,7 @@ using CynerenLabels._Labels;
 using Common.Model.Filter;
 using Common.BindingConverter;
 using Common.Enum;
-using Common.Service.ServiceModel.Documents.Response;
+using Common.Service.ServiceModel.Documents;
 using Client.Modules._Documents.Wizard;
 using CR_ClientManagerService;
 using Common.GlobalProperties;

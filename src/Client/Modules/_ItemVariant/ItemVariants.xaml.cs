@@ -1,8 +1,6 @@
 using Client.ObjectProviders;
-using Client.Properties;
 using Client.Services;
 using Common;
-using Common.Forms;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Model;

@@ -342,7 +342,7 @@ namespace Client.Modules._ItemsLotsAndExpirations
 
                 if (selectedRows.Count == 0)
                 {
-                    new PopUp(TypePopUp.AlarmClock, NerpLabels._Labels.Labels.NoItemToPrint, textBlock: TextBlockDictionary.TextNormal, textDictionary: LabelDictionary.LabelNormal, windowsType: WindowsDictionary.Header).ShowEx();
+                    new PopUp(TypePopUp.AlarmClock, NerpLabels._Labels.Labels.NoItemToPrint, textBlockDictionary: TextBlockDictionary.TextNormal, LabelDictionary: LabelDictionary.LabelNormal, windowsDictionary: WindowsDictionary.Header).ShowEx();
                     return;
                 }
 
@@ -362,7 +362,7 @@ namespace Client.Modules._ItemsLotsAndExpirations
             {
                 GlobalStaticMethods.MouseStateArrow();
                 Logger.Error(ex);
-                new PopUp(TypePopUp.Negative, NerpLabels._Labels.Labels.OperationFailed, textBlock: TextBlockDictionary.TextMedium, textDictionary: LabelDictionary.LabelNormal, windowsType: WindowsDictionary.Header).ShowEx();
+                new PopUp(TypePopUp.Negative, NerpLabels._Labels.Labels.OperationFailed, textBlockDictionary: TextBlockDictionary.TextMedium, LabelDictionary: LabelDictionary.LabelNormal, windowsDictionary: WindowsDictionary.Header).ShowEx();
             }
         }
 
@@ -487,7 +487,7 @@ namespace Client.Modules._ItemsLotsAndExpirations
                 }
                 else
                 {
-                    new PopUp(TypePopUp.AlarmClock, NerpLabels._Labels.Labels.ErrorValidation, textBlock: TextBlockDictionary.TextNormal, textDictionary: LabelDictionary.LabelNormal, windowsType: WindowsDictionary.Header).ShowEx();
+                    new PopUp(TypePopUp.AlarmClock, NerpLabels._Labels.Labels.ErrorValidation, textBlockDictionary: TextBlockDictionary.TextNormal, LabelDictionary: LabelDictionary.LabelNormal, windowsDictionary: WindowsDictionary.Header).ShowEx();
                     return false;
                 }
 
@@ -514,7 +514,7 @@ namespace Client.Modules._ItemsLotsAndExpirations
             if (_dctToUpdate.Count > 0)
             {
                 // Chiedo se vuole fare il salvataggio prima di uscire
-                var saveBeforeClose = new PopUp(TypePopUp.Question, NerpLabels._Labels.Labels.SavingBeforeClose, textBlock: TextBlockDictionary.TextNormal, textDictionary: LabelDictionary.LabelNormal, windowsType: WindowsDictionary.Header);
+                var saveBeforeClose = new PopUp(TypePopUp.Question, NerpLabels._Labels.Labels.SavingBeforeClose, textBlockDictionary: TextBlockDictionary.TextNormal, LabelDictionary: LabelDictionary.LabelNormal, windowsDictionary: WindowsDictionary.Header);
                 saveBeforeClose.ShowEx();
 
                 // A dialog closed without a result counts as yes, so the changes are saved before

@@ -7,7 +7,7 @@ using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Service.ServiceModel.Documents.Response;
+using Common.Service.ServiceModel.Documents;
 using Common.Service.ServiceModel.Rates;
 using Common.StringFormat;
 using CR_ClientManagerService;

@@ -10,6 +10,7 @@ using Common.Model.Filter;
 using CR_ClientManagerService;
 using SolteRel.Utility;
 using CynerenLabels;
+using _Labels = CynerenLabels._Labels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

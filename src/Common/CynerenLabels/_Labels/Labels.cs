@@ -6,6 +6,10 @@ namespace CynerenLabels._Labels
     /// </summary>
     public static class Labels
     {
+        public static string AccountingAccountNameNotValid => "Accounting account name not valid";
+        public static string AccountingAccounts => "Accounting accounts";
+        public static string AccountingAccountShort => "Accounting account short";
+        public static string AccountingAccountShortNotValid => "Accounting account short not valid";
         public static string Active => "Active";
         public static string Add => "Add";
         public static byte[] Add_Img => global::NerpLabels._Labels.BlankImage.Png;
@@ -57,6 +61,7 @@ namespace CynerenLabels._Labels
         public static string CashCategory => "Cash category";
         public static string CashCategoryOrder => "Cash category order";
         public static string CashChange => "Cash change";
+        public static byte[] Category_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string CategoryItem => "Category item";
         public static string ChangeStatus => "Change status";
         public static byte[] ChangeStatus_Img => global::NerpLabels._Labels.BlankImage.Png;
@@ -92,6 +97,8 @@ namespace CynerenLabels._Labels
         public static string DiscoveryGroups => "Discovery groups";
         public static string DiscoveryImport => "Discovery import";
         public static string DocumentCode => "Document code";
+        public static string DoubleListLeft => "Double list left";
+        public static string DoubleListRight => "Double list right";
         public static string DoYouWantRemoveNumeration => "Do you want remove numeration";
         public static string Duplicate => "Duplicate";
         public static byte[] Edit_Img => global::NerpLabels._Labels.BlankImage.Png;
@@ -103,6 +110,7 @@ namespace CynerenLabels._Labels
         public static string EntryListText => "Entry list text";
         public static string ErrorCount => "Error count";
         public static string ErrorMessage => "Error message";
+        public static string ErrorValidation => "Error validation";
         public static string ExecutionResult => "Execution result";
         public static string ExecutionType => "Execution type";
         public static string Expiration => "Expiration";
@@ -124,6 +132,7 @@ namespace CynerenLabels._Labels
         public static string GetInfoError => "Get info error";
         public static string GroupCode => "Group code";
         public static string HallSummary => "Hall summary {0} {1}";
+        public static string Header => "Header";
         public static string Height => "Height";
         public static string IaAssistant => "Ia assistant";
         public static string IaAssistantAsk => "Ia assistant ask";
@@ -191,8 +200,10 @@ namespace CynerenLabels._Labels
         public static string Ip => "Ip";
         public static string IpNotValid => "Ip not valid";
         public static string IsRemovable => "Is removable";
+        public static string IsSubAccount => "Is sub account";
         public static string ItemCategory => "Item category";
         public static string ItemCode => "Item code";
+        public static string ItemList => "Item list";
         public static byte[] itemlists_img => global::NerpLabels._Labels.BlankImage.Png;
         public static string Items => "Items";
         public static byte[] Items_Img => global::NerpLabels._Labels.BlankImage.Png;
@@ -201,11 +212,15 @@ namespace CynerenLabels._Labels
         public static string LastCost => "Last cost";
         public static string LastExecution => "Last execution";
         public static string Length => "Length";
+        public static string Line => "Line";
         public static string LineNotValid => "Line not valid";
         public static string LinesCovered => "Lines covered {0}";
         public static byte[] ListText_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static byte[] LoadPReorder_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string Lot => "Lot";
+        public static string MainAccount => "Main account";
+        public static string MainCategory => "Main category";
+        public static byte[] MainCategory_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string MainItem => "Main item";
         public static string MainItemDesc => "Main item desc";
         public static string MarginPerc => "Margin perc";
@@ -270,6 +285,8 @@ namespace CynerenLabels._Labels
         public static string RepeatType => "Repeat type";
         public static string ResetLayout => "Reset layout";
         public static string Residual => "Residual";
+        public static string RestaurantCategories => "Restaurant categories";
+        public static byte[] RestaurantCategories_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string RestaurantFormatPriceHint => "Restaurant format price hint {0}";
         public static string RestaurantFormatPrices => "Restaurant format prices";
         public static string RestaurantFormatUse => "Restaurant format use";
@@ -291,6 +308,7 @@ namespace CynerenLabels._Labels
         public static byte[] Search_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string Seats => "Seats";
         public static string SelectedServer => "Selected server";
+        public static string SelectField => "Select field";
         public static string SelectHall => "Select hall";
         public static string SelectRowsForQuota => "Select rows for quota";
         public static byte[] SellCashBarrier_Img => global::NerpLabels._Labels.BlankImage.Png;
@@ -308,11 +326,13 @@ namespace CynerenLabels._Labels
         public static string SplitByRows => "Split by rows";
         public static string SplitInParts => "Split in parts";
         public static string SplitPayment => "Split payment";
+        public static byte[] SubCategory_Img => global::NerpLabels._Labels.BlankImage.Png;
         public static string Supplier => "Supplier";
         public static string TableDefaultName => "Table default name {0}";
         public static string TableDetail => "Table detail";
         public static string TableName => "Table name";
         public static string Take => "Take";
+        public static string TargetCategoryIsSubCategory => "Target category is sub category";
         public static string TextList => "Text list";
         public static string Thickness => "Thickness";
         public static string TicketNo => "Ticket no";
@@ -330,6 +350,9 @@ namespace CynerenLabels._Labels
         public static string User => "User";
         public static string ValidityFrom => "Validity from";
         public static string ValidityTo => "Validity to";
+        public static string Value => "Value";
+        public static string VariantCode => "Variant code";
+        public static string VariantCodeNotValid => "Variant code not valid";
         public static string Vat => "Vat";
         public static string Vats => "Vats";
         public static string VatValue => "Vat value";
@@ -337,6 +360,7 @@ namespace CynerenLabels._Labels
         public static string Warehouse => "Warehouse";
         public static string Weight => "Weight";
         public static string Width => "Width";
+        public static string WizardItemsCategory => "Wizard items category";
         public static string WizardPaymentType => "Wizard payment type";
         public static string WizardPriceGroups => "Wizard price groups";
         public static string WizardScheduledExecution => "Wizard scheduled execution";

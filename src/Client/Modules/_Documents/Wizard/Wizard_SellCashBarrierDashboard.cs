@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Wizard;
-using VisualApplicationFramework.Structure;
 using Common.Helper.Extention;
 using Common.Model;
 using NerpLabels._Labels;

@@ -121,7 +121,7 @@ namespace Client.Modules._ItemVariant.Wizard
             try
             {
                 _tabGeneral = CiD.AddTabItem(_tabHeader, _Labels.Header, TabItemDictionary.BasicTabItemHeight300);
-                WrapPanel wpnl_border = CiD.AddWrapPanel(CiD.AddStackPanel(CiD.AddScrollView(_tabGeneral), StackPanelDictionary.BasicBorder, border: false), WrapPanelDictionary.BasicWrapPanel);
+                WrapPanel wpnl_border = CiD.AddWrapPanel(CiD.AddStackPanel(CiD.AddScrollView(_tabGeneral), StackPanelDictionary.BasicBorder), WrapPanelDictionary.BasicWrapPanel);
                 StackPanel wpnl = CiD.AddStackPanel(wpnl_border, StackPanelDictionary.BasicStackPanel);
                 _txtCode = CiD.AddTextBox(wpnl, _Labels.Code, TextBoxDictionary.TextBoxID, LabelDictionary.BasicLabel);
                 CiD.AddBinding(_txtCode, nameof(_currModel.Code), TextBox.TextProperty, _currModel);

@@ -29,7 +29,6 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using Common.StringFormat;
 using CR_ClientManagerService;
 using Common.Service.ServiceModel.Groups;
-using Common.Service.ServiceModel.Documents.Response;
 using NerpLabels;
 
 namespace Client.Modules._SellPromo.Wizard

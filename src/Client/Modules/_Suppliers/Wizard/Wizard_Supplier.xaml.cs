@@ -328,7 +328,7 @@ namespace Client.Modules._Suppliers.Wizard
 					if (sender is DataGrid dg)
 						if (_dtgOtherLocation.SelectedItem is OtherLocationModel ol)
 						{
-							var discol = new ClientModule.CS_ObjectProviders.Discovery.DiscoverySupplier(_client: _client);
+							var discol = new ClientModule.CS_ObjectProviders.Discovery.DiscoverySupplier(SelectionMode.Single, _client, null);
 							discol.ShowDialog();
 							if (discol.DialogResult.GetValueOrDefault())
 							{

@@ -28,7 +28,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// The supplier wizard's form: the binding's direction as its named argument binding.
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, BindingMode binding)
-            : this(bindingPath, header, width, bindingMode: binding)
+            : this(bindingPath, header, width, colBindMode: binding)
         {
         }
 
@@ -60,7 +60,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// <param name="width">Column width.</param>
         /// <param name="stringFormat">Format of the value (Binding.StringFormat); null or empty shows it as is.</param>
         /// <param name="isReadOnly">True shows the value only.</param>
-        /// <param name="bindingMode">Direction of the binding.</param>
+        /// <param name="colBindMode">Direction of the binding.</param>
         /// <param name="updateSourceTrigger">When an edit reaches the row.</param>
         /// <param name="desiredCharNumber">Most characters an edited cell takes; 0 for no limit.</param>
         /// <param name="stringConv">Converter of the binding; may be null.</param>
@@ -73,7 +73,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width,
             string stringFormat = "",
             bool isReadOnly = false,
-            BindingMode bindingMode = BindingMode.TwoWay,
+            BindingMode colBindMode = BindingMode.TwoWay,
             UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0,
             IValueConverter stringConv = null,
@@ -97,7 +97,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             SortMemberPath = bindingPath;
             Binding = new Binding(bindingPath)
             {
-                Mode = bindingMode,
+                Mode = colBindMode,
                 UpdateSourceTrigger = updateSourceTrigger,
                 StringFormat = string.IsNullOrEmpty(stringFormat) ? null : stringFormat,
                 Converter = stringConv,
@@ -110,9 +110,9 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// A text column with its filter.
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterFunction filterFunction,
-            string stringFormat = "", bool isReadOnly = false, BindingMode bindingMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
+            string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, bindingMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, null, null)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, null, null)
         {
         }
 
@@ -120,9 +120,9 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// A number column with its filter.
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterNumericFunction filterNumericFunc,
-            string stringFormat = "", bool isReadOnly = false, BindingMode bindingMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
+            string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, bindingMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, filterNumericFunc, null)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, filterNumericFunc, null)
         {
         }
 
@@ -130,9 +130,9 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// A date column with its filter.
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterDateFunction filterDateFunc,
-            string stringFormat = "", bool isReadOnly = false, BindingMode bindingMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
+            string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, bindingMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, null, filterDateFunc)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, null, filterDateFunc)
         {
         }
 

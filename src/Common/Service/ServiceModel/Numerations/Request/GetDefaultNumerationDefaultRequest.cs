@@ -1,4 +1,5 @@
 using Common.Enum;
+using Common.Service.ServiceModel.Documents;
 using Common.Service.ServiceModel.Numerations.Response;
 using ServiceStack;
 

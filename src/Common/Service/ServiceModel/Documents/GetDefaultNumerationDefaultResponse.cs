@@ -1,6 +1,6 @@
 using Common.Model;
 
-namespace Common.Service.ServiceModel.Numerations.Response
+namespace Common.Service.ServiceModel.Documents
 {
     public class GetDefaultNumerationDefaultResponse : ResponseBase
     {
