@@ -43,6 +43,17 @@ namespace VisualApplicationFramework
             return AddSourceEnum(itemsControl, typeof(TEnum), values.Select(v => Convert.ToInt32(v)).ToArray());
         }
 
+        /// <summary>
+        /// The members of <typeparamref name="TEnum"/> (only <paramref name="values"/> when given,
+        /// less <paramref name="excluded"/>) as Display/Value pairs.
+        /// </summary>
+        public static KeyValue[] GetSourceEnum<TEnum>(int[] values = null, int[] excluded = null) where TEnum : struct, Enum
+        {
+            return GetSourceEnum(typeof(TEnum), values)
+                .Where(item => excluded == null || !excluded.Contains(item.Value))
+                .ToArray();
+        }
+
         #endregion Sources
     }
 }

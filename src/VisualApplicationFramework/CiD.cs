@@ -287,8 +287,10 @@ namespace VisualApplicationFramework
         /// </summary>
         public static KeyValue[] GetSourceEnum(Type enumType, int[] values = null)
         {
+            // An alias (a second name of one value) lists its value once.
             return Enum.GetValues(enumType)
                 .Cast<object>()
+                .Distinct()
                 .Select(member => new KeyValue { Display = Enum.GetName(enumType, member), Value = Convert.ToInt32(member) })
                 .Where(item => values == null || values.Contains(item.Value))
                 .ToArray();

@@ -112,6 +112,43 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
+        /// Opens the page of type page as a modal dialog over this one, registered under namePage
+        /// in GlobalProperty.OpenWindows while it is open, in the window style windowsDictionary;
+        /// a page already open under that name is brought forward instead. The page's constructor
+        /// takes namePage first, then parameter in order. A failure is logged.
+        /// </summary>
+        public void ShowWindowsAsDialog(Type page, string namePage, WindowsDictionary windowsDictionary, params object[] parameter)
+        {
+            try
+            {
+                Dictionary<string, Window> openWindows = GlobalProperty.Instance().OpenWindows;
+                if (openWindows.TryGetValue(namePage, out Window openWindow))
+                {
+                    if (openWindow.WindowState == WindowState.Minimized)
+                        openWindow.WindowState = WindowState.Normal;
+                    openWindow.Activate();
+                    return;
+                }
+
+                List<object> parameters = new List<object> { namePage };
+                parameters.AddRange(parameter ?? new object[0]);
+                PageAncestral dialog = (PageAncestral)Activator.CreateInstance(page, parameters.ToArray());
+                dialog.IsDialog = true;
+                WindowPlacement.CenterOn(dialog, this);
+                Style style = CiD.GetStyle(windowsDictionary);
+                if (style != null)
+                    dialog.Style = style;
+                openWindows.Add(namePage, dialog);
+                dialog.AfterLoadManually();
+                dialog.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
+        }
+
+        /// <summary>
         /// Opens the window that a step of pageWizard asked for when it closed the wizard
         /// (AncestralStepWizard.OpenWindowsAfterClose); nothing when it asked for none.
         /// </summary>

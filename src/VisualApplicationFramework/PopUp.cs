@@ -58,6 +58,7 @@ namespace VisualApplicationFramework
             };
             DockPanel.SetDock(buttons, Dock.Bottom);
             main.Children.Add(buttons);
+            ButtonStackPanel = buttons;
 
             ControlWrapPanel = new WrapPanel { Margin = new Thickness(0, 10, 0, 0) };
             DockPanel.SetDock(ControlWrapPanel, Dock.Bottom);
@@ -134,6 +135,11 @@ namespace VisualApplicationFramework
         public Button Button_Yes { get; private set; }
 
         /// <summary>
+        /// The row of the popup's buttons, where a page adds buttons of its own.
+        /// </summary>
+        public StackPanel ButtonStackPanel { get; private set; }
+
+        /// <summary>
         /// Whether <see cref="ControlWrapPanel"/> shows.
         /// </summary>
         public Visibility ControlWrapPanelVisibility
@@ -156,12 +162,12 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// Shows the popup modally and returns when the user closes it; the answer is not read
-        /// (use ShowDialog for a Yes/No popup).
+        /// Shows the popup modally and returns when the user closes it: true when the answer was
+        /// OK or Yes (the callers that only show a message leave it unread).
         /// </summary>
-        public void ShowEx()
+        public bool ShowEx()
         {
-            ShowDialog();
+            return ShowDialog() == true;
         }
 
         #endregion Public

@@ -97,11 +97,33 @@ namespace VisualApplicationFramework
 
         // Names of the document and import buffer pages (a popup with controls to fill is a YesNo one: Yes confirms them).
         Edit = YesNo,
+        yesNo = YesNo,
+        Confirm = YesNo,
+        OkCancel = YesNo,
+        OkSignal = Information,
+        YesNoReject = YesNo,
+        Init = YesNo,
         AlarmClock = Warning,
         Negative = Error,
         Positive = Information,
         YellowCyan = Error,
         INFO = Information,
         INPUTRIGHT = YesNo,
+        Type_0 = Information,
+        Type_1 = Warning,
+        Type_2 = Error,
+        Type_3 = YesNo,
+        Type_4 = YesNo,
+        Filter = YesNo,
+
+        // Names of the inventory, adjustment and packing slip wizards (a popup with controls to fill is a YesNo one: Yes confirms them).
+        INPUTCOMBOBOX = YesNo,
+        InsertValue = YesNo,
+        YesOrNo = YesNo,
+        Stop = Error,
+        Notification = Information,
+        MessageOfLowImportance = Information,
+        AcceptDataTextReadOnly = OkOnly,
+        ProgressIndeterminateWithText = OkOnly,
     }
 }

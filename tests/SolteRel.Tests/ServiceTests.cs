@@ -41,7 +41,7 @@ namespace SolteRel.Tests
             Assert.Null(_service.GetWarehouses(new WarehouseFilter()));
             Assert.Null(_service.GetUsers(new UsersFilter()));
             Assert.Null(_service.GetTicketsTypes(new TicketsTypeFilter()));
-            Assert.Null(_service.GetCashBarriers(new CashBarrierFilter { All = true }));
+            Assert.Null(_service.GetCashBarriers(new CashBarrierFilter { All = true }).CashBarrierModels);
         }
 
         [Fact]

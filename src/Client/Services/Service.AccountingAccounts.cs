@@ -18,6 +18,14 @@ namespace Client.Services
         }
 
         /// <summary>
+        /// How many accounting accounts match the filter; 0 when the call fails.
+        /// </summary>
+        public int GetAccountingAccountsCount(AccountingAccountFilter filter)
+        {
+            return post(new GetAccountingAccountsCountRequest(filter))?.Count ?? 0;
+        }
+
+        /// <summary>
         /// Stores the accounting account and returns it as stored, or null when the save failed.
         /// </summary>
         public AccountingAccountsModel AddOrUpdate(AccountingAccountsModel accountingAccount)

@@ -9,12 +9,13 @@ namespace Client.Services
         #region CashBarriers
 
         /// <summary>
-        /// The server's answer with the cash barriers that match the filter, or null when the call
-        /// fails.
+        /// The server's answer with the cash barriers that match the filter; when the call fails,
+        /// an answer with Result false and no cash barriers (the tills page reads the list without
+        /// testing the answer).
         /// </summary>
         public GetCashBarriersResponse GetCashBarriers(CashBarrierFilter filter)
         {
-            return post(new GetCashBarriersRequest(filter));
+            return post(new GetCashBarriersRequest(filter)) ?? new GetCashBarriersResponse();
         }
 
         /// <summary>

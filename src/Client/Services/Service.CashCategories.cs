@@ -9,11 +9,12 @@ namespace Client.Services
         #region CashCategories
 
         /// <summary>
-        /// The records that match the filter, or null when the call fails.
+        /// The records that match the filter, or an empty array when the call fails (the page
+        /// takes the first of them without testing the answer).
         /// </summary>
         public CashCategoryModel[] GetCashCategories(CashCategoryFilter filter)
         {
-            return post(new GetCashCategoriesRequest(filter))?.CashCategories;
+            return post(new GetCashCategoriesRequest(filter))?.CashCategories ?? new CashCategoryModel[0];
         }
 
         /// <summary>

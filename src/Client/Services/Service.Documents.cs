@@ -56,7 +56,7 @@ namespace Client.Services
         /// <summary>
         /// Result is true when the server deleted them.
         /// </summary>
-        public DeleteDocumentsResponse DeleteDocuments(long[] ids)
+        public DeleteDocumentsResponse DeleteDocuments(params long[] ids)
         {
             return post(new DeleteDocumentsRequest(ids)) ?? new DeleteDocumentsResponse();
         }

@@ -4,6 +4,7 @@ using Common.Model.Filter;
 using Common.Service.ServiceModel.CashBarrier;
 using Common.Service.ServiceModel.Events;
 using Common.Service.ServiceModel.Items;
+using Common.Service.ServiceModel.PriceGroups;
 
 namespace Client.Services
 {
@@ -75,6 +76,14 @@ namespace Client.Services
         public GetItemsStockResponse GetItemsStock(GetItemsStockRequest request)
         {
             return post(request);
+        }
+
+        /// <summary>
+        /// The default price group's ID, or null when there is none or the call fails.
+        /// </summary>
+        public long? GetDefaultPriceGroup()
+        {
+            return post(new GetDefaultPriceGroupRequest())?.PriceGroupID;
         }
 
         #endregion Home

@@ -1,3 +1,4 @@
+using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;
 using Common.Service.ServiceModel.ItemReferences;
@@ -23,6 +24,23 @@ namespace Client.Services
         public int GetViewItemReferencesCount(ViewItemReferenceFilter filter)
         {
             return post(new GetViewItemReferencesCountRequest(filter))?.Count ?? 0;
+        }
+
+        /// <summary>
+        /// The item of the supplier reference with the given ID, with that reference; null when the
+        /// call fails.
+        /// </summary>
+        public ItemReferenceModel GetItemRef(long referenceId)
+        {
+            return post(new GetItemRefRequest(referenceId))?.ItemRefModel;
+        }
+
+        /// <summary>
+        /// The item the supplier sells under the reference; null when the call fails.
+        /// </summary>
+        public GetItemReferenceResponse GetItemReference(long? supplierId, string reference)
+        {
+            return post(new GetItemReferenceRequest(supplierId, reference));
         }
 
         #endregion ItemReferences

@@ -226,11 +226,48 @@ namespace Client.Services
         }
 
         /// <summary>
+        /// The items that carry the scale PLU, priced in the price group (a bag code's items carry
+        /// the bag's price in tempPriceForBag); none when the call fails.
+        /// </summary>
+        public GetItemPluResponse GetItemPlu(ParseCodePluModel parseCodePlu, long priceGroupId)
+        {
+            return post(new GetItemPluRequest(parseCodePlu, priceGroupId)) ?? new GetItemPluResponse { ItemModels = Array.Empty<ItemModel>() };
+        }
+
+        /// <summary>
         /// The first free PLU of the scale; null when the call fails.
         /// </summary>
         public GetNextBalancePluResponse GetNextBalancePlu(long balanceId)
         {
             return post(new GetNextBalancePluRequest(balanceId));
+        }
+
+        /// <summary>
+        /// The item with this code or barcode, with its price in the price group and its costs.
+        /// When the call fails (or none matches) the answer's ItemModel is null.
+        /// </summary>
+        public GetItemResponse GetItemPrice(string code, long priceGroupId)
+        {
+            return GetItem(new ItemsFilter { Barcode = code, PriceGroupID = priceGroupId, WithPricingInfo = true, WithItemCost = true });
+        }
+
+        /// <summary>
+        /// The item with the ID, with its price in the price group. When the call fails the
+        /// answer's ItemModel is null.
+        /// </summary>
+        public GetItemResponse GetItemPrice(long itemId, long priceGroupId)
+        {
+            return GetItem(itemId, new ItemsFilter { PriceGroupID = priceGroupId, WithPricingInfo = true });
+        }
+
+        /// <summary>
+        /// The average cost of the item in the warehouse (in its first warehouse when it has none
+        /// there); 0 when the item has no cost or the call fails.
+        /// </summary>
+        public double GetItemCost(long itemId, long? warehouseId)
+        {
+            ItemCostModel[] costs = GetItem(itemId, new ItemsFilter { WithItemCost = true }).ItemModel?.ItemCost ?? Array.Empty<ItemCostModel>();
+            return (System.Linq.Enumerable.FirstOrDefault(costs, c => c.Warehouse?.ID == warehouseId) ?? System.Linq.Enumerable.FirstOrDefault(costs))?.AvgCost ?? 0;
         }
 
         #endregion Items

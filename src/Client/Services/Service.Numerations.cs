@@ -12,12 +12,13 @@ namespace Client.Services
         #region Numerations
 
         /// <summary>
-        /// The server's answer with the default numeration of the kind; when the call fails, an
-        /// answer with Result false.
+        /// The server's answer with the default numeration of the kind (<paramref name="first"/>:
+        /// the first of several codes asked for in a row); when the call fails, an answer with
+        /// Result false.
         /// </summary>
-        public GetDefaultNumerationDefaultResponse GetDefaultNumerationDefault(NumerationType numerationType)
+        public GetDefaultNumerationDefaultResponse GetDefaultNumerationDefault(NumerationType numerationType, bool first = false)
         {
-            return post(new GetDefaultNumerationDefaultRequest(numerationType)) ?? new GetDefaultNumerationDefaultResponse();
+            return post(new GetDefaultNumerationDefaultRequest(numerationType) { First = first }) ?? new GetDefaultNumerationDefaultResponse();
         }
 
         /// <summary>
@@ -36,6 +37,15 @@ namespace Client.Services
         public TakeNumerationResponse TakeNewItemCode(NumerationsModel numeration)
         {
             return post(new TakeNumerationRequest(numeration)) ?? new TakeNumerationResponse();
+        }
+
+        /// <summary>
+        /// The same as TakeNewItemCode; the callers pass a numeration with only its type (the
+        /// default numeration of that type).
+        /// </summary>
+        public TakeNumerationResponse TakeItemPrefix(NumerationsModel numeration)
+        {
+            return TakeNewItemCode(numeration);
         }
 
         /// <summary>

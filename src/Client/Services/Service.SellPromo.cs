@@ -14,7 +14,7 @@ namespace Client.Services
         /// The promotions that match the filter (one page of them when the filter carries one),
         /// or null when the call fails.
         /// </summary>
-        public GetSellPromosResponse GetSellPromos(SellPromoFilter filter)
+        public GetSellPromoResponse GetSellPromos(SellPromoFilter filter)
         {
             return post(new GetSellPromosRequest(filter));
         }
@@ -33,6 +33,22 @@ namespace Client.Services
         public bool DeleteSellPromos(SellPromoModel[] sellPromos)
         {
             return post(new DeleteSellPromosRequest(sellPromos)) != null;
+        }
+
+        /// <summary>
+        /// Stores the promotion; an answer whose Result is false when the call fails.
+        /// </summary>
+        public AddOrUpdateSellPromoResponse AddOrUpdateSellPromo(SellPromoModel sellPromo)
+        {
+            return post(new AddOrUpdateSellPromoRequest(sellPromo)) ?? new AddOrUpdateSellPromoResponse();
+        }
+
+        /// <summary>
+        /// The next promotion code, or null when the call fails.
+        /// </summary>
+        public string TakeSellPromoCode()
+        {
+            return post(new TakeSellPromoCodeRequest())?.SellPromoCode;
         }
 
         #endregion SellPromo

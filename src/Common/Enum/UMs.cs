@@ -9,7 +9,9 @@ namespace Common.Enum
         BT = 1,
         LT = 2,
         BU = 3,
+        [UMsAttribute(true, true)]
         KG = 4,
+        [UMsAttribute(true, false)]
         GR = 5,
         CT = 6,
         BL = 7,

@@ -69,6 +69,95 @@ namespace Common.Helper
                 workbook.Write(stream);
         }
 
+        /// <summary>
+        /// Writes a document to an Excel sheet named after title: the header's fields (titles and
+        /// values) on the first two rows, then, after an empty row, the lines with one column per
+        /// line field. Without fileName the user picks the file; a closed dialog exports nothing.
+        /// </summary>
+        public static void ExportToExcel<THeader, TLine>(List<KeyString> headerFields, List<KeyString> lineFields, string title, THeader header, IEnumerable<TLine> lines, string fileName = null)
+        {
+            if (string.IsNullOrEmpty(fileName))
+            {
+                SaveFileDialog dialog = new SaveFileDialog
+                {
+                    Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
+                    DefaultExt = ".xlsx",
+                    FileName = title,
+                };
+                if (dialog.ShowDialog() != true)
+                    return;
+                fileName = dialog.FileName;
+            }
+
+            IWorkbook workbook = new XSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet(sheetName(title));
+
+            IRow headerTitles = sheet.CreateRow(0);
+            IRow headerValues = sheet.CreateRow(1);
+            for (int c = 0; c < headerFields.Count; c++)
+            {
+                headerTitles.CreateCell(c).SetCellValue(headerFields[c].Value);
+                setCell(headerValues.CreateCell(c), valueOf(header, headerFields[c].Key));
+            }
+
+            IRow lineTitles = sheet.CreateRow(3);
+            for (int c = 0; c < lineFields.Count; c++)
+                lineTitles.CreateCell(c).SetCellValue(lineFields[c].Value);
+
+            int r = 4;
+            foreach (TLine line in lines ?? Enumerable.Empty<TLine>())
+            {
+                IRow excelRow = sheet.CreateRow(r++);
+                for (int c = 0; c < lineFields.Count; c++)
+                    setCell(excelRow.CreateCell(c), valueOf(line, lineFields[c].Key));
+            }
+
+            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                workbook.Write(stream);
+        }
+
+        /// <summary>
+        /// Writes several tables to one Excel file, one sheet each: sheets[i] names the sheet
+        /// (a name already used gets " (2)", " (3)"...), fields[i] its columns, rows[i] its rows.
+        /// The user picks the file, caption being the name offered; a closed dialog exports nothing.
+        /// </summary>
+        public static void ExportToExcelMultiTable(List<string> sheets, List<IEnumerable<KeyString>> fields, List<IEnumerable<Models>> rows, string caption)
+        {
+            SaveFileDialog dialog = new SaveFileDialog
+            {
+                Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
+                DefaultExt = ".xlsx",
+                FileName = caption,
+            };
+            if (dialog.ShowDialog() != true)
+                return;
+
+            IWorkbook workbook = new XSSFWorkbook();
+            for (int i = 0; i < sheets.Count; i++)
+            {
+                string name = sheetName(sheets[i]);
+                for (int n = 2; workbook.GetSheet(name) != null; n++)
+                    name = sheetName(sheets[i] + " (" + n + ")");
+                ISheet sheet = workbook.CreateSheet(name);
+
+                List<KeyString> columns = (fields[i] ?? Enumerable.Empty<KeyString>()).ToList();
+                IRow header = sheet.CreateRow(0);
+                for (int c = 0; c < columns.Count; c++)
+                    header.CreateCell(c).SetCellValue(columns[c].Value);
+
+                int r = 1;
+                foreach (Models row in rows[i] ?? Enumerable.Empty<Models>())
+                {
+                    IRow excelRow = sheet.CreateRow(r++);
+                    for (int c = 0; c < columns.Count; c++)
+                        setCell(excelRow.CreateCell(c), valueOf(row, columns[c].Key));
+                }
+            }
+
+            using (FileStream stream = new FileStream(dialog.FileName, FileMode.Create, FileAccess.Write))
+                workbook.Write(stream);
+        }
+
         #endregion Public
 
         #region Private

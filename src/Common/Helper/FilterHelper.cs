@@ -156,6 +156,15 @@ namespace Common.Helper
             return FilterCust((DateTime?)value, filterType, from, to);
         }
 
+        /// <summary>
+        /// The value of a list column passes when it is one of <paramref name="values"/>; no
+        /// values (null) lets every value pass.
+        /// </summary>
+        public static bool FilterCust(int value, FilterValueListType filterType, int[] values)
+        {
+            return values == null || System.Array.IndexOf(values, value) >= 0;
+        }
+
         private static FilterOperator toOperator(FilterNumericType filterType)
         {
             switch (filterType)

@@ -22,6 +22,29 @@ namespace Common.Helper
             write("ERROR", message);
         }
 
+        public static void Warning(string message)
+        {
+            write("WARNING", message);
+        }
+
+        public static void Warning(Exception ex)
+        {
+            write("WARNING", ex.ToString());
+        }
+
+        /// <summary>
+        /// Writes an exception of little weight (one a page recovers from) at the verbose level.
+        /// </summary>
+        public static void VerboseError(Exception ex)
+        {
+            write("VERBOSE", ex.ToString());
+        }
+
+        public static void VerboseInfo(string message)
+        {
+            write("VERBOSE", message);
+        }
+
         public static void Info(string message)
         {
             write("INFO", message);

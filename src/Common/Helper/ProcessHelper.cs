@@ -10,7 +10,7 @@ namespace Common.Helper
         /// that cannot be started or that fails is logged and gives false. An empty working folder
         /// leaves the current one.
         /// </summary>
-        public static bool ExecuteBatch(string path, string workingDirectory)
+        public static bool ExecuteBatch(string path, string workingDirectory = "")
         {
             try
             {

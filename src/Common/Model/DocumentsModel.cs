@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Common.Enum;
 
 namespace Common.Model
@@ -30,7 +33,7 @@ namespace Common.Model
         /// <summary>
         /// Set on a packing slip once it has been merged into an invoice.
         /// </summary>
-        public bool Associated { get; set; }
+        public bool? Associated { get; set; }
 
         /// <summary>
         /// Set on a till sale that a counter-document has cancelled.
@@ -66,9 +69,10 @@ namespace Common.Model
         public double _totalMargin => TotalNoVat - TotalCost;
 
         /// <summary>
-        /// What is left to pay of Total (filled when the documents are asked for payments).
+        /// What is left to pay of Total (filled when the documents are asked for payments); null
+        /// when the server did not fill it.
         /// </summary>
-        public double TotalToPaid { get; set; }
+        public double? TotalToPaid { get; set; }
 
         /// <summary>
         /// The document's warehouse.
@@ -91,5 +95,128 @@ namespace Common.Model
         /// The restaurant table of the order; null for an order without a table (takeaway).
         /// </summary>
         public long? TableId { get; set; }
+
+        #region Document wizards
+
+        /// <summary>
+        /// The numeration the code was taken from; null once the code is typed by hand.
+        /// </summary>
+        public long? NumerationID { get; set; }
+
+        public string Info { get; set; }
+
+        public WarehouseModel Warehouse { get; set; }
+
+        /// <summary>
+        /// The warehouse a transfer moves the goods to; null for a plain adjustment.
+        /// </summary>
+        public WarehouseModel WarehouseDestination { get; set; }
+
+        public long? _warehouseDestinationId { get; set; }
+
+        public CustomerModel Customer { get; set; }
+
+        /// <summary>
+        /// The customer's other location the goods go to.
+        /// </summary>
+        public long? OtherLocationID { get; set; }
+
+        /// <summary>
+        /// Whether the inventory counts only some items; null until the user has chosen.
+        /// </summary>
+        public bool? PartialInventory { get; set; }
+
+        /// <summary>
+        /// The margin as a fraction of the amount without VAT: 0.2 is 20%.
+        /// </summary>
+        public double _totalMarginPerc => TotalNoVat == 0 ? 0 : _totalMargin / TotalNoVat;
+
+        #endregion Document wizards
+
+        #region Till sales
+
+        /// <summary>
+        /// The name of the till (on the takings rows of GetPaymentsTotal and GetUsersTotal the
+        /// till's or the user's name stands in DocumentCode).
+        /// </summary>
+        public string _cashName { get; set; }
+
+        /// <summary>
+        /// The average amount of a ticket.
+        /// </summary>
+        public double AvgTicket { get; set; }
+
+        public double PaymentCash { get; set; }
+
+        public double PaymentPos { get; set; }
+
+        public double PaymentTicket { get; set; }
+
+        public double PaymentFidelity { get; set; }
+
+        public double PaymentCoupon { get; set; }
+
+        /// <summary>
+        /// The part of the tickets paid with quotations (customers' prepaid orders).
+        /// </summary>
+        public double Quotation { get; set; }
+
+        /// <summary>
+        /// What the tickets left on the customers' credit.
+        /// </summary>
+        public double Credits { get; set; }
+
+        /// <summary>
+        /// The part of the tickets that was invoiced.
+        /// </summary>
+        public double TotalTicketInvoice { get; set; }
+
+        /// <summary>
+        /// The till operations that are not sales (money put in or taken out...).
+        /// </summary>
+        public StandardHelper.Models.CashOperationModel[] CashOperationModels { get; set; }
+
+        /// <summary>
+        /// The takings of each till: one row per till, from the document's ticket lines, with the
+        /// till's name in DocumentCode and _cashName.
+        /// </summary>
+        public List<DocumentsModel> GetPaymentsTotal()
+        {
+            List<DocumentsModel> totals = ticketTotals(line => line._cashName);
+            totals.ForEach(f => f._cashName = f.DocumentCode);
+            return totals;
+        }
+
+        /// <summary>
+        /// The takings of each user: one row per user, from the document's ticket lines, with the
+        /// user's name in DocumentCode.
+        /// </summary>
+        public List<DocumentsModel> GetUsersTotal()
+        {
+            return ticketTotals(line => line.CreatedBy);
+        }
+
+        private List<DocumentsModel> ticketTotals(Func<DocumentLinesModel, string> key)
+        {
+            return (DocLinesModel ?? new List<DocumentLinesModel>())
+                .Where(w => w.DocLineType == DocumentLineType.SellCashBarrierTickets)
+                .GroupBy(key)
+                .Select(g => new DocumentsModel(DocumentType)
+                {
+                    DocumentCode = g.Key,
+                    AvgTicket = g.Average(s => s.TotalLineVat),
+                    PaymentCash = g.Sum(s => s.PaymentCash),
+                    PaymentPos = g.Sum(s => s.PaymentPos),
+                    PaymentTicket = g.Sum(s => s.PaymentTicket ?? 0),
+                    PaymentFidelity = g.Sum(s => s.PaymentFidelity),
+                    PaymentCoupon = g.Sum(s => s.PaymentCoupon),
+                    Credits = g.Sum(s => s.Credits),
+                    TotalTicketInvoice = g.Sum(s => s.TotalTicketInvoice),
+                    Total = g.Sum(s => s.TotalLineVat),
+                })
+                .ToList();
+        }
+
+        #endregion Till sales
     }
 }

@@ -151,6 +151,11 @@ namespace Common.Model
         /// </summary>
         public double? DefaultPrice { get; set; }
 
+        /// <summary>
+        /// The price a scale printed on a bag of the item, when the item was read from a bag code.
+        /// </summary>
+        public double? tempPriceForBag { get; set; }
+
         public RestaurantItemFormatPriceModel[] FormatPrices { get; set; } = Array.Empty<RestaurantItemFormatPriceModel>();
 
         public RestaurantItemIngredientModel[] RestaurantIngredients { get; set; } = Array.Empty<RestaurantItemIngredientModel>();

@@ -1,10 +1,10 @@
 namespace Common.Model
 {
     /// <summary>
-    /// An item's line in a promotion that gives extra loyalty points.
+    /// An extra point line: the item gives loyalty points.
     /// </summary>
     public class SellPromoExtraPointModel : SellPromoChild
     {
-        public double ExtraPoint { get; set; }
+        public int ExtraPoint { get; set; }
     }
 }

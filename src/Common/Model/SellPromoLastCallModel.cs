@@ -1,12 +1,17 @@
 namespace Common.Model
 {
     /// <summary>
-    /// An item's line in a last-call promotion, on the last pieces.
+    /// A last-call line: the last Pieces of the item sell at PriceDiscount.
     /// </summary>
     public class SellPromoLastCallModel : SellPromoChild
     {
-        public double PriceDiscount { get; set; }
-
         public int Pieces { get; set; }
+
+        /// <summary>
+        /// The code printed on the last-call labels of the item.
+        /// </summary>
+        public string Code { get; set; }
+
+        public double PriceDiscount { get; set; }
     }
 }

@@ -1,7 +1,7 @@
 namespace Common.Model
 {
     /// <summary>
-    /// An item's line in a take-and-pay promotion (take Take, pay Buy).
+    /// A take-and-buy line: take Take pieces, pay Buy.
     /// </summary>
     public class SellPromoTakeBuyModel : SellPromoChild
     {
@@ -10,7 +10,7 @@ namespace Common.Model
         public int Buy { get; set; }
 
         /// <summary>
-        /// Whether the promotion applies once per sale.
+        /// True: once per receipt.
         /// </summary>
         public bool OnlyOne { get; set; }
     }

@@ -54,6 +54,38 @@ namespace Common.StringFormat
         }
 
         /// <summary>
+        /// The time of day to the second.
+        /// </summary>
+        public static string Time
+        {
+            get { return "HH:mm:ss"; }
+        }
+
+        /// <summary>
+        /// A date with hour and minute, e.g. 2026/03/14 09:05.
+        /// </summary>
+        public static string YearMonthDayHourMinut
+        {
+            get { return "yyyy/MM/dd HH:mm"; }
+        }
+
+        /// <summary>
+        /// A whole number, e.g. 12.
+        /// </summary>
+        public static string Integer
+        {
+            get { return "0"; }
+        }
+
+        /// <summary>
+        /// A number as it is, with no decimals shown when it has none.
+        /// </summary>
+        public static string Numeric
+        {
+            get { return "0.###"; }
+        }
+
+        /// <summary>
         /// A fraction as a percentage with two decimals (0.22 shows as 22.00 %).
         /// </summary>
         public static string Percentage

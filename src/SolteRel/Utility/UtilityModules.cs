@@ -105,7 +105,7 @@ namespace SolteRel.Utility
             }
         }
 
-        public static (bool, ItemVariantStockModel) GetItemVariants(ItemModel item, Service service, ClientManagerService client, bool withStock, long? warehouseId = null)
+        public static (bool, ItemVariantStockModel) GetItemVariants(this ItemModel item, Service service, ClientManagerService client, bool withStock = false, long? warehouseId = null)
         {
             return GetItemVariants(item.ItemsType, item.ID, service, client, withStock, warehouseId);
         }

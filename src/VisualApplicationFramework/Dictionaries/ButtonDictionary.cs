@@ -19,6 +19,19 @@ namespace VisualApplicationFramework
         btnCommand = 64,
 
         // Keys without a style of their own: the plain look.
+        ToolBoxBt = 0,
+        ButtonPrefix = 0,
+        ButtonIconWithSpace = 0,
+        Zoom = 0,
+        SmallGrid = 0,
+        OrangeFluent200 = 0,
+        Orange300 = 0,
+        Normal = 0,
+        Invio = 0,
+        GoItem = 0,
+        GRD_ZOOM = 0,
+        Default = 0,
+        BASE_SEARCH = 0,
         ButtonWizard = 0,
         ButtonDelete = 0,
         ButtonCustomer = 0,
@@ -135,5 +148,6 @@ namespace VisualApplicationFramework
         GenericFormSave = 0,
         MediumExpand = 0,
         h35WpClass = 0,
+        Larger = 0,
     }
 }

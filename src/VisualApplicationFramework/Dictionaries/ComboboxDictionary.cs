@@ -14,6 +14,7 @@ namespace VisualApplicationFramework
         Action = 2,
 
         // Keys without a style of their own: the plain look.
+        Default = 0,
         Sfondo = 0,
         COMBOBOX_LARGE = 0,
         ComboBox_Standard = 0,
@@ -47,5 +48,6 @@ namespace VisualApplicationFramework
 
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         ComboBox36Standard = 0,
+        WithText = 0,
     }
 }

@@ -13,6 +13,8 @@ namespace VisualApplicationFramework
         NORMAL = 0,
 
         // Keys without a style of their own: the plain look.
+        OperationRow = 0,
+        AddRemove = 0,
         DataGridWizardWithColumnWidth = 0,
         For_AncestralListe = 0,
         Complete = 0,
@@ -30,5 +32,6 @@ namespace VisualApplicationFramework
 
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         ViewSaleDocumentInvoice = 0,
+        ReadOnly = 0,
     }
 }

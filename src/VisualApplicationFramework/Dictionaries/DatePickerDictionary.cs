@@ -12,6 +12,7 @@ namespace VisualApplicationFramework
         DatePicker01 = 0,
 
         // Keys without a style of their own: the plain look.
+        Default = 0,
         Sfondo = 0,
         G00 = 0,
         DTP_DEFAULT = 0,
@@ -26,5 +27,8 @@ namespace VisualApplicationFramework
         Orario = 0,
         Standard = 0,
         StandardSingleRow = 0,
+
+        // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
+        WithText = 0,
     }
 }

@@ -12,6 +12,7 @@ namespace VisualApplicationFramework
         DockPanel01 = 0,
 
         // Keys without a style of their own: the plain look.
+        RowStackPanel_Grassetto = 0,
         Complete = 0,
         Standard = 0,
         TopDock = 0,

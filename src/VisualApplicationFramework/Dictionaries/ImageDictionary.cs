@@ -14,6 +14,13 @@ namespace VisualApplicationFramework
         WithMeImage = 2,
 
         // Keys without a style of their own: the plain look.
+        ToolBoxBt = 0,
+        ImageSmall = 0,
+        ImageBoonIcon = 0,
+        Size30 = 0,
+        Invio = 0,
+        Default = 0,
+        BASE_SEARCH = 0,
         ImageButtonWizard = 0,
         BasicImage = 0,
         Sfondo = 0,

@@ -21,6 +21,16 @@ namespace VisualApplicationFramework
         Large = 256,
 
         // Keys without a style of their own: the plain look.
+        ToolBoxLblBt = 0,
+        LabelForDoubleList = 0,
+        FastTabItemBillPopUpLbl = 0,
+        Searchtext = 0,
+        LabelSummaryCountValue = 0,
+        LabelSummaryCount = 0,
+        LabelBase = 0,
+        Label200 = 0,
+        Invio = 0,
+        Double = 0,
         LabelAutorizationViewGroups = 0,
         BasicLabelWizard = 0,
         BasicLabelButton = 0,
@@ -182,5 +192,6 @@ namespace VisualApplicationFramework
         TEXT_GREEN_BLACK_X15 = 0,
         WpClass = 0,
         h25WpImg = 0,
+        StackPanelSearch = 0,
     }
 }

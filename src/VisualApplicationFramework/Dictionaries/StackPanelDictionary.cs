@@ -14,6 +14,9 @@ namespace VisualApplicationFramework
         WrapPanel = 2,
 
         // Keys without a style of their own: the plain look.
+        StackPanelVertical = 0,
+        StackPanelHorizontal = 0,
+        Small = 0,
         BasicStackPanel = 0,
         BasicBorder = 0,
         Container = 0,

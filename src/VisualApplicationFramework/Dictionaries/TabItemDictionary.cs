@@ -13,6 +13,10 @@ namespace VisualApplicationFramework
         WizardTab = 1,
 
         // Keys without a style of their own: the plain look.
+        TabItemWithHeader = 0,
+        TabItemDetail = 0,
+        RowStackPanel_TabItem = 0,
+        GridDetail_TabItem = 0,
         BasicSingleTabItem = 0,
         BasicTabItemHeight300 = 0,
         BasicStyle = 0,

@@ -75,5 +75,6 @@ namespace VisualApplicationFramework
         SmallSubtitle700 = 0,
         SubScript = 0,
         Wrap = 0,
+        DocumentLine = 0,
     }
 }

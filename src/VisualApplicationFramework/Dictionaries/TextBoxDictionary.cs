@@ -16,6 +16,8 @@ namespace VisualApplicationFramework
         Multiline = 8,
 
         // Keys without a style of their own: the plain look.
+        TextBoxPrefix = 0,
+        Searchtext = 0,
         TextBoxWizard = 0,
         TextBoxID = 0,
         NonNumberOnly = 0,

@@ -20,6 +20,7 @@ namespace VisualApplicationFramework
         DISCOVERY = Discovery,
 
         // Keys without a style of their own: the plain look.
+        WIZ_PRODUCT_MOVMENT_DOCUMENT = 0,
         PopUpWithButton = 0,
         Header = 0,
         Normal = 0,

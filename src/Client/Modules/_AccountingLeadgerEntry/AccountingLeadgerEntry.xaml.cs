@@ -90,7 +90,7 @@ namespace Client.Modules._AccountingLeadgerEntry
             // first load uses the same path as the Search button.
             this._virtualNavigator = new VirtualRepeater<AccountingLeadgerEntryModel>(this._provider,
                                                                                       new VirtualRepeater<AccountingLeadgerEntryModel>.InitColumnsBinding(this.InitColumnsBinding),
-                                                                                      PageSize: 100, RetainScrollPosition: true, new VirtualRepeater<AccountingLeadgerEntryModel>.StartingMethods(Search));
+                                                                                      100, true, new VirtualRepeater<AccountingLeadgerEntryModel>.StartingMethods(Search));
             this.DetailBlock.Children.Add(this._virtualNavigator);
         }
 
@@ -98,7 +98,7 @@ namespace Client.Modules._AccountingLeadgerEntry
         {
             var _dictionaryMessageDictonary = Common.MessageDictionary.MessageDictonaryManager.Instance();
 
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), isReadOnly: false, visibility: true, gridView, selectorHandler: this.SelectorHandler, rowIndex: 0));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), isReadOnly: false, visibility: true, gridView, selectorHandler: this.SelectorHandler, minWidth: 0));
 
             gridView.Columns.Add(new DataGridColumnTxt("EntryDate", Labels.EntryDate, new DataGridLength(1, DataGridLengthUnitType.Star), true, StringFormat.YearMonthDay));
             gridView.Columns.Add(new DataGridColumnTxt("AccountingAccount", Labels.AccountingAccount, new DataGridLength(1, DataGridLengthUnitType.Star), isReadOnly: true));
@@ -107,8 +107,8 @@ namespace Client.Modules._AccountingLeadgerEntry
             gridView.Columns.Add(new DataGridColumnTxt("Supplier", Labels.Supplier, new DataGridLength(1, DataGridLengthUnitType.Star), isReadOnly: true));
             gridView.Columns.Add(new DataGridColumnTxt("Customer", Labels.Customer, new DataGridLength(1, DataGridLengthUnitType.Star), isReadOnly: true));
             gridView.Columns.Add(new DataGridColumnTxt("ValueLine", Labels.Value, new DataGridLength(1, DataGridLengthUnitType.Star), isReadOnly: true, StringFormat.CurrencyDateGridColumn));
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom(propertyName: "Closed", name: Labels.Closed, width: new DataGridLength(90, DataGridLengthUnitType.Pixel), isReadOnly: true, visibility: false, grid: gridView, selectorHandler: null, rowIndex: 0));
-            this._btnGoItem = new DataGridColumnButtonCustom(Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.EditGridButton,  enable: false);
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom(propertyName: "Closed", header: Labels.Closed, width: new DataGridLength(90, DataGridLengthUnitType.Pixel), isReadOnly: true, visibility: false, gridView: gridView, selectorHandler: null, minWidth: 0));
+            this._btnGoItem = new DataGridColumnButtonCustom(Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.EditGridButton,  visible: false);
             gridView.Columns.Add(this._btnGoItem);
             this._btnGoItem.OnClick += this._btnGoItem_OnClick;
 
@@ -141,7 +141,7 @@ namespace Client.Modules._AccountingLeadgerEntry
                     DocumentCode = this._txtDocumentCode.Text,
                     SupplierId = (this._cmbSuppliers.SelectedItem as SupplierModel)?.ID,
                     CustomerId = (this._cmbCustomers.SelectedItem as CustomerModel)?.ID,
-                    DocumentType = this._cmbDocumentType.SelectedValue?.ToInt()?.ToEnum<DocumentType>(),
+                    DocumentType = this._cmbDocumentType.SelectedValue?.ToInt().ToEnum<DocumentType>(),
                     Closed = this._chkClosed.IsChecked,
                     FromDatetime = this._dtpDateFrom.SelectedDate,
                     ToDatetime = this._dtpDateTo.SelectedDate

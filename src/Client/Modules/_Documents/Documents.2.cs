@@ -1,4 +1,3 @@
-using Client.UserComponents;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,11 +7,8 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using Microsoft.Win32;
-using Client.Controls;
 using Common.Model;
 using Common.Model.Filter;
-using Client.Helper;
-using VisualApplicationFramework.Controls.CustomControl.CustomTemplate;
 using NerpLabels._Labels;
 using Common;
 using CR_ClientManagerService;

@@ -1,9 +1,6 @@
-using Client.Helper;
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Themes.Classes;
 using Common.BindingConverter;
-using Common.Extentions;
 using Common.Helper.Extention;
 using Common.GlobalProperties;
 using Common.MessageDictionary;
@@ -24,11 +21,8 @@ using Common.Enum;
 using VisualApplicationFramework;
 using StandardHelper.Helper;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Layout.NavigationService;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.Event;
-using VisualApplicationFramework.DataAccessHelper;
 
 namespace Client.Modules._Documents
 {

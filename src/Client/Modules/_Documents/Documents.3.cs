@@ -18,23 +18,13 @@ using Common.Service.ServiceModel;
 using VisualApplicationFramework.Controls.CustomControl;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
-using Common.Structure.ReportStructure;
-using VisualApplicationFramework.Controls.CustomControl.CustomMessageBox;
-using Client.Modules._SaleOffer.Wizard;
 using Common.Helper.Extention;
-using Client.Modules._SaleOrder.Wizard;
-using Client.Modules._Invoice;
-using Common.Report;
 using Common.StringFormat;
 using System.Windows.Controls.Primitives;
 using StandardHelper;
 using StandardHelper.Helper;
 using Client.ObjectProviders;
-using CashRt.Classes;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using Common.Structure.EmailSubject;
-using Common.Structure.EmailSending;
-using Common.Structure;
 using NerpLabels._Labels;
 
 #endregion USING

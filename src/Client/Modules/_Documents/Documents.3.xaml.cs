@@ -1,5 +1,3 @@
-using _PopUp;
-using Client.Interfaces.Wizard;
 using CR_ClientManagerService;
 using NerpLabels._Labels;
 using System;
@@ -14,15 +12,9 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using Client.Services;
 using Common.Model.Filter;
 using Common.Enum;
-using Client.Modules._DataInvoice.Wizard;
 using GlobalProperty = Common.GlobalProperties.GlobalProperty;
-using VisualApplicationFramework.LanguageDictionary;
 using Common.MessageDictionary;
 using StringFormat = Common.StringFormat.LR_StringFormat;
-using DALDELIO.WpfMessage;
-using MessageBoxButton = DALDELIO.WpfMessage.MessageBoxButton;
-using MessageBoxImage = DALDELIO.WpfMessage.MessageBoxImage;
-using MessageBoxResult = DALDELIO.WpfMessage.MessageBoxResult;
 using System.Linq;
 using Models = Common.Model.Models;
 using DocumentsModel = Common.Model.DocumentsModel;
@@ -31,7 +23,6 @@ using BindConvBoolToVisibility = Common.BindingConverter.BindConvBoolToVisibilit
 using ByteArrayExtender = Common.Helper.Extention.ByteArrayExtender;
 using DocumentType = Common.Enum.DocumentType;
 using EnumsExtend = Common.Helper.Extention.EnumsExtend;
-using ImageExtender = Common.Helper.Extention.ImageExtender;
 using System.Windows.Controls.Primitives;
 
 namespace Client.Modules._Documents

@@ -1,10 +1,6 @@
-using Client.Main;
-using Client.Main.UserControls;
 using Common.GlobalProperties;
-using Common.Interface;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Selector;
 using Microsoft.Win32;
 using System;
 using System.Linq.Expressions;
@@ -12,9 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Common.Helper.Extention;
-using static Cash.Cashcs;
-using Common.Services.Caches;
-using Document = Common.Model.Documents;
 
 namespace Client.Modules._Documents
 {

@@ -1,6 +1,5 @@
 using Client.ObjectProviders;
 using Client.Services;
-using Common.DataAccess.Model;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
@@ -23,13 +22,7 @@ using System.Windows.Controls;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.CustomControl.Export;
-using VisualApplicationFramework.Controls.CustomControl.Filter;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.Helper;
-using VisualApplicationFramework.VirtualKeyboard;
-using VisualApplicationFramework.VirtualKeyboard.Keyboard;
-using VisualApplicationFramework.VirtualKeyboard.Keyboard.Helper;
 
 namespace Client.Modules._Documents
 {

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using Common.Enum;
 using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Documents;
-using Common.Service.ServiceModel.NumerationSingleton;
 using NerpLabels._Labels;
 using StandardHelper;
 using StandardHelper.Helper;

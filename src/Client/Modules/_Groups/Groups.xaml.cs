@@ -8,16 +8,17 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using Client.ObjectProviders;
 using Client.Services;
 using Common;
+using GlobalProperties = Common.GlobalProperties;
+using MessageDictionary = Common.MessageDictionary;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
-using Common.Utility;
 using System.Threading.Tasks;
 using Client.Modules._Groups.Wizard;
 using CR_ClientManagerService;
-using static Common.Service.ServiceHelper;
+using Common.Service.ServiceHelper;
 
 namespace Client.Modules._Groups
 {
@@ -50,7 +51,7 @@ namespace Client.Modules._Groups
         {
             WrapPanel wrapItem = CiD.AddWrapPanel(wrapPanel);
 
-             _txtGroups = CiD.AddTextBox(wrapItem, Text: NerpLabels._Labels.Labels.Group);
+             _txtGroups = CiD.AddTextBox(wrapItem, NerpLabels._Labels.Labels.Group);
 
         }
 
@@ -65,35 +66,35 @@ namespace Client.Modules._Groups
 
 
             //Check All
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom(bindingProperty: "Selected",
-                                                                      header: "",
-                                                                      width: new DataGridLength(30, DataGridLengthUnitType.Pixel),
-                                                                      canUserEdit: false, showCheckbox: true,
-                                                                      gridView: gridView,
-                                                                      handler: new SelectorHandler(base.SelectorHandler),
-                                                                      indexColumn: 0));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected",
+                                                                      "",
+                                                                      new DataGridLength(30, DataGridLengthUnitType.Pixel),
+                                                                      false, true,
+                                                                      gridView,
+                                                                      new SelectorHandler(base.SelectorHandler),
+                                                                      0));
 
-            gridView.Columns.Add(new DataGridColumnTxt(bindingProperty: "GroupCode",
-                                                                   header: NerpLabels._Labels.Labels.GroupCode,
-                                                                   width: new DataGridLength(1, DataGridLengthUnitType.Star),
-                                                                  canUserEdit: true));
+            gridView.Columns.Add(new DataGridColumnTxt("GroupCode",
+                                                                   NerpLabels._Labels.Labels.GroupCode,
+                                                                   new DataGridLength(1, DataGridLengthUnitType.Star),
+                                                                  true));
 
-            gridView.Columns.Add(new DataGridColumnTxt(bindingProperty: "GroupName",
-                                                                   header: NerpLabels._Labels.Labels.GroupName,
-                                                                   width: new DataGridLength(1, DataGridLengthUnitType.Star),
-                                                                  canUserEdit: true));
+            gridView.Columns.Add(new DataGridColumnTxt("GroupName",
+                                                                   NerpLabels._Labels.Labels.GroupName,
+                                                                   new DataGridLength(1, DataGridLengthUnitType.Star),
+                                                                  true));
 
 
             //Edit
             _btnEditRow =
             new DataGridColumnButtonCustom(
-                content: NerpLabels._Labels.Labels.Edit_Img,
-                width: new DataGridLength(50, DataGridLengthUnitType.Pixel),
-                contentStyle: VisualApplicationFramework.ButtonDictionary.Edit,
-                canUserReorder: false, isEdit: null,
-                property: null,
-                convert: null,
-                hideProperty: null);
+                NerpLabels._Labels.Labels.Edit_Img,
+                new DataGridLength(50, DataGridLengthUnitType.Pixel),
+                VisualApplicationFramework.ButtonDictionary.Edit,
+                false, null,
+                null,
+                null,
+                null);
             gridView.Columns.Add(_btnEditRow);
             _btnEditRow.OnClick += btnEditRow;
 
@@ -101,13 +102,13 @@ namespace Client.Modules._Groups
 
             _btnDeleteRow =
             new DataGridColumnButtonCustom(
-                content: NerpLabels._Labels.Labels.Delete_Img,
-                width: new DataGridLength(50, DataGridLengthUnitType.Pixel),
-                contentStyle: VisualApplicationFramework.ButtonDictionary.Edit,
-                canUserReorder: false, isEdit: "Confirmed",
-                property: UIElement.VisibilityProperty,
-                convert: new BindConvBoolToVisibility(true),
-                hideProperty: null);
+                NerpLabels._Labels.Labels.Delete_Img,
+                new DataGridLength(50, DataGridLengthUnitType.Pixel),
+                VisualApplicationFramework.ButtonDictionary.Edit,
+                false, "Confirmed",
+                UIElement.VisibilityProperty,
+                new BindConvBoolToVisibility(true),
+                null);
 
             gridView.Columns.Add(_btnDeleteRow);
             _btnDeleteRow.OnClick += btnDeleteRow;
@@ -153,7 +154,7 @@ namespace Client.Modules._Groups
             {
                 // Reading .Result blocks the UI thread until the service answers, so the grid is
                 // refreshed only after the delete has finished on the server.
-                if (_service.DeleteDocuments(new [] { model.ID }).Result)
+                if (_service.DeleteGroups(new [] { model.ID }).Result)
                 {
                     // The refresh is queued from a pool thread back onto the dispatcher. It
                     // therefore runs after this click handler returns, not inside it.
@@ -333,35 +334,35 @@ namespace Client.Modules._Groups
         {
             // Add Search Button
             _btnSearch = CiD.AddButton( 
-               wrapPanel: wrapPanel,
-               Text: NerpLabels._Labels.Labels.Search,
-               Img: NerpLabels._Labels.Labels.Search_Img);
+               wrapPanel,
+               NerpLabels._Labels.Labels.Search,
+               NerpLabels._Labels.Labels.Search_Img);
             _btnSearch.Click += btnSearchClick;
             // IsDefault makes Enter in the filter box start a search.
             _btnSearch.IsDefault = true;
 
             // Add Clear Button
-            _btnClear =CiD.AddButton(wrapPanel:wrapPanel, Text: NerpLabels._Labels.Labels.Clear, Img: NerpLabels._Labels.Labels.Clear_Img);
+            _btnClear =CiD.AddButton(wrapPanel, NerpLabels._Labels.Labels.Clear, NerpLabels._Labels.Labels.Clear_Img);
             _btnClear.Click += btnClearClick;
 
             // Add Add Button
             _btnAdd =
             CiD.AddButton(
-                wrapPanel: wrapPanel,
-                Text: NerpLabels._Labels.Labels.Add,
-                Img: NerpLabels._Labels.Labels.Add_Img);
+                wrapPanel,
+                NerpLabels._Labels.Labels.Add,
+                NerpLabels._Labels.Labels.Add_Img);
             _btnAdd.Click += btnAddClick;
 
             // Add Delete Button
             _btnDeleteTop =
            CiD.AddButton(
-               wrapPanel: wrapPanel,
-               Text: NerpLabels._Labels.Labels.Delete,
-               Img: NerpLabels._Labels.Labels.Delete_Img);
+               wrapPanel,
+               NerpLabels._Labels.Labels.Delete,
+               NerpLabels._Labels.Labels.Delete_Img);
             _btnDeleteTop.Click += btnDeleteTopClick;
 
             // Add Export Button
-            _btnExport = CiD.AddButton(wrapPanel: wrapPanel, Text: NerpLabels._Labels.Labels.Export, Img: NerpLabels._Labels.Labels.Export_Img);
+            _btnExport = CiD.AddButton(wrapPanel, NerpLabels._Labels.Labels.Export, NerpLabels._Labels.Labels.Export_Img);
             _btnExport.Click += btnExportClick;
 
         }
@@ -393,7 +394,7 @@ namespace Client.Modules._Groups
         protected override void CreateVirtualNavigator()
         {
             // Set Virtual Navigator
-            _virtualNavigator = new VirtualRepeater<GroupsModel>(provider: _provider, methodInit: InitColumnsBinding, itemLoad: 100, hiddenMode: true, methodOpen: Search);
+            _virtualNavigator = new VirtualRepeater<GroupsModel>(_provider, InitColumnsBinding, 100, true, Search);
             DetailBlock.Children.Add(_virtualNavigator);
         }
 

@@ -7,7 +7,6 @@ using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Service.ServiceModel.Documents;
-using Common.Service.ServiceModel.Documents.Response;
 using Common.Service.ServiceModel.ItemLeadgerEntry;
 using Common.StringFormat;
 using StandardHelper.Helper;
@@ -48,7 +47,7 @@ namespace Client.Modules._ItemLeadgerEntry
         private DataGridColumnButtonCustom _btnGoItem;
         private ItemLeadgerEntryFilter _startFilter;
 
-        public ItemLeadgerEntry(string namePage, ClientManagerService client) : base(_Labels._Labels.Labels.ItemLedgerEntry, _Labels._Labels.Labels.ItemLedgerEntry_Img, namePage, SolteRel.Utility.UtilityModules.CanAdd, SolteRel.Utility.UtilityModules.CanDelete)
+        public ItemLeadgerEntry(string namePage, ClientManagerService client) : base(_Labels._Labels.Labels.ItemLedgerEntry, _Labels._Labels.Labels.ItemLedgerEntry_Img, namePage, SolteRel.Utility.UtilityModules.CanAdd, SolteRel.Utility.UtilityModules.CanDelete, true)
         {
             InitializeComponent();
            
@@ -107,7 +106,7 @@ namespace Client.Modules._ItemLeadgerEntry
         {
             // The grid loads 100 rows per page through the provider, and StartingSearch hooks
             // Search in as the initial load.
-            _virtualNavigator = new VirtualRepeater<ItemLeadgerEntryModel>(_provider, InitColumnsBinding, pageSize: 100, isDetailVirtual: true, StartingSearch: Search) { };
+            _virtualNavigator = new VirtualRepeater<ItemLeadgerEntryModel>(_provider, InitColumnsBinding, 100, true, Search) { };
 
             DetailBlock.Children.Add(_virtualNavigator);
         }
@@ -116,7 +115,7 @@ namespace Client.Modules._ItemLeadgerEntry
         {
             Common.MessageDictionary.MessageDictonaryManager messageManager = Common.MessageDictionary.MessageDictonaryManager.Instance();
 
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), isHaderEmpity: false, isReadOnly: true, gridView, SelectorHandler));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView, SelectorHandler));
             gridView.Columns.Add(new DataGridColumnTxt("EntryDate", _Labels._Labels.Labels.EntryDate, new DataGridLength(1, DataGridLengthUnitType.Star), true, Common.StringFormat.LR_StringFormat.YearMonthDay));
             DataGridComboBoxColumnCustom cmbRegionColumn = new DataGridComboBoxColumnCustom("EntryType", _Labels._Labels.Labels.EntryType, CiD.GetSourceEnum(typeof(EntryType)), "Display", "Value", new DataGridLength(1, DataGridLengthUnitType.Star), false, new BindConvKeyValueCmb(typeof(EntryType)));
             gridView.Columns.Add(cmbRegionColumn);
@@ -128,8 +127,8 @@ namespace Client.Modules._ItemLeadgerEntry
             gridView.Columns.Add(new DataGridColumnTxt("Quantity", _Labels._Labels.Labels.Quantity, new DataGridLength(1, DataGridLengthUnitType.Star), true, Common.StringFormat.LR_StringFormat.Numeric2Digit));
             gridView.Columns.Add(new DataGridColumnTxt("Lot", _Labels._Labels.Labels.Lot, new DataGridLength(1, DataGridLengthUnitType.Star), true));
             gridView.Columns.Add(new DataGridColumnTxt("Expiration", _Labels._Labels.Labels.Expiration, new DataGridLength(1, DataGridLengthUnitType.Star), true, Common.StringFormat.LR_StringFormat.YearMonthDay));
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Processed", _Labels._Labels.Labels.Processed, new DataGridLength(90, DataGridLengthUnitType.Pixel), isHaderEmpity: true, isReadOnly: false, gridView, null));
-            _btnGoItem = new DataGridColumnButtonCustom(_Labels._Labels.Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), buttonDec: ButtonDictionary.GRD_ZOOM);
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Processed", _Labels._Labels.Labels.Processed, new DataGridLength(90, DataGridLengthUnitType.Pixel), true, false, gridView, null));
+            _btnGoItem = new DataGridColumnButtonCustom(_Labels._Labels.Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.GRD_ZOOM);
             gridView.Columns.Add(_btnGoItem);
             _btnGoItem.OnClick += _btnGoItem_OnClick;
 

@@ -1,6 +1,5 @@
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Utility;
 using CR_ClientManagerService;
 using System;
 using System.Data;
@@ -12,21 +11,20 @@ using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using W = System.Windows;
-using static VisualApplicationFramework.Utility;
 using System.Windows.Media.TextFormatting;
 using Common.Helper.Extention;
 using Common;
+using MessageDictionary = Common.MessageDictionary;
 using CynerenLabels._Labels;
 using Common.Helper;
 using Common.Model;
+using Common.Model.Filter;
 using Microsoft.SqlServer.Server;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Common.Service.ServiceHelper;
 using Common.Service;
-using Common.ViewReport;
 using SolteRel.Utility;
-using W_Int_V;
 using Client.Modules._ItemList.Wizard;
 
 namespace Client.Modules._ItemList

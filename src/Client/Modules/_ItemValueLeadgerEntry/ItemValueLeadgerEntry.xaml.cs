@@ -223,7 +223,7 @@ public partial class ItemValueLeadgerEntry
 		_cmbEntryType.AddSourceEnum(typeof(EntryType));
 
 		// Processed
-		_chkProcessed = wrapPanel.AddCheckBox(_Labels.Processed, LabelDictionary.Searchtext, isThreeState: true);
+		_chkProcessed = wrapPanel.AddCheckBox(_Labels.Processed, LabelDictionary.Searchtext, hasThreeState: true);
 		// Three-state: unchecked value means no filter
 		_chkProcessed.IsThreeState = true;
 		// Starts in the indeterminate state so the first search does not filter on processed
@@ -274,7 +274,7 @@ public partial class ItemValueLeadgerEntry
 		gridView.Columns.Add(new DataGridColumnTxt("Supplier", _Labels.Supplier, new DataGridLength(1, DataGridLengthUnitType.Star), true));
 	
 		//Document Type 
-		gridView.Columns.Add(new DataGridColumnTxt("DocumentType", _Labels.DocumentType, new DataGridLength(1, DataGridLengthUnitType.Star), true, bindConverter: new BindConvEnumToText(typeof(DocumentType))));
+		gridView.Columns.Add(new DataGridColumnTxt("DocumentType", _Labels.DocumentType, new DataGridLength(1, DataGridLengthUnitType.Star), true, converter: new BindConvEnumToText(typeof(DocumentType))));
 		
 		//DocumentCode 
 		gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", _Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), true));

@@ -83,14 +83,14 @@ namespace Client.Modules._LettureIa
                 colonna("DocumentNumber", Labels.DocumentCode, 0.9);
                 colonna("Pages", Labels.IaColPages, 0.5);
                 _dtgLetture.Columns.Add(new DataGridCheckBoxColumnCustom(
-                   fieldName: "Success",
-                   intestazione: Labels.IaColOutcome,
-                   widthSize: new DataGridLength(0.5, DataGridLengthUnitType.Star),
-                   isReadOnly: true
-                   , canUserSort: false
-                   , dataGrid: _dtgLetture
-                   , filterBoolFunction: null
-                   , sequenceNumber: 0));
+                   "Success",
+                   Labels.IaColOutcome,
+                   new DataGridLength(0.5, DataGridLengthUnitType.Star),
+                   true
+                   , false
+                   , _dtgLetture
+                   , null
+                   , 0));
                 colonna("Message", Labels.IaColMessage, 2);
                 colonna("TotalSeconds", Labels.IaColSeconds, 0.6, "0.0");
                 colonna("CostEur", Labels.IaColCost, 0.8, "0.000");
@@ -106,10 +106,10 @@ namespace Client.Modules._LettureIa
         private void colonna(string campo, string intestazione, double larghezza, string formato = "")
         {
             _dtgLetture.Columns.Add(new DataGridTextColumnCustom(
-                fieldName: campo,
-                intestazione: intestazione,
-                widthSize: new DataGridLength(larghezza, DataGridLengthUnitType.Star),
-                editFormatString: formato,
+                campo,
+                intestazione,
+                new DataGridLength(larghezza, DataGridLengthUnitType.Star),
+                formato,
                 isReadOnly: true));
         }
 

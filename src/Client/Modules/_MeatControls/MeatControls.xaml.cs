@@ -6,6 +6,7 @@ using Client.Modules._Documents.Wizard;
 using Client.ObjectProviders;
 using Client.Services;
 using Common;
+using MessageDictionary = Common.MessageDictionary;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.Helper.Extention;
@@ -188,8 +189,8 @@ namespace Client.Modules._MeatControls
                     SupplierId = (_cmbSuppliers.SelectedItem as SupplierModel)?.ID,
                     FromDate = _dtpDateFrom.SelectedDate,
                     ToDate = _dtpDateTo.SelectedDate,
-                    DocumentType = _cmbDocumentType.SelectedItem.ToIntOrNull()?.ToEnum<DocumentType>(),
-                    MeatType = _cmbMeatType.SelectedItem.ToIntOrNull()?.ToEnum<MeatType>(),
+                    DocumentType = _cmbDocumentType.SelectedValue.ToIntOrNull()?.ToEnum<DocumentType>(),
+                    MeatType = _cmbMeatType.SelectedValue.ToIntOrNull()?.ToEnum<MeatType>(),
                 };
                 return where;
             });

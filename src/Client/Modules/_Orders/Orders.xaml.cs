@@ -14,6 +14,7 @@ using Common.StringFormat;
 using CR_ClientManagerService;
 using SolteRel.Utility;
 using NerpLabels._Labels;
+using _Labels = NerpLabels._Labels;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

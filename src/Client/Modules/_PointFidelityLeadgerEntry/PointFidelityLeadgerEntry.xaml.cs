@@ -20,7 +20,6 @@ using System.Data.SqlTypes;
 using VisualApplicationFramework;
 using Client.Services;
 using VisualApplicationFramework.Controls.CustomControl;
-using Client.Code.Components;
 using VisualApplicationFramework.Controls.Virtualization;
 using Common.MessageDictionary;
 using SolteRel.Utility;
@@ -127,7 +126,7 @@ namespace Client.Modules._PointFidelityLeadgerEntry
         {
             // startingMethod runs Search when the repeater starts, so the list loads with the
             // default filter values without a click.
-            _virtualNavigator = new VirtualRepeater<PointFidelityLeadgerEntryModel>(_provider, InitColumnsBinding, getFromPage:true , startingMethod:Search );
+            _virtualNavigator = new VirtualRepeater<PointFidelityLeadgerEntryModel>(_provider, InitColumnsBinding, 100, true, Search);
             this.DetailBlock.Children.Add(_virtualNavigator);
         }
 
@@ -138,19 +137,19 @@ namespace Client.Modules._PointFidelityLeadgerEntry
             // The instance is requested before any columns are built, and the result is discarded.
             MessageDictonaryManager.Instance();
 
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), editable: false, grid: gridView, selectorHandler: SelectorHandler));
-            gridView.Columns.Add(new DataGridColumnTxt("EntryDate", _Labels.EntryDate, new DataGridLength(1, DataGridLengthUnitType.Star), editable:true, StringFormat.YearMonthDay));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView, SelectorHandler));
+            gridView.Columns.Add(new DataGridColumnTxt("EntryDate", _Labels.EntryDate, new DataGridLength(1, DataGridLengthUnitType.Star), true, StringFormat.YearMonthDay));
             KeyValue[] source = CiD.GetSourceEnum(typeof(PointEntryType));
-            gridView.Columns.Add(new DataGridComboBoxColumnCustom("PointEntryType", _Labels.PointEntryType, source, "Display", "Value", new DataGridLength(1, DataGridLengthUnitType.Star), false, new BindConvKeyValueCmb(typeof(PointEntryType)), BindingMode.TwoWay, 0, UpdateSourceTrigger.PropertyChanged, null, null, null));
+            gridView.Columns.Add(new DataGridComboBoxColumnCustom("PointEntryType", _Labels.PointEntryType, source, "Display", "Value", new DataGridLength(1, DataGridLengthUnitType.Star), false, new BindConvKeyValueCmb(typeof(PointEntryType)), BindingMode.TwoWay, 0, UpdateSourceTrigger.PropertyChanged));
 
-            gridView.Columns.Add(new DataGridColumnTxt("Warehouse", _Labels.Warehouse, new DataGridLength(1, DataGridLengthUnitType.Star), editable: true));
-            gridView.Columns.Add(new DataGridColumnTxt("DocumentType", _Labels.DocumentType, new DataGridLength(1, DataGridLengthUnitType.Star), editable: true, binding: new BindConvEnumToText(typeof(DocumentType))));
+            gridView.Columns.Add(new DataGridColumnTxt("Warehouse", _Labels.Warehouse, new DataGridLength(1, DataGridLengthUnitType.Star), true));
+            gridView.Columns.Add(new DataGridColumnTxt("DocumentType", _Labels.DocumentType, new DataGridLength(1, DataGridLengthUnitType.Star), true, converter: new BindConvEnumToText(typeof(DocumentType))));
 
-            gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", _Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), editable: true));
-            gridView.Columns.Add(new DataGridColumnTxt("Customer", _Labels.Customer, new DataGridLength(1, DataGridLengthUnitType.Star), editable: true));
-            gridView.Columns.Add(new DataGridColumnTxt("Quantity", _Labels.Quantity, new DataGridLength(1, DataGridLengthUnitType.Star), editable: true, StringFormat.NumericInt));
+            gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", _Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), true));
+            gridView.Columns.Add(new DataGridColumnTxt("Customer", _Labels.Customer, new DataGridLength(1, DataGridLengthUnitType.Star), true));
+            gridView.Columns.Add(new DataGridColumnTxt("Quantity", _Labels.Quantity, new DataGridLength(1, DataGridLengthUnitType.Star), true, StringFormat.NumericInt));
 
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Processed", _Labels.Processed, new DataGridLength(90, DataGridLengthUnitType.Pixel), editable: true, grid: gridView));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Processed", _Labels.Processed, new DataGridLength(90, DataGridLengthUnitType.Pixel), true, false, gridView));
             _btnGoItem = new DataGridColumnButtonCustom(_Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.OrangeFluent200, false, "");
 
 

@@ -205,7 +205,7 @@ namespace Client.Modules._Rates
         {
             // The navigator loads 100 items per page, loads on creation and calls Search for its
             // own reloads; rows come from _provider, which reads GetFilter.
-            this._virtualNavigator = new VirtualRepeater<RatesModel>(provider: _provider, InitColumnsBinding, itemPerPage: 100, autoLoad: true, Search);
+            this._virtualNavigator = new VirtualRepeater<RatesModel>(_provider, InitColumnsBinding, 100, true, Search);
             base.DetailBlock.Children.Add(_virtualNavigator);
         }
      
@@ -253,29 +253,29 @@ namespace Client.Modules._Rates
 
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView: gridView, SelectorHandler));
 
-            gridView.Columns.Add(new DataGridColumnTxt("RateExp", _Labels.RateExp, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true, stringFormat: LR_StringFormat.YearMonthDay));
+            gridView.Columns.Add(new DataGridColumnTxt("RateExp", _Labels.RateExp, new DataGridLength(1, DataGridLengthUnitType.Star), true, stringFormat: LR_StringFormat.YearMonthDay));
             if (_cycleType == CycleType.Customer)
             {
-                gridView.Columns.Add(new DataGridColumnTxt("Customer", _Labels.Customer, new DataGridLength(3, DataGridLengthUnitType.Star), isEnable: true));
-                gridView.Columns.Add(new DataGridColumnTxt("OtherLocation", _Labels.OtherDestination, new DataGridLength(2, DataGridLengthUnitType.Star), isEnable: true));
+                gridView.Columns.Add(new DataGridColumnTxt("Customer", _Labels.Customer, new DataGridLength(3, DataGridLengthUnitType.Star), true));
+                gridView.Columns.Add(new DataGridColumnTxt("OtherLocation", _Labels.OtherDestination, new DataGridLength(2, DataGridLengthUnitType.Star), true));
             }
             else
             {
-                gridView.Columns.Add(new DataGridColumnTxt("Supplier", _Labels.Supplier, new DataGridLength(3, DataGridLengthUnitType.Star), isEnable: true));
-                gridView.Columns.Add(new DataGridColumnTxt("OtherLocation", _Labels.OtherLocation, new DataGridLength(2, DataGridLengthUnitType.Star), isEnable: true));
+                gridView.Columns.Add(new DataGridColumnTxt("Supplier", _Labels.Supplier, new DataGridLength(3, DataGridLengthUnitType.Star), true));
+                gridView.Columns.Add(new DataGridColumnTxt("OtherLocation", _Labels.OtherLocation, new DataGridLength(2, DataGridLengthUnitType.Star), true));
             }
 
-            gridView.Columns.Add(new DataGridColumnTxt("DocumentDate", _Labels.Date, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true, stringFormat: LR_StringFormat.YearMonthDay));
-            gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", _Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true));
-            gridView.Columns.Add(new DataGridColumnTxt("PaymentMethods", _Labels.PaymentMethods, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true));
+            gridView.Columns.Add(new DataGridColumnTxt("DocumentDate", _Labels.Date, new DataGridLength(1, DataGridLengthUnitType.Star), true, stringFormat: LR_StringFormat.YearMonthDay));
+            gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", _Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), true));
+            gridView.Columns.Add(new DataGridColumnTxt("PaymentMethods", _Labels.PaymentMethods, new DataGridLength(1, DataGridLengthUnitType.Star), true));
 
-            gridView.Columns.Add(new DataGridColumnTxt("NRate", _Labels.NRate, new DataGridLength(0.8, DataGridLengthUnitType.Star), isEnable: true));
-            gridView.Columns.Add(new DataGridColumnTxt("TotalRates", _Labels.TotalRates, new DataGridLength(0.8, DataGridLengthUnitType.Star), isEnable: true));
+            gridView.Columns.Add(new DataGridColumnTxt("NRate", _Labels.NRate, new DataGridLength(0.8, DataGridLengthUnitType.Star), true));
+            gridView.Columns.Add(new DataGridColumnTxt("TotalRates", _Labels.TotalRates, new DataGridLength(0.8, DataGridLengthUnitType.Star), true));
 
-            gridView.Columns.Add(new DataGridColumnTxt("RateValue", _Labels.RateValue, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true, stringFormat: LR_StringFormat.CurrencyDateGridColumn));
-            gridView.Columns.Add(new DataGridColumnTxt("RateRemains", _Labels.RateRemains, new DataGridLength(1, DataGridLengthUnitType.Star), isEnable: true, stringFormat: LR_StringFormat.CurrencyDateGridColumn));
+            gridView.Columns.Add(new DataGridColumnTxt("RateValue", _Labels.RateValue, new DataGridLength(1, DataGridLengthUnitType.Star), true, stringFormat: LR_StringFormat.CurrencyDateGridColumn));
+            gridView.Columns.Add(new DataGridColumnTxt("RateRemains", _Labels.RateRemains, new DataGridLength(1, DataGridLengthUnitType.Star), true, stringFormat: LR_StringFormat.CurrencyDateGridColumn));
 
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Closed", _Labels.Closed, new DataGridLength(90, DataGridLengthUnitType.Pixel), isEnable: true, isThreeState: false, gridView: gridView, SelectorHandler: null));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Closed", _Labels.Closed, new DataGridLength(90, DataGridLengthUnitType.Pixel), true, false, gridView, null));
 
             // The pay button column is added only when the server type is not Cash.
             if (gp.Token.ServerType != ServerType.Cash)           

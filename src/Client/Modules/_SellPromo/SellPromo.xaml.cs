@@ -66,7 +66,7 @@ namespace Client.Modules._SellPromo
             base.AfterLoad(sender, e);
             // Server-slave assignment uses the ids of the rows checked in the grid's selection
             // column.
-            DrawingBtnAssingServerSlave(EntityType.TableSellpromo, _service.GetServerSlaves, (object item) => _service.AssignServerSlave(item), () => _virtualNavigator.GetSelectedIds());
+            DrawingBtnAssingServerSlave(EntityType.TableSellpromo, _service.GetServerSlaves, _service.AssignServerSlave, () => _virtualNavigator.GetSelectedIds());
         }
 
         protected override void CreateButton(WrapPanel wrapPanel)

@@ -29,6 +29,14 @@ namespace Common.Helper.Extention
         }
 
         /// <summary>
+        /// The first <paramref name="length"/> characters of the text (all of it when shorter).
+        /// </summary>
+        public static string Left(this string value, int length)
+        {
+            return value == null || value.Length <= length ? value : value.Substring(0, length);
+        }
+
+        /// <summary>
         /// True when the text is an IPv4 address in dotted form (four numbers 0-255).
         /// </summary>
         public static bool IsIPv4(this string value)

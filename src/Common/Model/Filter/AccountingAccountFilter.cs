@@ -10,5 +10,15 @@ namespace Common.Model.Filter
         /// Every account, not one page of them.
         /// </summary>
         public bool All { get; set; }
+
+        /// <summary>
+        /// Null or empty does not filter.
+        /// </summary>
+        public string AccountingAccount { get; set; }
+
+        /// <summary>
+        /// True: only the main accounts, not the sub-accounts.
+        /// </summary>
+        public bool MainAccountOnly { get; set; }
     }
 }

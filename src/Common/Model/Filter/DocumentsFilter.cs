@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.Serialization;
 using Common.Enum;
 
 namespace Common.Model.Filter
@@ -33,11 +35,46 @@ namespace Common.Model.Filter
         public int? Document_type { get; set; }
 
         /// <summary>
+        /// Documents dated from this day on.
+        /// </summary>
+        public DateTime? DateFrom { get; set; }
+
+        /// <summary>
+        /// Documents dated up to this day.
+        /// </summary>
+        public DateTime? DateTo { get; set; }
+
+        /// <summary>
+        /// The other name of DateFrom.
+        /// </summary>
+        [IgnoreDataMember]
+        public DateTime? FromDate
+        {
+            get { return DateFrom; }
+            set { DateFrom = value; }
+        }
+
+        /// <summary>
+        /// The other name of DateTo.
+        /// </summary>
+        [IgnoreDataMember]
+        public DateTime? ToDate
+        {
+            get { return DateTo; }
+            set { DateTo = value; }
+        }
+
+        /// <summary>
         /// Only the closed documents (true) or only the open ones (false).
         /// </summary>
         public bool? Closed { get; set; }
 
         public string DocumentCode { get; set; }
+
+        /// <summary>
+        /// True: DocumentCode must match the whole code, not a part of it.
+        /// </summary>
+        public bool ExactCode { get; set; }
 
         public long? WarehouseId { get; set; }
 

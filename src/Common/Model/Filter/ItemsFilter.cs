@@ -84,5 +84,20 @@ namespace Common.Model.Filter
         public bool LoadImage { get; set; }
 
         public bool LoadFolderPicture { get; set; }
+
+        /// <summary>
+        /// With WithSellPromo, only the promotions running now.
+        /// </summary>
+        public bool OnlyActivePromo { get; set; }
+
+        /// <summary>
+        /// With WithSellPromo, only the promotions of these types; null for every type.
+        /// </summary>
+        public Common.Enum.PromoType[] PromoTypes { get; set; }
+
+        /// <summary>
+        /// The price group whose prices the items carry.
+        /// </summary>
+        public long? PriceGroupID { get; set; }
     }
 }

@@ -9,5 +9,15 @@ namespace Common.Model.Filter
             : base(isExport, fillServers)
         {
         }
+
+        /// <summary>
+        /// Whether the maps to every slave server are read too.
+        /// </summary>
+        public bool LoadAllSlave { get; set; }
+
+        /// <summary>
+        /// Whether the images are read too.
+        /// </summary>
+        public bool LoadImage { get; set; }
     }
 }

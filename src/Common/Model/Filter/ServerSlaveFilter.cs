@@ -14,6 +14,16 @@ namespace Common.Model.Filter
         public bool All { get; set; }
 
         /// <summary>
+        /// Whether the maps to every slave server are read too.
+        /// </summary>
+        public bool LoadAllSlave { get; set; }
+
+        /// <summary>
+        /// Whether the images are read too.
+        /// </summary>
+        public bool LoadImage { get; set; }
+
+        /// <summary>
         /// Null or empty does not filter.
         /// </summary>
         public string Name { get; set; }

@@ -6,5 +6,10 @@ namespace Common.Model.Filter
         /// Null or empty does not filter.
         /// </summary>
         public string Code { get; set; }
+
+        /// <summary>
+        /// Every ticket type, with no page.
+        /// </summary>
+        public bool All { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Common.Enum;
 
 namespace Common.Model.View
@@ -7,6 +8,54 @@ namespace Common.Model.View
     /// </summary>
     public class ViewItemModel : Models
     {
+        public ViewItemModel()
+        {
+        }
+
+        /// <summary>
+        /// The view of an item read in full: its price (the first of its price table, which the
+        /// service fills for the price group asked for), its VAT and unit, and the costs of
+        /// <paramref name="warehouseId"/> (the first warehouse's when it has none there).
+        /// </summary>
+        public ViewItemModel(ItemModel item, long? warehouseId, ItemVariantStockModel selectedVariant = null)
+        {
+            ID = item.ID;
+            ItemType = item.ItemsType;
+            ItemCode = item.ItemCode;
+            Description = item.Description;
+            VatCode = item.VatCode;
+            VatValue = item.VatValue;
+            UM = item.UM;
+            State = item.ItemsState;
+            SellType = item.SellType;
+            Price = item.PriceTable?.FirstOrDefault()?.Price;
+            ItemCostModel cost = item.ItemCost?.FirstOrDefault(c => c.Warehouse?.ID == warehouseId) ?? item.ItemCost?.FirstOrDefault();
+            if (cost != null)
+            {
+                AvgCost = cost.AvgCost;
+                LastCost = cost.LastCost;
+                ListCost = cost.ListCost;
+            }
+
+            SelectedVariant = selectedVariant;
+        }
+
+        public double? VatValue { get; set; }
+
+        public UMs UM { get; set; }
+
+        public double? AvgCost { get; set; }
+
+        /// <summary>
+        /// The variant the user chose for the item; null for an item without variants.
+        /// </summary>
+        public ItemVariantStockModel SelectedVariant { get; set; }
+
+        /// <summary>
+        /// The price the item sells at now: the promotion's while one runs, else Price (0 if none).
+        /// </summary>
+        public double _currPrice => PricePromo ?? Price ?? 0;
+
         public ItemsType ItemType { get; set; }
 
         public string ItemCode { get; set; }
@@ -23,7 +72,7 @@ namespace Common.Model.View
         /// <summary>
         /// The sell price (of the price group the list asked for).
         /// </summary>
-        public double Price { get; set; }
+        public double? Price { get; set; }
 
         /// <summary>
         /// True while a sell promotion runs on the item.

@@ -18,5 +18,25 @@ namespace StandardHelper.Helper
         /// The scale the PLU belongs to.
         /// </summary>
         public BalanceModel Balance { get; set; }
+
+        /// <summary>
+        /// True when the code was read as a scale code (see PluHelper.ParseBarcode).
+        /// </summary>
+        public bool Result { get; set; }
+
+        /// <summary>
+        /// True when the code was read with the scale's bag layout.
+        /// </summary>
+        public bool IsBag { get; set; }
+
+        /// <summary>
+        /// The price the code carries; null when its layout has none.
+        /// </summary>
+        public double? Price { get; set; }
+
+        /// <summary>
+        /// The weight (kg) the code carries; null when its layout has none.
+        /// </summary>
+        public double? Weight { get; set; }
     }
 }

@@ -25,6 +25,15 @@ namespace VisualApplicationFramework.Controls.CustomControl
         }
 
         /// <summary>
+        /// The promotion wizard's form: the item for <paramref name="keyItem"/>, styled by
+        /// <paramref name="nameDictionary"/>, not added to a list.
+        /// </summary>
+        public ListViewItemExtended(T keyItem, ListViewItemDictionary nameDictionary)
+            : this(null, keyItem, nameDictionary)
+        {
+        }
+
+        /// <summary>
         /// The object this item shows.
         /// </summary>
         public T Model { get; }

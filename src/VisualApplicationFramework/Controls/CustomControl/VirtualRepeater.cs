@@ -83,11 +83,11 @@ namespace VisualApplicationFramework.Controls.CustomControl
 
         /// <param name="provider">Source of the count and the pages.</param>
         /// <param name="methodInit">Adds the grid's columns.</param>
-        /// <param name="pageSize">Rows fetched at a time.</param>
+        /// <param name="pageSize">Rows fetched at a time (100 when not given).</param>
         /// <param name="multiSelect">True: the selection is the rows ticked in the "Selected"
-        /// column; false: it is the grid's current row.</param>
+        /// column (when not given, as on the list pages); false: it is the grid's current row.</param>
         /// <param name="methodOpen">Run once when the repeater is first shown; may be null.</param>
-        public VirtualRepeater(IItemsProvider<T> provider, InitColumnsBinding methodInit, int pageSize, bool multiSelect, StartingMethods methodOpen = null)
+        public VirtualRepeater(IItemsProvider<T> provider, InitColumnsBinding methodInit, int pageSize = 100, bool multiSelect = true, StartingMethods methodOpen = null)
         {
             _provider = provider;
             _pageSize = pageSize;

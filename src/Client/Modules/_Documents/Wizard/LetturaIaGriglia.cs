@@ -1,5 +1,6 @@
 using Common.Model;
 using NerpLabels._Labels;
+using _Labels = NerpLabels._Labels;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

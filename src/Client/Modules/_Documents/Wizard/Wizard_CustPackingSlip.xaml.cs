@@ -9,7 +9,6 @@ using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.Internal;
-using Common.Model.PrintModel;
 using Common.Model.View;
 using Common.Service.ServiceHelper;
 using Common.StringFormat;
@@ -213,7 +212,7 @@ namespace Client.Modules._Documents.Wizard
             WrapPanel wrapPanel = panel.AddWrapPanel();
 
             StackPanel stackPanel = wrapPanel.AddStackPanel();
-            _txtCustPackingSlipCode = stackPanel.AddTextBox(Labels.DocumentCode, txtboxType: TextBoxDictionary.TextBoxWithButton);
+            _txtCustPackingSlipCode = stackPanel.AddTextBox(Labels.DocumentCode, textBoxDictionary: TextBoxDictionary.TextBoxWithButton);
             _txtCustPackingSlipCode.AddBinding("DocumentCode", TextBox.TextProperty, _currModel);
             // While the code comes from a numbering (NumerationID set), any keystroke asks first.
             // If the user answers yes, the link is dropped and the key goes through. If the user
@@ -344,30 +343,30 @@ namespace Client.Modules._Documents.Wizard
 
         protected override void CreateButton(WrapPanel wrapPanel)
         {
-            _btnSave = wrapPanel.AddButton(Labels.Save, Labels.Save_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnSave = wrapPanel.AddButton(Labels.Save, Labels.Save_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnSave.Click += save_Click;
 
-            _btnDelete = wrapPanel.AddButton(Labels.Delete, Labels.Delete_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnDelete = wrapPanel.AddButton(Labels.Delete, Labels.Delete_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnDelete.Click += delete_Click;
             // The converter is created with true, which presumably hides the button when Confirmed
             // is set. Delete, Confirm and LoadFromTicket all share this binding.
             _btnDelete.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
 
-            _btnReport = wrapPanel.AddButton(Labels.Export, Labels.Export_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnReport = wrapPanel.AddButton(Labels.Export, Labels.Export_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnReport.Click += export_Click;
 
-            _btnConfirm = wrapPanel.AddButton(Labels.Confirm, Labels.Confirm_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnConfirm = wrapPanel.AddButton(Labels.Confirm, Labels.Confirm_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnConfirm.Click += btnConferm_Click;
             _btnConfirm.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
 
-            _btnLoadFromTicket = wrapPanel.AddButton(Labels.LoadFromTicket, Labels.LoadFromTicket_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnLoadFromTicket = wrapPanel.AddButton(Labels.LoadFromTicket, Labels.LoadFromTicket_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnLoadFromTicket.Click += btnLoadFromTicket_Click;
             _btnLoadFromTicket.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
 
-            _btnLoadBuffer = wrapPanel.AddButton(Labels.LoadFromImported, Labels.LoadDocLine_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnLoadBuffer = wrapPanel.AddButton(Labels.LoadFromImported, Labels.LoadDocLine_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnLoadBuffer.Click += btnLoadFromBuffer_Click;
 
-            _btnClose = wrapPanel.AddButton(Labels.Close, Labels.Close_Img, btnType: ButtonDictionary.ButtonAncestralDefault);
+            _btnClose = wrapPanel.AddButton(Labels.Close, Labels.Close_Img, buttonDictionary: ButtonDictionary.ButtonAncestralDefault);
             _btnClose.Click += btnClose_Click;
         }
 
@@ -424,8 +423,8 @@ namespace Client.Modules._Documents.Wizard
             _colQuantity = new DataGridTextColumnCustom("Quantity"
                                                         , Labels.Quantity
                                                         , new DataGridLength(1, DataGridLengthUnitType.Star)
-                                                        , numericTextBinding: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00),
-                                                        filterNum: (t, s) => { return f => FilterHelper.FilterCust(((DocumentLinesModel)f).Quantity, t, s); })
+                                                        , stringConv: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00),
+                                                        filterNumericFunc: (t, s) => { return f => FilterHelper.FilterCust(((DocumentLinesModel)f).Quantity, t, s); })
             {
                 Order = 20
             };
@@ -1147,31 +1146,31 @@ namespace Client.Modules._Documents.Wizard
         private string calculateUnitPrice(double basePrice)
         {
             PopUp p = new PopUp(TypePopUp.InsertValue, Labels.CalculateUnitPrice, this, TextBlockDictionary.SectionTitle);
-            _unitPrice = p.ControlWrapPanel.AddTextBox(Labels.UnitPrice, labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _unitPrice = p.ControlWrapPanel.AddTextBox(Labels.UnitPrice, labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _unitPrice.LostFocus += unitPrice_LostFocus;
             _unitPrice.TextChanged += updateDiscountPrice;
 
-            _quantity = p.ControlWrapPanel.AddTextBox(Labels.Quantity, labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _quantity = p.ControlWrapPanel.AddTextBox(Labels.Quantity, labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _quantity.TextChanged += updateDiscountPrice;
             _quantity.Text = "1";
 
-            _discountPerc1 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 1", labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _discountPerc1 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 1", labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _discountPerc1.LostFocus += discount_LostFocus;
             _discountPerc1.TextChanged += updateDiscountPrice;
 
-            _discountPerc2 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 2", labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _discountPerc2 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 2", labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _discountPerc2.LostFocus += discount_LostFocus;
             _discountPerc2.TextChanged += updateDiscountPrice;
 
-            _discountPerc3 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 3", labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _discountPerc3 = p.ControlWrapPanel.AddTextBox(Labels.Discount + " 3", labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _discountPerc3.LostFocus += discount_LostFocus;
             _discountPerc3.TextChanged += updateDiscountPrice;
 
-            _discountVal = p.ControlWrapPanel.AddTextBox(Labels.Discount + " " + Labels.Value, labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _discountVal = p.ControlWrapPanel.AddTextBox(Labels.Discount + " " + Labels.Value, labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _discountVal.LostFocus += unitPrice_LostFocus;
             _discountVal.TextChanged += updateDiscountPrice;
 
-            _finalPrice = p.ControlWrapPanel.AddTextBox(Labels.PriceDiscount, labelType: LabelDictionary.LabelAncestralCalcolatePrice);
+            _finalPrice = p.ControlWrapPanel.AddTextBox(Labels.PriceDiscount, labelDictionary: LabelDictionary.LabelAncestralCalcolatePrice);
             _finalPrice.IsEnabled = false;
 
             _unitPrice.Text = string.Format(LR_StringFormat.Currency, basePrice);

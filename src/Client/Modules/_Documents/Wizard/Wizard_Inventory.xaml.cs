@@ -32,7 +32,6 @@ using System.Windows.Data;
 using System.Collections;
 using ReportManager.Enum;
 using ReportManager.ReportModel.ReportModel;
-using StandardHelper.Models.View;
 using Common.Model.View;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.CustomControl;
@@ -349,17 +348,17 @@ namespace Client.Modules._Documents.Wizard
             // The item code is the only editable key column. Leaving it triggers an item lookup
             // through colOnLostFocus.
             _colItemCode = new DataGridTextColumnCustom(nameof(DocumentLinesModel.ItemCode), CynerenLabels._Labels.Labels.ItemCode, new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).ItemCode, t, s),
-                                          isReadOnly: false, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.PropertyChanged, builderContextMenu: builderContextMenuItemRef);
+                                          isReadOnly: false, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.PropertyChanged, builderContextMenu: builderContextMenuItemRef);
             _colItemCode.Order = 10;
             _colItemCode.OnLostFocus += colOnLostFocus;
             _dtgLine.Columns.Add(_colItemCode);
 
             _colDescription = new DataGridTextColumnCustom(nameof(DocumentLinesModel.Description), CynerenLabels._Labels.Labels.Description, new DataGridLength(5, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Description, t, s),
-                                          isReadOnly: true, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.PropertyChanged);
+                                          isReadOnly: true, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.PropertyChanged);
             _dtgLine.Columns.Add(_colDescription);
 
-            _colQuantity = new DataGridTextColumnCustom(nameof(DocumentLinesModel.Quantity), CynerenLabels._Labels.Labels.Quantity, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Quantity, t, s),
-                                          isReadOnly: false, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.LostFocus, converter: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00));
+            _colQuantity = new DataGridTextColumnCustom(nameof(DocumentLinesModel.Quantity), CynerenLabels._Labels.Labels.Quantity, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterNumericFunc: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Quantity, t, s),
+                                          isReadOnly: false, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.LostFocus, stringConv: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00));
             _colQuantity.Order = 20;
             // Quantity commits on lost focus, so updateRow sees the converted value and can round
             // it and clamp it to its range.
@@ -367,30 +366,30 @@ namespace Client.Modules._Documents.Wizard
             _dtgLine.Columns.Add(_colQuantity);
 
             _colDiff = new DataGridTextColumnCustom(nameof(DocumentLinesModel.InventaryDifference), CynerenLabels._Labels.Labels.Difference, new DataGridLength(1, DataGridLengthUnitType.Star),
-                                          isReadOnly: true, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.PropertyChanged, converter: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00));
+                                          isReadOnly: true, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.PropertyChanged, stringConv: new BindConvTextToDouble(LR_StringFormat.Numeric_0_00));
             _colDiff.Order = 25;
             _dtgLine.Columns.Add(_colDiff);
 
-            _colUnitPrice = new DataGridTextColumnCustom(nameof(DocumentLinesModel.UnitPrice), CynerenLabels._Labels.Labels.UnitValue, new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).UnitPrice, t, s),
-                                          stringFormat: LR_StringFormat.CurrencyDateGridColumn, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.LostFocus, converter: new BindConvTextToDoubleEval());
+            _colUnitPrice = new DataGridTextColumnCustom(nameof(DocumentLinesModel.UnitPrice), CynerenLabels._Labels.Labels.UnitValue, new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine, filterNumericFunc: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).UnitPrice, t, s),
+                                          stringFormat: LR_StringFormat.CurrencyDateGridColumn, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.LostFocus, stringConv: new BindConvTextToDoubleEval());
             _colUnitPrice.Order = 30;
             _colUnitPrice.OnLostFocus += Col_OnLostFocus;
             _dtgLine.Columns.Add(_colUnitPrice);
 
-            _colTotCost = new DataGridTextColumnCustom(nameof(DocumentLinesModel.TotalLineVat), CynerenLabels._Labels.Labels.TotalValue, new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).TotalLineVat, t, s),
-                                          stringFormat: LR_StringFormat.CurrencyDateGridColumn, isReadOnly: true, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.LostFocus);
+            _colTotCost = new DataGridTextColumnCustom(nameof(DocumentLinesModel.TotalLineVat), CynerenLabels._Labels.Labels.TotalValue, new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine, filterNumericFunc: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).TotalLineVat, t, s),
+                                          stringFormat: LR_StringFormat.CurrencyDateGridColumn, isReadOnly: true, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.LostFocus);
             _dtgLine.Columns.Add(_colTotCost);
 
-            _colDiffV = new DataGridTextColumnCustom(nameof(DocumentLinesModel.InventaryDifferenceValue), CynerenLabels._Labels.Labels.DifferenceValue, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterFunction: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).InventaryDifferenceValue, t, s),
-                                          isReadOnly: true, bindingMode: BindingMode.TwoWay, upDateSourceTrigger: UpdateSourceTrigger.PropertyChanged, converter: new BindConvTextToDouble(LR_StringFormat.CurrencyToString));
+            _colDiffV = new DataGridTextColumnCustom(nameof(DocumentLinesModel.InventaryDifferenceValue), CynerenLabels._Labels.Labels.DifferenceValue, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterNumericFunc: (t, s) => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).InventaryDifferenceValue, t, s),
+                                          isReadOnly: true, colBindMode: BindingMode.TwoWay, updateSourceTrigger: UpdateSourceTrigger.PropertyChanged, stringConv: new BindConvTextToDouble(LR_StringFormat.CurrencyToString));
             _colDiffV.Order = 35;
             _dtgLine.Columns.Add(_colDiffV);
-            _colConfirmed = new DataGridCheckBoxColumnCustom(nameof(DocumentLinesModel.Confirmed), CynerenLabels._Labels.Labels.Confirmed, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterFunction: t => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Confirmed, t),
-                                          isReadOnly: true, dataGrid: _dtgLine);
+            _colConfirmed = new DataGridCheckBoxColumnCustom(nameof(DocumentLinesModel.Confirmed), CynerenLabels._Labels.Labels.Confirmed, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterBool: t => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Confirmed, t),
+                                          isReadOnly: true, gridView: _dtgLine);
             _dtgLine.Columns.Add(_colConfirmed);
 
-            _colClosed = new DataGridCheckBoxColumnCustom(nameof(DocumentLinesModel.Closed), CynerenLabels._Labels.Labels.Closed, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterFunction: t => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Closed, t),
-                                          isReadOnly: true, dataGrid: _dtgLine);
+            _colClosed = new DataGridCheckBoxColumnCustom(nameof(DocumentLinesModel.Closed), CynerenLabels._Labels.Labels.Closed, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, filterBool: t => (object f) => Common.Helper.FilterHelper.FilterCust((f as DocumentLinesModel).Closed, t),
+                                          isReadOnly: true, gridView: _dtgLine);
             _dtgLine.Columns.Add(_colClosed);
 
             _btnGoItem = new DataGridColumnButtonCustom(CynerenLabels._Labels.Labels.Zoom_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), buttonDictionary: ButtonDictionary.Grid);
@@ -1006,11 +1005,11 @@ namespace Client.Modules._Documents.Wizard
                     }
                     else
                     {
-                        new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.ErrorValidation, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                        new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.ErrorValidation, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                         return false;
                     }
 
-                    new PopUp(TypePopUp.MessageOfLowImportance, CynerenLabels._Labels.Labels.SaveDone, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.MessageOfLowImportance, CynerenLabels._Labels.Labels.SaveDone, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                 }
 
                 return true;
@@ -1109,11 +1108,11 @@ namespace Client.Modules._Documents.Wizard
 
             if (_currModel.PartialInventory == null)
             {
-                new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.PartialInventoryNotChosen, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.PartialInventoryNotChosen, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                 return;
             }
 
-            PopUp popUp = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.WantConfirmDocument, messageDictionary: TextBlockDictionary.H1_Standard);
+            PopUp popUp = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.WantConfirmDocument, textBlockDictionary: TextBlockDictionary.H1_Standard);
             popUp.ShowEx();
             if (popUp.DialogResult == false)
             {
@@ -1138,7 +1137,7 @@ namespace Client.Modules._Documents.Wizard
                 }
                 else
                 {
-                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.ErrorValidation, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.ErrorValidation, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                     return;
                 }
             }
@@ -1155,7 +1154,7 @@ namespace Client.Modules._Documents.Wizard
                 // the window open.
                 if (_currModel.IsChanged || _currModel.DocLinesModel?.Any(w => w.IsChanged) == true)
                 {
-                    PopUp pop = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.SavingBeforeClose, messageDictionary: TextBlockDictionary.H1_Standard);
+                    PopUp pop = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.SavingBeforeClose, textBlockDictionary: TextBlockDictionary.H1_Standard);
                     pop.ShowEx();
                     if ((bool)pop.DialogResult.GetValueOrDefault(true))
                     {
@@ -1183,7 +1182,7 @@ namespace Client.Modules._Documents.Wizard
 
             try
             {
-                PopUp message = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.CreateTemplate, messageDictionary: TextBlockDictionary.H1_Standard);
+                PopUp message = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.CreateTemplate, textBlockDictionary: TextBlockDictionary.H1_Standard);
                 message.ShowEx();
 
                 // The template is copied from the application's resource folder before the item
@@ -1299,7 +1298,7 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
-                PopUp message = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.CreateTemplate, messageDictionary: TextBlockDictionary.H1_Standard);
+                PopUp message = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.CreateTemplate, textBlockDictionary: TextBlockDictionary.H1_Standard);
                 message.ShowEx();
 
                 if (message.DialogResult == true)
@@ -1372,7 +1371,7 @@ namespace Client.Modules._Documents.Wizard
 
                 if (_errorCount > 0)
                 {
-                    new PopUp(TypePopUp.Warning, string.Format(CynerenLabels._Labels.Labels.ErrorImportInLine, _errorCount), messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.Warning, string.Format(CynerenLabels._Labels.Labels.ErrorImportInLine, _errorCount), textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
 
                     // choise the save patch
                     using (System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog())
@@ -1389,7 +1388,7 @@ namespace Client.Modules._Documents.Wizard
                 }
                 else
                 {
-                    new PopUp(TypePopUp.MessageOfLowImportance, string.Format(CynerenLabels._Labels.Labels.ImportDone, _lineImported.ToString()), messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.MessageOfLowImportance, string.Format(CynerenLabels._Labels.Labels.ImportDone, _lineImported.ToString()), textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                 }
             });
         }
@@ -1636,7 +1635,7 @@ namespace Client.Modules._Documents.Wizard
                 // dialogs do not open on top of this popup.
                 RoutedEventHandler import = null;
 
-                PopUp popUp = new PopUp(TypePopUp.Info, CynerenLabels._Labels.Labels.ChooseImportFileType, this, TextBlockDictionary.H1_Standard, iconLogo: CynerenLabels._Labels.Labels.Import_Img);
+                PopUp popUp = new PopUp(TypePopUp.Info, CynerenLabels._Labels.Labels.ChooseImportFileType, this, TextBlockDictionary.H1_Standard, img: CynerenLabels._Labels.Labels.Import_Img);
 
                 void action(string text, RoutedEventHandler handler)
                 {
@@ -1679,7 +1678,7 @@ namespace Client.Modules._Documents.Wizard
             {
                 if (_cmbWarehouse.SelectedValue == null || _cmbWarehouse.SelectedValue.ToLong() == 0)
                 {
-                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.WarehouseNotValid, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.WarehouseNotValid, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
 
                     return;
                 }
@@ -1710,7 +1709,7 @@ namespace Client.Modules._Documents.Wizard
                 _cisRows = DeviceHelper.ReadCisInventory(File.ReadAllLines(_importFilePath), _cisInvalidRows);
                 if (_cisRows.Count == 0)
                 {
-                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.CisFileNotValid, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.CisFileNotValid, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                     return;
                 }
 
@@ -1822,11 +1821,11 @@ namespace Client.Modules._Documents.Wizard
 
                 int errorLines = _cisNotFound.Count + _cisInvalidRows.Count;
                 // The summary shows matched items, merged lines, not-found rows and invalid rows.
-                new PopUp(errorLines > 0 ? TypePopUp.Warning : TypePopUp.MessageOfLowImportance, string.Format(CynerenLabels._Labels.Labels.CisImportResult, itemData.Count, actuDoc, _cisNotFound.Count, _cisInvalidRows.Count), messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                new PopUp(errorLines > 0 ? TypePopUp.Warning : TypePopUp.MessageOfLowImportance, string.Format(CynerenLabels._Labels.Labels.CisImportResult, itemData.Count, actuDoc, _cisNotFound.Count, _cisInvalidRows.Count), textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
 
                 if (errorLines > 0)
                 {
-                    PopUp popUp = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.DoYouWantSaveErrors, messageDictionary: TextBlockDictionary.H1_Standard);
+                    PopUp popUp = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.DoYouWantSaveErrors, textBlockDictionary: TextBlockDictionary.H1_Standard);
                     popUp.ShowEx();
                     if (popUp.DialogResult == true)
                     {
@@ -1865,7 +1864,7 @@ namespace Client.Modules._Documents.Wizard
                 }
                 if (!ProcessHelper.ExecuteBatch(importCommand))
                 {
-                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.LoadFromDeviceFailed, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                    new PopUp(TypePopUp.Warning, CynerenLabels._Labels.Labels.LoadFromDeviceFailed, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
                     return;
                 }
             }
@@ -1989,7 +1988,7 @@ namespace Client.Modules._Documents.Wizard
             }
             else
             {
-                new PopUp(TypePopUp.AcceptOnly, CynerenLabels._Labels.Labels.OperationFailed, messageDictionary: TextBlockDictionary.H1_Standard).ShowEx();
+                new PopUp(TypePopUp.AcceptOnly, CynerenLabels._Labels.Labels.OperationFailed, textBlockDictionary: TextBlockDictionary.H1_Standard).ShowEx();
             }
         }
 

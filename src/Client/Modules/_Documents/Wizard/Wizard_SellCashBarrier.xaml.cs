@@ -9,7 +9,6 @@ using Common.Model.Internal;
 using Common.Helper;
 using Common.Helper.Extention;
 using Common.Enum;
-using Client.Utility;
 using Common.MessageDictionary;
 using Common.GlobalProperties;
 using Common.Model.Filter;
@@ -23,14 +22,11 @@ using System.Windows.Controls.Primitives;
 using VisualApplicationFramework.Controls;
 using Common.Service.ServiceHelper;
 using VisualApplicationFramework.Controls.Virtualization;
-using Common.Service.ServiceModel.Documents.Response;
-using Common.Service.ServiceModel.Documents.Request;
 using Common.BindingConverter;
 using Common.StringFormat;
 using Client.ObjectProviders;
 using LiveCharts;
 using LiveCharts.Wpf;
-using Common.MVVM.Controls;
 using NerpLabels._Labels;
 
 namespace Client.Modules._Documents.Wizard

@@ -1,22 +1,18 @@
 using Client.Modules._Items.Wizard;
 using Client.ObjectProviders;
 using Client.Services;
-using Client.Utility;
 using ClientModule.CS_ObjectProviders.Discovery;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
-using Common.Math;
 using Common.MessageDictionary;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.Imports;
 using Common.Model.Internal;
 using Common.Model.View;
-using Common.Service.DataContract.Request;
-using Common.Service.Framework;
 using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel;
 using Common.Service.ServiceModel.Numerations.Response;
@@ -373,7 +369,7 @@ namespace Client.Modules._Documents.Wizard
                      , 0
                      , this._dtgLine
                      , (StandardHelper.Enum.FilterStringType t, string s) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).ItemCode, t, s)); }
-                     , null, null, null);
+                     , null, null);
 
 
             this._colItemCode.OnLostFocus += cOnLostFocus;
@@ -414,7 +410,7 @@ namespace Client.Modules._Documents.Wizard
                      , null
                      , 0
                      , this._dtgLine, null, (StandardHelper.Enum.FilterNumericType t, string s) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Quantity, t, s)); }
-                     , null, null);
+                     , null);
 
             this._colQuantity.OnLostFocus += colUpdateRow;
             this._colQuantity.Order = 30;
@@ -453,8 +449,7 @@ namespace Client.Modules._Documents.Wizard
                      , this._dtgLine
                              , null
                              , null
-                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); }
-                     , null);
+                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); });
             this._dtgLine.Columns.Add(_colExp);
             #endregion
 

@@ -166,8 +166,8 @@ namespace Client.Modules._Groups.Wizard
                 _Labels.ItemCode,
                 new DataGridLength(2, DataGridLengthUnitType.Star), _dtgLine,
                 (t, s) => f => FilterHelper.FilterCust((f as GroupLinesModel).ElementCode, t, s),
-                BindingMode: BindingMode.TwoWay,
-                updateSource: System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
+                colBindMode: BindingMode.TwoWay,
+                updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 builderContextMenu: builderContextMenuItemRef,
                 columClass: 0
                 );
@@ -181,9 +181,9 @@ namespace Client.Modules._Groups.Wizard
                 _Labels.Description,
                 new DataGridLength(4, DataGridLengthUnitType.Star), _dtgLine,
                 (t, s) => f => FilterHelper.FilterCust((f as GroupLinesModel).ElementDescription, t, s),
-                IsReadOnly: true,
-                BindingMode: BindingMode.TwoWay,
-                updateSource: System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
+                isReadOnly: true,
+                colBindMode: BindingMode.TwoWay,
+                updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged,
                 builderContextMenu: null,
                 columClass: 0
                 );           

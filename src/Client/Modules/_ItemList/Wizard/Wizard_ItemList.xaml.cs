@@ -1,5 +1,4 @@
 using ClientModule.CS_ObjectProviders.Discovery;
-using Client.Helpers;
 using Client.ObjectProviders;
 using Client.Services;
 using Common.Enum;
@@ -8,13 +7,10 @@ using Common.Helper;
 using Common.Helper.Extention;
 using Common.MessageDictionary;
 using Common.Model;
-using Common.Model.ExportExcel;
 using Common.Model.Filter;
 using Common.Model.Imports;
 using Common.Model.Internal;
-using Common.Model.Internal.ClassPriceExport;
 using Common.Service.ServiceModel.Documents;
-using Common.Service.ServiceModel.ItemLists.Response;
 using Common.StringFormat;
 using CR_ClientManagerService;
 using Microsoft.Reporting.WinForms;
@@ -39,13 +35,10 @@ using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
-using VisualApplicationFramework.PageBaseClass;
-using VisualApplicationFramework.Pages;
 using VisualApplicationFramework.Progress_Bar;
 using Xceed.Wpf.Toolkit.Primitives;
 using KeyString = Common.Model.Internal.KeyString;
 using FilterStringType = StandardHelper.Enum.FilterStringType;
-using ModelHelpers = Common.Helper.GeneralHelper;
 using ModelGlobalStaticMethods = Common.GlobalProperties.GlobalStaticMethods;
 
 namespace Client.Modules._ItemList.Wizard
@@ -205,7 +198,7 @@ namespace Client.Modules._ItemList.Wizard
                 this._dtgItemListLine.Columns.Add(new DataGridComboBoxColumnCustom("UmToInt", Labels.UM,
                         CiD.GetSourceEnum(typeof(UMs)), "Display", "Value", 100, this._dtgItemListLine, (t, s) => f => (f as ItemListLineModel).UmToInt.FilterCust(t, s), typeof(UMs)));
 
-                var priceC = new DataGridTextColumnCustom("Price", Labels.Price, 100, _dtgItemListLine, (t, s) => f => (f as ItemListLineModel).Price.FilterCust(t, s), LR_StringFormat.CurrencyDateGridColumn, UpdateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus);
+                var priceC = new DataGridTextColumnCustom("Price", Labels.Price, 100, _dtgItemListLine, (t, s) => f => (f as ItemListLineModel).Price.FilterCust(t, s), LR_StringFormat.CurrencyDateGridColumn, updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus);
                 priceC.OnLostFocus += priceC_OnLostFocus;
                 this._dtgItemListLine.Columns.Add(priceC);
                 this._dtgItemListLine.Columns.Add(new DataGridTextColumnCustom("AvgCost", Labels.AvgCost, 100, _dtgItemListLine, (t, s) => f => (f as ItemListLineModel).AvgCost.FilterCust(t, s), LR_StringFormat.CurrencyDateGridColumn, true));
@@ -214,7 +207,7 @@ namespace Client.Modules._ItemList.Wizard
 
 
                 this._dtgItemListLine.Columns.Add(new DataGridTextColumnCustom("PricePromo", Labels.PricePromo, 100, _dtgItemListLine, (t, s) => f => (f as ItemListLineModel).PricePromo.FilterCust(t, s)
-                   , LR_StringFormat.CurrencyDateGridColumn, UpdateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus));
+                   , LR_StringFormat.CurrencyDateGridColumn, updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus));
 
                 this._dtgItemListLine.Columns.Add(new DataGridTextColumnCustom("FromDatetime", Labels.FromDate, 100, _dtgItemListLine, (t, from, to) => f => (f as ItemListLineModel).FromDatetime.FilterCust(t, from, to), LR_StringFormat.YearMonthDay, true));
                 this._dtgItemListLine.Columns.Add(new DataGridTextColumnCustom("ToDatetime", Labels.ToDate, 100, _dtgItemListLine, (t, from, to) => f => (f as ItemListLineModel).ToDatetime.FilterCust(t, from, to), LR_StringFormat.YearMonthDay, true));
@@ -1044,7 +1037,7 @@ namespace Client.Modules._ItemList.Wizard
                     return;
                 }
 
-                if (!ProcessHelper.ExecuteBatch(vCommandFile, "", ExecuteFromFile.First))
+                if (!ProcessHelper.ExecuteBatch(vCommandFile, ""))
                 {
                     new PopUp(TypePopUp.Warning, Labels.LoadFromDeviceFailed).ShowEx();
                     return;

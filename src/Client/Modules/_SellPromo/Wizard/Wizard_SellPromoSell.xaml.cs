@@ -19,6 +19,7 @@ using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Items.Response;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
+using VisualApplicationFramework.Controls.SmartPopUps;
 using StandardHelper.Enum;
 using Common.Service.ServiceModel.SellPromo.Response;
 using Common.Service.ServiceModel.Documents;
@@ -30,6 +31,7 @@ using Common.StringFormat;
 using CR_ClientManagerService;
 using Common.Service.ServiceModel.Groups;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 
 namespace Client.Modules._SellPromo.Wizard
 {
@@ -1085,7 +1087,7 @@ namespace Client.Modules._SellPromo.Wizard
                         {
                             if (col.Name == "TriggerGroupCode")
                             {
-                                var selected = new DiscoveryGroup(SelectionMode.Single, _client, GroupType: GroupsType.SELECTION_GROUP);
+                                var selected = new DiscoveryGroup(SelectionMode.Single, _client, null, null, GroupsType.SELECTION_GROUP);
                                 selected.ShowEx();
                                 if (selected.DialogResult.GetValueOrDefault())
                                 {

@@ -1,5 +1,6 @@
 using System;
 using Common.Enum;
+using Common.Service.ServiceHelper;
 
 namespace Common.Service.ServiceModel.Documents
 {
@@ -7,7 +8,7 @@ namespace Common.Service.ServiceModel.Documents
     /// What every answer about documents carries besides Result: the code and the values of the
     /// server's message when it refused or warned, and the error when it failed.
     /// </summary>
-    public class DocumentResponseBase : ResponseBase
+    public class DocumentResponseBase : ResponseModel
     {
         public MessageCode MessageCode { get; set; }
 

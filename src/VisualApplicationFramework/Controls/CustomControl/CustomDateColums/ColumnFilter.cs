@@ -1,28 +1,27 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Common.Helper;
 
 namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 {
     /// <summary>
-    /// The filter box under a column's title. What the user types becomes (operator, value, to):
-    /// "&gt;5" greater, "&lt;5" less, "=abc" equal, "a..b" between, any other text contains; for a
-    /// column of an enum, a name of the enum filters on its value. The column's filter lambda
-    /// turns that into a test of a row, and the grid shows the rows that pass the tests of all
-    /// its filtered columns.
+    /// The filter box under a column's title, for the columns whose filter is a lambda over
+    /// (operator, value, to). What the user types becomes: "&gt;5" greater, "&lt;5" less, "=abc"
+    /// equal, "a..b" between, any other text contains; for a column of an enum, a name of the
+    /// enum filters on its value. The grid shows the rows that pass the filters of all its
+    /// filtering columns (IColumnFilter), whatever kind of column they are.
     /// </summary>
     public static class ColumnFilter
     {
-        private static readonly ConditionalWeakTable<DataGrid, Dictionary<DataGridColumn, Func<object, bool>>> _filters = new ConditionalWeakTable<DataGrid, Dictionary<DataGridColumn, Func<object, bool>>>();
-
-        public static void Attach(DataGrid grid, DataGridColumn column, Func<(FilterOperator, string, string), Func<object, bool>> filter, Type enumType = null)
+        /// <summary>
+        /// Puts the filter box under the column's title; every change hands the column its new
+        /// test (null when the box is empty) through setFilter and filters the grid again.
+        /// Returns the box.
+        /// </summary>
+        public static TextBox Attach(DataGrid grid, DataGridColumn column, Func<(FilterOperator, string, string), Func<object, bool>> filter,
+            Action<Predicate<object>> setFilter, Type enumType = null)
         {
-            if (grid == null || filter == null)
-                return;
-
             StackPanel header = new StackPanel();
             header.Children.Add(new TextBlock { Text = column.Header as string });
             TextBox box = new TextBox();
@@ -31,14 +30,28 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 
             box.TextChanged += (sender, e) =>
             {
-                Dictionary<DataGridColumn, Func<object, bool>> tests = _filters.GetOrCreateValue(grid);
                 (FilterOperator, string, string)? parsed = Parse(box.Text, enumType);
-                if (parsed == null)
-                    tests.Remove(column);
-                else
-                    tests[column] = filter(parsed.Value);
-                grid.Items.Filter = tests.Count == 0 ? null : row => tests.Values.All(test => test(row));
+                Func<object, bool> test = parsed == null || filter == null ? null : filter(parsed.Value);
+                setFilter(test == null ? null : new Predicate<object>(test));
+                Apply(grid);
             };
+            return box;
+        }
+
+        /// <summary>
+        /// Shows the rows of grid that pass the filters of all its filtering columns.
+        /// </summary>
+        public static void Apply(DataGrid grid)
+        {
+            if (grid == null)
+                return;
+            Predicate<object>[] tests = grid.Columns.OfType<IColumnFilter>()
+                .Select(s => s.CurrentFilter)
+                .Where(w => w != null)
+                .ToArray();
+            // The view cannot change its filter while a row is being edited.
+            grid.CommitEdit(DataGridEditingUnit.Row, true);
+            grid.Items.Filter = tests.Length == 0 ? null : row => tests.All(test => test(row));
         }
 
         /// <summary>

@@ -3,13 +3,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Common.Helper;
+using StandardHelper.Enum;
 
 namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 {
     /// <summary>
     /// Text column bound to one property of the row.
     /// </summary>
-    public class DataGridColumnTxt : DataGridTextColumn
+    public class DataGridColumnTxt : DataGridTextColumn, IColumnFilter, IDataGridColumnName
     {
         /// <param name="bindingPath">Property of the row that the column shows; also the sort key.</param>
         /// <param name="header">Column title.</param>
@@ -68,7 +69,46 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             IValueConverter converter = null)
             : this(bindingPath, header, width, isReadOnly, stringFormat, bindingMode, updateSourceTrigger, 0, converter)
         {
-            ColumnFilter.Attach(grid, this, filter);
+            _filterBox = ColumnFilter.Attach(grid, this, filter, f => CurrentFilter = f);
         }
+
+        /// <summary>
+        /// A number column with a filter box under its title: ">5", "<5" and "5" (or "=5") hand
+        /// filterNumericFunc the kind of test and the number.
+        /// </summary>
+        public DataGridColumnTxt(string bindingPath, string header, DataGridLength width, DataGrid grid, FilterNumericFunction filterNumericFunc,
+            bool isReadOnly = true, string stringFormat = "", BindingMode bindingMode = BindingMode.OneWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
+            IValueConverter converter = null)
+            : this(bindingPath, header, width, grid, f => numericTest(filterNumericFunc, f), isReadOnly, stringFormat, bindingMode, updateSourceTrigger, converter)
+        {
+        }
+
+        private static Func<object, bool> numericTest(FilterNumericFunction filterNumericFunc, (FilterOperator Operator, string Text, string To) filter)
+        {
+            FilterNumericType type = filter.Operator == FilterOperator.Greater ? FilterNumericType.Greater
+                : filter.Operator == FilterOperator.Less ? FilterNumericType.Less
+                : FilterNumericType.Equal;
+            Predicate<object> test = filterNumericFunc(type, filter.Text);
+            return test == null ? null : new Func<object, bool>(test);
+        }
+
+        private TextBox _filterBox;
+
+        /// <summary>
+        /// The test of the filter box; null while it is empty (or the column has none).
+        /// </summary>
+        public Predicate<object> CurrentFilter { get; private set; }
+
+        public void ClearFilter()
+        {
+            if (_filterBox != null)
+                _filterBox.Text = string.Empty;
+            CurrentFilter = null;
+        }
+
+        /// <summary>
+        /// The binding path of the column.
+        /// </summary>
+        public string Name => SortMemberPath;
     }
 }

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Common.Helper;
+using StandardHelper.Enum;
 
 namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 {
@@ -12,7 +13,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
     /// CiD.GetSourceEnum, or records): the row's property holds the value's selectedValuePath,
     /// the cell shows its displayMemberPath.
     /// </summary>
-    public class DataGridComboBoxColumnCustom : DataGridComboBoxColumn
+    public class DataGridComboBoxColumnCustom : DataGridComboBoxColumn, IColumnFilter, IDataGridColumnName
     {
         public delegate void OnSelectValueChangedEvent(object sender, SelectionChangedEventArgs e);
 
@@ -45,6 +46,17 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
                 MinWidth = minWidth;
         }
 
+        /// <summary>
+        /// A read-only column (as the first constructor makes it) with a filter box under its
+        /// title.
+        /// </summary>
+        public DataGridComboBoxColumnCustom(string bindingPath, string header, IEnumerable source, string displayMemberPath, string selectedValuePath, DataGridLength width,
+            DataGrid grid, Func<FilterOperator, string, Func<object, bool>> filter, Type enumType = null)
+            : this(bindingPath, header, source, displayMemberPath, selectedValuePath, width, true, null, BindingMode.OneWay, 0, UpdateSourceTrigger.Default,
+                grid, filter == null ? null : (Func<(FilterOperator, string, string), Func<object, bool>>)(t => filter(t.Item1, t.Item2)), enumType)
+        {
+        }
+
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
             FrameworkElement element = base.GenerateEditingElement(cell, dataItem);
@@ -62,18 +74,44 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             DataGrid grid, Func<(FilterOperator, string, string), Func<object, bool>> filter, Type enumType = null)
             : this(bindingPath, header, source, displayMemberPath, selectedValuePath, width, isReadOnly, converter, mode, minWidth, updateSourceTrigger)
         {
-            ColumnFilter.Attach(grid, this, filter, enumType);
+            _filterBox = ColumnFilter.Attach(grid, this, filter, f => CurrentFilter = f, enumType);
         }
 
         /// <summary>
-        /// The same with the filter given as (operator, text).
+        /// The same with the filter given as a FilterComboBoxValueFunction: the value typed (for an
+        /// enum column, a name of the enum gives its value) is the one value chosen; text that is
+        /// no whole number lets no row pass.
         /// </summary>
         public DataGridComboBoxColumnCustom(string bindingPath, string header, IEnumerable source, string displayMemberPath, string selectedValuePath, DataGridLength width,
             bool isReadOnly, IValueConverter converter, BindingMode mode, int minWidth, UpdateSourceTrigger updateSourceTrigger,
-            DataGrid grid, Func<FilterOperator, string, Func<object, bool>> filter, Type enumType = null)
+            DataGrid grid, FilterComboBoxValueFunction filter, Type enumType = null)
             : this(bindingPath, header, source, displayMemberPath, selectedValuePath, width, isReadOnly, converter, mode, minWidth, updateSourceTrigger,
-                grid, filter == null ? null : (Func<(FilterOperator, string, string), Func<object, bool>>)(t => filter(t.Item1, t.Item2)), enumType)
+                grid, filter == null ? null : (Func<(FilterOperator, string, string), Func<object, bool>>)(t => filter(FilterValueListType.In, int.TryParse(t.Item2, out int value) ? new[] { value } : new int[0])), enumType)
         {
         }
+
+        private TextBox _filterBox;
+
+        /// <summary>
+        /// The test of the filter box; null while it is empty (or the column has none).
+        /// </summary>
+        public Predicate<object> CurrentFilter { get; private set; }
+
+        /// <summary>
+        /// The place the page gives the column among its grid's editable columns; 0 for none.
+        /// </summary>
+        public int Order { get; set; }
+
+        public void ClearFilter()
+        {
+            if (_filterBox != null)
+                _filterBox.Text = string.Empty;
+            CurrentFilter = null;
+        }
+
+        /// <summary>
+        /// The binding path of the column.
+        /// </summary>
+        public string Name => SortMemberPath;
     }
 }

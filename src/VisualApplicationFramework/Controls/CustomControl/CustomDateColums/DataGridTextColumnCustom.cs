@@ -18,7 +18,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
     /// limit), raises OnLostFocus (sender: the text box) when it loses the focus, and opens on a
     /// right click the menu that builderContextMenu gives.
     /// </summary>
-    public class DataGridTextColumnCustom : DataGridTextColumn, IColumnFilter
+    public class DataGridTextColumnCustom : DataGridTextColumn, IColumnFilter, IDataGridColumnName
     {
         #region Delegates and events
 
@@ -109,6 +109,18 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// <summary>
         /// A text column with its filter.
         /// </summary>
+        /// <summary>
+        /// The long form with one more filter slot, between the number and the date filters, as
+        /// the document wizards write it; no caller fills that slot (a text column filters by
+        /// text, number or date only).
+        /// </summary>
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, string stringFormat, bool isReadOnly, BindingMode colBindMode,
+            UpdateSourceTrigger updateSourceTrigger, int desiredCharNumber, IValueConverter stringConv, BuilderContextMenu builderContextMenu, int columClass,
+            DataGrid customDataGrid, FilterFunction filterFunction, FilterNumericFunction filterNumericFunc, FilterBoolFunction filterBoolFunc, FilterDateFunction filterDateFunc)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, filterNumericFunc, filterDateFunc)
+        {
+        }
+
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterFunction filterFunction,
             string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
@@ -149,6 +161,16 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// The test the column's filter makes of a row now; null while the filter is empty.
         /// </summary>
         public Predicate<object> CurrentFilter { get; private set; }
+
+        /// <summary>
+        /// The place the page gives the column among its grid's editable columns; 0 for none.
+        /// </summary>
+        public int Order { get; set; }
+
+        /// <summary>
+        /// The path of the row property the column shows.
+        /// </summary>
+        public string Name => SortMemberPath;
 
         #endregion Properties
 

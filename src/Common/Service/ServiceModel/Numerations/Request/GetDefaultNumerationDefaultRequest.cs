@@ -16,5 +16,11 @@ namespace Common.Service.ServiceModel.Numerations.Request
         }
 
         public NumerationType NumerationType { get; set; }
+
+        /// <summary>
+        /// Set on the first of several codes asked for in a row (the orders the assistant
+        /// proposes).
+        /// </summary>
+        public bool First { get; set; }
     }
 }

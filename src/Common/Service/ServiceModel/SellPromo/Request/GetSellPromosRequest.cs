@@ -7,7 +7,7 @@ namespace Common.Service.ServiceModel.SellPromo.Request
     /// <summary>
     /// Asks for the promotions that match the filter, one page of them when the filter carries one.
     /// </summary>
-    public class GetSellPromosRequest : IReturn<GetSellPromosResponse>
+    public class GetSellPromosRequest : IReturn<GetSellPromoResponse>
     {
         public GetSellPromosRequest(SellPromoFilter filter)
         {

@@ -2,7 +2,7 @@ using Common.Model;
 
 namespace Common.Service.ServiceModel.SellPromo.Response
 {
-    public class GetSellPromosResponse : ResponseBase
+    public class GetSellPromoResponse : ResponseBase
     {
         public SellPromoModel[] SellPromoModels { get; set; }
     }

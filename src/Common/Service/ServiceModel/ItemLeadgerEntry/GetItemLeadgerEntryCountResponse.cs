@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ItemLeadgerEntry
+{
+    public class GetItemLeadgerEntryCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Model;
+
+namespace Common.Service.ServiceModel.ItemLists
+{
+    public class DeleteItemListsResponse : ResponseBase
+    {
+    }
+}

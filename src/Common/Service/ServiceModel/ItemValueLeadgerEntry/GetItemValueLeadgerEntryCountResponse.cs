@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.ItemValueLeadgerEntry
+{
+    public class GetItemValueLeadgerEntryCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

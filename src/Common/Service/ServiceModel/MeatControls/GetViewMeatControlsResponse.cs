@@ -1,0 +1,9 @@
+using Common.Model.View;
+
+namespace Common.Service.ServiceModel.MeatControls
+{
+    public class GetViewMeatControlsResponse : ResponseBase
+    {
+        public ViewMeatControlModel[] ViewMeatControls { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Service.ServiceModel.Shared
+{
+    public class GetPointFidelityLeadgerEntryCountResponse : ResponseBase
+    {
+        public int Count { get; set; }
+    }
+}

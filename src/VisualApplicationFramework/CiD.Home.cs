@@ -1,0 +1,36 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace VisualApplicationFramework
+{
+    public static partial class CiD
+    {
+        #region Home
+
+        /// <summary>
+        /// Adds one of the home page's menu buttons (image over text) to the group's panel.
+        /// </summary>
+        public static Button AddButtonHomePanel(GroupBox group, string text, byte[] img)
+        {
+            StackPanel content = new StackPanel { Orientation = Orientation.Vertical };
+            content.Children.Add(new Image { Source = ImageSourceFactory.FromBytes(img), Width = 48, Height = 48 });
+            content.Children.Add(new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, TextAlignment = TextAlignment.Center, MaxWidth = 110 });
+            Button button = new Button { Content = content, Width = 120, Height = 100, Margin = new Thickness(5) };
+            addToParent(group.Content as Panel ?? (FrameworkElement)group, button);
+            return button;
+        }
+
+        /// <summary>
+        /// Adds a group box whose header is a control (an image beside a title, say).
+        /// </summary>
+        public static GroupBox AddGroupBox(this FrameworkElement parent, FrameworkElement header, GroupBoxDictionary groupBoxDictionary = default)
+        {
+            GroupBox groupBox = new GroupBox { Header = header, Margin = new Thickness(4) };
+            applyStyle(groupBox, groupBoxDictionary);
+            addToParent(parent, groupBox);
+            return groupBox;
+        }
+
+        #endregion Home
+    }
+}
