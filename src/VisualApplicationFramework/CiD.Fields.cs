@@ -112,6 +112,26 @@ namespace VisualApplicationFramework
             return stackPanel;
         }
 
+        /// <summary>
+        /// The order wizard's form of AddButton, with the image as a bitmap (on a StackPanel).
+        /// </summary>
+        public static Button AddButton(StackPanel parent, string text, System.Drawing.Bitmap img,
+            ButtonDictionary buttonDictionary = default,
+            ImageDictionary imageDictionary = default,
+            LabelDictionary labelDictionary = default)
+        {
+            byte[] bytes = null;
+            if (img != null)
+            {
+                using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+                {
+                    img.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                    bytes = stream.ToArray();
+                }
+            }
+            return AddButton((FrameworkElement)parent, text, bytes, buttonDictionary, imageDictionary, labelDictionary);
+        }
+
         #endregion Fields
 
         #region Bindings
@@ -139,6 +159,15 @@ namespace VisualApplicationFramework
                 binding.UpdateSourceTrigger = updateSourceTrigger.Value;
 
             return element.SetBinding(property, binding);
+        }
+
+        /// <summary>
+        /// Shows the <paramref name="path"/> property of <paramref name="source"/> in
+        /// <paramref name="property"/> through the format (one way: a formatted total is not typed back).
+        /// </summary>
+        public static BindingExpressionBase AddBinding(this FrameworkElement element, string path, DependencyProperty property, object source, string stringFormat)
+        {
+            return AddBinding(element, path, property, source, BindingMode.OneWay, null, stringFormat);
         }
 
         #endregion Bindings

@@ -273,9 +273,10 @@ namespace VisualApplicationFramework
         /// <paramref name="values"/> only the members of those values are offered. Returns the
         /// items.
         /// </summary>
-        public static KeyValue[] AddSourceEnum(this ItemsControl itemsControl, Type enumType, int[] values = null)
+        public static KeyValue[] AddSourceEnum(this ItemsControl itemsControl, Type enumType, params int[] values)
         {
-            KeyValue[] items = GetSourceEnum(enumType, values);
+            // No value given offers every member.
+            KeyValue[] items = GetSourceEnum(enumType, values?.Length > 0 ? values : null);
 
             AddSource(itemsControl, items, nameof(KeyValue.Value), nameof(KeyValue.Display));
             return items;

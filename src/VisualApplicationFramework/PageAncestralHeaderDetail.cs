@@ -177,7 +177,7 @@ namespace VisualApplicationFramework
         /// closed normally) and starts writing a draft of getModel's model every minute while it
         /// has unsaved changes. Returns the draft when the user takes it, else getModel's model.
         /// </summary>
-        protected T StartAutosaveAndCheckPending<T>(Func<T> getModel) where T : Models
+        protected T StartAutosaveAndCheckPending<T>(GetCurrModel<T> getModel) where T : Models
         {
             T model = getModel();
             string path = autosavePath();
@@ -209,6 +209,14 @@ namespace VisualApplicationFramework
             _autosaveTimer.Tick += (sender, e) => writeAutosave();
             _autosaveTimer.Start();
             return model;
+        }
+
+        /// <summary>
+        /// Tells the controls bound to CurrentModel that its values changed.
+        /// </summary>
+        protected void DataChanged()
+        {
+            CurrentModel?.DataChanged();
         }
 
         /// <summary>

@@ -38,7 +38,27 @@ namespace VisualApplicationFramework
         /// </summary>
         protected WrapPanel _wrapSummary;
 
-        private WrapPanel _wrapButtons;
+        /// <summary>
+        /// The box around the summary panel; null on a page without one.
+        /// </summary>
+        protected GroupBox _summaryGroupBox;
+
+        /// <summary>
+        /// The button bar. It exists from the page's construction, so a page may add its own
+        /// buttons in its constructor; they follow the buttons of CreateButton.
+        /// </summary>
+        protected WrapPanel _wrapPanelButton
+        {
+            get { return _wrapButtons; }
+        }
+
+        private readonly WrapPanel _wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
+
+        /// <summary>
+        /// The row of the filter panel that holds the page's check box filters (check boxes only),
+        /// after the filters of CreateFastTabFilter.
+        /// </summary>
+        protected WrapPanel _wrapCheckBoxes = new WrapPanel();
         private WrapPanel _wrapFilter;
 
         /// <summary>
@@ -94,10 +114,14 @@ namespace VisualApplicationFramework
         {
             base.AfterLoad(sender, e);
 
-            _wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
             DockPanel.SetDock(_wrapButtons, Dock.Top);
             DetailBlock.Children.Add(_wrapButtons);
+            // Buttons the page added before it was loaded go after its standard ones.
+            UIElement[] added = _wrapButtons.Children.Cast<UIElement>().ToArray();
+            _wrapButtons.Children.Clear();
             CreateButton(_wrapButtons);
+            foreach (UIElement button in added)
+                _wrapButtons.Children.Add(button);
 
             _wrapFilter = new WrapPanel();
             _filterScrollView = new ScrollViewer { Content = _wrapFilter, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
@@ -105,6 +129,7 @@ namespace VisualApplicationFramework
             DockPanel.SetDock(filterBox, Dock.Top);
             DetailBlock.Children.Add(filterBox);
             CreateFastTabFilter(_wrapFilter);
+            _wrapFilter.Children.Add(_wrapCheckBoxes);
 
             if (_showSummary)
                 CreateSummary();
@@ -136,13 +161,14 @@ namespace VisualApplicationFramework
         protected abstract void InitColumnsBinding(DataGridCustom gridView);
 
         /// <summary>
-        /// Adds the summary panel, docked below the grid, and returns it; the page fills it.
+        /// Adds the summary panel, in a box docked below the grid, and returns it; the page fills it.
         /// </summary>
         protected virtual WrapPanel CreateSummary()
         {
-            WrapPanel wrapSummary = new WrapPanel { Margin = new Thickness(0, 5, 0, 0) };
-            DockPanel.SetDock(wrapSummary, Dock.Bottom);
-            DetailBlock.Children.Add(wrapSummary);
+            WrapPanel wrapSummary = new WrapPanel();
+            _summaryGroupBox = new GroupBox { Content = wrapSummary, Margin = new Thickness(0, 5, 0, 0) };
+            DockPanel.SetDock(_summaryGroupBox, Dock.Bottom);
+            DetailBlock.Children.Add(_summaryGroupBox);
             _wrapSummary = wrapSummary;
             return wrapSummary;
         }

@@ -24,6 +24,14 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
+        /// The popup centred on <paramref name="window"/>, styled by <paramref name="owner"/>.
+        /// </summary>
+        public PopUp(TypePopUp typePopUp, string message, Window window, WindowsDictionary owner)
+            : this(typePopUp, message, window, default, default, owner)
+        {
+        }
+
+        /// <summary>
         /// Builds the popup; nothing is shown until <see cref="ShowEx"/> or ShowDialog. With an
         /// owner the popup opens centred on it, otherwise centred on the screen. The dictionaries
         /// style the message, the caption and the window; default keeps the plain look. An
@@ -159,6 +167,14 @@ namespace VisualApplicationFramework
         public static bool ShowConfirmDelete(int count = 1)
         {
             return new PopUp(TypePopUp.YesNo, string.Format(Labels.ConfirmDeleteItems, count)).ShowDialog() == true;
+        }
+
+        /// <summary>
+        /// Asks the user to confirm <paramref name="message"/>; true when the answer is Yes.
+        /// </summary>
+        public static bool ShowConfirm(string message)
+        {
+            return new PopUp(TypePopUp.YesNo, message).ShowDialog() == true;
         }
 
         /// <summary>

@@ -115,6 +115,12 @@ namespace VisualApplicationFramework
         Type_3 = YesNo,
         Type_4 = YesNo,
         Filter = YesNo,
+        // Names of the documents list (input: a popup with controls to fill).
+        CONFIRM = YesNo,
+        PopUp_Image = Information,
+        input = YesNo,
+        required = Warning,
+        general = Information,
 
         // Names of the inventory, adjustment and packing slip wizards (a popup with controls to fill is a YesNo one: Yes confirms them).
         INPUTCOMBOBOX = YesNo,
@@ -125,5 +131,20 @@ namespace VisualApplicationFramework
         MessageOfLowImportance = Information,
         AcceptDataTextReadOnly = OkOnly,
         ProgressIndeterminateWithText = OkOnly,
+        ComboBox = YesNo,
+        ChoiceMenu = OkOnly,
+
+        // Names of the supplier invoice wizard and the AI reading (a popup with controls to fill is a YesNo one: Yes confirms them).
+        message = Warning,
+        Error_ = Error,
+        confirm = YesNo,
+        custom = YesNo,
+        Form = YesNo,
+        ConfirmationAlert = YesNo,
+        Search = YesNo,
+        Prompt = YesNo,
+        NewItemDocument = YesNo,
+        List = YesNo,
+        ButtonChoice = OkOnly,
     }
 }

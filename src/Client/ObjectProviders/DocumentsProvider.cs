@@ -6,9 +6,9 @@ using VisualApplicationFramework;
 namespace Client.ObjectProviders
 {
     /// <summary>
-    /// The documents that match the page's filter.
+    /// The documents that match the page's filter, whatever form of filter the list builds.
     /// </summary>
-    public class DocumentsProvider : ServiceProvider<DocumentsModel, DocumentsFilter>
+    public class DocumentsProvider : ServiceProvider<DocumentsModel, GenericFilter>
     {
         public DocumentsProvider(Service service, GetFilter getFilter) : base(getFilter, service.GetDocumentsCount, f => service.GetDocuments(f).DocumentsModels)
         {

@@ -24,14 +24,22 @@ namespace Client.ObjectProviders
             _get = get;
         }
 
+        /// <summary>
+        /// The filter the last fetch was made with.
+        /// </summary>
+        public GenericFilter Filter { get; private set; }
+
         public int FetchCount()
         {
-            return _count((TFilter)_getFilter());
+            TFilter filter = (TFilter)_getFilter();
+            Filter = filter;
+            return _count(filter);
         }
 
         public IList<TModel> FetchRange(int startIndex, int count)
         {
             TFilter filter = (TFilter)_getFilter();
+            Filter = filter;
             filter.Skip = startIndex;
             filter.Take = count;
             return _get(filter);

@@ -14,7 +14,7 @@ namespace Client.Services
         /// The documents that match the filter (one page of them when the filter carries one).
         /// When the call fails the answer has Result false and no document.
         /// </summary>
-        public GetDocumentsResponse GetDocuments(DocumentsFilter filter)
+        public GetDocumentsResponse GetDocuments(GenericFilter filter)
         {
             return post(new GetDocumentsRequest(filter)) ?? new GetDocumentsResponse { DocumentsModels = Array.Empty<DocumentsModel>() };
         }
@@ -22,7 +22,7 @@ namespace Client.Services
         /// <summary>
         /// How many documents match the filter; 0 when the call fails.
         /// </summary>
-        public int GetDocumentsCount(DocumentsFilter filter)
+        public int GetDocumentsCount(GenericFilter filter)
         {
             return post(new GetDocumentsCountRequest(filter))?.Count ?? 0;
         }
@@ -134,6 +134,15 @@ namespace Client.Services
         public GetSummarySellCashBarrierResponse GetSummarySellCashBarrier(DocumentsFilter filter)
         {
             return post(new GetSummarySellCashBarrierRequest(filter)) ?? new GetSummarySellCashBarrierResponse();
+        }
+
+        /// <summary>
+        /// The rows of a till sales statistic over a period; when the call fails the answer has
+        /// Result false and no row.
+        /// </summary>
+        public GetStatisticsResponse GetStatistics(StatisticType type, DateTime? from, DateTime? to, StatisticsFilter filter)
+        {
+            return post(new GetStatisticsRequest(type, from, to, filter)) ?? new GetStatisticsResponse { Models = Array.Empty<Common.Model.View.StatisticsModel>() };
         }
 
         /// <summary>

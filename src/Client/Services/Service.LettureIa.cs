@@ -19,6 +19,14 @@ namespace Client.Services
         }
 
         /// <summary>
+        /// The server's AI reading of the pages of a supplier document, or null when the call fails.
+        /// </summary>
+        public LeggiDocumentoIaResponse LeggiDocumentoIa(LeggiDocumentoIaRequest richiesta)
+        {
+            return post(richiesta);
+        }
+
+        /// <summary>
         /// The AI readings from <paramref name="dal"/> to <paramref name="al"/> of one context
         /// (null for all); null when the call fails, with the reason in <paramref name="errore"/>.
         /// </summary>

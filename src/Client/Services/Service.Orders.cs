@@ -52,6 +52,31 @@ namespace Client.Services
             return post(new MargeOrdersRequest(orderIds)) ?? new MargeOrdersResponse();
         }
 
+        /// <summary>
+        /// Stores the order; the answer carries it as stored, or null when the call fails.
+        /// </summary>
+        public AddOrUpdateOrderResponse AddOrUpdateOrders(OrderModel order)
+        {
+            return post(new AddOrUpdateOrderRequest(order));
+        }
+
+        /// <summary>
+        /// The next order code, or null when the call fails.
+        /// </summary>
+        public string GetOrderCode()
+        {
+            return post(new GetOrderCodeRequest())?.OrderCode;
+        }
+
+        /// <summary>
+        /// The lines proposed for an order to the supplier for the warehouse; an answer whose
+        /// Result is false when the call fails.
+        /// </summary>
+        public GetPreOrderResponse GetPreOrder(long supplierId, long warehouseId, bool loadPromo, bool loadMrp, long? departmentId)
+        {
+            return post(new GetPreOrderRequest(supplierId, warehouseId, loadPromo, loadMrp, departmentId)) ?? new GetPreOrderResponse();
+        }
+
         #endregion Orders
     }
 }

@@ -12,8 +12,14 @@ namespace Common.Enum
         Device,
         Ergon,
         LR,
+        LR_Server = LR,
         SISA,
         AndroidClient,
         pda,
+
+        /// <summary>
+        /// The distribution centre's SISA system, reached through Winasit.
+        /// </summary>
+        SISA_Winasit,
     }
 }

@@ -130,7 +130,9 @@ namespace Common.Enum
         [UDocLineTypesAtt(false)]
         FreeComment = 38,
 
-        FreeLine = FreeComment,
+        /// <summary>A line with no item that carries its own quantity and price (a switch lists it beside FreeComment).</summary>
+        [UDocLineTypesAtt(false)]
+        FreeLine = 62,
         [UDocLineTypesAtt(false)]
         CommentRowTable = 39,
 

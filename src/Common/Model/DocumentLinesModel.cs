@@ -121,20 +121,45 @@ namespace Common.Model
 
         #region Reading by the assistant
 
-        /// <summary>
-        /// The line was read from a document by the assistant.
-        /// </summary>
-        public bool _iaLetta { get; set; }
+        private const string IaToCheck = "[IA da verificare] ";
+        private const string IaChecked = "[IA verificata] ";
 
         /// <summary>
-        /// Why the assistant's reading of the line needs checking; empty when it does not.
+        /// The line was read from a document by the assistant: its Info starts with the reading's
+        /// tag ("[IA da verificare] " or "[IA verificata] ") and the reason follows it, so the state
+        /// is saved with the line.
         /// </summary>
-        public string _iaMotivo { get; set; }
+        public bool _iaLetta => Info != null && (Info.StartsWith(IaToCheck) || Info.StartsWith(IaChecked));
 
         /// <summary>
-        /// The user has checked the line.
+        /// Why the assistant's reading of the line needs checking (the text after the tag); empty when it does not.
         /// </summary>
-        public bool _iaVerificata { get; set; }
+        public string _iaMotivo
+        {
+            get { return _iaLetta ? Info.Substring(_iaVerificata ? IaChecked.Length : IaToCheck.Length) : ""; }
+            set
+            {
+                if (_iaLetta)
+                {
+                    Info = (_iaVerificata ? IaChecked : IaToCheck) + value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The user has checked the line (the tag becomes "[IA verificata] ").
+        /// </summary>
+        public bool _iaVerificata
+        {
+            get { return Info != null && Info.StartsWith(IaChecked); }
+            set
+            {
+                if (_iaLetta && value != _iaVerificata)
+                {
+                    Info = (value ? IaChecked : IaToCheck) + _iaMotivo;
+                }
+            }
+        }
 
         /// <summary>
         /// A line read by the assistant with a reason to check it that the user has not checked yet.
@@ -171,9 +196,9 @@ namespace Common.Model
         public double TotalDiscount { get; set; }
 
         /// <summary>
-        /// The item's sell price, shown beside the line's own price.
+        /// The item's sell price, shown beside the line's own price; null when not read.
         /// </summary>
-        public double _sellPrice { get; set; }
+        public double? _sellPrice { get; set; }
 
         /// <summary>
         /// The margin of the line as a fraction of its amount without VAT: 0.2 is 20%.
@@ -217,6 +242,83 @@ namespace Common.Model
             }
 
             UnitPrice = price;
+        }
+
+        /// <summary>
+        /// The supplier reference the line's item was taken from; null when none.
+        /// </summary>
+        public long? ItemReferenceId { get; set; }
+
+        /// <summary>
+        /// The document a reference line points at (a packing slip of an invoice); null otherwise.
+        /// </summary>
+        public DocumentsModel DocumentRef { get; set; }
+
+        /// <summary>
+        /// The code in the line's Reference column: the code of the document it points at, else
+        /// the supplier's code of its item (or the typed text of a note).
+        /// </summary>
+        public string _referenceCode
+        {
+            get { return DocumentRef != null ? DocumentRef.DocumentCode : ItemReference; }
+            set { ItemReference = value; }
+        }
+
+        /// <summary>
+        /// The price of the last purchase of the item from the supplier; null when not known.
+        /// </summary>
+        public double? _lastCost { get; set; }
+
+        /// <summary>
+        /// The line points at a packing slip.
+        /// </summary>
+        public bool _isPackingSlip => DocLineType == Common.Enum.DocumentLineType.PackingSlipRef || DocLineType == Common.Enum.DocumentLineType.PackingSlip
+            || DocLineType == Common.Enum.DocumentLineType.Ddt || DocLineType == Common.Enum.DocumentLineType.OpenPackingSlip;
+
+        /// <summary>
+        /// The line is of an item kind (its type's IsItemsType).
+        /// </summary>
+        public bool _isItem => Common.Helper.EnumHelper.GetUDocLineTypesAtt(DocLineType)?.IsItemsType ?? false;
+
+        /// <summary>
+        /// The mark-up of the sell price without VAT on the line's unit price, as a fraction (0.3 is
+        /// 30%); 0 while either is missing.
+        /// </summary>
+        public double MarkUpPerc => UnitPrice > 0 && (_sellPrice ?? 0) > 0 ? (_sellPrice.Value / (1 + VatValue) - UnitPrice) / UnitPrice : 0;
+
+        /// <summary>
+        /// The unit price is above the last cost.
+        /// </summary>
+        public bool _alertCost => (_lastCost ?? 0) > 0 && UnitPrice > _lastCost.Value;
+
+        /// <summary>
+        /// The sell price without VAT does not cover the unit price.
+        /// </summary>
+        public bool _alertPrice => UnitPrice > 0 && (_sellPrice ?? 0) > 0 && _sellPrice.Value / (1 + VatValue) <= UnitPrice;
+
+        /// <summary>
+        /// True when discount is empty or is terms joined by "+", each a number ("." decimals)
+        /// optionally followed by "%": the form DiscountApplyed takes.
+        /// </summary>
+        public static bool AppliedDiscountValidation(string discount)
+        {
+            if (string.IsNullOrWhiteSpace(discount))
+            {
+                return true;
+            }
+            foreach (string part in discount.Split('+'))
+            {
+                string term = part.Trim();
+                if (term.EndsWith("%"))
+                {
+                    term = term.Substring(0, term.Length - 1).Trim();
+                }
+                if (!double.TryParse(term, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         #endregion Document wizards

@@ -77,7 +77,7 @@ namespace Common.Model
         /// <summary>
         /// The document's warehouse.
         /// </summary>
-        public long? _warehouseId { get; set; }
+        public long _warehouseId { get; set; }
 
         /// <summary>
         /// The supplier's name, as the lists show it.
@@ -88,6 +88,11 @@ namespace Common.Model
         /// The customer's name, as the lists show it.
         /// </summary>
         public string _customerLocal { get; set; }
+
+        /// <summary>
+        /// The warehouse's name, as the lists show it.
+        /// </summary>
+        public string _WarehouseLocal { get; set; }
 
         public System.Collections.Generic.List<DocumentLinesModel> DocLinesModel { get; set; }
 
@@ -103,6 +108,21 @@ namespace Common.Model
         /// </summary>
         public long? NumerationID { get; set; }
 
+        /// <summary>
+        /// The payment type of a supplier invoice; null until one is chosen.
+        /// </summary>
+        public long? PaymentTypeId { get; set; }
+
+        /// <summary>
+        /// The meat traceability records that came with a purchase document.
+        /// </summary>
+        public List<MeatControlModel> MeatControls { get; set; } = new List<MeatControlModel>();
+
+        /// <summary>
+        /// The VAT of the document: its total less its total without VAT.
+        /// </summary>
+        public double _totalTax => Total - TotalNoVat;
+
         public string Info { get; set; }
 
         public WarehouseModel Warehouse { get; set; }
@@ -115,6 +135,13 @@ namespace Common.Model
         public long? _warehouseDestinationId { get; set; }
 
         public CustomerModel Customer { get; set; }
+
+        public SupplierModel Supplier { get; set; }
+
+        /// <summary>
+        /// The supplier's ID, as the supplier combo box sets it; 0 for none.
+        /// </summary>
+        public long _suppId { get; set; }
 
         /// <summary>
         /// The customer's other location the goods go to.
@@ -145,6 +172,16 @@ namespace Common.Model
         /// The average amount of a ticket.
         /// </summary>
         public double AvgTicket { get; set; }
+
+        /// <summary>
+        /// The average number of items in a ticket.
+        /// </summary>
+        public double AvgBag { get; set; }
+
+        /// <summary>
+        /// Whether the sales have been sent on (to the CeDi).
+        /// </summary>
+        public bool Sended { get; set; }
 
         public double PaymentCash { get; set; }
 

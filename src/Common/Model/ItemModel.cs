@@ -38,6 +38,11 @@ namespace Common.Model
 
         public string Description { get; set; }
 
+        /// <summary>
+        /// The item's stock, filled when the filter asks WithItemStock.
+        /// </summary>
+        public double Stock { get; set; }
+
         public string ShortDescription { get; set; }
 
         public ItemsType ItemsType { get; set; }

@@ -52,5 +52,23 @@ namespace Common.Model
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
+
+        /// <summary>
+        /// Sets IsChanged and tells the bound controls that the named properties changed (all of
+        /// them when none is named).
+        /// </summary>
+        public void DataChanged(bool isChanged, params string[] propertyNames)
+        {
+            IsChanged = isChanged;
+            if (propertyNames == null || propertyNames.Length == 0)
+            {
+                DataChanged();
+                return;
+            }
+            foreach (string name in propertyNames)
+            {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using Common.Enum;
+
 namespace Common.Model
 {
     /// <summary>
@@ -20,6 +22,20 @@ namespace Common.Model
         public long SuppRefID { get; set; }
 
         public string Department { get; set; }
+
+        /// <summary>
+        /// The unit of measure of the quantity.
+        /// </summary>
+        public UMs UM { get; set; }
+
+        /// <summary>
+        /// UM as the int value its grid combo box binds to.
+        /// </summary>
+        public int _UmToInt
+        {
+            get { return (int)UM; }
+            set { UM = (UMs)value; }
+        }
 
         /// <summary>
         /// The packages ordered.
@@ -81,7 +97,7 @@ namespace Common.Model
         /// <summary>
         /// The item's stock in the order's warehouse.
         /// </summary>
-        public double DefaultStock { get; set; }
+        public double? DefaultStock { get; set; }
 
         public double TotalCostNoVat { get; set; }
 

@@ -15,9 +15,9 @@ namespace Common.Model
         public SupplierModel Supplier { get; set; }
 
         /// <summary>
-        /// The supplier's ID, as the supplier combo box binds to it.
+        /// The supplier's ID, as the supplier combo box binds to it; 0 for none yet.
         /// </summary>
-        public long? _suppId { get; set; }
+        public long _suppId { get; set; }
 
         /// <summary>
         /// The supplier's name, as the list shows it.

@@ -31,9 +31,9 @@ namespace Common.Model
         public string Description { get; set; }
 
         /// <summary>
-        /// The supplier of a purchase promotion.
+        /// The supplier of a purchase promotion; 0 for none.
         /// </summary>
-        public long? SupplierId { get; set; }
+        public long SupplierId { get; set; }
 
         public DateTime? FromDatetime { get; set; }
 

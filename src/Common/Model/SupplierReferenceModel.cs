@@ -9,6 +9,11 @@ namespace Common.Model
 
         public string ItemCode { get; set; }
 
+        /// <summary>
+        /// The item's description.
+        /// </summary>
+        public string Description { get; set; }
+
         public long SupplierId { get; set; }
 
         /// <summary>

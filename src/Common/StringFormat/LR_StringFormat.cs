@@ -116,5 +116,30 @@ namespace Common.StringFormat
         {
             get { return "yy/MM/dd"; }
         }
+
+        /// <summary>
+        /// No format: the value as it is.
+        /// </summary>
+        public static string EMPTY
+        {
+            get { return ""; }
+        }
+
+        /// <summary>
+        /// A number with thousands separators and two decimals, for a grid column's binding (a
+        /// currency symbol may go before it).
+        /// </summary>
+        public static string DoubleFormat
+        {
+            get { return "#,##0.00"; }
+        }
+
+        /// <summary>
+        /// A date without its time, for ToString: year, month and day.
+        /// </summary>
+        public static string DateWihoutTime_StringFormat
+        {
+            get { return "yyyy-MM-dd"; }
+        }
     }
 }

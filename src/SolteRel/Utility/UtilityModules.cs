@@ -115,7 +115,7 @@ namespace SolteRel.Utility
             return GetItemVariants(item.ItemType, item.ID, service, client, withStock, warehouseId);
         }
 
-        public static (bool, ItemVariantStockModel) GetItemVariants(ViewItemReferenceModel item, Service service, ClientManagerService client, bool withStock, long? warehouseId = null)
+        public static (bool, ItemVariantStockModel) GetItemVariants(ViewItemReferenceModel item, Service service, ClientManagerService client, bool withStock = false, long? warehouseId = null)
         {
             // If ItemId is null it falls back to 0. That only has an effect for VARIANT items,
             // where it asks for the stocks of item 0.

@@ -47,10 +47,10 @@ namespace Client.Modules._Documents
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Confirmed", Labels.Confirmed, new DataGridLength(1, DataGridLengthUnitType.Star), true,false));
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Closed", Labels.Closed, new DataGridLength(1, DataGridLengthUnitType.Star), true,false));
            
-            _btnEditRow = new DataGridColumnButtonCustom(Labels.Edit_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.Edit, isEnable: false);
+            _btnEditRow = new DataGridColumnButtonCustom(Labels.Edit_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.Edit, false);
             gridView.Columns.Add(_btnEditRow);
             _btnEditRow.OnClick += btnEditRow;
-            _btnDeleteRow = new DataGridColumnButtonCustom(Labels.Delete_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.Edit, isEnable: false, bindingPropertyVisibility: "Confirmed", dpPropertyListener: UIElement.VisibilityProperty, converter: new BindConvBoolToVisibility(true));
+            _btnDeleteRow = new DataGridColumnButtonCustom(Labels.Delete_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.Edit, false, "Confirmed", UIElement.VisibilityProperty, converter: new BindConvBoolToVisibility(true));
             gridView.Columns.Add(_btnDeleteRow);
             _btnDeleteRow.OnClick += btnDeleteRow;
 
@@ -158,7 +158,7 @@ namespace Client.Modules._Documents
                     ToDate = _dtpDateTo?.SelectedDate,
                     Confirmed = _chkConfirmed?.IsChecked,
                     Closed = _chkClose?.IsChecked,
-                    Associated = _chkAssociated.IsChecked,
+                    Associated = _chkAssociated?.IsChecked,
                     NumerationID = EnumsExtend.ToIntOrNull(_cmbNumeration?.SelectedValue)
 
                 };

@@ -9,6 +9,7 @@ using Common.Enum;
 using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Documents;
 using NerpLabels._Labels;
+using _Labels = NerpLabels._Labels.Labels;
 using StandardHelper;
 using StandardHelper.Helper;
 using VisualApplicationFramework;

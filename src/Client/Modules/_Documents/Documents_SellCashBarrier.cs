@@ -9,6 +9,7 @@ using Common.Model.View;
 using Common.Service.ServiceModel.Documents;
 using Microsoft.Reporting.WinForms;
 using NerpLabels;
+using _Labels = NerpLabels._Labels;
 using ReportManager;
 using ReportManager.Enum;
 using ReportManager.ReportModel.ReportModel;

@@ -161,7 +161,7 @@ namespace Client.Modules._Documents {
             // The message dictionary instance is fetched before the columns are built, ahead of
             // any column that may rely on it.
             MessageDictonaryManager.Instance();
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView, base.SelectorHandler, y: 0, gridCustom: null, filterBinding: false));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new DataGridLength(30, DataGridLengthUnitType.Pixel), false, true, gridView, base.SelectorHandler, minWidth: 0, gridCustom: null));
 
             gridView.Columns.Add(new DataGridColumnTxt("DocumentCode", NerpLabels._Labels.Labels.DocumentCode, new DataGridLength(1, DataGridLengthUnitType.Star), true));
 

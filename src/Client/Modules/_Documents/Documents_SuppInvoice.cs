@@ -13,6 +13,7 @@ using Client.ObjectProviders;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using NerpLabels._Labels;
+using _Labels = NerpLabels._Labels.Labels;
 using Common.MessageDictionary;
 using Common.Service.ServiceHelper;
 using System.Threading.Tasks;
@@ -39,109 +40,109 @@ namespace Client.Modules._Documents
             // The selection column is read-only at cell level and is driven through
             // SelectorHandler, so the top delete button can work on several rows.
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom(
-                    propertyBinding: "Selected"
-                    , headerTitle: ""
-                    , columnWidth: new DataGridLength(30, DataGridLengthUnitType.Pixel)
-                    , canUserSort: false
-                    , isReadOnly: true
-                    , dataGrid: gridView, selectorHandler: SelectorHandler)
+                    "Selected"
+                    , ""
+                    , new DataGridLength(30, DataGridLengthUnitType.Pixel)
+                    , false
+                    , true
+                    , gridView, selectorHandler: SelectorHandler)
                 );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "DocumentCode"
-                    , headerTitle: _Labels.DocumentCode
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: ""
+                    "DocumentCode"
+                    , _Labels.DocumentCode
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , ""
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "Date"
-                    , headerTitle: _Labels.Date
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: LR_StringFormat.YearMonthDay
+                    "Date"
+                    , _Labels.Date
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , LR_StringFormat.YearMonthDay
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "_customerLocal"
-                    , headerTitle: _Labels.Customer
-                    , columnWidth: new DataGridLength(3, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: ""
+                    "_customerLocal"
+                    , _Labels.Customer
+                    , new DataGridLength(3, DataGridLengthUnitType.Star)
+                    , true
+                    , ""
                     )
             );
             
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "_WarehouseLocal"
-                    , headerTitle: _Labels.Warehouse
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: ""
+                    "_WarehouseLocal"
+                    , _Labels.Warehouse
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , ""
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "TotalItems"
-                    , headerTitle: _Labels.TotalItem
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: ""
+                    "TotalItems"
+                    , _Labels.TotalItem
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , ""
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "TotalRow"
-                    , headerTitle: _Labels.TotalRow
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: ""
+                    "TotalRow"
+                    , _Labels.TotalRow
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , ""
                     )
             );
 
             // The currency symbol is read once while the column is built, so a later currency
             // change only shows after the grid is rebuilt.
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "TotalNoVat"
-                    , headerTitle: _Labels.TotalNoVat
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
+                    "TotalNoVat"
+                    , _Labels.TotalNoVat
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
                     , bindingMode: System.Windows.Data.BindingMode.TwoWay
                     , updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "_totalTax"
-                    , headerTitle: _Labels.TotalTax
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
+                    "_totalTax"
+                    , _Labels.TotalTax
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
                     , bindingMode: System.Windows.Data.BindingMode.TwoWay
                     , updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "Total"
-                    , headerTitle: _Labels.Total
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
+                    "Total"
+                    , _Labels.Total
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
                     , bindingMode: System.Windows.Data.BindingMode.TwoWay
                     , updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     )
             );
 
             gridView.Columns.Add(new DataGridColumnTxt(
-                    propertyBinding: "TotalToPaid"
-                    , headerTitle: _Labels.TotalDocToPaid
-                    , columnWidth: new DataGridLength(1, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , formatProperty: Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
+                    "TotalToPaid"
+                    , _Labels.TotalDocToPaid
+                    , new DataGridLength(1, DataGridLengthUnitType.Star)
+                    , true
+                    , Common.LocalResources._LocalResourcesProperties.LocalResourcesProperty.Instance().Currency.CurrencySymbol + " " + LR_StringFormat.DoubleFormat
                     , bindingMode: System.Windows.Data.BindingMode.TwoWay
                     , updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.PropertyChanged
                     )
@@ -150,28 +151,28 @@ namespace Client.Modules._Documents
             
 
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom(
-                   propertyBinding: "Paid"
-                   , headerTitle: _Labels.Paid
-                   , columnWidth: new DataGridLength(0.8, DataGridLengthUnitType.Star)
-                   , canUserSort: true
-                   , isReadOnly: false
-                   , dataGrid: gridView));
+                   "Paid"
+                   , _Labels.Paid
+                   , new DataGridLength(0.8, DataGridLengthUnitType.Star)
+                   , true
+                   , false
+                   , gridView));
 
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom(
-                    propertyBinding: "Confirmed"
-                    , headerTitle: _Labels.Confirmed
-                    , columnWidth: new DataGridLength(0.8, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , isReadOnly: false
-                    , dataGrid: gridView));
+                    "Confirmed"
+                    , _Labels.Confirmed
+                    , new DataGridLength(0.8, DataGridLengthUnitType.Star)
+                    , true
+                    , false
+                    , gridView));
 
             gridView.Columns.Add(new DataGridCheckBoxColumnCustom(
-                    propertyBinding: "Closed"
-                    , headerTitle: _Labels.Closed
-                    , columnWidth: new DataGridLength(0.8, DataGridLengthUnitType.Star)
-                    , canUserSort: true
-                    , isReadOnly: false
-                    , dataGrid: gridView));
+                    "Closed"
+                    , _Labels.Closed
+                    , new DataGridLength(0.8, DataGridLengthUnitType.Star)
+                    , true
+                    , false
+                    , gridView));
 
             _btnEditRow = new DataGridColumnButtonCustom(_Labels.Edit_Img, new DataGridLength(50, DataGridLengthUnitType.Pixel), ButtonDictionary.Image_button1);
             gridView.Columns.Add(_btnEditRow);

@@ -45,5 +45,7 @@ namespace Common.Helper.Extention
         public static bool FilterCust(this DateTime value, FilterDateTimeType filterType, DateTime? from, DateTime? to) => FilterHelper.FilterCust(value, filterType, from, to);
 
         public static bool FilterCust(this bool value, bool? wanted) => FilterHelper.FilterCust(value, wanted);
+
+        public static bool FilterCust(this int value, FilterValueListType filterType, int[] values) => FilterHelper.FilterCust(value, filterType, values);
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Globalization;
 
 namespace Common.Helper.Extention
@@ -46,6 +47,18 @@ namespace Common.Helper.Extention
 
             return System.Net.IPAddress.TryParse(value, out System.Net.IPAddress address)
                 && address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork;
+        }
+
+        /// <summary>
+        /// The texts of a string that ToStringable joined: "A1,B2" gives { "A1", "B2" }; the
+        /// texts are trimmed and empty ones dropped.
+        /// </summary>
+        public static string[] ToArrayable(this string value, char separator = ',')
+        {
+            return (value ?? "").Split(new[] { separator }, System.StringSplitOptions.RemoveEmptyEntries)
+                .Select(s => s.Trim())
+                .Where(w => w.Length > 0)
+                .ToArray();
         }
     }
 }

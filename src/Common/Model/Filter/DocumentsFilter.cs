@@ -26,11 +26,19 @@ namespace Common.Model.Filter
         }
 
         /// <summary>
+        /// The documents of one kind; doDefault starts from the lists' default criterion (the
+        /// documents of the current year), false from none.
+        /// </summary>
+        public DocumentsFilter(DocumentType documents, bool doDefault) : this(false, documents)
+        {
+            if (doDefault)
+                DateFrom = StandardHelper.Helper.DateTimeHelper.GetFirstOfTheYears();
+        }
+
+        /// <summary>
         /// Only the documents of the logged-in user.
         /// </summary>
         public bool ActiveUser { get; set; }
-
-        public DocumentType? DocumentType { get; set; }
 
         public int? Document_type { get; set; }
 
@@ -65,9 +73,14 @@ namespace Common.Model.Filter
         }
 
         /// <summary>
-        /// Only the closed documents (true) or only the open ones (false).
+        /// The other name of Closed.
         /// </summary>
-        public bool? Closed { get; set; }
+        [IgnoreDataMember]
+        public bool? Close
+        {
+            get { return Closed; }
+            set { Closed = value; }
+        }
 
         public string DocumentCode { get; set; }
 
@@ -83,9 +96,108 @@ namespace Common.Model.Filter
         public long? SupplierId { get; set; }
 
         /// <summary>
-        /// Only the confirmed documents (true) or only the unconfirmed ones (false).
+        /// The other name of WarehouseId.
         /// </summary>
-        public bool? Confirmed { get; set; }
+        [IgnoreDataMember]
+        public long? ID_Warehouse
+        {
+            get { return WarehouseId; }
+            set { WarehouseId = value; }
+        }
+
+        /// <summary>
+        /// The other name of SupplierId.
+        /// </summary>
+        [IgnoreDataMember]
+        public long? ID_Supplier
+        {
+            get { return SupplierId; }
+            set { SupplierId = value; }
+        }
+
+        /// <summary>
+        /// The numeration series the documents' codes come from; null does not filter.
+        /// </summary>
+        public long? NumerationID { get; set; }
+
+        /// <summary>
+        /// The other name of NumerationID.
+        /// </summary>
+        [IgnoreDataMember]
+        public long? ID_Numeration
+        {
+            get { return NumerationID; }
+            set { NumerationID = value; }
+        }
+
+        /// <summary>
+        /// The warehouse picked in the list's filter.
+        /// </summary>
+        public WarehouseModel Warehouse { get; set; }
+
+        /// <summary>
+        /// The customer picked in the list's filter.
+        /// </summary>
+        public CustomerModel Customer { get; set; }
+
+        /// <summary>
+        /// The numeration series picked in the list's filter.
+        /// </summary>
+        public NumerationsModel Numeration { get; set; }
+
+        /// <summary>
+        /// The order number (the code) the documents carry; null or empty does not filter.
+        /// </summary>
+        public string OrderNumber { get; set; }
+
+        /// <summary>
+        /// Only the reverted documents (true) or only the others (false).
+        /// </summary>
+        public bool? Reverted { get; set; }
+
+        /// <summary>
+        /// The server adds the list's totals to the answer.
+        /// </summary>
+        public bool IncludeSummary { get; set; }
+
+        #region Accounting checks
+
+        /// <summary>
+        /// Only the documents already checked.
+        /// </summary>
+        public bool Checked { get; set; }
+
+        /// <summary>
+        /// Only the standard documents.
+        /// </summary>
+        public bool StandardDocument { get; set; }
+
+        /// <summary>
+        /// Only the income documents.
+        /// </summary>
+        public bool IncomeDocument { get; set; }
+
+        /// <summary>
+        /// The balance check: 0 only the documents that pass it, 1 only those that fail it, -1 does not filter.
+        /// </summary>
+        public int CheckEquilibrium { get; set; } = -1;
+
+        /// <summary>
+        /// The fiscal-year check: 0 pass, 1 fail, -1 does not filter.
+        /// </summary>
+        public int CheckFiscalYear { get; set; } = -1;
+
+        /// <summary>
+        /// The ignored-balance check: 0 pass, 1 fail, -1 does not filter.
+        /// </summary>
+        public int CheckIgnoredBalanced { get; set; } = -1;
+
+        /// <summary>
+        /// The ignored-period check: 0 pass, 1 fail, -1 does not filter.
+        /// </summary>
+        public int CheckIgnoredPeriod { get; set; } = -1;
+
+        #endregion Accounting checks
 
         /// <summary>
         /// Only the paid documents (true) or only the unpaid ones (false).

@@ -31,7 +31,10 @@ namespace Common.Model.Filter
 
         public string Barcode { get; set; }
 
-        public string Description { get; set; }
+        /// <summary>
+        /// True asks for the item with its descriptions.
+        /// </summary>
+        public bool Description { get; set; }
 
         /// <summary>
         /// Items with a reference of this supplier (with Reference: that reference of his).

@@ -4,8 +4,9 @@ namespace Common.Model.Filter
 {
     public class NumerationsFilter : GenericFilter
     {
-        public NumerationsFilter(NumerationType? numerationType = null, string prefix = "", string suffix = "", long? id = null, bool isExport = false, bool fillServers = false) : base(isExport, fillServers)
+        public NumerationsFilter(NumerationType? numerationType = null, string prefix = "", string suffix = "", long? id = null, bool isExport = false, bool fillServers = false, bool isDocument = false) : base(isExport, fillServers)
         {
+            IsDocument = isDocument;
             NumerationType = numerationType;
             Prefix = prefix;
             Suffix = suffix;
@@ -41,5 +42,10 @@ namespace Common.Model.Filter
         /// Only the series of cash operations (true) or the others (false); null does not filter.
         /// </summary>
         public bool? CashOperation { get; set; }
+
+        /// <summary>
+        /// Only the series of documents (the documents lists ask for those).
+        /// </summary>
+        public bool IsDocument { get; set; }
     }
 }

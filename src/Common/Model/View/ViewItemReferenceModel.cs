@@ -23,7 +23,7 @@ namespace Common.Model.View
         /// <summary>
         /// The stock (of the warehouse the list asked for).
         /// </summary>
-        public double Quantity { get; set; }
+        public double? Quantity { get; set; }
 
         public double ListPrice { get; set; }
 
@@ -38,5 +38,62 @@ namespace Common.Model.View
         public bool InPromoBuy { get; set; }
 
         public double PricePromoBuy { get; set; }
+
+        /// <summary>
+        /// The variant chosen for the item (variant items only); null otherwise.
+        /// </summary>
+        public ItemVariantStockModel SelectedVariant { get; set; }
+
+        /// <summary>
+        /// Takes the chosen variant and, when there is one, its stock.
+        /// </summary>
+        public void setItemVariantStock(ItemVariantStockModel variant)
+        {
+            SelectedVariant = variant;
+            if (variant != null)
+            {
+                Quantity = variant.Quantity;
+            }
+        }
+
+        #region Order lines (Wizard_Order)
+
+        /// <summary>
+        /// Pieces per package.
+        /// </summary>
+        public double PxC { get; set; }
+
+        /// <summary>
+        /// Packages per layer.
+        /// </summary>
+        public double CxS { get; set; }
+
+        /// <summary>
+        /// Layers per pallet.
+        /// </summary>
+        public double SxP { get; set; }
+
+        public UMs UM { get; set; }
+
+        public string Department { get; set; }
+
+        /// <summary>
+        /// The item's VAT rate as a fraction (0.22 is 22%); null when the item has none.
+        /// </summary>
+        public double? VatValue { get; set; }
+
+        /// <summary>
+        /// The item's sale price.
+        /// </summary>
+        public double Price { get; set; }
+
+        /// <summary>
+        /// True when the item is in a sale promotion, at SellPricePromo.
+        /// </summary>
+        public bool InPromoSell { get; set; }
+
+        public double SellPricePromo { get; set; }
+
+        #endregion Order lines (Wizard_Order)
     }
 }

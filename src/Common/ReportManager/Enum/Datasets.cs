@@ -10,6 +10,7 @@ namespace ReportManager.Enum
         AdvanceStatisticReportMovement,
         AdvanceStatisticReportSell,
         CashBarrierCashFlowReportModel,
+        CheckDifferences,
         DSDocumentLines,
         DSDocuments,
         DataSet_CustomerReport,

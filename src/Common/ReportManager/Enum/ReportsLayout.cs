@@ -15,6 +15,7 @@ namespace ReportManager.Enum
         BlankIntestatedA4,
         BlankIntestatedA4_2,
         CashBarrierCashFlow,
+        CheckDifferences,
         CustPackingSlip,
         ItemLotsAndExpirations,
         JalbetecWorkSwapEntries,

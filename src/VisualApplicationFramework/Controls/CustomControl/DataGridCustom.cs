@@ -31,5 +31,22 @@ namespace VisualApplicationFramework.Controls.CustomControl
             CommitEdit(DataGridEditingUnit.Row, true);
             Items.Filter = null;
         }
+
+        /// <summary>
+        /// The column that shows the bindingPath property of the rows; false when there is none.
+        /// </summary>
+        public bool TryGetColumn(string bindingPath, out DataGridColumn column)
+        {
+            column = Columns.FirstOrDefault(f => (f as CustomDateColums.IDataGridColumnName)?.Name == bindingPath);
+            return column != null;
+        }
+
+        /// <summary>
+        /// Shows items in the grid (the rows the page edits).
+        /// </summary>
+        public void SetItemSource(System.Collections.IEnumerable items)
+        {
+            ItemsSource = items;
+        }
     }
 }

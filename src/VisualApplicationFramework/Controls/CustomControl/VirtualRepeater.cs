@@ -1,5 +1,6 @@
 using Common.Helper;
 using Common.Model;
+using Common.Model.Filter;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -201,6 +202,14 @@ namespace VisualApplicationFramework.Controls.CustomControl
 
             T current = CurrentItem;
             return current == null ? new List<T>() : new List<T> { current };
+        }
+
+        /// <summary>
+        /// The filter the rows shown were last fetched with; null before the first fetch.
+        /// </summary>
+        public GenericFilter GetFilter()
+        {
+            return _provider?.Filter;
         }
 
         /// <summary>

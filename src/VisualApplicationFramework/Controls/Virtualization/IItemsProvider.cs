@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Common.Model.Filter;
 
 namespace VisualApplicationFramework.Controls.Virtualization
 {
@@ -17,5 +18,14 @@ namespace VisualApplicationFramework.Controls.Virtualization
         /// The rows from startIndex (0 is the first), at most count of them.
         /// </summary>
         IList<T> FetchRange(int startIndex, int count);
+
+        /// <summary>
+        /// The filter the last fetch was made with; null when the provider has none or has not
+        /// fetched yet.
+        /// </summary>
+        GenericFilter Filter
+        {
+            get { return null; }
+        }
     }
 }

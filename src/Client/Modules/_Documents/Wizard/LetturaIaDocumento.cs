@@ -14,7 +14,6 @@ using Common.Helper.Extention;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;
-using Common.Service.ServiceModel.Documents.Response;
 using Common.Service.ServiceModel.LettureIa;
 using NerpLabels._Labels;
 using VisualApplicationFramework;

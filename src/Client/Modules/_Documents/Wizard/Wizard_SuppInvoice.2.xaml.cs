@@ -6,14 +6,11 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Client.Modules.Dalmefen;
-using Client.UserControls;
 using Common.BindingConverter;
 using Common.Enum;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Model;
-using Common.Service.ResCache;
 using Common.StringFormat;
 using NerpLabels._Labels;
 using VisualApplicationFramework;
@@ -22,16 +19,13 @@ using Common.Helper.Extention;
 using System.Xml.Serialization;
 using System.Windows.Markup;
 using Common;
-using Common.Enum.Table;
 using System.Resources;
 using Common.Service;
-using VisualApplicationFramework.AncestorClasses;
+using ServiceHelper = Common.Service.ServiceHelper;
 using VisualApplicationFramework.Controls.SmartPopUps;
-using DocLinesModelMetaData = Common.Model.DocumentLinesModel.DocLinesModelMetaData;
 using System.Windows;
 using System.Windows.Input;
 using static VisualApplicationFramework.Controls.CustomControl.CustomDateColums.DataGridTextColumnCustom;
-using static VisualApplicationFramework.Controls.SmartPopUps.SmartPopUpEsitoScarichi;
 
 #endregion
 

@@ -1,4 +1,3 @@
-using Client.GlobalProvider;
 using Client.Services;
 using ClientModule.CS_ObjectProviders.Discovery;
 using Common.Enum;
@@ -12,7 +11,6 @@ using Common.Model.View;
 using Microsoft.Win32;
 using CR_ClientManagerService;
 using SolteRel.Utility;
-using KeyBoardVirtual;
 using NerpLabels._Labels;
 using System;
 using System.Collections.Generic;
@@ -25,9 +23,6 @@ using Client.Modules._Items.Wizard;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.CustomControl;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
-using VisualApplicationFramework.Controls.Extended;
-using ClientModule.CS_ObjectDataProviders;
-using Client.Modules._PrintPage;
 using Common.Service.ServiceHelper;
 
 namespace Client.Modules._Documents.Wizard
@@ -212,7 +207,7 @@ namespace Client.Modules._Documents.Wizard
                                     if (!p.DialogResult.GetValueOrDefault())
                                         return;
                                     PopUp popUp = new PopUp(TypePopUp.Form, Labels.InsertSuppCode, this);
-                                    var tbSupp = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Reference, wide: LabelDictionary.Twenty4);
+                                    var tbSupp = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Reference, labelDictionary: LabelDictionary.Twenty4);
                                     // The supplier code is prefilled with the item code, and an
                                     // empty entry cancels the link.
                                     tbSupp.Text = item.ItemCode;
@@ -290,7 +285,7 @@ namespace Client.Modules._Documents.Wizard
         /// price and promo discount are also reset from the list price. A null reference clears the
         /// line back to zero, and non-item lines are only recalculated.
         /// </summary>
-        private void updateLineFromItem(DocumentLinesModel line, ViewItemReferenceModel itemReference, bool updateQP)
+        private void updateLineFromItem(DocumentLinesModel line, ViewItemReferenceModel itemReference, bool updateQP = true)
         {
             if (line.DocLineType.GetUDocLineTypesAtt().IsItemsType)
             {
@@ -551,7 +546,7 @@ namespace Client.Modules._Documents.Wizard
                     if (itemReference == null)
                     {
                         PopUp popUp = new PopUp(TypePopUp.Form, Labels.InsertSuppCode, this);
-                        var tbSupp = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Reference, wide: LabelDictionary.Twenty4);
+                        var tbSupp = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Reference, labelDictionary: LabelDictionary.Twenty4);
                         tbSupp.Text = item.ItemCode;
                         popUp.ShowEx();
                         if (!popUp.DialogResult.GetValueOrDefault() || tbSupp.Text.IsNullOrEmpties())

@@ -3,35 +3,21 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Client.Services;
-using Client.Settings;
 using Common;
 using Common.Enum;
-using Common.Enum.Extention;
 using Common.GlobalProperties;
 using Common.Helper.Extention;
 using Common.Model;
-using Common.PrintManager;
 using Common.Service.ServiceHelper;
-using Common.Service.ServiceModel.Documents.Snaps;
 using Common.Service.ServiceModel.Documents;
 using System.Windows;
 using System.Windows.Controls;
 using Common;
-using Common.GlobalProperties.Printing;
 using Common.Helper;
 using Common.MessageDictionary;
-using Common.Service.ServiceModel.Documents.ItemList;
-using Common.Service.ServiceModel.Documents.SupplierInvoices;
 using CynerenLabels._Labels;
 using VisualApplicationFramework;
-using VisualApplicationFramework.Controls.Components;
 using VisualApplicationFramework.Controls.CustomControl;
-using VisualApplicationFramework.Controls.UserControl;
-using VisualApplicationFramework.Controls.Wizards.Headers;
-using VisualApplicationFramework.Controls.Wizards.Headers.Extention;
-using DataGridCellInfo = VisualApplicationFramework.Controls.CustomControl.DataGridCellInfo;
-using DataGridCell = VisualApplicationFramework.Controls.CustomControl.DataGridCell;
-using VisualApplicationFramework.Controls.Wizards.HeadersDetail;
 
 namespace Client.Modules._Documents.Wizard
 {
@@ -416,13 +402,20 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                // Each option is a button of the menu: it closes the menu and the chosen load runs after it.
+                PopUp menu = null;
+                RoutedEventHandler chosen = null;
                 var ux = new
                 {
                     load = (RoutedEventHandler)null,
-                    popUp = new PopUp(TypePopUp.ButtonChoice, Labels.ChooseLoadType, this, TextBlockDictionary.OrderError, LabelDictionary.OrderError, WindowsDictionary.History, Labels.LoadDocLine_Img),
+                    popUp = menu = new PopUp(TypePopUp.ButtonChoice, Labels.ChooseLoadType, this, TextBlockDictionary.OrderError, LabelDictionary.OrderError, WindowsDictionary.History, Labels.LoadDocLine_Img),
                     dwi = (System.Func<string, byte[], RoutedEventHandler, Tuple<string, byte[], RoutedEventHandler>>)((string _label, byte[] _img,
                             RoutedEventHandler _btn_Click)
-                        => new Tuple<string, byte[], RoutedEventHandler>(_label, _img, _btn_Click))
+                        =>
+                        {
+                            menu.ControlWrapPanel.AddButtonPopUp(_label, _img.ToBitmap()).Click += (_s, _ee) => { chosen = _btn_Click; menu.Close(); };
+                            return new Tuple<string, byte[], RoutedEventHandler>(_label, _img, _btn_Click);
+                        })
                 };
 
 
@@ -462,8 +455,7 @@ namespace Client.Modules._Documents.Wizard
                 };
 
                 ux.popUp.ShowEx();
-                // load is always null in this method, so this call never runs.
-                ux.load?.Invoke(sender, e);
+                (chosen ?? ux.load)?.Invoke(sender, e);
             }
             catch (Exception ex)
             {

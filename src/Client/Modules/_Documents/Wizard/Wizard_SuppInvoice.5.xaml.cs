@@ -1,5 +1,6 @@
 using ClientModule.CS_ObjectProviders.Discovery;
 using Common;
+using MessageDictionary = Common.MessageDictionary;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
@@ -7,7 +8,6 @@ using Common.Model;
 using Common.Model.Filter;
 using Common.Model.Imports;
 using Common.Model.View;
-using Common.Views;
 using NerpLabels._Labels;
 using ReportManager.ReportModel.ReportModel;
 using System;
@@ -19,12 +19,7 @@ using System.Windows;
 using System.Windows.Controls;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Progress_Bar;
-using static VisualApplicationFramework.AncestralHeader;
-using DataGridCellInfo = VisualApplicationFramework.DataGridCellInfo;
-using DataGridColumn = VisualApplicationFramework.DataGridColumn;
-using ItemsControl = VisualApplicationFramework.ItemsControl;
 using PopUp = VisualApplicationFramework.PopUp;
-using SelectionChangedEventArgs = VisualApplicationFramework.SelectionChangedEventArgs;
 using TextBoxDictionary = VisualApplicationFramework.TextBoxDictionary;
 
 namespace Client.Modules._Documents.Wizard

@@ -4,18 +4,9 @@ using Common.GlobalProperties;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;
-using Common.Service.ServiceModel.Cards.Request;
-using Common.Service.ServiceModel.Cards.Response;
-using Common.Service.ServiceModel.Catalogs.Request;
-using Common.Service.ServiceModel.Catalogs.Response;
 using Common.Service.ServiceModel.LettureIa;
-using Common.Service.ServiceModel.Vars;
-using Client.Models;
-using SolteRel.Modules._Catalogs.DynamicCatalog;
-using SolteRel.Windows.Cards.CardUtility;
 using SolteRel.Utility;
 using NerpLabels._Labels;
-using NerpLabels.CustomDefinition;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,21 +25,6 @@ namespace Client.Modules._Documents.Wizard
 
     private static readonly string[] _xmlSupportedTypes = { "TD01", "TD02", "TD04", "TD05", "TD06", "TD24", "TD25" };
 
-    private class XmlImportState
-    {
-      public Common.Helper.ElectronicInvoice Invoice { get; set; }
-      public SupplierModel Supplier { get; set; }
-      public bool SupplierCreated { get; set; }
-      public long WarehouseId { get; set; }
-      public int Sign { get; set; } = 1;
-      public bool Ambiguous { get; set; }
-      public List<(Common.Helper.ElectronicInvoiceDdt Ddt, DocumentsModel Doc)> Linked { get; } = new List<(Common.Helper.ElectronicInvoiceDdt Ddt, DocumentsModel Doc)>();
-      /// <summary>Packing slips of the XML that weren't found.</summary>
-      public List<Common.Helper.ElectronicInvoiceDdt> Missing { get; } = new List<Common.Helper.ElectronicInvoiceDdt>();
-      public List<Common.Helper.ElectronicInvoiceLine> LinesToImport { get; set; } = new List<Common.Helper.ElectronicInvoiceLine>();
-      public Dictionary<Common.Helper.ElectronicInvoiceLine, ViewItemReferenceModel> Matched { get; } = new Dictionary<Common.Helper.ElectronicInvoiceLine, ViewItemReferenceModel>();
-      public Dictionary<Common.Helper.ElectronicInvoiceLine, ViewItemModel> WithoutReference { get; } = new Dictionary<Common.Helper.ElectronicInvoiceLine, ViewItemModel>();
-    }
 
     /// <summary>
     /// Matches the XML supplier against the registry (VAT number, fiscal code then
@@ -176,7 +152,7 @@ namespace Client.Modules._Documents.Wizard
           }
           // Two DatiDDT entries can resolve to the same slip; it is linked once, with the first
           // entry's line numbers.
-          if (!state.Linked.Any(a => a.Doc.ID == doc.ID))
+          if (!state.Linked.Any(a => a.Document.ID == doc.ID))
             state.Linked.Add((ddt, doc));
         }
       }

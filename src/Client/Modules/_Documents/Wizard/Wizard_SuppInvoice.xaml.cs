@@ -7,44 +7,27 @@ using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 using VisualApplicationFramework.Controls.Virtualization;
 using VisualApplicationFramework.Progress_Bar;
 using NerpLabels._Labels;
-using Common.ExternalTablesModel;
 using Common.Helper;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using Common.Helper.Utility;
 using Common.Service;
 using CR_ClientManagerService;
 using Common.Service.ServiceHelper;
-using Common.Service.ServiceModel.Report;
-using Common.Combo;
 using Common.Helper.Extention;
 using System.Threading.Tasks;
 using Common.Enum;
-using Client.Helper;
 using Microsoft.Win32;
 using Common.Model.Imports;
-using static Common.Enum.Inventory;
 using Common.Model;
-using VisualApplicationFramework.PageHelper;
-using Common.Model.Imports.Base;
 using Common.StringFormat;
-using Common.Service.ServiceModel.Neptune;
 using Common.Model.Filter;
 using ReportManager.ReportModel.ReportModel;
-using MwasDate = Client.Helper.MwasDate;
-using Client.Helper.XmlFattura;
 using System.Xml.Serialization;
-using Client.Modules._Documents.Wizard.vAccess;
-using Common.WarehouseManager;
-using Common.LotiManager.FitoLabel;
-using Common.LotiManager;
 using VirtualKeyboard.Wpf;
 using Common.Service.ServiceModel.Documents;
 using Common.Service.ServiceModel.LettureIa;
 using System.Runtime.InteropServices;
-using Common.Enum.DocumentsEnum;
-using Common.Service.ServiceModel.Settings;
 
 namespace Client.Modules._Documents.Wizard
 {
@@ -168,29 +151,6 @@ namespace Client.Modules._Documents.Wizard
         #endregion Events Handler
         #region XML Import Legacy
 
-        /// <summary>
-        /// Working state for one XML invoice import: the parsed lines, the header, and counters and
-        /// lists of unmatched references, quantities and line numbers, plus the taxable, tax and
-        /// gross totals read from the file.
-        /// </summary>
-        private sealed class XmlImportState
-        {
-            public List<Client.Helper.XmlFattura.DettaglioLinea> Rows = new();
-            public SdIModel? Header;
-            public List<ReportModel> Items = new();
-            public int ReadRows;
-            public int NotFoundRows;
-            public long? Generated;
-            /// <summary>
-            /// Each entry pairs an item reference with the quantity read for it.
-            /// </summary>
-            public List<(string reference, double quantity)> Error = new();
-            public List<(string reference, double quantity)> NotMatchQty = new();
-            public List<int> NotMatchLines = new();
-            public double NetAmountTaxable;
-            public double TaxAmountTotal;
-            public double GrossAmount;
-        }
         #endregion
         #region Avanzamenti Lotti
 
@@ -328,7 +288,7 @@ namespace Client.Modules._Documents.Wizard
             CiD.AddBinding(_dtpDate, nameof(Common.Model.DocumentsModel.Date), DatePicker.SelectedDateProperty, _currModel);
 
             _cmbWarehouse = CiD.AddVirtualComboBox<Common.Model.WarehouseModel>(panel, Labels.Warehouse, new Client.ObjectProviders.WarehousesProvider(_service, getFilterWarehouse), 20, "Warehouse", "ID");
-            CiD.AddBinding(_cmbWarehouse, nameof(Common.Model.DocumentsModel._warehouseId), Selector.SelectedValueProperty, _currModel, UpdateSourceTrigger: UpdateSourceTrigger.LostFocus);
+            CiD.AddBinding(_cmbWarehouse, nameof(Common.Model.DocumentsModel._warehouseId), Selector.SelectedValueProperty, _currModel, updateSourceTrigger: UpdateSourceTrigger.LostFocus);
 
             // Once the grid holds more than one item, a warehouse change is undone by restoring
             // the previously selected item taken from RemovedItems. The guard is already cleared,
@@ -357,7 +317,7 @@ namespace Client.Modules._Documents.Wizard
             };
 
             _cmbSupplier = CiD.AddVirtualComboBox<Common.Model.SupplierModel>(panel, Labels.Supplier, new Client.ObjectProviders.SuppliersProvider(_service, getFilterSuppliers), 20, "Society", "ID");
-            CiD.AddBinding(_cmbSupplier, nameof(Common.Model.DocumentsModel._suppId), Selector.SelectedValueProperty, _currModel, UpdateSourceTrigger: UpdateSourceTrigger.LostFocus);
+            CiD.AddBinding(_cmbSupplier, nameof(Common.Model.DocumentsModel._suppId), Selector.SelectedValueProperty, _currModel, updateSourceTrigger: UpdateSourceTrigger.LostFocus);
 
             // Same rule as the warehouse combo: once the grid holds more than one item, the
             // supplier cannot change. The old selection is restored and the user is told why.

@@ -1,5 +1,4 @@
 using ClientModule.CS_ObjectProviders.Discovery;
-using ClientModule.Services_References;
 using Common.Enum;
 using Common.Helper;
 using Common.Helper.Extention;
@@ -469,7 +468,7 @@ namespace Client.Modules._Documents.Wizard
 
             PopUp popUp = new PopUp(TypePopUp.NewItemDocument, _Labels.XmlChooseInvoice, this);
             System.Windows.Controls.ComboBox cmbInvoices = CiD.AddComboBox(popUp.ControlWrapPanel, _Labels.DocumentCode,
-                combodictionary: ComboboxDictionary.None);
+                comboboxDictionary: ComboboxDictionary.None);
             CiD.AddSource(cmbInvoices, file.Invoices.Select((s, i) =>
                 new { Index = i, Text = s.Number + " - " + s.Date?.ToString("d") }).ToList(), "Index", "Text");
             popUp.ShowEx();

@@ -21,7 +21,6 @@ using SolteRel.Utility;
 using ClientModule.CS_ObjectProviders.Discovery;
 using Common.BindingConverter;
 using Common.Enum;
-using Common.Enum.Attributes;
 using Common.GlobalProperties;
 using Common.Helper;
 using Common.Helper.Extention;
@@ -33,7 +32,6 @@ using Common.Model.Internal;
 using Common.Model.View;
 using Common.Service.ServiceHelper;
 using Common.Service.ServiceModel.Documents;
-using Common.Service.ServiceModel.Documents.Response;
 using Common.Service.ServiceModel.LettureIa;
 using Common.Service.ServiceModel.Numerations.Response;
 using Common.StringFormat;
@@ -488,17 +486,17 @@ namespace Client.Modules._Documents.Wizard
             _colQuantity.OnLostFocus += colUpdateRow;
             _dtgLine.Columns.Add(_colQuantity);
             //--
-            _colUnitPrice = new DataGridTextColumnCustom("BaseUnitPrice", _Labels.BaseUnitPrice, new DataGridLength(1.5, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).BaseUnitPrice, t, s), LR_StringFormat.CurrencyDateGridColumn, bindingModeColumn: BindingMode.TwoWay,
+            _colUnitPrice = new DataGridTextColumnCustom("BaseUnitPrice", _Labels.BaseUnitPrice, new DataGridLength(1.5, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).BaseUnitPrice, t, s), LR_StringFormat.CurrencyDateGridColumn, colBindMode: BindingMode.TwoWay,
                 desiredCharNumber: 30, stringConv: new BindConvTextToDoubleEval()) { Order = 30 };
             _colUnitPrice.OnLostFocus += colUpdateRow;
             _dtgLine.Columns.Add(_colUnitPrice);
             //--
             _colDiscountApplied = new DataGridTextColumnCustom("DiscountApplyed", _Labels.Discount, new DataGridLength(1.5, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).DiscountApplyed, t, s), 
-                targetUpdateTrigger: UpdateSourceTrigger.LostFocus, desiredCharNumber: 30) { Order = 35 };
+                updateSourceTrigger: UpdateSourceTrigger.LostFocus, desiredCharNumber: 30) { Order = 35 };
             _colDiscountApplied.OnLostFocus += colUpdateRow;
             _dtgLine.Columns.Add(_colDiscountApplied);
             //--
-            _colFinalPrice = new DataGridTextColumnCustom("UnitPrice", _Labels.UnitPrice, new DataGridLength(1.5, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).UnitPrice, t, s), LR_StringFormat.CurrencyDateGridColumn, true, bindingModeColumn: BindingMode.TwoWay,
+            _colFinalPrice = new DataGridTextColumnCustom("UnitPrice", _Labels.UnitPrice, new DataGridLength(1.5, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).UnitPrice, t, s), LR_StringFormat.CurrencyDateGridColumn, true, colBindMode: BindingMode.TwoWay,
                 desiredCharNumber: 30, stringConv: new BindConvTextToDoubleEval());
             _dtgLine.Columns.Add(_colFinalPrice);
             //--
@@ -519,7 +517,7 @@ namespace Client.Modules._Documents.Wizard
                 customDataGrid: _dtgLine, filterDateFunc: (t, from, to) => { return f => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to); }, desiredCharNumber: 40) { Order = 40 };
             _dtgLine.Columns.Add(_colExp);
             //--
-            _colLot = new DataGridTextColumnCustom("Lot", _Labels.Lot, new DataGridLength(1.5, DataGridLengthUnitType.Star), desiredCharNumber: 40, customDataGrid: _dtgLine, filterFunc: (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).Lot, t, s)) { Order = 50 };
+            _colLot = new DataGridTextColumnCustom("Lot", _Labels.Lot, new DataGridLength(1.5, DataGridLengthUnitType.Star), desiredCharNumber: 40, customDataGrid: _dtgLine, filterFunction: (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).Lot, t, s)) { Order = 50 };
             _dtgLine.Columns.Add(_colLot);
             //--
             _colVat = new DataGridTextColumnCustom("VatValue", _Labels.Vat, new DataGridLength(1, DataGridLengthUnitType.Star), _dtgLine, (t, s) => f => FilterHelper.FilterCust(((DocumentLinesModel)f).VatValue, t, s), LR_StringFormat.Percentage, false)
@@ -1893,7 +1891,7 @@ namespace Client.Modules._Documents.Wizard
 
 				var responseItem = _service.CreateItemListFromDoc(Id, user, _currModel.DocumentCode);
 
-				base.ShowWindows(typeof(Client.Modules._ItemList.Wizard.Wizard_ItemList), $"Wizard_ItemList{responseItem.ItemListModel.ID}", param: new object[] { _client, responseItem.ItemListModel, _Labels.EditItemList, _Labels.itemlists_img.ToBitmap() });
+				base.ShowWindows(typeof(Client.Modules._ItemList.Wizard.Wizard_ItemList), $"Wizard_ItemList{responseItem.ItemListModel.ID}", new object[] { _client, responseItem.ItemListModel, _Labels.EditItemList, _Labels.itemlists_img.ToBitmap() });
 			}
 			catch (Exception ex)
 			{

@@ -369,7 +369,7 @@ namespace Client.Modules._Documents.Wizard
                      , 0
                      , this._dtgLine
                      , (StandardHelper.Enum.FilterStringType t, string s) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).ItemCode, t, s)); }
-                     , null, null);
+                     , null, null, null);
 
 
             this._colItemCode.OnLostFocus += cOnLostFocus;
@@ -410,7 +410,7 @@ namespace Client.Modules._Documents.Wizard
                      , null
                      , 0
                      , this._dtgLine, null, (StandardHelper.Enum.FilterNumericType t, string s) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Quantity, t, s)); }
-                     , null);
+                     , null, null);
 
             this._colQuantity.OnLostFocus += colUpdateRow;
             this._colQuantity.Order = 30;
@@ -449,7 +449,8 @@ namespace Client.Modules._Documents.Wizard
                      , this._dtgLine
                              , null
                              , null
-                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); });
+                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); }
+                     , null);
             this._dtgLine.Columns.Add(_colExp);
             #endregion
 

@@ -8,11 +8,11 @@ namespace Common.Service.ServiceModel.Documents
     /// </summary>
     public class GetDocumentsCountRequest : IReturn<GetDocumentsCountResponse>
     {
-        public GetDocumentsCountRequest(DocumentsFilter filter)
+        public GetDocumentsCountRequest(GenericFilter filter)
         {
             Filter = filter;
         }
 
-        public DocumentsFilter Filter { get; set; }
+        public GenericFilter Filter { get; set; }
     }
 }

@@ -5,14 +5,15 @@ namespace Common.Service.ServiceModel.Documents
 {
     /// <summary>
     /// Asks for the documents that match the filter, one page of them when the filter carries one.
+    /// The filter goes with its own type: a DocumentsFilter or one of the generic forms the lists build.
     /// </summary>
     public class GetDocumentsRequest : IReturn<GetDocumentsResponse>
     {
-        public GetDocumentsRequest(DocumentsFilter filter)
+        public GetDocumentsRequest(GenericFilter filter)
         {
             Filter = filter;
         }
 
-        public DocumentsFilter Filter { get; set; }
+        public GenericFilter Filter { get; set; }
     }
 }

@@ -80,6 +80,16 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 
         #endregion Constructors
 
+        #region Properties
+
+        /// <summary>
+        /// The model of the rows' buttons: a binding set on it (e.g. of Visibility to the page's
+        /// record) is set on every row's button too.
+        /// </summary>
+        public Button ButtonElement { get; } = new Button();
+
+        #endregion Properties
+
         #region DataGridColumn override
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
@@ -96,6 +106,13 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             // A local binding wins over the style's setters and triggers.
             if (!string.IsNullOrEmpty(_bindingPath) && _bindingProperty != null)
                 button.SetBinding(_bindingProperty, new Binding(_bindingPath) { Converter = _converter, ConverterParameter = _converterParameter });
+            LocalValueEnumerator local = ButtonElement.GetLocalValueEnumerator();
+            while (local.MoveNext())
+            {
+                BindingBase binding = BindingOperations.GetBindingBase(ButtonElement, local.Current.Property);
+                if (binding != null)
+                    button.SetBinding(local.Current.Property, binding);
+            }
             button.Click += buttonClick;
             return button;
         }

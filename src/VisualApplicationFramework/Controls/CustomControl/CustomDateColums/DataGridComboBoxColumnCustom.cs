@@ -78,6 +78,17 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         }
 
         /// <summary>
+        /// The order wizard's form: the grid, the value filter and the enum first, then the
+        /// column's settings.
+        /// </summary>
+        public DataGridComboBoxColumnCustom(string bindingPath, string header, IEnumerable source, string displayMemberPath, string selectedValuePath, DataGridLength width,
+            DataGrid grid, FilterComboBoxValueFunction filter, Type enumType,
+            bool isReadOnly, IValueConverter converter, BindingMode mode, int minWidth, UpdateSourceTrigger updateSourceTrigger)
+            : this(bindingPath, header, source, displayMemberPath, selectedValuePath, width, isReadOnly, converter, mode, minWidth, updateSourceTrigger, grid, filter, enumType)
+        {
+        }
+
+        /// <summary>
         /// The same with the filter given as a FilterComboBoxValueFunction: the value typed (for an
         /// enum column, a name of the enum gives its value) is the one value chosen; text that is
         /// no whole number lets no row pass.

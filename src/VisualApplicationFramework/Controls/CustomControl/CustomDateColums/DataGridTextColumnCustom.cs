@@ -15,7 +15,8 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
     /// number filter a leading "&gt;" or "&lt;" asks for greater or less values, and in a text
     /// filter a leading "=" for the exact text; otherwise a text is contained and a number equal.
     /// While a cell is edited its text box takes at most desiredCharNumber characters (0: no
-    /// limit), raises OnLostFocus (sender: the text box) when it loses the focus, and opens on a
+    /// limit), raises OnTextChanged and OnLostFocus (sender: the text box) when its text changes and
+    /// when it loses the focus, and opens on a
     /// right click the menu that builderContextMenu gives.
     /// </summary>
     public class DataGridTextColumnCustom : DataGridTextColumn, IColumnFilter, IDataGridColumnName
@@ -25,17 +26,14 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         public delegate void OnLostFocusEvent(object sender, RoutedEventArgs e);
 
         /// <summary>
-        /// The supplier wizard's form: the binding's direction as its named argument binding.
-        /// </summary>
-        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, BindingMode binding)
-            : this(bindingPath, header, width, colBindMode: binding)
-        {
-        }
-
-        /// <summary>
         /// The text box of an edited cell lost the focus; sender is the text box.
         /// </summary>
         public event OnLostFocusEvent OnLostFocus;
+
+        /// <summary>
+        /// The text of an edited cell changed; sender is the text box.
+        /// </summary>
+        public event EventHandler OnTextChanged;
 
         #endregion Delegates and events
 
@@ -107,44 +105,69 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         }
 
         /// <summary>
-        /// A text column with its filter.
-        /// </summary>
-        /// <summary>
-        /// The long form with one more filter slot, between the number and the date filters, as
-        /// the document wizards write it; no caller fills that slot (a text column filters by
-        /// text, number or date only).
+        /// The long form with one more filter slot, after the date filter, as the document wizards
+        /// write it; no caller fills that slot (a text column filters by text, number or date
+        /// only).
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, string stringFormat, bool isReadOnly, BindingMode colBindMode,
             UpdateSourceTrigger updateSourceTrigger, int desiredCharNumber, IValueConverter stringConv, BuilderContextMenu builderContextMenu, int columClass,
-            DataGrid customDataGrid, FilterFunction filterFunction, FilterNumericFunction filterNumericFunc, FilterBoolFunction filterBoolFunc, FilterDateFunction filterDateFunc)
+            DataGrid customDataGrid, FilterFunction filterFunction, FilterNumericFunction filterNumericFunc, FilterDateFunction filterDateFunc, FilterBoolFunction filterBoolFunc)
             : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, filterNumericFunc, filterDateFunc)
         {
         }
 
-        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterFunction filterFunction,
+        /// <summary>
+        /// The supplier wizard's form: the binding's direction as its named argument binding.
+        /// </summary>
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, BindingMode binding)
+            : this(bindingPath, header, width, colBindMode: binding)
+        {
+        }
+
+        /// <summary>
+        /// A text column with its filter.
+        /// </summary>
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid grid, FilterFunction filterFunction,
             string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, null, null)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, grid, filterFunction, null, null)
+        {
+        }
+
+        /// <summary>
+        /// The purchase promotion wizard's form of a text column with its filter: the binding's
+        /// direction as its named argument mode.
+        /// </summary>
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterFunction filterFunction, BindingMode mode)
+            : this(bindingPath, header, width, customDataGrid, filterFunction, colBindMode: mode)
+        {
+        }
+
+        /// <summary>
+        /// The same form for a number column, with its format.
+        /// </summary>
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterNumericFunction filterNumericFunc, string stringFormat, BindingMode mode)
+            : this(bindingPath, header, width, customDataGrid, filterNumericFunc, stringFormat, colBindMode: mode)
         {
         }
 
         /// <summary>
         /// A number column with its filter.
         /// </summary>
-        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterNumericFunction filterNumericFunc,
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid grid, FilterNumericFunction filterNumericFunc,
             string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, filterNumericFunc, null)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, grid, null, filterNumericFunc, null)
         {
         }
 
         /// <summary>
         /// A date column with its filter.
         /// </summary>
-        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid customDataGrid, FilterDateFunction filterDateFunc,
+        public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, DataGrid grid, FilterDateFunction filterDateFunc,
             string stringFormat = "", bool isReadOnly = false, BindingMode colBindMode = BindingMode.TwoWay, UpdateSourceTrigger updateSourceTrigger = UpdateSourceTrigger.Default,
             int desiredCharNumber = 0, IValueConverter stringConv = null, BuilderContextMenu builderContextMenu = null, int columClass = 0)
-            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, null, null, filterDateFunc)
+            : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, grid, null, null, filterDateFunc)
         {
         }
 
@@ -204,6 +227,8 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
 
                 textBox.LostFocus -= editingLostFocus;
                 textBox.LostFocus += editingLostFocus;
+                textBox.TextChanged -= editingTextChanged;
+                textBox.TextChanged += editingTextChanged;
 
                 if (_builderContextMenu != null)
                 {
@@ -223,6 +248,11 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         private void editingLostFocus(object sender, RoutedEventArgs e)
         {
             OnLostFocus?.Invoke(sender, e);
+        }
+
+        private void editingTextChanged(object sender, TextChangedEventArgs e)
+        {
+            OnTextChanged?.Invoke(sender, EventArgs.Empty);
         }
 
         /// <summary>
@@ -291,6 +321,18 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             return text[0] == '='
                 ? _filterFunction(FilterStringType.Equal, text.Substring(1).Trim())
                 : _filterFunction(FilterStringType.Contains, text);
+        }
+
+        /// <summary>
+        /// Highlights the column's cell of every row whose boolean property alertPath is true.
+        /// </summary>
+        public void SetAlert(string alertPath)
+        {
+            Style style = new Style(typeof(DataGridCell), CellStyle);
+            DataTrigger trigger = new DataTrigger { Binding = new Binding(alertPath), Value = true };
+            trigger.Setters.Add(new Setter(Control.BackgroundProperty, System.Windows.Media.Brushes.LightCoral));
+            style.Triggers.Add(trigger);
+            CellStyle = style;
         }
 
         /// <summary>
