@@ -4,6 +4,7 @@ using Common.Helper;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Model.View;
+using Common.Service.ServiceModel;
 using Common.Service.ServiceModel.ItemLists;
 using Common.Service.ServiceModel.Items;
 using StandardHelper.Helper;

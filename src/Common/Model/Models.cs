@@ -54,12 +54,15 @@ namespace Common.Model
         }
 
         /// <summary>
-        /// Sets IsChanged and tells the bound controls that the named properties changed (all of
-        /// them when none is named).
+        /// Tells the bound controls that the named properties changed (all of them when none is
+        /// named); isChanged true also marks the record changed, false leaves its mark as it is.
         /// </summary>
         public void DataChanged(bool isChanged, params string[] propertyNames)
         {
-            IsChanged = isChanged;
+            if (isChanged)
+            {
+                IsChanged = true;
+            }
             if (propertyNames == null || propertyNames.Length == 0)
             {
                 DataChanged();

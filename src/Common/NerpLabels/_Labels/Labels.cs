@@ -500,7 +500,7 @@ namespace NerpLabels._Labels
         public static string IaDeferredProblem => "Ia deferred problem {0}";
         public static string IaDocumentAlreadyPresent => "Ia document already present {0} {1} {2}";
         public static string IaDoubtsConfirmed => "Ia doubts confirmed {0}";
-        public static string IaFileFilter => "Ia file filter";
+        public static string IaFileFilter => "Pdf and images (*.pdf;*.jpg;*.jpeg;*.png;*.webp)|*.pdf;*.jpg;*.jpeg;*.png;*.webp";
         public static string IaFileNotReadable => "Ia file not readable {0}";
         public static string IaLevelChooseReading => "Ia level choose reading";
         public static string IaLinesToVerify => "Ia lines to verify {0} {1} {2}";

@@ -449,8 +449,7 @@ namespace Client.Modules._Documents.Wizard
                      , this._dtgLine
                              , null
                              , null
-                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); }
-                     , null);
+                             , (StandardHelper.Enum.FilterDateTimeType t, DateTime? from, DateTime? to) => { return ((object f) => FilterHelper.FilterCust(((DocumentLinesModel)f).Expiration, t, from, to)); });
             this._dtgLine.Columns.Add(_colExp);
             #endregion
 

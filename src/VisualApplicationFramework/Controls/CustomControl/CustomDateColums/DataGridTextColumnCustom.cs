@@ -105,13 +105,13 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         }
 
         /// <summary>
-        /// The long form with one more filter slot, after the date filter, as the document wizards
-        /// write it; no caller fills that slot (a text column filters by text, number or date
-        /// only).
+        /// The long form with one more filter slot, between the number and the date filters, as
+        /// the document wizards write it; no caller fills that slot (a text column filters by
+        /// text, number or date only).
         /// </summary>
         public DataGridTextColumnCustom(string bindingPath, string header, DataGridLength width, string stringFormat, bool isReadOnly, BindingMode colBindMode,
             UpdateSourceTrigger updateSourceTrigger, int desiredCharNumber, IValueConverter stringConv, BuilderContextMenu builderContextMenu, int columClass,
-            DataGrid customDataGrid, FilterFunction filterFunction, FilterNumericFunction filterNumericFunc, FilterDateFunction filterDateFunc, FilterBoolFunction filterBoolFunc)
+            DataGrid customDataGrid, FilterFunction filterFunction, FilterNumericFunction filterNumericFunc, FilterBoolFunction filterBoolFunc, FilterDateFunction filterDateFunc)
             : this(bindingPath, header, width, stringFormat, isReadOnly, colBindMode, updateSourceTrigger, desiredCharNumber, stringConv, builderContextMenu, columClass, customDataGrid, filterFunction, filterNumericFunc, filterDateFunc)
         {
         }

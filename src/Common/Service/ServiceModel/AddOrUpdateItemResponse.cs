@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 using Common.Model;
 using Common.Service.ServiceHelper;
 
-namespace Common.Service.ServiceModel.Items
+namespace Common.Service.ServiceModel
 {
     public class AddOrUpdateItemResponse : ResponseModel
     {
