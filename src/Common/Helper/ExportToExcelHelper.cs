@@ -2,9 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Common.Enum;
 using Common.Model;
 using Common.Model.Internal;
 using Microsoft.Win32;
@@ -29,6 +31,24 @@ namespace Common.Helper
         public static void ListDescriptorTrue(List<KeyString> list, Type type, int depth = 1)
         {
             addDescriptors(list, type, "", depth);
+        }
+
+        /// <summary>
+        /// The same (one level), with each field's title its display name in culture (the
+        /// property name when it has none).
+        /// </summary>
+        public static void ListDescriptorTrue(List<KeyString> list, Type type, CultureSupported culture)
+        {
+            CultureInfo previous = CultureInfo.CurrentUICulture;
+            try
+            {
+                CultureInfo.CurrentUICulture = new CultureInfo(culture.ToString());
+                addDescriptors(list, type, "", 1, true);
+            }
+            finally
+            {
+                CultureInfo.CurrentUICulture = previous;
+            }
         }
 
         /// <summary>
@@ -162,7 +182,7 @@ namespace Common.Helper
 
         #region Private
 
-        private static void addDescriptors(List<KeyString> list, Type type, string prefix, int depth)
+        private static void addDescriptors(List<KeyString> list, Type type, string prefix, int depth, bool displayNames = false)
         {
             foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(type))
             {
@@ -173,13 +193,13 @@ namespace Common.Helper
                 if (typeof(Models).IsAssignableFrom(descriptor.PropertyType))
                 {
                     if (depth > 1)
-                        addDescriptors(list, descriptor.PropertyType, path + ".", depth - 1);
+                        addDescriptors(list, descriptor.PropertyType, path + ".", depth - 1, displayNames);
                     continue;
                 }
                 if (descriptor.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(descriptor.PropertyType))
                     continue;
 
-                list.Add(new KeyString(path, path));
+                list.Add(new KeyString(path, displayNames ? descriptor.DisplayName : path));
             }
         }
 
