@@ -31,6 +31,26 @@ namespace VisualApplicationFramework
             return groupBox;
         }
 
+        /// <summary>
+        /// Adds an image (the bytes of an image file).
+        /// </summary>
+        public static Image AddImage(this FrameworkElement parent, byte[] img, ImageDictionary imageDictionary = default)
+        {
+            Image image = new Image { Source = ImageSourceFactory.FromBytes(img), Width = 20, Height = 20, Margin = new Thickness(3) };
+            applyStyle(image, imageDictionary);
+            addToParent(parent, image);
+            return image;
+        }
+
+        /// <summary>
+        /// Adds a caption and a value side by side in the same style; returns the two labels, the
+        /// caption first.
+        /// </summary>
+        public static Label[] AddDoubleLabelBase(this FrameworkElement parent, string label, string value, LabelDictionary labelDictionary = default)
+        {
+            return AddDoubleLabelBaseStyle(parent, label, value, labelDictionary, labelDictionary);
+        }
+
         #endregion Home
     }
 }

@@ -146,5 +146,8 @@ namespace VisualApplicationFramework
         NewItemDocument = YesNo,
         List = YesNo,
         ButtonChoice = OkOnly,
+
+        // Names of the home page (a popup with controls to fill is a YesNo one: Yes confirms them).
+        PopUp = YesNo,
     }
 }

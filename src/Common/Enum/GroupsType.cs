@@ -11,5 +11,8 @@ namespace Common.Enum
         ClientGroup,
         PriceListGroup,
         SELECTION_GROUP,
+
+        // The name the home page uses.
+        Item = ProductGroup,
     }
 }

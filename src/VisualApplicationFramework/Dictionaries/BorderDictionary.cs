@@ -22,5 +22,8 @@ namespace VisualApplicationFramework
         GenericAssistantQuestion = 512,
         GenericAssistantAnswer = 1024,
         Main = 0,
+
+        // Keys of the home page (no style of their own).
+        RedIconDot = 0,
     }
 }

@@ -149,5 +149,10 @@ namespace VisualApplicationFramework
         MediumExpand = 0,
         h35WpClass = 0,
         Larger = 0,
+
+        // Keys of the home page (no style of their own).
+        Table = 0,
+        OnlyIconImgStyle = 0,
+        TitleBar = 0,
     }
 }

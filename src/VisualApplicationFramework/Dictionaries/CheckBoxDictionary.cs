@@ -42,5 +42,9 @@ namespace VisualApplicationFramework
 
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         CheckBoxMessage = 0,
+
+        // Keys of the home page (no style of their own).
+        WithError = 0,
+        General = 0,
     }
 }

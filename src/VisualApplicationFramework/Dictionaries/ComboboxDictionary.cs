@@ -49,5 +49,8 @@ namespace VisualApplicationFramework
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         ComboBox36Standard = 0,
         WithText = 0,
+
+        // Keys of the home page (no style of their own).
+        WithError = 0,
     }
 }

@@ -33,5 +33,8 @@ namespace VisualApplicationFramework
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         ViewSaleDocumentInvoice = 0,
         ReadOnly = 0,
+
+        // Keys of the home page (no style of their own).
+        General = 0,
     }
 }

@@ -30,5 +30,8 @@ namespace VisualApplicationFramework
 
         // Keys of the server configuration, scheduled execution, statistics, alerts and AI pages.
         WithText = 0,
+
+        // Keys of the home page (no style of their own).
+        WithError = 0,
     }
 }

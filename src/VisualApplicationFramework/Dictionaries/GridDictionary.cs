@@ -14,5 +14,9 @@ namespace VisualApplicationFramework
         // Keys without a style of their own: the plain look.
         NoFormat = 0,
         FullGrid = 0,
+
+        // Keys of the home page (no style of their own).
+        Copyright_IconBaseStyle = 0,
+        BellIcon = 0,
     }
 }

@@ -12,5 +12,8 @@ namespace VisualApplicationFramework
         Red = 0,
         Regular = 0,
         GroupBox4 = 0,
+
+        // Keys of the home page (no style of their own).
+        H1 = 0,
     }
 }

@@ -83,5 +83,10 @@ namespace VisualApplicationFramework
         Medium = 0,
         Null = 0,
         h25Class = 0,
+
+        // Keys of the home page (no style of their own).
+        TitleBar = 0,
+        SmallWindowsIcone = 0,
+        BlinkingButtonIcone = 0,
     }
 }

@@ -193,5 +193,12 @@ namespace VisualApplicationFramework
         WpClass = 0,
         h25WpImg = 0,
         StackPanelSearch = 0,
+
+        // Keys of the home page (no style of their own).
+        SystemOverviewBase = 0,
+        PopUpBaseCompactWithoutMargin = 0,
+        PopUpBaseCompact = 0,
+        SystemOverviewValue = 0,
+        LabelTitleMain = 0,
     }
 }

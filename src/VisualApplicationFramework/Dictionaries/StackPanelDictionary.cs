@@ -50,5 +50,9 @@ namespace VisualApplicationFramework
         Spacing10 = 0,
         h35 = 0,
         h55 = 0,
+
+        // Keys of the home page (no style of their own).
+        MainMinimalHorizontal = 0,
+        MainFatherDown = 0,
     }
 }

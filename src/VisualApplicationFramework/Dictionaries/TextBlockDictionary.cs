@@ -76,5 +76,9 @@ namespace VisualApplicationFramework
         SubScript = 0,
         Wrap = 0,
         DocumentLine = 0,
+
+        // Keys of the home page (no style of their own).
+        RedIconValue = 0,
+        General = 0,
     }
 }

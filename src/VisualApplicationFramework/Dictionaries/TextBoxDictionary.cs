@@ -82,5 +82,8 @@ namespace VisualApplicationFramework
         Plain = 0,
         Stretch = 0,
         TextBox36Search = 0,
+
+        // Keys of the home page (no style of their own).
+        General = 0,
     }
 }

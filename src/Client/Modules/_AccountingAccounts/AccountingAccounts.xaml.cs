@@ -392,7 +392,7 @@ namespace Client.Modules._AccountingAccounts
             {
                 _btnSearch.IsEnabled = enable;
                 _btnClear.IsEnabled = enable;
-                _btnExport.IsEnabled = enable;
+                _btnClose.IsEnabled = enable;
 
             }));
 

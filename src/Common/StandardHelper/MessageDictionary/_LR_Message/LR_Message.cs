@@ -6,6 +6,8 @@ namespace StandardHelper.MessageDictionary._LR_Message
     /// </summary>
     public static class LR_Message
     {
-
+        public static string LicenseExpired => "License expired";
+        public static string LicenseExpiredBetween => "License expired between {0}";
+        public static string LicenseNotFound => "License not found";
     }
 }

@@ -1,0 +1,10 @@
+namespace StandardHelper.Enum
+{
+    /// <summary>
+    /// The kind of program an update-checker file describes.
+    /// </summary>
+    public enum NerpAppType
+    {
+        Client = 0,
+    }
+}
