@@ -1,7 +1,7 @@
+using Common.Helper;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 namespace VisualApplicationFramework
 {
@@ -16,20 +16,7 @@ namespace VisualApplicationFramework
         /// </summary>
         public static ImageSource FromBytes(byte[] bytes)
         {
-            if (bytes == null || bytes.Length == 0)
-                return null;
-
-            BitmapImage image = new BitmapImage();
-            using (MemoryStream stream = new MemoryStream(bytes))
-            {
-                // OnLoad reads the whole stream now, so it can be closed at once.
-                image.BeginInit();
-                image.CacheOption = BitmapCacheOption.OnLoad;
-                image.StreamSource = stream;
-                image.EndInit();
-            }
-            image.Freeze();
-            return image;
+            return bytes.ToBitmapImage();
         }
 
         /// <summary>
