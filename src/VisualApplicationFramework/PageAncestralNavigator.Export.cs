@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -75,7 +74,7 @@ namespace VisualApplicationFramework
                     IRow row = sheet.CreateRow(r + 1);
                     for (int c = 0; c < columns.Count; c++)
                     {
-                        object value = readPath(rows[r], ((Binding)columns[c].Binding).Path.Path);
+                        object value = ExportToExcelHelper.ValueOf(rows[r], ((Binding)columns[c].Binding).Path.Path);
                         setCellValue(row.CreateCell(c), value, dateStyle);
                     }
                 }
@@ -92,27 +91,6 @@ namespace VisualApplicationFramework
                 Logger.Error(ex);
                 new PopUp(TypePopUp.Error, Labels.ExportFailed, this).ShowEx();
             }
-        }
-
-        /// <summary>
-        /// The value at a binding path such as "VatCode" or "Warehouse.Name"; null when a step of
-        /// the path is null or missing.
-        /// </summary>
-        private static object readPath(object item, string path)
-        {
-            object value = item;
-            foreach (string name in path.Split('.'))
-            {
-                if (value == null)
-                    return null;
-
-                PropertyInfo property = value.GetType().GetProperty(name);
-                if (property == null)
-                    return null;
-
-                value = property.GetValue(value);
-            }
-            return value;
         }
 
         /// <summary>

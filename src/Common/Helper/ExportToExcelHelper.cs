@@ -57,36 +57,15 @@ namespace Common.Helper
         /// </summary>
         public static void ExportToExcel<T>(List<KeyString> fields, string title, IEnumerable<T> rows, string fileName = null)
         {
-            if (string.IsNullOrEmpty(fileName))
-            {
-                SaveFileDialog dialog = new SaveFileDialog
-                {
-                    Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
-                    DefaultExt = ".xlsx",
-                    FileName = title,
-                };
-                if (dialog.ShowDialog() != true)
-                    return;
-                fileName = dialog.FileName;
-            }
+            fileName = string.IsNullOrEmpty(fileName) ? askFileName(title) : fileName;
+            if (fileName == null)
+                return;
 
             IWorkbook workbook = new XSSFWorkbook();
             ISheet sheet = workbook.CreateSheet(sheetName(title));
 
-            IRow header = sheet.CreateRow(0);
-            for (int c = 0; c < fields.Count; c++)
-                header.CreateCell(c).SetCellValue(fields[c].Value);
-
-            int r = 1;
-            foreach (T row in rows ?? Enumerable.Empty<T>())
-            {
-                IRow excelRow = sheet.CreateRow(r++);
-                for (int c = 0; c < fields.Count; c++)
-                    setCell(excelRow.CreateCell(c), valueOf(row, fields[c].Key));
-            }
-
-            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
-                workbook.Write(stream);
+            writeTable(sheet, 0, fields, rows);
+            save(workbook, fileName);
         }
 
         /// <summary>
@@ -96,18 +75,9 @@ namespace Common.Helper
         /// </summary>
         public static void ExportToExcel<THeader, TLine>(List<KeyString> headerFields, List<KeyString> lineFields, string title, THeader header, IEnumerable<TLine> lines, string fileName = null)
         {
-            if (string.IsNullOrEmpty(fileName))
-            {
-                SaveFileDialog dialog = new SaveFileDialog
-                {
-                    Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
-                    DefaultExt = ".xlsx",
-                    FileName = title,
-                };
-                if (dialog.ShowDialog() != true)
-                    return;
-                fileName = dialog.FileName;
-            }
+            fileName = string.IsNullOrEmpty(fileName) ? askFileName(title) : fileName;
+            if (fileName == null)
+                return;
 
             IWorkbook workbook = new XSSFWorkbook();
             ISheet sheet = workbook.CreateSheet(sheetName(title));
@@ -117,23 +87,11 @@ namespace Common.Helper
             for (int c = 0; c < headerFields.Count; c++)
             {
                 headerTitles.CreateCell(c).SetCellValue(headerFields[c].Value);
-                setCell(headerValues.CreateCell(c), valueOf(header, headerFields[c].Key));
+                setCell(headerValues.CreateCell(c), ValueOf(header, headerFields[c].Key));
             }
 
-            IRow lineTitles = sheet.CreateRow(3);
-            for (int c = 0; c < lineFields.Count; c++)
-                lineTitles.CreateCell(c).SetCellValue(lineFields[c].Value);
-
-            int r = 4;
-            foreach (TLine line in lines ?? Enumerable.Empty<TLine>())
-            {
-                IRow excelRow = sheet.CreateRow(r++);
-                for (int c = 0; c < lineFields.Count; c++)
-                    setCell(excelRow.CreateCell(c), valueOf(line, lineFields[c].Key));
-            }
-
-            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
-                workbook.Write(stream);
+            writeTable(sheet, 3, lineFields, lines);
+            save(workbook, fileName);
         }
 
         /// <summary>
@@ -143,13 +101,8 @@ namespace Common.Helper
         /// </summary>
         public static void ExportToExcelMultiTable(List<string> sheets, List<IEnumerable<KeyString>> fields, List<IEnumerable<Models>> rows, string caption)
         {
-            SaveFileDialog dialog = new SaveFileDialog
-            {
-                Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
-                DefaultExt = ".xlsx",
-                FileName = caption,
-            };
-            if (dialog.ShowDialog() != true)
+            string fileName = askFileName(caption);
+            if (fileName == null)
                 return;
 
             IWorkbook workbook = new XSSFWorkbook();
@@ -160,27 +113,69 @@ namespace Common.Helper
                     name = sheetName(sheets[i] + " (" + n + ")");
                 ISheet sheet = workbook.CreateSheet(name);
 
-                List<KeyString> columns = (fields[i] ?? Enumerable.Empty<KeyString>()).ToList();
-                IRow header = sheet.CreateRow(0);
-                for (int c = 0; c < columns.Count; c++)
-                    header.CreateCell(c).SetCellValue(columns[c].Value);
-
-                int r = 1;
-                foreach (Models row in rows[i] ?? Enumerable.Empty<Models>())
-                {
-                    IRow excelRow = sheet.CreateRow(r++);
-                    for (int c = 0; c < columns.Count; c++)
-                        setCell(excelRow.CreateCell(c), valueOf(row, columns[c].Key));
-                }
+                writeTable(sheet, 0, (fields[i] ?? Enumerable.Empty<KeyString>()).ToList(), rows[i]);
             }
 
-            using (FileStream stream = new FileStream(dialog.FileName, FileMode.Create, FileAccess.Write))
-                workbook.Write(stream);
+            save(workbook, fileName);
+        }
+
+        /// <summary>
+        /// The value at the property path ("A.B") of item; null when a step is missing.
+        /// </summary>
+        public static object ValueOf(object item, string path)
+        {
+            object value = item;
+            foreach (string name in path.Split('.'))
+            {
+                if (value == null)
+                    return null;
+                PropertyInfo property = value.GetType().GetProperty(name);
+                value = property?.GetValue(value);
+            }
+            return value;
         }
 
         #endregion Public
 
         #region Private
+
+        /// <summary>
+        /// The file the user picks, offered is the name proposed; null when the dialog is closed.
+        /// </summary>
+        private static string askFileName(string offered)
+        {
+            SaveFileDialog dialog = new SaveFileDialog
+            {
+                Filter = "xlsx files (*.xlsx)|*.xlsx|All files (*.*)|*.*",
+                DefaultExt = ".xlsx",
+                FileName = offered,
+            };
+            return dialog.ShowDialog() == true ? dialog.FileName : null;
+        }
+
+        /// <summary>
+        /// The fields' titles on row firstRow of the sheet, then one row per item of rows.
+        /// </summary>
+        private static void writeTable(ISheet sheet, int firstRow, List<KeyString> fields, IEnumerable rows)
+        {
+            IRow titles = sheet.CreateRow(firstRow);
+            for (int c = 0; c < fields.Count; c++)
+                titles.CreateCell(c).SetCellValue(fields[c].Value);
+
+            int r = firstRow + 1;
+            foreach (object row in rows ?? Enumerable.Empty<object>())
+            {
+                IRow excelRow = sheet.CreateRow(r++);
+                for (int c = 0; c < fields.Count; c++)
+                    setCell(excelRow.CreateCell(c), ValueOf(row, fields[c].Key));
+            }
+        }
+
+        private static void save(IWorkbook workbook, string fileName)
+        {
+            using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                workbook.Write(stream);
+        }
 
         private static void addDescriptors(List<KeyString> list, Type type, string prefix, int depth, bool displayNames = false)
         {
@@ -201,22 +196,6 @@ namespace Common.Helper
 
                 list.Add(new KeyString(path, displayNames ? descriptor.DisplayName : path));
             }
-        }
-
-        /// <summary>
-        /// The value at the property path ("A.B") of item; null when a step is missing.
-        /// </summary>
-        private static object valueOf(object item, string path)
-        {
-            object value = item;
-            foreach (string name in path.Split('.'))
-            {
-                if (value == null)
-                    return null;
-                PropertyInfo property = value.GetType().GetProperty(name);
-                value = property?.GetValue(value);
-            }
-            return value;
         }
 
         private static void setCell(ICell cell, object value)
