@@ -216,6 +216,23 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
+        /// Lays DetailBlock out as a button bar on top, filled by createButton, and a panel that
+        /// fills what the bar leaves; returns that panel.
+        /// </summary>
+        protected DockPanel AddButtonBarAndArea(Action<WrapPanel> createButton)
+        {
+            WrapPanel wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
+            DockPanel.SetDock(wrapButtons, Dock.Top);
+            DetailBlock.Children.Add(wrapButtons);
+            createButton(wrapButtons);
+
+            // Added last, so it fills what the button bar leaves of DetailBlock.
+            DockPanel area = new DockPanel { LastChildFill = true };
+            DetailBlock.Children.Add(area);
+            return area;
+        }
+
+        /// <summary>
         /// Runs once, when the window has been loaded.
         /// </summary>
         protected virtual void AfterLoad(object sender, EventArgs e)

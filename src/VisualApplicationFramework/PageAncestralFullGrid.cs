@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace VisualApplicationFramework
@@ -32,16 +31,7 @@ namespace VisualApplicationFramework
         protected override void AfterLoad(object sender, EventArgs e)
         {
             base.AfterLoad(sender, e);
-
-            WrapPanel wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
-            DockPanel.SetDock(wrapButtons, Dock.Top);
-            DetailBlock.Children.Add(wrapButtons);
-            createButton(wrapButtons);
-
-            // Added last, so it fills what the button bar leaves of DetailBlock.
-            DockPanel fullGrid = new DockPanel { LastChildFill = true };
-            DetailBlock.Children.Add(fullGrid);
-            createFullGrid(fullGrid);
+            createFullGrid(AddButtonBarAndArea(createButton));
         }
 
         /// <summary>

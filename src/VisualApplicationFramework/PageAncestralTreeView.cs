@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace VisualApplicationFramework
@@ -49,16 +48,7 @@ namespace VisualApplicationFramework
         protected override void AfterLoad(object sender, EventArgs e)
         {
             base.AfterLoad(sender, e);
-
-            WrapPanel wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
-            DockPanel.SetDock(wrapButtons, Dock.Top);
-            DetailBlock.Children.Add(wrapButtons);
-            createButton(wrapButtons);
-
-            // The tree's panel is added last, so it fills what the button bar leaves of DetailBlock.
-            DockPanel mainObject = new DockPanel { LastChildFill = true };
-            DetailBlock.Children.Add(mainObject);
-            createTreeView(mainObject);
+            createTreeView(AddButtonBarAndArea(createButton));
         }
 
         /// <summary>
