@@ -21,17 +21,6 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// Adds a group box whose header is a control (an image beside a title, say).
-        /// </summary>
-        public static GroupBox AddGroupBox(this FrameworkElement parent, FrameworkElement header, GroupBoxDictionary groupBoxDictionary = default)
-        {
-            GroupBox groupBox = new GroupBox { Header = header, Margin = new Thickness(4) };
-            applyStyle(groupBox, groupBoxDictionary);
-            addToParent(parent, groupBox);
-            return groupBox;
-        }
-
-        /// <summary>
         /// Adds an image (the bytes of an image file).
         /// </summary>
         public static Image AddImage(this FrameworkElement parent, byte[] img, ImageDictionary imageDictionary = default)

@@ -83,10 +83,10 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// Adds a group box with <paramref name="header"/> as its header; its content is the next
-        /// control added to it.
+        /// Adds a group box with <paramref name="header"/> (a text, or a control such as an image
+        /// beside a title) as its header; its content is the next control added to it.
         /// </summary>
-        public static GroupBox AddGroupBox(this FrameworkElement parent, string header, GroupBoxDictionary groupBoxDictionary = default)
+        public static GroupBox AddGroupBox(this FrameworkElement parent, object header, GroupBoxDictionary groupBoxDictionary = default)
         {
             GroupBox groupBox = new GroupBox { Header = header, Margin = new Thickness(4) };
             applyStyle(groupBox, groupBoxDictionary);
