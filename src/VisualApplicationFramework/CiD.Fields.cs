@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Common.Model;
 using VisualApplicationFramework.Controls.CustomControl;
 
 namespace VisualApplicationFramework
@@ -157,6 +158,16 @@ namespace VisualApplicationFramework
                 binding.StringFormat = stringFormat;
             if (updateSourceTrigger.HasValue)
                 binding.UpdateSourceTrigger = updateSourceTrigger.Value;
+            if (source is Models model)
+            {
+                // A value the user gives the control goes back to the record and marks it changed.
+                binding.NotifyOnSourceUpdated = true;
+                Binding.AddSourceUpdatedHandler(element, (sender, e) =>
+                {
+                    if (e.TargetObject == element && e.Property == property)
+                        model.IsChanged = true;
+                });
+            }
 
             return element.SetBinding(property, binding);
         }

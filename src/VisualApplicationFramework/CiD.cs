@@ -351,6 +351,9 @@ namespace VisualApplicationFramework
                 case ContentControl contentControl:
                     contentControl.Content = child;
                     break;
+                case Decorator decorator:
+                    decorator.Child = child;
+                    break;
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Common.Helper;
 using NerpLabels._Labels;
 using VisualApplicationFramework.Controls.CustomControl.CustomDateColums;
 
@@ -188,10 +189,20 @@ namespace VisualApplicationFramework
 
         #region Private
 
+        /// <summary>
+        /// A choice the picker cannot take (no row chosen) is logged and the picker stays open.
+        /// </summary>
         private void btnSelectClick(object sender, RoutedEventArgs e)
         {
-            setSelectedRows();
-            DialogResult = true;
+            try
+            {
+                setSelectedRows();
+                DialogResult = true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
         }
 
         private void discoveryClosed(object sender, EventArgs e)

@@ -158,29 +158,28 @@ namespace VisualApplicationFramework
 
         /// <summary>
         /// Adds a menu entry to tree. Selecting it empties the content panel before the entry's own
-        /// Selected handlers fill it again.
+        /// Selected handlers fill it again, and clears the other menu's selection, so that an
+        /// entry selected there gives Selected again when it is chosen next.
         /// </summary>
         protected TreeViewItem AddTreeViewItemHome(TreeView tree, string text, byte[] image)
         {
             TreeViewItem item = new TreeViewItem { Header = menuHeader(text, image) };
-            item.Selected += (sender, e) => ContentGridPanel.Children.Clear();
+            item.Selected += (sender, e) =>
+            {
+                ContentGridPanel.Children.Clear();
+                if ((tree == treeMenu ? treeMenuLogout : treeMenu).SelectedItem is TreeViewItem selected)
+                    selected.IsSelected = false;
+            };
             tree.Items.Add(item);
             return item;
         }
 
         /// <summary>
-        /// Adds an entry to the lower menu; selecting it clears the upper menu's selection, so
-        /// each menu shows one selected entry at a time.
+        /// Adds an entry to the lower menu.
         /// </summary>
         protected TreeViewItem AddTreeViewItemHomeLogOut(TreeView tree, string text, byte[] image)
         {
-            TreeViewItem item = AddTreeViewItemHome(tree, text, image);
-            item.Selected += (sender, e) =>
-            {
-                if (treeMenu.SelectedItem is TreeViewItem selected)
-                    selected.IsSelected = false;
-            };
-            return item;
+            return AddTreeViewItemHome(tree, text, image);
         }
 
         /// <summary>

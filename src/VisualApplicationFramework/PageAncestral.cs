@@ -100,7 +100,7 @@ namespace VisualApplicationFramework
                 List<object> parameters = new List<object> { namePage };
                 parameters.AddRange(parameter ?? new object[0]);
                 Window window = (Window)Activator.CreateInstance(page, parameters.ToArray());
-                openWindows.Add(namePage, window);
+                register(openWindows, namePage, window);
                 window.Show();
                 return window;
             }
@@ -138,7 +138,7 @@ namespace VisualApplicationFramework
                 Style style = CiD.GetStyle(windowsDictionary);
                 if (style != null)
                     dialog.Style = style;
-                openWindows.Add(namePage, dialog);
+                register(openWindows, namePage, dialog);
                 dialog.AfterLoadManually();
                 dialog.ShowDialog();
             }
@@ -261,6 +261,19 @@ namespace VisualApplicationFramework
 
             _loaded = true;
             AfterLoad(sender, e);
+        }
+
+        /// <summary>
+        /// Registers window under namePage until it closes, whatever NamePage the page gives itself.
+        /// </summary>
+        private static void register(Dictionary<string, Window> openWindows, string namePage, Window window)
+        {
+            openWindows.Add(namePage, window);
+            window.Closed += (sender, e) =>
+            {
+                if (openWindows.TryGetValue(namePage, out Window registered) && registered == window)
+                    openWindows.Remove(namePage);
+            };
         }
 
         private void pageClosed(object sender, EventArgs e)

@@ -101,7 +101,8 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// When true, closing the page while CurrentModel has unsaved changes asks the user first.
+        /// When true, closing the page while CurrentModel or a row of its grids has unsaved changes
+        /// asks the user first.
         /// </summary>
         public bool ClosedConfirm { get; set; }
 
@@ -212,7 +213,7 @@ namespace VisualApplicationFramework
         }
 
         /// <summary>
-        /// Tells the controls bound to CurrentModel that its values changed.
+        /// Marks CurrentModel changed and tells the controls bound to it that its values changed.
         /// </summary>
         protected void DataChanged()
         {
@@ -272,13 +273,26 @@ namespace VisualApplicationFramework
 
         private void pageClosing(object sender, CancelEventArgs e)
         {
-            if (!ClosedConfirm || CurrentModel == null || !CurrentModel.IsChanged)
+            if (!ClosedConfirm || CurrentModel == null || !(CurrentModel.IsChanged || rowsChanged(this)))
                 return;
 
             PopUp popUp = new PopUp(TypePopUp.YesNo, Labels.CloseWithoutSaving, this);
             popUp.ShowEx();
             if (popUp.DialogResult != true)
                 e.Cancel = true;
+        }
+
+        /// <summary>
+        /// True when a row of one of the page's grids (a line of the record) is marked changed.
+        /// </summary>
+        private static bool rowsChanged(DependencyObject parent)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                if (child is DataGrid grid ? grid.Items.OfType<Models>().Any(row => row.IsChanged) : child is DependencyObject element && rowsChanged(element))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -220,7 +220,15 @@ namespace VisualApplicationFramework
 
         private void btnCancelClick(object sender, RoutedEventArgs e)
         {
-            DialogResult = false;
+            try
+            {
+                DialogResult = false;
+            }
+            catch (InvalidOperationException)
+            {
+                // Shown with Show() (Items' info) the wizard has no dialog result: it only closes.
+                Close();
+            }
         }
 
         #endregion Private

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Common.Model.Filter;
 using VisualApplicationFramework;
 using VisualApplicationFramework.Controls.Virtualization;
@@ -8,7 +9,7 @@ namespace Client.ObjectProviders
 {
     /// <summary>
     /// Feeds a list page's grid through the Service: the filter is read through the page's
-    /// delegate at every fetch, and a page of rows is asked for by setting its Skip and Take.
+    /// delegate at every fetch, on the thread that built the provider (the page's), and a page of rows is asked for by setting its Skip and Take.
     /// The count is 0 and the page null when the call fails.
     /// </summary>
     public abstract class ServiceProvider<TModel, TFilter> : IItemsProvider<TModel> where TFilter : GenericFilter
@@ -16,6 +17,7 @@ namespace Client.ObjectProviders
         private readonly GetFilter _getFilter;
         private readonly Func<TFilter, int> _count;
         private readonly Func<TFilter, TModel[]> _get;
+        private readonly SynchronizationContext _pageContext = SynchronizationContext.Current;
 
         protected ServiceProvider(GetFilter getFilter, Func<TFilter, int> count, Func<TFilter, TModel[]> get)
         {
@@ -31,18 +33,24 @@ namespace Client.ObjectProviders
 
         public int FetchCount()
         {
-            TFilter filter = (TFilter)_getFilter();
-            Filter = filter;
+            TFilter filter = readFilter();
             return _count(filter);
         }
 
         public IList<TModel> FetchRange(int startIndex, int count)
         {
-            TFilter filter = (TFilter)_getFilter();
-            Filter = filter;
+            TFilter filter = readFilter();
             filter.Skip = startIndex;
             filter.Take = count;
             return _get(filter);
+        }
+
+        private TFilter readFilter()
+        {
+            TFilter filter = null;
+            (_pageContext ?? new SynchronizationContext()).Send(_ => filter = (TFilter)_getFilter(), null);
+            Filter = filter;
+            return filter;
         }
     }
 }

@@ -46,11 +46,12 @@ namespace Common.Model
         public bool _IsImport { get; set; }
 
         /// <summary>
-        /// Tells the controls bound to the record that its values changed, so a grid row shows them again.
+        /// Marks the record changed and tells the controls bound to it that its values changed,
+        /// so a grid row shows them again.
         /// </summary>
         public void DataChanged()
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
+            DataChanged(true);
         }
 
         /// <summary>
@@ -65,7 +66,7 @@ namespace Common.Model
             }
             if (propertyNames == null || propertyNames.Length == 0)
             {
-                DataChanged();
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
                 return;
             }
             foreach (string name in propertyNames)

@@ -165,7 +165,7 @@ namespace Client.Modules._GiftCards
 
             // The unlabelled Selected column feeds GetSelectedRow, which the top Delete button
             // uses for bulk deletes.
-            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new System.Windows.Controls.DataGridLength(30, System.Windows.Controls.DataGridLengthUnitType.Pixel), true, true, gridView, SelectorHandler));
+            gridView.Columns.Add(new DataGridCheckBoxColumnCustom("Selected", "", new System.Windows.Controls.DataGridLength(30, System.Windows.Controls.DataGridLengthUnitType.Pixel), false, true, gridView, SelectorHandler));
             gridView.Columns.Add(new DataGridColumnTxt("CardCode", _Labels.CardCode, new System.Windows.Controls.DataGridLength(1, System.Windows.Controls.DataGridLengthUnitType.Star), true));
             gridView.Columns.Add(new DataGridColumnTxt("_customer", _Labels.Customer, new System.Windows.Controls.DataGridLength(1, System.Windows.Controls.DataGridLengthUnitType.Star), true));
             gridView.Columns.Add(new DataGridColumnTxt("Amount", _Labels.Amount, new System.Windows.Controls.DataGridLength(1, System.Windows.Controls.DataGridLengthUnitType.Star), true, LR_StringFormat.Currency)); ;

@@ -304,7 +304,7 @@ namespace Client.Modules._Groups
         public Groups(string namePage, CR_ClientManagerService.ClientManagerService client,
             Common.Enum.GroupsType groupsType,
  string title, System.Drawing.Bitmap logo = null)
-            : base(title, logo, namePage, CanAdd: SolteRel.Utility.UtilityModules.CanAdd, CanDelete: SolteRel.Utility.UtilityModules.CanDelete)
+            : base(title, logo, namePage, CanAdd: SolteRel.Utility.UtilityModules.CanAdd, CanDelete: SolteRel.Utility.UtilityModules.CanDelete, showSummary: true)
         {
             // Init Component
             InitializeComponent();

@@ -48,7 +48,7 @@ namespace Client.Modules._Payment
         private CycleType _cycleType;
 
         public Payments(string namePage, CR_ClientManagerService.ClientManagerService client, CycleType cycleType, string title, System.Drawing.Bitmap logo)
-            : base(title, logo, namePage, UtilityModules.CanAdd, UtilityModules.CanDelete)
+            : base(title, logo, namePage, UtilityModules.CanAdd, UtilityModules.CanDelete, true)
         {
             InitializeComponent();
 

@@ -1,23 +1,33 @@
 using System.Linq;
 using System.Windows.Controls;
+using Common.Model;
 
 namespace VisualApplicationFramework.Controls.CustomControl
 {
     /// <summary>
     /// The grid of the framework: columns are added in code (nothing is generated from the
-    /// rows), one row is selected at a time, and rows are neither added nor deleted by the grid
-    /// itself.
+    /// rows), one row is selected at a time, rows are not deleted by the grid itself, and the
+    /// new-row line stays as WPF has it (a page switches it off where it wants none).
     /// </summary>
     public class DataGridCustom : DataGrid
     {
         public DataGridCustom()
         {
             AutoGenerateColumns = false;
-            CanUserAddRows = false;
             CanUserDeleteRows = false;
             SelectionMode = DataGridSelectionMode.Single;
             SelectionUnit = DataGridSelectionUnit.FullRow;
             HeadersVisibility = DataGridHeadersVisibility.Column;
+        }
+
+        /// <summary>
+        /// A cell the user commits marks its row changed.
+        /// </summary>
+        protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
+        {
+            base.OnCellEditEnding(e);
+            if (!e.Cancel && e.EditAction == DataGridEditAction.Commit && e.Row.Item is Models row)
+                row.IsChanged = true;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace VisualApplicationFramework.Controls.CustomControl
         {
             _singleSelection = singleSelection;
 
-            _grid = new DataGridCustom();
+            _grid = new DataGridCustom { CanUserAddRows = false };
             methodInit?.Invoke(_grid);
             _grid.ItemsSource = source;
             _grid.MouseDoubleClick += (sender, e) => OnMouseDoubleClick?.Invoke(_grid, e);

@@ -95,7 +95,7 @@ namespace VisualApplicationFramework.Controls.CustomControl
             _multiSelect = multiSelect;
             _methodOpen = methodOpen;
 
-            _grid = new DataGridCustom();
+            _grid = new DataGridCustom { CanUserAddRows = false };
             _grid.ItemsSource = _items;
             methodInit?.Invoke(_grid);
             _grid.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(gridScrollChanged));

@@ -17,7 +17,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
         /// <param name="width">Column width.</param>
         /// <param name="isReadOnly">False lets the user edit the cell.</param>
         /// <param name="stringFormat">Format of the value (Binding.StringFormat); empty shows it as is.</param>
-        /// <param name="bindingMode">Direction of the binding; TwoWay for an editable cell.</param>
+        /// <param name="bindingMode">Direction of the binding of a read-only column; an editable one binds both ways.</param>
         /// <param name="updateSourceTrigger">When an edited value goes back to the row.</param>
         /// <param name="maxLength">The most characters an edited cell takes; 0 for no limit.</param>
         /// <param name="converter">Converts the row's value to the text shown and back; null for none.</param>
@@ -36,7 +36,7 @@ namespace VisualApplicationFramework.Controls.CustomControl.CustomDateColums
             SortMemberPath = bindingPath;
             Binding = new Binding(bindingPath)
             {
-                Mode = bindingMode,
+                Mode = isReadOnly ? bindingMode : BindingMode.TwoWay,
                 UpdateSourceTrigger = updateSourceTrigger,
                 Converter = converter,
                 StringFormat = string.IsNullOrEmpty(stringFormat) ? null : stringFormat,
