@@ -3,6 +3,7 @@
 // {BaseUri}json/reply/{RequestTypeName} and reads the typed response from the JSON answer;
 // ServiceStack.Text does the JSON. The replacement does not encrypt.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -16,6 +17,17 @@ namespace ServiceStack
         private static readonly TimeSpan RequestTimeout = TimeSpan.FromSeconds(30);
 
         private readonly System.Net.Http.HttpClient _http;
+
+        /// <summary>
+        /// The assemblies of the responses read so far: a row declared as a base type is read as
+        /// the type its "__type" names when that type is one of theirs.
+        /// </summary>
+        private static readonly ConcurrentDictionary<System.Reflection.Assembly, bool> _responseAssemblies = new ConcurrentDictionary<System.Reflection.Assembly, bool>();
+
+        static JsonServiceClient()
+        {
+            JsConfig.AllowRuntimeType = type => _responseAssemblies.ContainsKey(type.Assembly);
+        }
 
         public JsonServiceClient(string baseUri)
         {
@@ -76,6 +88,7 @@ namespace ServiceStack
 
             if (response.IsSuccessStatusCode)
             {
+                _responseAssemblies.TryAdd(typeof(TResponse).Assembly, true);
                 return string.IsNullOrWhiteSpace(text) ? default : JsonSerializer.DeserializeFromString<TResponse>(text);
             }
 

@@ -13,12 +13,12 @@ namespace Client.Services
         #region Home
 
         /// <summary>
-        /// The events after the filter's last ID and the monitor's counters; a response with
-        /// Result false when the call fails.
+        /// The events after the filter's last ID and the monitor's counters; null when the call
+        /// fails.
         /// </summary>
         public GetEventsResponse GetEvents(EventsFilter filter)
         {
-            return post(new GetEventsRequest(filter)) ?? new GetEventsResponse();
+            return post(new GetEventsRequest(filter));
         }
 
         /// <summary>

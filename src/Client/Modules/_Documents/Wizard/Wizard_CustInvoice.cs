@@ -1,5 +1,6 @@
 using System.Drawing;
 using Client.Services;
+using Common.Enum;
 using Common.Model;
 using CR_ClientManagerService;
 
@@ -8,7 +9,8 @@ namespace Client.Modules._Documents.Wizard
     /// <summary>
     /// The customer invoice: the pages open it by this name, and no file of the first commit
     /// declares it. It is the customer document wizard (Wizard_CustPackingSlip) opened on a
-    /// customer invoice; the document's kind comes with the model it is given.
+    /// customer invoice; the document's kind comes with the model it is given, and its code
+    /// with the customer invoices' own numbering series.
     /// </summary>
     public class Wizard_CustInvoice : Wizard_CustPackingSlip
     {
@@ -16,5 +18,7 @@ namespace Client.Modules._Documents.Wizard
             : base(name, custInvoiceModel, title, logo, client, service)
         {
         }
+
+        protected override NumerationType DocumentNumeration => NumerationType.CustInvoice;
     }
 }

@@ -114,6 +114,11 @@ namespace Client.Modules._Documents.Wizard
             get { return _currModel; }
         }
 
+        /// <summary>
+        /// The numbering series the document's code is taken from.
+        /// </summary>
+        protected virtual NumerationType DocumentNumeration => NumerationType.CustPackingSlip;
+
         //-----------------------------------------
         // COSTRUCTOR
         //-----------------------------------------
@@ -187,7 +192,7 @@ namespace Client.Modules._Documents.Wizard
                 // is kept as it is.
                 if (_currModel.DocumentCode.IsNullOrEmpties())
                 {
-                    var rr = _service.GetDefaultNumerationDefault(NumerationType.CustPackingSlip);
+                    var rr = _service.GetDefaultNumerationDefault(DocumentNumeration);
                     if (rr.Result && rr.NumerationsModel != null)
                     {
                         _currModel.DocumentCode = rr.NumerationsModel.GetNumerationCode();
@@ -1484,7 +1489,7 @@ namespace Client.Modules._Documents.Wizard
             {
                 if (!_currModel.Confirmed)
                 {
-                    var response = _service.GetItemPrefix(new NumerationsFilter(NumerationType.CustPackingSlip, "", "", null, false, false) { Closed = false });
+                    var response = _service.GetItemPrefix(new NumerationsFilter(DocumentNumeration, "", "", null, false, false) { Closed = false });
                     if (response.Result)
                     {
                         PopUp popUp = new PopUp(TypePopUp.InsertValue, Labels.ChooseNumeration);
