@@ -136,17 +136,7 @@ namespace VisualApplicationFramework
         /// </summary>
         protected void DrawingTabServerMap(IEnumerable<ServerSlaveModel> serverSlaves, Models model, bool uncheckedWhenNew = false)
         {
-            IEnumerable<long> checkedIds;
-            if (IsEdit)
-                checkedIds = (model?.ServerMaps ?? new ServerMapModel[0]).Select(s => s.ServerID);
-            else if (uncheckedWhenNew)
-                checkedIds = Enumerable.Empty<long>();
-            else
-                checkedIds = (serverSlaves ?? Enumerable.Empty<ServerSlaveModel>()).Select(s => s.ID);
-
-            _serverSlaveList = new ServerSlaveList(serverSlaves, checkedIds);
-            TabItem tabServerMap = new TabItem { Header = Labels.ServerMap, Content = _serverSlaveList };
-            _tab.Items.Add(tabServerMap);
+            _serverSlaveList = ServerSlaveList.AddServerMapTab(_tab, serverSlaves, model, IsEdit, uncheckedWhenNew);
         }
 
         /// <summary>
@@ -155,10 +145,7 @@ namespace VisualApplicationFramework
         /// </summary>
         protected void SetServerMap(Models model)
         {
-            if (_serverSlaveList == null || model == null)
-                return;
-
-            model.ServerMaps = _serverSlaveList.CheckedIds.Select(s => new ServerMapModel { ServerID = s }).ToArray();
+            _serverSlaveList?.MapTo(model);
         }
 
         #endregion Server map

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Common.Helper;
 using Common.Model;
 using VisualApplicationFramework.Controls.CustomControl;
 
@@ -121,16 +122,7 @@ namespace VisualApplicationFramework
             ImageDictionary imageDictionary = default,
             LabelDictionary labelDictionary = default)
         {
-            byte[] bytes = null;
-            if (img != null)
-            {
-                using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
-                {
-                    img.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                    bytes = stream.ToArray();
-                }
-            }
-            return AddButton((FrameworkElement)parent, text, bytes, buttonDictionary, imageDictionary, labelDictionary);
+            return AddButton((FrameworkElement)parent, text, img.ToPngBytes(), buttonDictionary, imageDictionary, labelDictionary);
         }
 
         #endregion Fields

@@ -1,6 +1,4 @@
 using Common.Helper;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Windows.Media;
 
 namespace VisualApplicationFramework
@@ -24,14 +22,7 @@ namespace VisualApplicationFramework
         /// </summary>
         public static ImageSource FromBitmap(System.Drawing.Bitmap bitmap)
         {
-            if (bitmap == null)
-                return null;
-
-            using (MemoryStream stream = new MemoryStream())
-            {
-                bitmap.Save(stream, ImageFormat.Png);
-                return FromBytes(stream.ToArray());
-            }
+            return FromBytes(bitmap.ToPngBytes());
         }
     }
 }

@@ -20,9 +20,6 @@ namespace VisualApplicationFramework
 
         private const string BufferFile = "LoginBuffer.txt";
 
-        private readonly bool _isCash;
-        private readonly CeDiType _ceDiType;
-
         #endregion Members
 
         #region Constructors
@@ -31,9 +28,6 @@ namespace VisualApplicationFramework
         /// <param name="ceDiType">Kept for the caller; the window shows the same fields either way.</param>
         public Login(bool isCash, CeDiType ceDiType)
         {
-            _isCash = isCash;
-            _ceDiType = ceDiType;
-
             Title = _Labels.Login;
             SizeToContent = SizeToContent.WidthAndHeight;
             ResizeMode = ResizeMode.NoResize;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -69,7 +68,7 @@ namespace VisualApplicationFramework
         protected PageAncestralHeaderDetail(string title, System.Drawing.Bitmap logo, string namePage)
             : base(namePage)
         {
-            SuperMain(this, title, toBytes(logo));
+            SuperMain(this, title, logo.ToPngBytes());
 
             _wrapButtons = new WrapPanel { Margin = new Thickness(0, 0, 0, 5) };
             DockPanel.SetDock(_wrapButtons, Dock.Top);
@@ -145,16 +144,7 @@ namespace VisualApplicationFramework
         /// </summary>
         protected void DrawingTabServerMap(IEnumerable<ServerSlaveModel> serverSlaves, Models model, bool uncheckedWhenNew = false)
         {
-            IEnumerable<long> checkedIds;
-            if (model != null && model.ID != 0)
-                checkedIds = (model.ServerMaps ?? new ServerMapModel[0]).Select(s => s.ServerID);
-            else if (uncheckedWhenNew)
-                checkedIds = Enumerable.Empty<long>();
-            else
-                checkedIds = (serverSlaves ?? Enumerable.Empty<ServerSlaveModel>()).Select(s => s.ID);
-
-            _serverSlaveList = new ServerSlaveList(serverSlaves, checkedIds);
-            _tabHeader.Items.Add(new TabItem { Header = Labels.ServerMap, Content = _serverSlaveList });
+            _serverSlaveList = ServerSlaveList.AddServerMapTab(_tabHeader, serverSlaves, model, model != null && model.ID != 0, uncheckedWhenNew);
         }
 
         /// <summary>
@@ -163,10 +153,7 @@ namespace VisualApplicationFramework
         /// </summary>
         protected void SetServerMap(Models model)
         {
-            if (_serverSlaveList == null || model == null)
-                return;
-
-            model.ServerMaps = _serverSlaveList.CheckedIds.Select(s => new ServerMapModel { ServerID = s }).ToArray();
+            _serverSlaveList?.MapTo(model);
         }
 
         #endregion Server map
@@ -309,18 +296,6 @@ namespace VisualApplicationFramework
                 _autosaveTimer.Stop();
                 _autosaveTimer = null;
                 ClearAutosave();
-            }
-        }
-
-        private static byte[] toBytes(System.Drawing.Bitmap logo)
-        {
-            if (logo == null)
-                return null;
-
-            using (MemoryStream stream = new MemoryStream())
-            {
-                logo.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
             }
         }
 

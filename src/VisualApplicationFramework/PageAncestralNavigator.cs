@@ -99,7 +99,7 @@ namespace VisualApplicationFramework
         /// The same, with the page's image as a bitmap (the pages Home opens with a logo).
         /// </summary>
         protected PageAncestralNavigator(string title, System.Drawing.Bitmap logo, string namePage, CanAdd CanAdd, CanDelete CanDelete, bool showSummary = false)
-            : this(title, toBytes(logo), namePage, CanAdd, CanDelete, showSummary)
+            : this(title, logo.ToPngBytes(), namePage, CanAdd, CanDelete, showSummary)
         {
         }
 
@@ -269,21 +269,6 @@ namespace VisualApplicationFramework
         #endregion Slave servers
 
         #region Private
-
-        /// <summary>
-        /// The bitmap as the bytes of a PNG file; null for no bitmap.
-        /// </summary>
-        private static byte[] toBytes(System.Drawing.Bitmap bitmap)
-        {
-            if (bitmap == null)
-                return null;
-
-            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
-            {
-                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
 
         /// <summary>
         /// Hides the add button when this page may not add, and the delete buttons (top and per

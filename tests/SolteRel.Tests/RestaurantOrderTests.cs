@@ -62,7 +62,7 @@ namespace SolteRel.Tests
                     new DocumentLinesModel { ID = 3, Description = "Wine", Quantity = 1 },
                 },
             };
-            IReadOnlyDictionary<string, string> before = RestaurantOrderChanges.Snapshot(order, restoreDeleted: false);
+            IReadOnlyDictionary<string, string> before = RestaurantOrderChanges.Snapshot(order);
 
             order.DocLinesModel[0].Quantity = 2;
             order.DocLinesModel.RemoveAt(1);

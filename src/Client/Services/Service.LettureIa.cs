@@ -1,5 +1,4 @@
 using System;
-using Common.Helper;
 using Common.Service.ServiceModel;
 using Common.Service.ServiceModel.LettureIa;
 using ServiceStack;
@@ -91,28 +90,17 @@ namespace Client.Services
         /// </summary>
         private TResponse postIa<TResponse>(IReturn<TResponse> request, out string errore) where TResponse : ResponseBase
         {
-            errore = null;
-            try
+            TResponse response = send(request, out Exception error);
+            if (response != null && response.Result)
             {
-                TResponse response = _client.EncryptedClient.Post(request);
-                if (response != null && response.Result)
-                {
-                    return response;
-                }
-                Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
-                errore = NerpLabels._Labels.Labels.OperationFailed;
+                errore = null;
+                return response;
             }
-            catch (WebServiceException ex) when (ex.StatusCode == 404)
-            {
-                // A server older than the request does not know it: no answer and no reason,
-                // which the pages show as a server to update.
-                Logger.Error(ex, 0, request.GetType().Name);
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(ex, 0, request.GetType().Name);
-                errore = ex.Message;
-            }
+            // A server older than the request does not know it (404): no answer and no reason,
+            // which the pages show as a server to update.
+            errore = error == null ? NerpLabels._Labels.Labels.OperationFailed
+                : error is WebServiceException web && web.StatusCode == 404 ? null
+                : error.Message;
             return null;
         }
 

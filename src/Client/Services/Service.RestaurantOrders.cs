@@ -1,5 +1,4 @@
 using System;
-using Common.Helper;
 using Common.Model;
 using Common.Model.Filter;
 using Common.Service.ServiceModel;
@@ -90,21 +89,7 @@ namespace Client.Services
         /// </summary>
         private TResponse postWithReason<TResponse>(IReturn<TResponse> request, Func<Exception, TResponse> failed) where TResponse : ResponseBase
         {
-            try
-            {
-                TResponse response = _client.EncryptedClient.Post(request);
-                if (response != null && response.Result)
-                {
-                    return response;
-                }
-                Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
-                return response ?? failed(new InvalidOperationException("The server sent no answer."));
-            }
-            catch (Exception ex)
-            {
-                Logger.Error(ex, 0, request.GetType().Name);
-                return failed(ex);
-            }
+            return send(request, out Exception error) ?? failed(error ?? new InvalidOperationException("The server sent no answer."));
         }
 
         #endregion RestaurantOrders

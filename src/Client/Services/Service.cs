@@ -27,20 +27,33 @@ namespace Client.Services
         /// </summary>
         private TResponse post<TResponse>(IReturn<TResponse> request) where TResponse : ResponseBase
         {
+            TResponse response = send(request, out _);
+            return response != null && response.Result ? response : null;
+        }
+
+        /// <summary>
+        /// Posts the request and returns the server's answer as it came (null when none came),
+        /// with the exception the post threw in error (null when it threw none). An answer that
+        /// says the request was not carried out, a missing one and an exception are logged.
+        /// </summary>
+        private TResponse send<TResponse>(IReturn<TResponse> request, out Exception error) where TResponse : ResponseBase
+        {
+            error = null;
             try
             {
                 TResponse response = _client.EncryptedClient.Post(request);
-                if (response != null && response.Result)
+                if (response == null || !response.Result)
                 {
-                    return response;
+                    Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
                 }
-                Logger.Error($"{request.GetType().Name}: the server did not carry out the request.");
+                return response;
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, 0, request.GetType().Name);
+                error = ex;
+                return null;
             }
-            return null;
         }
     }
 }

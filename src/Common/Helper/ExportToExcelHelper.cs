@@ -62,7 +62,7 @@ namespace Common.Helper
                 return;
 
             IWorkbook workbook = new XSSFWorkbook();
-            ISheet sheet = workbook.CreateSheet(sheetName(title));
+            ISheet sheet = workbook.CreateSheet(SheetName(workbook, title));
 
             writeTable(sheet, 0, fields, rows);
             save(workbook, fileName);
@@ -80,7 +80,7 @@ namespace Common.Helper
                 return;
 
             IWorkbook workbook = new XSSFWorkbook();
-            ISheet sheet = workbook.CreateSheet(sheetName(title));
+            ISheet sheet = workbook.CreateSheet(SheetName(workbook, title));
 
             IRow headerTitles = sheet.CreateRow(0);
             IRow headerValues = sheet.CreateRow(1);
@@ -108,10 +108,7 @@ namespace Common.Helper
             IWorkbook workbook = new XSSFWorkbook();
             for (int i = 0; i < sheets.Count; i++)
             {
-                string name = sheetName(sheets[i]);
-                for (int n = 2; workbook.GetSheet(name) != null; n++)
-                    name = sheetName(sheets[i] + " (" + n + ")");
-                ISheet sheet = workbook.CreateSheet(name);
+                ISheet sheet = workbook.CreateSheet(SheetName(workbook, sheets[i]));
 
                 writeTable(sheet, 0, (fields[i] ?? Enumerable.Empty<KeyString>()).ToList(), rows[i]);
             }
@@ -133,6 +130,49 @@ namespace Common.Helper
                 value = property?.GetValue(value);
             }
             return value;
+        }
+
+        /// <summary>
+        /// A sheet name Excel takes, made of title: at most 31 characters, each of : \ / ? * [ ]
+        /// turned into '_', "Sheet" for no title, and " (2)", " (3)"... after a name that another
+        /// sheet of workbook already has.
+        /// </summary>
+        public static string SheetName(IWorkbook workbook, string title)
+        {
+            string name = new string((title ?? "").Select(c => ":\\/?*[]".Contains(c) ? '_' : c).ToArray()).Trim();
+            if (name.Length == 0)
+                name = "Sheet";
+            if (name.Length > 31)
+                name = name.Substring(0, 31);
+            string unique = name;
+            for (int i = 2; workbook.GetSheetIndex(unique) >= 0; i++)
+            {
+                string suffix = " (" + i + ")";
+                unique = (name.Length + suffix.Length > 31 ? name.Substring(0, 31 - suffix.Length) : name) + suffix;
+            }
+            return unique;
+        }
+
+        /// <summary>
+        /// The titles on row firstRow of the sheet (no row when there are none), then one row per
+        /// item of rows with its values in order: numbers as numbers, true and false as such, dates
+        /// and the rest as text.
+        /// </summary>
+        public static void WriteTable(ISheet sheet, int firstRow, IList<string> titles, IEnumerable<object[]> rows)
+        {
+            int r = firstRow;
+            if (titles.Count > 0)
+            {
+                IRow titleRow = sheet.CreateRow(r++);
+                for (int c = 0; c < titles.Count; c++)
+                    titleRow.CreateCell(c).SetCellValue(titles[c] ?? "");
+            }
+            foreach (object[] row in rows)
+            {
+                IRow excelRow = sheet.CreateRow(r++);
+                for (int c = 0; c < row.Length; c++)
+                    setCell(excelRow.CreateCell(c), row[c]);
+            }
         }
 
         #endregion Public
@@ -158,17 +198,8 @@ namespace Common.Helper
         /// </summary>
         private static void writeTable(ISheet sheet, int firstRow, List<KeyString> fields, IEnumerable rows)
         {
-            IRow titles = sheet.CreateRow(firstRow);
-            for (int c = 0; c < fields.Count; c++)
-                titles.CreateCell(c).SetCellValue(fields[c].Value);
-
-            int r = firstRow + 1;
-            foreach (object row in rows ?? Enumerable.Empty<object>())
-            {
-                IRow excelRow = sheet.CreateRow(r++);
-                for (int c = 0; c < fields.Count; c++)
-                    setCell(excelRow.CreateCell(c), ValueOf(row, fields[c].Key));
-            }
+            WriteTable(sheet, firstRow, fields.Select(f => f.Value).ToList(),
+                (rows ?? Enumerable.Empty<object>()).Cast<object>().Select(row => fields.Select(f => ValueOf(row, f.Key)).ToArray()));
         }
 
         private static void save(IWorkbook workbook, string fileName)
@@ -223,17 +254,6 @@ namespace Common.Helper
                     cell.SetCellValue(value.ToString());
                     break;
             }
-        }
-
-        /// <summary>
-        /// A sheet name Excel accepts: at most 31 characters, none of : \ / ? * [ ].
-        /// </summary>
-        private static string sheetName(string title)
-        {
-            string name = new string((title ?? "Sheet").Where(c => ":\\/?*[]".IndexOf(c) < 0).ToArray());
-            if (name.Length == 0)
-                name = "Sheet";
-            return name.Length > 31 ? name.Substring(0, 31) : name;
         }
 
         #endregion Private

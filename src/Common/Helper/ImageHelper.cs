@@ -8,11 +8,26 @@ using System.Windows.Media.Imaging;
 namespace Common.Helper
 {
     /// <summary>
-    /// Turns the pictures the records carry (the bytes of an image file) into WPF images, and
-    /// shrinks a picture before it is stored.
+    /// Turns the pictures the records carry (the bytes of an image file) into WPF images and
+    /// bitmaps into such bytes, and shrinks a picture before it is stored.
     /// </summary>
     public static class ImageHelper
     {
+        /// <summary>
+        /// The bitmap as the bytes of a PNG file; null for no bitmap.
+        /// </summary>
+        public static byte[] ToPngBytes(this Bitmap bitmap)
+        {
+            if (bitmap == null)
+                return null;
+
+            using (MemoryStream stream = new MemoryStream())
+            {
+                bitmap.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
         /// <summary>
         /// The picture scaled down by factor, again and again, until its JPEG bytes take at most
         /// maxBytes; a picture already that small is returned as it is.

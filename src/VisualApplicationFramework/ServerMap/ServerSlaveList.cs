@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Model;
+using NerpLabels._Labels;
 
 namespace VisualApplicationFramework.ServerMap
 {
@@ -57,5 +58,38 @@ namespace VisualApplicationFramework.ServerMap
         }
 
         #endregion Properties
+
+        #region Server map
+
+        /// <summary>
+        /// Adds to tabs a server map tab listing serverSlaves, each ticked when the edited model
+        /// (isEdit) is mapped to it; a new model starts ticked on every server, or on none when
+        /// uncheckedWhenNew is true. MapTo reads the ticks back.
+        /// </summary>
+        public static ServerSlaveList AddServerMapTab(ItemsControl tabs, IEnumerable<ServerSlaveModel> serverSlaves, Models model, bool isEdit, bool uncheckedWhenNew)
+        {
+            IEnumerable<long> checkedIds;
+            if (isEdit)
+                checkedIds = (model?.ServerMaps ?? new ServerMapModel[0]).Select(s => s.ServerID);
+            else if (uncheckedWhenNew)
+                checkedIds = Enumerable.Empty<long>();
+            else
+                checkedIds = (serverSlaves ?? Enumerable.Empty<ServerSlaveModel>()).Select(s => s.ID);
+
+            ServerSlaveList serverSlaveList = new ServerSlaveList(serverSlaves, checkedIds);
+            tabs.Items.Add(new TabItem { Header = Labels.ServerMap, Content = serverSlaveList });
+            return serverSlaveList;
+        }
+
+        /// <summary>
+        /// Maps model to the servers ticked now.
+        /// </summary>
+        public void MapTo(Models model)
+        {
+            if (model != null)
+                model.ServerMaps = CheckedIds.Select(s => new ServerMapModel { ServerID = s }).ToArray();
+        }
+
+        #endregion Server map
     }
 }

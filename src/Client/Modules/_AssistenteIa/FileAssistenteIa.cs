@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Common.Helper;
 using Common.Service.ServiceModel.LettureIa;
 using CynerenLabels._Labels;
 using NPOI.SS.UserModel;
@@ -76,44 +77,13 @@ namespace Client.Modules._AssistenteIa
             }
         }
 
+        /// <summary>
+        /// A sheet of the table, named after titolo (the assistant's name for no title).
+        /// </summary>
         private static void foglio(XSSFWorkbook libro, string titolo, string[] colonne, IEnumerable<object[]> righe)
         {
-            ISheet sheet = libro.CreateSheet(nomeFoglio(libro, titolo));
-            int r = 0;
-            if (colonne.Length > 0)
-            {
-                IRow intestazione = sheet.CreateRow(r++);
-                for (int c = 0; c < colonne.Length; c++)
-                    intestazione.CreateCell(c).SetCellValue(colonne[c] ?? "");
-            }
-            foreach (object[] riga in righe)
-            {
-                IRow row = sheet.CreateRow(r++);
-                for (int c = 0; c < riga.Length; c++)
-                {
-                    if (riga[c] is double numero)
-                        row.CreateCell(c).SetCellValue(numero);
-                    else if (riga[c] != null)
-                        row.CreateCell(c).SetCellValue(riga[c].ToString());
-                }
-            }
-        }
-
-        /// <summary>
-        /// A sheet name Excel takes: at most 31 characters, none of : \ / ? * [ ], and not used by
-        /// another sheet of the workbook.
-        /// </summary>
-        private static string nomeFoglio(XSSFWorkbook libro, string titolo)
-        {
-            string nome = new string((string.IsNullOrWhiteSpace(titolo) ? Labels.IaAssistant : titolo).Select(c => ":\\/?*[]".Contains(c) ? '_' : c).ToArray()).Trim();
-            if (nome.Length > 31) nome = nome.Substring(0, 31);
-            string unico = nome;
-            for (int i = 2; libro.GetSheetIndex(unico) >= 0; i++)
-            {
-                string suffisso = " (" + i + ")";
-                unico = (nome.Length + suffisso.Length > 31 ? nome.Substring(0, 31 - suffisso.Length) : nome) + suffisso;
-            }
-            return unico;
+            ISheet sheet = libro.CreateSheet(ExportToExcelHelper.SheetName(libro, string.IsNullOrWhiteSpace(titolo) ? Labels.IaAssistant : titolo));
+            ExportToExcelHelper.WriteTable(sheet, 0, colonne, righe);
         }
 
         #endregion Excel

@@ -13,11 +13,9 @@ namespace Client.Modules._RestaurantOrder
     public static class RestaurantOrderChanges
     {
         /// <summary>
-        /// The order's lines as they are now, keyed by line. With restoreDeleted, the lines
-        /// already deleted on the client count as still live in the snapshot, so Build sends
-        /// their deletion.
+        /// The order's lines as they are now, keyed by line.
         /// </summary>
-        public static IReadOnlyDictionary<string, string> Snapshot(DocumentsModel order, bool restoreDeleted)
+        public static IReadOnlyDictionary<string, string> Snapshot(DocumentsModel order)
         {
             Dictionary<string, string> snapshot = new Dictionary<string, string>();
             foreach (DocumentLinesModel line in order?.DocLinesModel ?? new List<DocumentLinesModel>())
@@ -26,10 +24,7 @@ namespace Client.Modules._RestaurantOrder
                 if (key == null)
                     continue;
 
-                // null stands for a live line whose values are not kept: any state differs from it.
-                snapshot[key] = restoreDeleted && line.KitchenStatus == RestaurantOrderRowStatus.RowDeleted
-                    ? null
-                    : JsonSerializer.SerializeToString(line);
+                snapshot[key] = JsonSerializer.SerializeToString(line);
             }
             return snapshot;
         }
@@ -63,7 +58,7 @@ namespace Client.Modules._RestaurantOrder
 
             foreach (KeyValuePair<string, string> entry in before)
             {
-                if (present.Contains(entry.Key) || entry.Value == null)
+                if (present.Contains(entry.Key))
                     continue;
 
                 DocumentLinesModel removed = JsonSerializer.DeserializeFromString<DocumentLinesModel>(entry.Value);

@@ -800,7 +800,7 @@ namespace Client.Modules._RestaurantOrder
         {
             // The snapshot is taken before any line is changed, because the change set sent to the
             // service is the difference from this state.
-            var beforeSnapshot = RestaurantOrderChanges.Snapshot(_currModel, restoreDeleted: false);
+            var beforeSnapshot = RestaurantOrderChanges.Snapshot(_currModel);
             var lines = _currModel.DocLinesModel ?? new List<DocumentLinesModel>();
             var rowIds = new List<long>();
             var partialClones = new List<DocumentLinesModel>();
