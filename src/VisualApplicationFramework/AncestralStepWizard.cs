@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Model;
-using NerpLabels._Labels;
 using VisualApplicationFramework.ServerMap;
 using VisualApplicationFramework.Wizard;
 

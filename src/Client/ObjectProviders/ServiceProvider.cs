@@ -9,7 +9,8 @@ namespace Client.ObjectProviders
 {
     /// <summary>
     /// Feeds a list page's grid through the Service: the filter is read through the page's
-    /// delegate at every fetch, on the thread that built the provider (the page's), and a page of rows is asked for by setting its Skip and Take.
+    /// delegate at every fetch, on the thread that built the provider (the page's), and a page
+    /// of rows is asked for by setting its Skip and Take.
     /// The count is 0 and the page null when the call fails.
     /// </summary>
     public abstract class ServiceProvider<TModel, TFilter> : IItemsProvider<TModel> where TFilter : GenericFilter
