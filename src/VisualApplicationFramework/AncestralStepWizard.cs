@@ -56,11 +56,12 @@ namespace VisualApplicationFramework
         public StepType StepType { get; private set; }
 
         /// <summary>
-        /// True when the step edits a stored record (StepType has EDIT), false for a new one.
+        /// True when the step edits a stored record (StepType has EDIT), false for a new one (a
+        /// model whose ID is 0, whatever the flags).
         /// </summary>
         public bool IsEdit
         {
-            get { return StepType.HasFlag(StepType.EDIT); }
+            get { return StepType.HasFlag(StepType.EDIT) && (Model as Models)?.ID != 0; }
         }
 
         /// <summary>

@@ -14,6 +14,10 @@ namespace Common.Enum
         Item = 1,
 
         Items = Item,
+        Row = Item,
+        Rows = Item,
+        Additional = Item,
+        Sale_Purchase = Item,
         [UDocLineTypesAtt(true, DocumentType.SellCashBarrier, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         ItemRefund = 2,
 
@@ -36,9 +40,6 @@ namespace Common.Enum
 
         [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         Return = 8,
-
-        [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
-        Sale_Purchase = 9,
 
         [UDocLineTypesAtt(true, DocumentType.WarehouseAdj, DocumentType.Inventory)]
         StockOut = 10,
@@ -86,13 +87,10 @@ namespace Common.Enum
         [UDocLineTypesAtt(false, DocumentType.SellCashBarrier, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         Deposit = 24,
 
-        [UDocLineTypesAtt(false)]
+        [UDocLineTypesAtt(true)]
         DocumentLine = 25,
 
         document = DocumentLine,
-        [UDocLineTypesAtt(false, DocumentType.SuppInvoice, DocumentType.CustInvoice)]
-        PackingSlipRef = 26,
-
         [UDocLineTypesAtt(false, DocumentType.CustPackingSlip, DocumentType.CustInvoice, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
         InvoiceRef = 27,
 
@@ -122,10 +120,9 @@ namespace Common.Enum
 
         CommentRow = Comment,
         [UDocLineTypesAtt(false)]
-        TextLine = 36,
-
-        [UDocLineTypesAtt(false)]
         Note = 37,
+        PackingSlipRef = Note,
+        TextLine = Note,
 
         [UDocLineTypesAtt(false)]
         FreeComment = 38,
@@ -145,10 +142,6 @@ namespace Common.Enum
         [UDocLineTypesAtt(false)]
         Footer = 42,
 
-        [UDocLineTypesAtt(false)]
-        Row = 43,
-
-        Rows = Row,
         [UDocLineTypesAtt(false)]
         Table = 44,
 
@@ -179,26 +172,17 @@ namespace Common.Enum
         [UDocLineTypesAtt(false, DocumentType.SuppInvoice, DocumentType.CustInvoice)]
         Credit_Rebate = 53,
 
-        [UDocLineTypesAtt(false, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
-        Charges_Expenses = 54,
-
         [UDocLineTypesAtt(false, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
         AddOnCost = 55,
-
-        [UDocLineTypesAtt(false, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
-        Additional = 56,
+        Charges_Expenses = AddOnCost,
+        OffBalance = AddOnCost,
+        AInDetraibiliVerso = AddOnCost,
 
         [UDocLineTypesAtt(false, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         Service = 57,
 
         [UDocLineTypesAtt(false, DocumentType.SuppInvoice, DocumentType.CustInvoice)]
-        OffBalance = 58,
-
-        [UDocLineTypesAtt(false, DocumentType.SuppInvoice, DocumentType.CustInvoice)]
         CreditOffBalance = 59,
-
-        [UDocLineTypesAtt(false, DocumentType.SuppInvoice)]
-        AInDetraibiliVerso = 60,
 
         [UDocLineTypesAtt(false, DocumentType.SuppInvoice)]
         AInDetraibiliDa = 61,

@@ -9,6 +9,7 @@ namespace Common.Enum
         [DocumentType(NumerationType.Inventary)]
         Inventory = 1,
         Inventary = Inventory,
+        InternalRequirement = Inventory,
 
         [DocumentType(NumerationType.SuppPackingSlip)]
         SuppPackingSlip = 2,
@@ -42,9 +43,6 @@ namespace Common.Enum
         SellCash = SellCashBarrier,
         SellTicket = SellCashBarrier,
         SellInvoice = SellCashBarrier,
-
-        [DocumentType(NumerationType.Number)]
-        InternalRequirement = 8,
 
         [DocumentType(NumerationType.CashTransaction)]
         CashMovement = 9,

@@ -255,12 +255,12 @@ namespace Common.Model
         public DocumentsModel DocumentRef { get; set; }
 
         /// <summary>
-        /// The code in the line's Reference column: the code of the document it points at, else
-        /// the supplier's code of its item (or the typed text of a note).
+        /// The code in the line's Reference column: the code of the stored document it points at,
+        /// else the supplier's code of its item (or the typed text of a note).
         /// </summary>
         public string _referenceCode
         {
-            get { return DocumentRef != null ? DocumentRef.DocumentCode : ItemReference; }
+            get { return DocumentRef != null && DocumentRef.ID != 0 ? DocumentRef.DocumentCode : ItemReference; }
             set { ItemReference = value; }
         }
 

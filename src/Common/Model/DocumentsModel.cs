@@ -94,7 +94,7 @@ namespace Common.Model
         /// </summary>
         public string _WarehouseLocal { get; set; }
 
-        public System.Collections.Generic.List<DocumentLinesModel> DocLinesModel { get; set; }
+        public System.Collections.Generic.List<DocumentLinesModel> DocLinesModel { get; set; } = new List<DocumentLinesModel>();
 
         /// <summary>
         /// The restaurant table of the order; null for an order without a table (takeaway).
@@ -142,6 +142,11 @@ namespace Common.Model
         /// The supplier's ID, as the supplier combo box sets it; 0 for none.
         /// </summary>
         public long _suppId { get; set; }
+
+        /// <summary>
+        /// The customer's ID, as the customer combo box sets it; 0 for none.
+        /// </summary>
+        public long _custId { get; set; }
 
         /// <summary>
         /// The customer's other location the goods go to.

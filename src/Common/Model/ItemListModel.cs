@@ -15,9 +15,9 @@ namespace Common.Model
         public int ItemCount { get; set; }
 
         /// <summary>
-        /// The price group whose prices the list shows and sets.
+        /// The price group whose prices the list shows and sets; 0 until one is chosen.
         /// </summary>
-        public long? PriceGroupID { get; set; }
+        public long PriceGroupID { get; set; }
 
         public ItemListLineModel[] ItemListLine { get; set; } = new ItemListLineModel[0];
     }

@@ -62,6 +62,24 @@ namespace Common.Model
         public DateTime? DateRecived { get; set; }
 
         /// <summary>
+        /// DateSent, as the order wizard's box shows it.
+        /// </summary>
+        public DateTime? _DateSent
+        {
+            get { return DateSent; }
+            set { DateSent = value; }
+        }
+
+        /// <summary>
+        /// DateRecived, as the order wizard's box shows it.
+        /// </summary>
+        public DateTime? _DateRecived
+        {
+            get { return DateRecived; }
+            set { DateRecived = value; }
+        }
+
+        /// <summary>
         /// The pieces ordered.
         /// </summary>
         public int TotalItems { get; set; }

@@ -34,8 +34,10 @@ namespace Client.Modules._RestaurantOrder
             out string error)
         {
             // A null bill is treated as empty. buildSellRowsByAmount then rejects it because its
-            // total is not positive.
-            DocumentLinesModel[] lines = (billLines ?? System.Array.Empty<DocumentLinesModel>()).ToArray();
+            // total is not positive. Rows deleted from the order are left out, as the bill leaves
+            // them out.
+            DocumentLinesModel[] lines = (billLines ?? System.Array.Empty<DocumentLinesModel>())
+                .Where(l => l.KitchenStatus != Common.Enum.RestaurantOrderRowStatus.RowDeleted).ToArray();
             SellRow[] sellRows = buildSellRowsByAmount(lines, quotaAmount, out error);
             if (sellRows == null)
             {

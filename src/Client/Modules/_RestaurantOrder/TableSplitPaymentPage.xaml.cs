@@ -719,7 +719,7 @@ namespace Client.Modules._RestaurantOrder
                 CashChange = quota.CashChange,
             };
 
-            // An equal-part or amount share is printed against all order lines for its amount
+            // An equal-part or amount share is printed against the bill's lines for its amount
             // only.
             if (quota.SplitType == SplitType.Parts)
             {
