@@ -18,6 +18,7 @@ namespace Common.Enum
         Rows = Item,
         Additional = Item,
         Sale_Purchase = Item,
+        SuppPackingSlipRow = Item,
         [UDocLineTypesAtt(true, DocumentType.SellCashBarrier, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         ItemRefund = 2,
 
@@ -41,17 +42,12 @@ namespace Common.Enum
         [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice, DocumentType.CustPackingSlip, DocumentType.CustInvoice)]
         Return = 8,
 
+        SuppPackingSlipReturn = Return,
         [UDocLineTypesAtt(true, DocumentType.WarehouseAdj, DocumentType.Inventory)]
         StockOut = 10,
 
         [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
         NoMovedConfirmedQty = 11,
-
-        [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
-        SuppPackingSlipRow = 12,
-
-        [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
-        SuppPackingSlipReturn = 13,
 
         [UDocLineTypesAtt(true, DocumentType.SuppPackingSlip, DocumentType.SuppInvoice)]
         SuppPackingSlipAmendment = 14,
