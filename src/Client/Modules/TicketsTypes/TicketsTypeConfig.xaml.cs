@@ -133,8 +133,7 @@ namespace Client.Modules.TicketsTypes
         }
 
         /// <summary>
-        /// If Refresh throws, the error is only logged and ButtonEnable(true) is never reached, so
-        /// the buttons stay disabled.
+        /// If Refresh throws, the error is logged and the buttons are enabled again.
         /// </summary>
         protected override void Search()
         {
@@ -149,6 +148,8 @@ namespace Client.Modules.TicketsTypes
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+
+                ButtonEnable(true);
             }
         }
 
@@ -217,11 +218,12 @@ namespace Client.Modules.TicketsTypes
             TicketsTypeModel toEdit = _service.GetTicketsTypes(new TicketsTypeFilter() { ID = ((TicketsTypeModel)this._virtualNavigator.CurrentItem).ID })?.FirstOrDefault();
             if (toEdit != null)
             {
-                addOrUpdate(new Wizard_TicketsType(_service, toEdit, Labels.WizardTicketsType), Labels.Edit_Img.ToBitmap());
+                var saved = addOrUpdate(new Wizard_TicketsType(_service, toEdit, Labels.WizardTicketsType), Labels.Edit_Img.ToBitmap());
 
-                // UpdateGrid gets the object that went through the wizard. Whatever addOrUpdate
-                // returns from the service is discarded.
-                _virtualNavigator.UpdateGrid(toEdit);
+                // UpdateGrid gets the saved model addOrUpdate returns; nothing changes when the
+                // dialog was cancelled or the save failed.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
