@@ -129,7 +129,7 @@ namespace Client.Modules.Users
         protected override void Search()
         {
             // Search disables the buttons, refreshes the grid and re-enables them; if Refresh
-            // throws, the error is only logged and the buttons stay disabled.
+            // throws, the error is logged and the buttons are enabled again.
             try
             {
                 this.ButtonEnable(false);
@@ -139,6 +139,7 @@ namespace Client.Modules.Users
             catch (Exception er)
             {
                 Common.Helper.Logger.Error(er);
+                this.ButtonEnable(true);
             }
 
         }
@@ -246,10 +247,11 @@ namespace Client.Modules.Users
             var model = _service.GetUsers(new UsersFilter(false,false) { ID = ((UserModel)this._virtualNavigator.CurrentItem).ID })?.FirstOrDefault() ?? null;
             if (model != null)
             {
-                // The saved model returned by addOrUpdate is not used; the grid is updated with
-                // the model that was passed to the wizard, even when the dialog was cancelled.
+                // The grid is updated with the saved model returned by addOrUpdate; nothing
+                // changes when the dialog was cancelled or the save failed.
                 var x = addOrUpdate(new Wizard.Wizard_User(_service, model, Labels.WizardUser), Labels.Edit_Img.ToBitmap());
-                this._virtualNavigator.UpdateGrid(model);
+                if (x != null)
+                    this._virtualNavigator.UpdateGrid(x);
             }
 
         }
