@@ -140,11 +140,14 @@ namespace Client.Modules.Warehouses
                 // cannot start meanwhile.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -217,10 +220,11 @@ namespace Client.Modules.Warehouses
             var warehouse = _service.GetWarehouses(new WarehouseFilter(isExport: false, fillServers: false) { ID = _virtualNavigator.CurrentItem.ID })?.FirstOrDefault();
             if (warehouse != null)
             {
-                addOrUpdate(new Wizard_Warehouse(_service, _client, warehouse, Labels.WizardWarehouse), Labels.Edit_Img.ToBitmap());
-                // Runs whether or not the wizard saved; the row is replaced with the reloaded
-                // copy, not the saved result.
-                _virtualNavigator.UpdateGrid(warehouse);
+                var saved = addOrUpdate(new Wizard_Warehouse(_service, _client, warehouse, Labels.WizardWarehouse), Labels.Edit_Img.ToBitmap());
+                // The row is replaced with the saved result only; nothing changes when the wizard
+                // was cancelled or the save failed.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
