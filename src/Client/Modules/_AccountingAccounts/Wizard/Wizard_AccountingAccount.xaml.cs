@@ -60,10 +60,14 @@ namespace Client.Modules._AccountingAccounts.Wizard {
 			if (currAccountingAccounts.ID > 0) {
 				_ckhIsSubAccountingAccount.IsEnabled = false;
 			}
-			// The main-account picker is editable only for an existing sub-account; a new record
-			// always starts with it disabled.
+			// The main-account picker is editable only for a sub-account; a new record starts
+			// with it disabled until the sub-account flag is ticked.
 			if (currAccountingAccounts.ID == 0 || (currAccountingAccounts.ID > 0 && !currAccountingAccounts.IsSubAccount)) {
 				_cmbMainAccount.IsEnabled = false;
+			}
+			if (currAccountingAccounts.ID == 0) {
+				_ckhIsSubAccountingAccount.Checked += (s, e) => _cmbMainAccount.IsEnabled = true;
+				_ckhIsSubAccountingAccount.Unchecked += (s, e) => _cmbMainAccount.IsEnabled = false;
 			}
 			_txtAccountingAccount.Text = currAccountingAccounts.AccountingAccount;
 			_txtAccountingAccountShort.Text = currAccountingAccounts.AccountingAccountShort;
