@@ -122,6 +122,10 @@ namespace Client.Modules._AccountingLeadgerEntry
                     {
                         e.Row.Background = gl.LineConfirmNotClose;
                     }
+                    else
+                    {
+                        e.Row.ClearValue(Control.BackgroundProperty);
+                    }
                 }
             };
 
@@ -163,11 +167,14 @@ namespace Client.Modules._AccountingLeadgerEntry
                 this.ButtonEnable(false);
                 this._virtualNavigator.Refresh();
                 this.loadSummary();
-                this.ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
         }
 
