@@ -226,7 +226,7 @@ namespace Client.Modules._AdvancedStatistic
             // 1st and To on the 20th is a 19-day difference, so a compare start on the 10th gives
             // a compare end on the 29th. The compare end is cleared when any date is missing or To
             // is before From.
-            _dtpFromCompare.SelectedDateChanged += (object sender, SelectionChangedEventArgs e) =>
+            EventHandler<SelectionChangedEventArgs> recalcToCompare = (object sender, SelectionChangedEventArgs e) =>
             {
                 try
                 {
@@ -260,6 +260,9 @@ namespace Client.Modules._AdvancedStatistic
                     Logger.Error(ex);
                 }
             };
+            _dtpFromCompare.SelectedDateChanged += recalcToCompare;
+            _dtpFrom.SelectedDateChanged += recalcToCompare;
+            _dtpTo.SelectedDateChanged += recalcToCompare;
 
             //Cost
             _cmbCostType = groupingsTab.AddComboBox(_Labels.Labels.Costs, LabelDictionary.SmallWithUpperMargin);
@@ -345,9 +348,9 @@ namespace Client.Modules._AdvancedStatistic
                                 var categoriesBrand = _service.GetBrands();
                                 Dispatcher?.Invoke(() =>
                                 {
-                                    // Brands are bound directly as ItemsSource, without the ID and
-                                    // display member mapping used by the other groupings.
-                                    _cmbChkGroupingIDs.ItemsSource = categoriesBrand;
+                                    // Brands are plain strings: the null paths drop those left by a
+                                    // previous grouping, so each brand shows as itself.
+                                    _cmbChkGroupingIDs.AddSource(categoriesBrand);
                                 });
                                 break;
                         }
