@@ -382,10 +382,10 @@ namespace Client.Modules._Avvisi
             {
                 GlobalStaticMethods.MouseStateWait();
 
-                // Only these three types take the Passive cycle and the supplier label. Every
+                // Only these two types take the Passive cycle and the supplier label. Every
                 // other instalment type opens the Active cycle with the customer label.
-                Boolean fornitori = a.Tipo == TipoAvviso.RateIncassoOggi || a.Tipo == TipoAvviso.RateIncassoScadute
-                                 || a.Tipo == TipoAvviso.RatePagamentoOggi;
+                Boolean fornitori = a.Tipo == TipoAvviso.RatePagamentoOggi
+                                 || a.Tipo == TipoAvviso.RatePagamentoScadute;
 
                 CycleType ciclo = fornitori ? CycleType.Passive : CycleType.Active;
 
