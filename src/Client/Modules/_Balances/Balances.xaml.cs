@@ -143,13 +143,13 @@ namespace Client.Modules._Balances
             try
             {
                 // Buttons are disabled during the refresh so a second search or delete cannot
-                // start meanwhile; if Refresh throws, the catch below only logs and the buttons
-                // stay disabled.
+                // start meanwhile; if Refresh throws, the catch below logs it and the finally block
+                // still enables the buttons again.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex) { Common.Helper.Logger.Error(ex); }
+            finally { ButtonEnable(true); }
         }
 
         protected override void ButtonEnable(bool enable)
@@ -265,10 +265,11 @@ namespace Client.Modules._Balances
 
             if (rs != null)
             {
-                addOrUpdate(new Client.Modules._Balances.Wizard.Wizard_Balance(rs, Label.WizardBalance, _service), Label.Edit_Img.ToBitmap());
-                // The grid row is refreshed with the fetched copy whatever the dialog result, so
-                // cancelling still shows the latest server values.
-                _virtualNavigator.UpdateGrid(rs);
+                var saved = addOrUpdate(new Client.Modules._Balances.Wizard.Wizard_Balance(rs, Label.WizardBalance, _service), Label.Edit_Img.ToBitmap());
+                // The wizard binds rs two-way, so only the saved copy goes into the grid row;
+                // cancelling or a failed save leaves the row as it was.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
