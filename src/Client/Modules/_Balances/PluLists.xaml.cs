@@ -142,7 +142,7 @@ namespace Client.Modules._Balances
             popup.ShowEx();
             // DialogResult is a nullable bool, so a closed dialog (null) counts as a refusal along
             // with false; only an explicit yes goes on to export.
-            if (!popup.DialogResult == true) return;
+            if (popup.DialogResult != true) return;
             // keyStringOutput holds the fields the user moved to the right-hand side of the double
             // list, and only those columns are exported. The rows come from _pluList, which
             // matches the grid only after a save has rebuilt it.
