@@ -193,7 +193,7 @@ namespace Client.Modules._CashBarriers
             try
             {
                 // Buttons are disabled while the grid reloads and re-enabled afterwards; if
-                // Refresh throws, the catch only logs and the buttons stay disabled.
+                // Refresh throws, the catch logs, re-enables the buttons and shows the error.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
                 ButtonEnable(true);
@@ -201,6 +201,12 @@ namespace Client.Modules._CashBarriers
             catch (Exception ife)
             {
                 Logger.Error(ife);
+                ButtonEnable(true);
+                Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    PopUp pop = new PopUp(TypePopUp.Error, ife.Message, this);
+                    pop.ShowEx();
+                }));
             }
 
 
@@ -301,9 +307,9 @@ namespace Client.Modules._CashBarriers
 
             if (item != null)
             {
+                // The wizard binds item two-way, so it is not pushed into the grid; a successful
+                // save refreshes the grid from addOrUpdate.
                 addOrUpdate(new Wizard_CashBarrier(item, NerpLabels._Labels.Labels.WizardCashBarrier, _service), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
-                // UpdateGrid receives the item reloaded before the wizard was shown.
-                _virtualNavigator.UpdateGrid(item);
             }
 
         }
