@@ -136,6 +136,7 @@ return filter;
   catch (Exception ex)
      {
  Logger.Error(ex);
+ ButtonEnable(true);
      }
      }
 protected override void ButtonEnable(bool enable) {
@@ -185,10 +186,10 @@ _btnDeleteTop.IsEnabled = enable;
             // If no row is current, the cast and .ID throw.
             var catedit = _service.GetCashCategories(new CashCategoryFilter(false, false){ID= ((CashCategoryModel)_virtualNavigator.CurrentItem).ID, WithImage = true}).FirstOrDefault();
             if (catedit != null) {
-                addOrUpdate(new Wizard_CashCategory(catedit,NerpLabels._Labels.Labels.WizardCashCategory, _service, _client), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
-                // The wizard edits catedit in place, so this pushes the edited values into the
-                // grid row.
-                _virtualNavigator.UpdateGrid(catedit);
+                var saved = addOrUpdate(new Wizard_CashCategory(catedit,NerpLabels._Labels.Labels.WizardCashCategory, _service, _client), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
+                // Only the saved model is pushed into the grid row.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
         private void btnExportClick(object sender, RoutedEventArgs e){
