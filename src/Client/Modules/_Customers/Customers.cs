@@ -230,6 +230,7 @@ namespace Client.Modules._Customers
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                ButtonEnable(true);
             }
         }
 
@@ -285,11 +286,11 @@ namespace Client.Modules._Customers
             }).FirstOrDefault();
             if (item != null)
             {
-                addOrUpdate(new Wizard_Customer(item, Labels.WizardCustomer, _service, _client), Labels.Edit_Img.ToBitmap());
-                // The grid is updated with the object that was passed to the wizard, not with the
-                // value addOrUpdate returns.
-                CustomerModel updateItem = item;
-                _virtualNavigator.UpdateGrid(updateItem);
+                CustomerModel updateItem = addOrUpdate(new Wizard_Customer(item, Labels.WizardCustomer, _service, _client), Labels.Edit_Img.ToBitmap());
+                // The grid is updated with the saved customer addOrUpdate returns; nothing changes
+                // when the wizard was cancelled or the save failed.
+                if (updateItem != null)
+                    _virtualNavigator.UpdateGrid(updateItem);
             }
         }
 
@@ -427,7 +428,7 @@ namespace Client.Modules._Customers
                     {
                         // The chosen path is stored in a field because DoWork runs on the worker
                         // and cannot open dialogs itself.
-                        _importFilePath = string.Join(",", f.FileNames);
+                        _importFilePath = string.Join("|", f.FileNames);
                     }
                     else
                         return;
@@ -485,7 +486,9 @@ namespace Client.Modules._Customers
         private void _progressBarRole_DoWork(object sender, DoWorkEventArgs e)
         {
             var allPriceGroups = _service.GetPriceGroups();
-            var lines = File.ReadAllLines(_importFilePath);
+            var lines = _importFilePath.Split('|')
+                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
+                .ToArray();
             string[] cols;
             CustomerModel cust;
             var i = -1;
@@ -507,6 +510,13 @@ namespace Client.Modules._Customers
                 // Columns are read by position, in the order getHeader writes them. Indexes 0 to
                 // 17 are read, so each data row needs at least 18 semicolon-separated fields.
                 cols = line.Split(';');
+                if (cols.Length < 18)
+                {
+                    _errorLine.Add(line);
+                    _errorCount++;
+                    _progressBarRole.Inc(percent);
+                    continue;
+                }
 
                 // Index 14 is the PriceGroup column. The name is matched without regard to case,
                 // and an unknown or blank name falls back to the first price group returned by the
