@@ -173,9 +173,8 @@ namespace Client.Modules._Customers.Wizard
                 _txtVatNumber.Text = _currModel.VatNumber;
                 _txtIBAN.Text = _currModel.IBAN;
                 _txtBank.Text = _currModel.Bank;
-                // This needs _currModel.PriceGroup to be set; an edited record without a price
-                // group would throw here.
-                _cmbPriceGroup.SelectedValue = _currModel.PriceGroup.ID;                
+                // An edited record without a price group leaves the combo with no selection.
+                _cmbPriceGroup.SelectedValue = _currModel.PriceGroup?.ID;
                 _dtpBirthDate.SelectedDate = _currModel.BirthDate;
                 // Gender is stored as a nullable enum, and the combo works on its int value, Empty
                 // included.
