@@ -171,6 +171,11 @@ public partial class Wizard_Department : AncestralStepWizard
                     break;
             }
         };
+        // Binding has already set the selections, so the state for the loaded values is applied here.
+        if ((_cmbCostEnhancement.SelectedValue.ToIntOrNull().ToEnumOrNull<CostEnhancement>() ?? 0) == CostEnhancement.NO)
+            _wrapCostEnhancement.Visibility = Visibility.Collapsed;
+        if ((_cmbItemType.SelectedValue.ToIntOrNull().ToEnumOrNull<ItemsType>() ?? 0) != ItemsType.GOODSRESALE)
+            _cmbCostEnhancement.IsEnabled = false;
         #endregion
         #region TABMAP
         // The branch server mapping tab is built only when the current token belongs to a local
