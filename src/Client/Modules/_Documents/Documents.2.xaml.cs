@@ -58,11 +58,12 @@ namespace Client.Modules._Documents
             _btnDeleteRow.OnClick += btnDeleteRow;
             var gp = GlobalProperty.Instance();
             // LoadingRow also fires when a virtualized row container is reused for another item,
-            // so every branch that sets a colour must return; rows that match no branch keep
-            // whatever background the grid gives them.
+            // so the background is cleared first; rows that match no branch get the grid's
+            // default background instead of the previous item's colour.
             gridView.LoadingRow += (sender, e) =>
             {
                 DocumentsModel row = e.Row.Item as DocumentsModel;
+                e.Row.ClearValue(Control.BackgroundProperty);
                 if (row != null)
                 {
                     // The checks run in order and stop at the first match: unconfirmed wins over
@@ -96,6 +97,8 @@ namespace Client.Modules._Documents
                 return;
 
             DocumentsModel selected = _virtualNavigator.CurrentItem;
+            if (selected == null)
+                return;
             
             // Confirmed or closed documents cannot be deleted from the row button; this is checked
             // after the first confirmation dialog, so the user answers one prompt before seeing
@@ -108,8 +111,7 @@ namespace Client.Modules._Documents
             popUp.ShowEx();
             if (popUp.DialogResult == false)
                 return;
-            // This null check comes after selected has already been dereferenced above, so it
-            // never guards the Confirmed/Closed test.
+            // selected was already checked for null above, before the Confirmed/Closed test.
             if (selected != null)
             {
                 ResponseModel oDeleteResponse = _service.DeleteDocuments(new long[] { selected.ID });
