@@ -137,6 +137,9 @@ namespace Client.Modules._Documents
                     else if (!model.Closed)
                         e.Row.Background = (Brush)gp.LineConfirmNotClose;
 
+                    else if (!model.Paid)
+                        e.Row.Background = (Brush)gp.LineNotPaid;
+
                     else if (model.Paid && model.Closed && model.Confirmed)
                         e.Row.Background = (Brush)gp.LineConfirmedAndClose;
 
