@@ -214,7 +214,7 @@ namespace Client.Modules._Documents
 
         /// <summary>
         /// Buttons are disabled for the refresh and summary load. If either throws, the error is
-        /// only logged and ButtonEnable(true) is never reached, leaving the buttons disabled.
+        /// logged and reported, and the buttons are enabled again in any case.
         /// </summary>
         protected override void Search()
         {
@@ -226,12 +226,18 @@ namespace Client.Modules._Documents
                 this._virtualNavigator.Refresh();
 
                 this.loadSummary();
-
-                this.ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                this.Dispatcher?.BeginInvoke(new Action(() =>
+                {
+                    new PopUp(TypePopUp.Exclamation, Labels.OperationFailed, this, VisualApplicationFramework.TextBlockDictionary.Label_TextBlock_Main, windowsDictionary: VisualApplicationFramework.WindowsDictionary.PopUp_Img_Green).ShowEx();
+                }));
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
 
         }
