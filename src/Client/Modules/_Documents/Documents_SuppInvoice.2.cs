@@ -225,6 +225,8 @@ namespace Client.Modules._Documents {
             // The state check below repeats the rule from the grid, because confirmed or closed
             // invoices must never be deleted, whatever the button binding shows.
             DocumentsModel documentsModel = _virtualNavigator.CurrentItem;
+            if (documentsModel == null)
+                return;
 
             if (documentsModel.Confirmed || documentsModel.Closed)
             {
@@ -236,7 +238,7 @@ namespace Client.Modules._Documents {
             PopUp pop = new PopUp(TypePopUp.Question, NerpLabels._Labels.Labels.ConfirmDeleteDoc, this, TextBlockDictionary.List0, LabelDictionary.List11);
             pop.ShowEx();
             // A dialog closed without an answer gives a null result, which counts as a cancel.
-            if (!pop.DialogResult ?? false)
+            if (!(pop.DialogResult ?? false))
             {
                 return;
             }
@@ -274,8 +276,12 @@ namespace Client.Modules._Documents {
             // With no rows ticked nothing is sent to the service.
             if (list.Count > 0)
             {
-                // This path does not check the confirmed or closed state of each row before
-                // sending the IDs.
+                // Confirmed or closed rows block the whole delete before any ID is sent.
+                if (list.Any(s => s.Confirmed || s.Closed))
+                {
+                    new VisualApplicationFramework.PopUp(TypePopUp.Error, NerpLabels._Labels.Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this, TextBlockDictionary.List0, LabelDictionary.List11).ShowEx();
+                    return;
+                }
                 if (_service.DeleteDocuments(list.Select(s => s.ID).ToArray()).Result)
                 {
                     // On success the whole search runs again, so both the grid and the summary
