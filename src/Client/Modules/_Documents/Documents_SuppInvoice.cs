@@ -229,8 +229,11 @@ namespace Client.Modules._Documents
                 return;
             }
             var selected = _virtualNavigator.CurrentItem;
-            // This reads selected before the null check below, so an empty navigator fails here
-            // instead of being skipped.
+            // With no current row there is nothing to delete.
+            if (selected == null)
+            {
+                return;
+            }
             if (selected.Confirmed == true || selected.Closed == true)
             {
                 new PopUp(TypePopUp.INFORMATION, _Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this).ShowEx();
@@ -239,7 +242,7 @@ namespace Client.Modules._Documents
             PopUp popUp = new PopUp(TypePopUp.QUESTION, _Labels.ConfirmDeleteDoc, this);
             popUp.ShowEx();
             // A dialog closed without an answer has a null result, which is treated as a refusal.
-            if (!popUp.DialogResult ?? false)
+            if (!(popUp.DialogResult ?? false))
             {
                 return;
             }
@@ -301,6 +304,12 @@ namespace Client.Modules._Documents
             }
             if (liste.Count > 0)
             {
+                // Confirmed or closed rows block the whole delete before any ID is sent.
+                if (liste.Any(s => s.Confirmed || s.Closed))
+                {
+                    new PopUp(TypePopUp.INFORMATION, _Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this).ShowEx();
+                    return;
+                }
                 // All IDs go in a single service call, so the result is one success or failure
                 // flag for the whole set.
                 if (_service.DeleteDocuments(liste.Select(s => s.ID).ToArray()).Result)
