@@ -871,6 +871,7 @@ namespace Client.Modules._Documents.Wizard
                         case DocumentLineType.Service:
                         case DocumentLineType.Item:
                         case DocumentLineType.ItemRefund:
+                            _colItemCode.IsReadOnly = false;
                             _colQuantity.IsReadOnly = false;
                             // The base price of item lines can be edited only for customers priced
                             // at cost or for administrators.
@@ -1098,10 +1099,9 @@ namespace Client.Modules._Documents.Wizard
                 {
                     line.Quantity = quantity.Value;
                 }
-                // updateRow() works on the grid's selected line. When this is called from the
-                // import worker, the line has no row and is recomputed by the caller with
-                // updateRow(line).
-                updateRow();
+                // Recomputes this line directly, so lines that are not the grid's selected row,
+                // such as extra scale label lines or imported lines, also get their totals.
+                updateRow(line);
                 line.DataChanged();
             }
         }
@@ -1211,26 +1211,26 @@ namespace Client.Modules._Documents.Wizard
 
         private void unitPrice_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (sender is TextBox tb && !string.IsNullOrEmpty(tb.Text))
+            if (sender is TextBox tb && !string.IsNullOrEmpty(tb.Text) && double.TryParse(tb.Text, NumberStyles.Currency, null, out double parsed))
             {
-                // double.Parse throws on text that is not a number. Nothing here catches it.
-                double v = Math.Round(double.Parse(tb.Text, NumberStyles.Currency), 2);
+                // Text that is not a number is left as typed.
+                double v = Math.Round(parsed, 2);
                 tb.Text = string.Format(LR_StringFormat.Currency, v);
             }
         }
 
         private void discount_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (sender is TextBox tb && !string.IsNullOrEmpty(tb.Text))
+            if (sender is TextBox tb && !string.IsNullOrEmpty(tb.Text) && double.TryParse(tb.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""), NumberStyles.Any, null, out double parsed))
             {
-                double v = Math.Round(double.Parse(tb.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""), NumberStyles.Any), 2);
+                double v = Math.Round(parsed, 2);
                 tb.Text = v.ToString() + " %";
             }
         }
 
         /// <summary>
         /// Live preview of the discounted unit price. The price is divided by the quantity, then
-        /// the cascading percentages are applied, and only while each previous one parses. For
+        /// each percentage that parses is applied in cascade. For
         /// example, 100 for qty 1 with 10% and 5% gives 100 × 0.9 × 0.95 = 85.50. A value discount
         /// is then subtracted per unit.
         /// </summary>
@@ -1243,14 +1243,14 @@ namespace Client.Modules._Documents.Wizard
                 if (double.TryParse(_discountPerc1.Text.Replace("%", ""), out double discountPerc))
                 {
                     price *= (1 - discountPerc / 100);
-                    if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out discountPerc))
-                    {
-                        price *= (1 - discountPerc / 100);
-                        if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out discountPerc))
-                        {
-                            price *= (1 - discountPerc / 100);
-                        }
-                    }
+                }
+                if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out discountPerc))
+                {
+                    price *= (1 - discountPerc / 100);
+                }
+                if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out discountPerc))
+                {
+                    price *= (1 - discountPerc / 100);
                 }
                 if (double.TryParse(_discountVal.Text, NumberStyles.Currency, null, out double discountVal))
                 {
@@ -1496,7 +1496,7 @@ namespace Client.Modules._Documents.Wizard
                         var comboBox2 = popUp.ControlWrapPanel.AddStackPanel().AddComboBox(Labels.Numerations);
                         comboBox2.AddSource(response.NumerationsModels, "ID", "PrefixSuffix");
                         popUp.ShowEx();
-                        if (comboBox2.SelectedValue != null && comboBox2.SelectedItem != null)
+                        if (popUp.DialogResult == true && comboBox2.SelectedValue != null && comboBox2.SelectedItem != null)
                         {
                             var responseTake = _service.TakeNewItemCode(comboBox2.SelectedItem as NumerationsModel);
                             if (responseTake.Result)
@@ -1556,6 +1556,7 @@ namespace Client.Modules._Documents.Wizard
                             return false;
                         }
                         _currModel = resp.DocumentsModel;
+                        rebindHeader();
                         _dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
                         _currModel.DataChanged();
                         _currModel.IsChanged = false;
@@ -1577,6 +1578,30 @@ namespace Client.Modules._Documents.Wizard
                 GlobalStaticMethods.MouseStateArrow();
                 return false;
             }
+        }
+
+        private void rebindHeader()
+        {
+            _txtCustPackingSlipCode.AddBinding("DocumentCode", TextBox.TextProperty, _currModel);
+            _dtpDate.AddBinding("Date", DatePicker.SelectedDateProperty, _currModel);
+            _cmbWarehouse.AddBinding("_warehouseId", Selector.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+            _cmbCustomers.AddBinding("_custId", Selector.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+            _chkConfirmed.AddBinding("Confirmed", ToggleButton.IsCheckedProperty, _currModel);
+            _chkAssociated.AddBinding("Associated", ToggleButton.IsCheckedProperty, _currModel);
+            _chkClose.AddBinding("Closed", ToggleButton.IsCheckedProperty, _currModel);
+            _cmbOtherLocation.AddBinding("OtherLocationID", Selector.SelectedValueProperty, _currModel);
+            _txtTotalItem.AddBinding("TotalItems", TextBox.TextProperty, _currModel);
+            _txtTotalRow.AddBinding("TotalRow", TextBox.TextProperty, _currModel);
+            _txtTotalNoVat.AddBinding("TotalNoVat", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            _txtTotalTax.AddBinding("_totalTax", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            _txtTotal.AddBinding("Total", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            _txtTotalCost.AddBinding("TotalCost", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            _txtMargin.AddBinding("_totalMargin", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            _txtMarginPerc.AddBinding("_totalMarginPerc", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Percentage);
+            _txtInfo.AddBinding("Info", TextBox.TextProperty, _currModel);
+            _btnDelete.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
+            _btnConfirm.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
+            _btnLoadFromTicket.AddBinding("Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
         }
 
         /// <summary>
@@ -1809,6 +1834,7 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                _bufferLoadFailed = false;
                 var importModelFilter = new ImportModelFilter(ImportType.MobileToBuffer, false, true) { DocumentCode = _importDocumentModel.DocumentNumber };
                 Common.Model.Imports.ImportModel[] results = _service.GetImportedBuffers(importModelFilter);
                 if (results.Length == 0)
@@ -1867,14 +1893,23 @@ namespace Client.Modules._Documents.Wizard
             catch (Exception ex)
             {
                 Logger.Error(ex, 1000);
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
         }
+
+        private bool _bufferLoadFailed;
 
         private void progressBarRole_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.Stop, Labels.OperationFailed, this).ShowEx();
+                    return;
+                }
+
                 // This method assumes the worker created _errors. After the import, the user may
                 // save the unmatched codes to a text file and delete the imported buffer.
                 if (_errors.Any())
