@@ -997,6 +997,16 @@ namespace Client.Modules._Documents.Wizard
                         // reach the grid. Change flags and autosave are then cleared so closing
                         // does not prompt again.
                         _currModel = response.DocumentsModel;
+                        _txtInventoryCode.AddBinding("DocumentCode", TextBox.TextProperty, _currModel);
+                        _dtpDate.AddBinding("Date", DatePicker.SelectedDateProperty, _currModel);
+                        _cmbWarehouse.AddBinding(nameof(DocumentsModel._warehouseId), Selector.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+                        _txtInfo.AddBinding(nameof(_currModel.Info), TextBox.TextProperty, _currModel);
+                        _chkPartialInventory.AddBinding(nameof(_currModel.PartialInventory), ToggleButton.IsCheckedProperty, _currModel);
+                        _chkConfirmed.AddBinding(nameof(_currModel.Confirmed), ToggleButton.IsCheckedProperty, _currModel);
+                        _chkClose.AddBinding(nameof(_currModel.Closed), ToggleButton.IsCheckedProperty, _currModel);
+                        _txtTotalItem.AddBinding(nameof(_currModel.TotalItems), TextBox.TextProperty, _currModel);
+                        _txtTotalRow.AddBinding(nameof(_currModel.TotalRow), TextBox.TextProperty, _currModel);
+                        _txtTotalValue.AddBinding(nameof(_currModel.Total), TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency);
                         _dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
                         _currModel.DataChanged();
                         _currModel.IsChanged = false;
@@ -1265,14 +1275,12 @@ namespace Client.Modules._Documents.Wizard
                         openFileDialog.Filter = "Xlsm files (*.Xlsm)|*.xlsm; |All files (*.*)|*.*";
                         openFileDialog.FilterIndex = 1;
                         openFileDialog.RestoreDirectory = false;
-                        openFileDialog.Multiselect = true;
+                        openFileDialog.Multiselect = false;
 
                         if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            // Several files can be picked, but the names are joined with commas
-                            // into one path. DoWork then treats that string as a single file, so
-                            // only one selection works.
-                            _importFilePath = string.Join(",", openFileDialog.FileNames);
+                            // processXlsm opens one workbook, so one file is picked.
+                            _importFilePath = openFileDialog.FileName;
                         }
                         else
                         {
@@ -1337,7 +1345,7 @@ namespace Client.Modules._Documents.Wizard
 
                         if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            _importFilePath = string.Join(",", openFileDialog.FileNames);
+                            _importFilePath = string.Join("|", openFileDialog.FileNames);
                         }
                         else
                         {
@@ -1398,7 +1406,7 @@ namespace Client.Modules._Documents.Wizard
 
             // The format is chosen by extension without case. Any other extension cancels the
             // work, with nothing imported.
-            switch (new FileInfo(_importFilePath).Extension.ToLower().Replace(".", ""))
+            switch (new FileInfo(_importFilePath.Split('|')[0]).Extension.ToLower().Replace(".", ""))
             {
                 case "csv":
                     processCsv(sender, e);
@@ -1414,7 +1422,11 @@ namespace Client.Modules._Documents.Wizard
 
         private void processCsv(object sender, DoWorkEventArgs e)
         {
-            string[] lines = File.ReadAllLines(_importFilePath);
+            // _importFilePath holds the selected files joined with '|'; each is read in turn and
+            // only the first file's header is kept, for the skip below.
+            string[] lines = _importFilePath.Split('|')
+                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
+                .ToArray();
 
             int index = -1;
             // The progress step spreads 100 across all lines, header included. For example, 5
@@ -1540,10 +1552,11 @@ namespace Client.Modules._Documents.Wizard
                 try
                 {
                     IRow row = sheet.GetRow(i);
-                    barcode = row.GetCell(2)?.StringCellValue;
+                    Func<ICell, string> text = c => c == null ? null : (c.CellType == CellType.Formula ? c.CachedFormulaResultType : c.CellType) == CellType.Numeric ? c.NumericCellValue.ToString() : c.StringCellValue;
+                    barcode = text(row.GetCell(2));
                     qty = row.GetCell(3)?.NumericCellValue;
-                    itemId = row.GetCell(4)?.StringCellValue;
-                    itemCode = row.GetCell(5)?.StringCellValue;
+                    itemId = text(row.GetCell(4));
+                    itemCode = text(row.GetCell(5));
                 }
                 catch { }
 
@@ -1595,7 +1608,7 @@ namespace Client.Modules._Documents.Wizard
                     }
 
                     _progressBarRole.Inc(step);
-                    _progressBarRole.CurrentOperation = string.Format(CynerenLabels._Labels.Labels.CurrentOperation, itemId.ToString());
+                    _progressBarRole.CurrentOperation = string.Format(CynerenLabels._Labels.Labels.CurrentOperation, itemId);
                 }
             }
         }
@@ -1997,6 +2010,7 @@ namespace Client.Modules._Documents.Wizard
             ImportModel[] model = null;
             try
             {
+                _bufferLoadFailed = false;
                 model = this._service.GetImportedBuffers(new ImportModelFilter(ImportType.ConsignmentAccountingBuffer, false, true) { DocumentCode = _importDocumentModel.DocumentNumber });
 
                 // An empty buffer shows a warning from the worker thread, then completes with
@@ -2030,11 +2044,10 @@ namespace Client.Modules._Documents.Wizard
                             if (item != null)
                             {
                                 updateLineFromItem(dlm, item);
-                                // The line is normalized before the imported quantity is set, so
-                                // the quantity is neither rounded nor clamped, and the total still
-                                // reflects quantity 0.
-                                updateRow(dlm);
+                                // The imported quantity is set before the line is normalized, so
+                                // the quantity is rounded and clamped, and the total reflects it.
                                 dlm.Quantity = il.Quantity;
+                                updateRow(dlm);
 
                                 items.Add(dlm);
                             }
@@ -2068,14 +2081,23 @@ namespace Client.Modules._Documents.Wizard
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
         }
+
+        private bool _bufferLoadFailed;
 
         private void progressBarRole_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.AcceptOnly, CynerenLabels._Labels.Labels.OperationFailed, this).ShowEx();
+                    return;
+                }
+
                 // _errors is created only inside the buffer worker. If GetImportedBuffers throws,
                 // the list can still be unset here and the catch below reports failure.
                 if (_errors.Any())
