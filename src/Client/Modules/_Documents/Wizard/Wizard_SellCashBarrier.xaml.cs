@@ -759,6 +759,7 @@ namespace Client.Modules._Documents.Wizard
                         // send the stored IDs. The detail grids and charts were built from the
                         // previous instance and are not rebuilt here.
                         _currModel = resp.DocumentsModel;
+                        _txtInfo.AddBinding("Info", TextBox.TextProperty, _currModel);
                         // Unlike the initial load, this list holds every line, including
                         // receipt-level ones.
                         _dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
@@ -849,7 +850,7 @@ namespace Client.Modules._Documents.Wizard
                         listDoubleReport.Add(lstPropertyPerSelectionL);
                         // The lines sheet gets one row per till and receipt number with summed
                         // totals, not the individual sale lines.
-                        listPropertyPerSelectionT.Add((from g in _currModel.DocLinesModel
+                        listPropertyPerSelectionT.Add((from g in _currModel.DocLinesModel.Where(w => w.DocLineType != DocumentLineType.SellCashBarrierTickets)
                                                        group g by new { g.CashBarrierId, g.TicketNo }
                                                        into s
                                                        select new Common.Model.DocumentLinesModel()
@@ -978,9 +979,9 @@ namespace Client.Modules._Documents.Wizard
                                 if (tipoReport == CashBarrierReportType.CashFlow)
                                 {
                                     ExportToExcelHelper.ListDescriptorTrue(lstPropertyCompleteDescriptor, typeof(ReportManager.ReportModel.CashBarrierCashFlowReportModel), 1);
-                                    // The Excel export fills only CashName of each report row,
-                                    // taken from the per-till grid's rows.
-                                    ExportToExcelHelper.ExportToExcel<ReportManager.ReportModel.CashBarrierCashFlowReportModel>(lstPropertyCompleteDescriptor, NerpLabels._Labels.Labels.CashBarrierCashFlow, _dtgCashes.ItemsSource.Cast<DocumentsModel>().Select(s => new ReportManager.ReportModel.CashBarrierCashFlowReportModel()
+                                    // The Excel export builds each report row from the
+                                    // per-till grid's rows, keeping their cash name.
+                                    ExportToExcelHelper.ExportToExcel<ReportManager.ReportModel.CashBarrierCashFlowReportModel>(lstPropertyCompleteDescriptor, NerpLabels._Labels.Labels.CashBarrierCashFlow, _dtgCashes.ItemsSource.Cast<DocumentsModel>().Select(s => new ReportManager.ReportModel.CashBarrierCashFlowReportModel(s)
                                     {
                                         CashName = s._cashName
                                     }).ToList(), "");
