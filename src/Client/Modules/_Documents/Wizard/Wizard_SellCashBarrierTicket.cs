@@ -408,9 +408,8 @@ namespace Client.Modules._Documents.Wizard
                 var destGroupSeriesPromo = _currLines.Where(w => w.DocLineType != DocumentLineType.WarrantyItem && w.TotalDiscount != 0).GroupBy(g => 1).Select(s => new Common.Model.Internal.KeyDouble() { Display = "Promo", Value = s.Sum(ss => ss.TotalLineVat) }).OrderByDescending(o => o.Value).ToList();
 
                 // The undiscounted lines are summed the same way and appended as a second column.
-                // FirstOrDefault yields null when every line has a discount, and that null is
-                // still added to the list that the chart projection reads next.
-                destGroupSeriesPromo.Add(_currLines.Where(w => w.DocLineType != DocumentLineType.WarrantyItem && w.TotalDiscount == 0).GroupBy(g => 1).Select(s => new Common.Model.Internal.KeyDouble() { Display = "NO Promo", Value = s.Sum(ss => ss.TotalLineVat) }).OrderByDescending(o => o.Value).FirstOrDefault());
+                // When every line has a discount, no second column is appended.
+                destGroupSeriesPromo.AddRange(_currLines.Where(w => w.DocLineType != DocumentLineType.WarrantyItem && w.TotalDiscount == 0).GroupBy(g => 1).Select(s => new Common.Model.Internal.KeyDouble() { Display = "NO Promo", Value = s.Sum(ss => ss.TotalLineVat) }).OrderByDescending(o => o.Value).Take(1));
 
                 LiveCharts.SeriesCollection series2Promo = new LiveCharts.SeriesCollection()
                         {
