@@ -98,6 +98,7 @@ namespace Client.Modules._Documents.Wizard
                     case DocumentLineType.NoMovedConfirmedQty:
                     case DocumentLineType.Items:
                     case DocumentLineType.StockOut:
+                        _colReference.IsReadOnly = false;
                         _colQuantity.IsReadOnly = false;
                         _colUnitPrice.IsReadOnly = false;
                         _colFinalPrice.IsReadOnly = true;
@@ -109,6 +110,7 @@ namespace Client.Modules._Documents.Wizard
                         _colVat.IsReadOnly = true;
                         break;
                     case DocumentLineType.OpenPackingSlip:
+                        _colReference.IsReadOnly = false;
                         _colQuantity.IsReadOnly = true;
                         _colUnitPrice.IsReadOnly = true;
                         _colFinalPrice.IsReadOnly = true;
@@ -378,6 +380,8 @@ namespace Client.Modules._Documents.Wizard
                 line.UnitPrice = 0;
                 line.Description = "";
                 line.VatValue = 0;
+                line.TotalLineNoVat = 0;
+                line.TotalLineVat = 0;
             }
             line.DataChanged();
         }
@@ -469,10 +473,9 @@ namespace Client.Modules._Documents.Wizard
                 {
                     long[] packingSlipIds = null;
                     // Slips already attached as lines, including the current one, are passed as
-                    // ExcludeIDs so the same slip cannot be picked twice. This relies on every
-                    // OpenPackingSlip line having a non-null DocumentRef, which
-                    // updateLineFromSuppPackingSlip always sets.
-                    packingSlipIds = _currModel.DocLinesModel.Where(w => w.DocLineType == DocumentLineType.OpenPackingSlip)
+                    // ExcludeIDs so the same slip cannot be picked twice. Lines whose
+                    // DocumentRef has not been set yet are skipped.
+                    packingSlipIds = _currModel.DocLinesModel.Where(w => w.DocLineType == DocumentLineType.OpenPackingSlip && w.DocumentRef != null)
                             .Select(s => s.DocumentRef.ID).ToArray();
 
                     var filter = new DocumentsFilter(false, Common.Enum.DocumentType.AccountPayable)
