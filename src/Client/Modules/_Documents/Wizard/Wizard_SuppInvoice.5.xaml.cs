@@ -117,6 +117,7 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                _bufferLoadFailed = false;
                 Common.Model.Imports.ImportModel[] list = _service.GetImportedBuffers(new ImportModelFilter(ImportType.PackingSlip, false, true) 
                 { 
                     DocumentCode = _importDocumentModel.DocumentNumber
@@ -351,6 +352,7 @@ namespace Client.Modules._Documents.Wizard
             catch (Exception ex) 
             {
                 Logger.Error(ex, 1000, "progressBarDoWorkFromBuffer");
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
         }
@@ -361,10 +363,18 @@ namespace Client.Modules._Documents.Wizard
         /// </summary>
         private static string checkQuantityKey(DocumentLineType docLineType, long? itemId) => $"{(int)docLineType}|{itemId}";
 
+        private bool _bufferLoadFailed;
+
         private void progressBarRole_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.Error, Labels.OperationFailed, this).ShowEx();
+                    return;
+                }
+
                 // In check mode, unknown barcodes go into the differences report through
                 // _checkNotFound instead of the error file.
                 if (_errors.Any() && !_checkPackingSlip)
