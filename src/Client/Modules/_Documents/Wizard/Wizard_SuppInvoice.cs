@@ -244,11 +244,12 @@ namespace Client.Modules._Documents.Wizard
         private void unitPrice_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox textBox = sender as TextBox;
-            if (textBox != null && !string.IsNullOrEmpty(textBox.Text))
+            double value;
+            if (textBox != null && !string.IsNullOrEmpty(textBox.Text) && double.TryParse(textBox.Text, NumberStyles.Currency, null, out value))
             {
-                // double.Parse throws on text that is not a number, and nothing here catches it;
+                // Text that is not a number is left as typed;
                 // the typed value is rounded to two decimals before it is formatted back.
-                double value = Math.Round(double.Parse(textBox.Text, NumberStyles.Currency), 2);
+                value = Math.Round(value, 2);
                 textBox.Text = string.Format(Common.StringFormat.LR_StringFormat.Currency, value);
             }
         }
@@ -261,8 +262,10 @@ namespace Client.Modules._Documents.Wizard
                 // The culture's percent symbol is removed before parsing, and a space plus "%" is
                 // written back; updateDiscountPrice and calculateUnitPrice strip that "%" again
                 // before they parse.
-                double value = Math.Round(double.Parse(textBox.Text.Replace(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""),
-                    NumberStyles.Any), 2);
+                double value;
+                if (!double.TryParse(textBox.Text.Replace(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""),
+                    NumberStyles.Any, null, out value)) return;
+                value = Math.Round(value, 2);
                 textBox.Text = value.ToString() + " %";
             }
         }
@@ -281,20 +284,19 @@ namespace Client.Modules._Documents.Wizard
                 v = v / q;
                 double d, d1;
                 // Discounts cascade, each applied to the already discounted price: 100 with 10%
-                // and 5% gives 100 × 0.90 × 0.95 = 85.50, not 85. The second discount is read only
-                // when the first parses, and the third only when the second parses, so an empty
-                // first field ignores the other two.
+                // and 5% gives 100 × 0.90 × 0.95 = 85.50, not 85. Each discount is read on its
+                // own, so a field that does not parse is skipped without ignoring the others.
                 if (double.TryParse(_discountPerc1.Text.Replace("%", ""), out d))
                 {
                     v *= 1 - d / 100;
-                    if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out d1))
-                    {
-                        v *= 1 - d1 / 100;
-                        if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out d))
-                        {
-                            v *= 1 - d / 100;
-                        }
-                    }
+                }
+                if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out d1))
+                {
+                    v *= 1 - d1 / 100;
+                }
+                if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out d))
+                {
+                    v *= 1 - d / 100;
                 }
                 // The value discount is spread over the quantity like the price: a discount of 8
                 // on 4 pieces takes 2 off each unit. It is subtracted after the percentages, so it
@@ -328,9 +330,9 @@ namespace Client.Modules._Documents.Wizard
 
                         CiD.AddSource(_cmbNumerations, numlistRes.NumerationsModels, nameof(NumerationsModel.ID), "PrefixSuffix");
                         pop.ShowEx();
-                        // Closing the popup without a choice leaves the code untouched and takes
-                        // no number.
-                        if (_cmbNumerations.SelectedValue == null || _cmbNumerations.SelectedItem == null)
+                        // Answering No, closing the popup or making no choice leaves the code
+                        // untouched and takes no number.
+                        if (pop.DialogResult != true || _cmbNumerations.SelectedValue == null || _cmbNumerations.SelectedItem == null)
                             return;
                         // Taking a code uses up a number in the chosen series, so it is called
                         // only after the user has picked one.
