@@ -809,8 +809,8 @@ namespace Client.Modules._Documents.Wizard
                         CiD.AddSource(combo, response.NumerationsModels, "ID", "PrefixSuffix");
                         popUp.ShowEx();
 
-                        // Closing the chooser without a selection leaves the code unchanged.
-                        if (combo.SelectedValue == null || combo.SelectedItem == null) return;
+                        // A No answer, a closed chooser or no selection leaves the code unchanged.
+                        if (popUp.DialogResult != true || combo.SelectedValue == null || combo.SelectedItem == null) return;
 
                         TakeNumerationResponse newCode = _service.TakeNewItemCode(combo.SelectedItem as NumerationsModel);
                         if (newCode.Result)
@@ -967,6 +967,7 @@ namespace Client.Modules._Documents.Wizard
                             case DocumentLineType.SuppPackingSlipRow:
                             case DocumentLineType.SuppPackingSlipReturn:
                             case DocumentLineType.DocSaleCreditNote:
+                                _colReference.IsReadOnly = false;
                                 _colQuantity.IsReadOnly = false;
                                 _colUnitPrice.IsReadOnly = false;
                                 _colFinalPrice.IsReadOnly = true;
@@ -1316,8 +1317,8 @@ namespace Client.Modules._Documents.Wizard
             {
                 if (!string.IsNullOrEmpty(tb.Text))
                 {
-                    double valore = Math.Round(double.Parse(tb.Text, NumberStyles.Currency), 2);
-                    tb.Text = string.Format(LR_StringFormat.Currency, valore);
+                    if (double.TryParse(tb.Text, NumberStyles.Currency, null, out double valore))
+                        tb.Text = string.Format(LR_StringFormat.Currency, Math.Round(valore, 2));
                 }
             }
         }
@@ -1329,8 +1330,8 @@ namespace Client.Modules._Documents.Wizard
             {
                 if (!string.IsNullOrEmpty(tb.Text))
                 {
-                    double valore = Math.Round(double.Parse(tb.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""), NumberStyles.Any), 2);
-                    tb.Text = valore.ToString() + " %";
+                    if (double.TryParse(tb.Text.Replace(CultureInfo.CurrentCulture.NumberFormat.PercentSymbol, ""), NumberStyles.Any, null, out double valore))
+                        tb.Text = Math.Round(valore, 2).ToString() + " %";
                 }
             }
         }
@@ -1350,21 +1351,21 @@ namespace Client.Modules._Documents.Wizard
 
                     double valore;
 
-                    // Each percentage applies only when the one before it parsed, so a second
-                    // discount with an empty first field is ignored.
+                    // Each percentage is read on its own, so a field that does not parse is
+                    // skipped without ignoring the others.
                     if (double.TryParse(_discountPerc1.Text.Replace("%", ""), out valore))
                     {
                         prezzoUnitario *= 1 - (valore / 100);
+                    }
 
-                        if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out valore))
-                        {
-                            prezzoUnitario *= 1 - (valore / 100);
+                    if (double.TryParse(_discountPerc2.Text.Replace("%", ""), out valore))
+                    {
+                        prezzoUnitario *= 1 - (valore / 100);
+                    }
 
-                            if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out valore))
-                            {
-                                prezzoUnitario *= 1 - (valore / 100);
-                            }
-                        }
+                    if (double.TryParse(_discountPerc3.Text.Replace("%", ""), out valore))
+                    {
+                        prezzoUnitario *= 1 - (valore / 100);
                     }
 
                     if (double.TryParse(_discountVal.Text, NumberStyles.Currency, null, out valore))
@@ -1675,6 +1676,7 @@ namespace Client.Modules._Documents.Wizard
                         // The server's copy replaces the local model, so IDs assigned on save are
                         // used from now on.
                         _currModel = response.DocumentsModel;
+                        bindHeaderToCurrentModel();
                         _dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
 
                         _currModel.DataChanged();
@@ -1701,6 +1703,26 @@ namespace Client.Modules._Documents.Wizard
                 GlobalStaticMethods.MouseStateArrow();
                 return false;
             }
+        }
+
+        private void bindHeaderToCurrentModel()
+        {
+            CiD.AddBinding(_txtSuppPackingSlipCode, "DocumentCode", TextBox.TextProperty, _currModel);
+            CiD.AddBinding(_dtpDate, "Date", DatePicker.SelectedDateProperty, _currModel);
+            CiD.AddBinding(_cmbWarehouse, "_warehouseId", Selector.SelectedValueProperty, _currModel, updateSourceTrigger: UpdateSourceTrigger.LostFocus);
+            CiD.AddBinding(_cmbSupplier, "_suppId", Selector.SelectedValueProperty, _currModel, updateSourceTrigger: UpdateSourceTrigger.LostFocus);
+            CiD.AddBinding(_cmbOtherLocation, "OtherLocationID", Selector.SelectedValueProperty, _currModel);
+            CiD.AddBinding(_txtInfo, "Info", TextBox.TextProperty, _currModel);
+            CiD.AddBinding(_chkConfirmed, "Confirmed", ToggleButton.IsCheckedProperty, _currModel);
+            CiD.AddBinding(_chkAssociated, "Associated", ToggleButton.IsCheckedProperty, _currModel);
+            CiD.AddBinding(_chkClose, "Closed", ToggleButton.IsCheckedProperty, _currModel);
+            CiD.AddBinding(_txtTotalItem, "TotalItems", TextBox.TextProperty, _currModel);
+            CiD.AddBinding(_txtTotalRow, "TotalRow", TextBox.TextProperty, _currModel);
+            CiD.AddBinding(_txtTotalNoVat, "TotalNoVat", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            CiD.AddBinding(_txtTotalTax, "_totalTax", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            CiD.AddBinding(_txtTotal, "Total", TextBox.TextProperty, _currModel, stringFormat: LR_StringFormat.Currency);
+            CiD.AddBinding(_btnDelete, "Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
+            CiD.AddBinding(_btnConfirm, "Confirmed", Button.VisibilityProperty, _currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
         }
 
         private void export_Click(object sender, RoutedEventArgs e)
@@ -2148,6 +2170,7 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                _bufferLoadFailed = false;
                 ImportModel[] importModels = _service.GetImportedBuffers(new ImportModelFilter(ImportType.SuppPackSlip, false, true) { DocumentCode = _importDocumentModel.DocumentNumber });
                 if (importModels.Length == 0) new PopUp(TypePopUp.Warning, _Labels.OperationFailed, this, TextBlockDictionary.Message).ShowEx();
 
@@ -2359,10 +2382,13 @@ namespace Client.Modules._Documents.Wizard
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
 
         }
+
+        private bool _bufferLoadFailed;
 
         private static string checkQuantityKey(DocumentLineType docLineType, long? itemId) => $"{(int)docLineType}|{itemId}";
 
@@ -2370,6 +2396,12 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.Error, _Labels.OperationFailed, this, TextBlockDictionary.Normal).ShowEx();
+                    return;
+                }
+
                 // Import errors are offered for saving only in load mode; in check mode they are
                 // listed in the difference report instead.
                 if (_errors.Any() && !_checkPackingSlip)
