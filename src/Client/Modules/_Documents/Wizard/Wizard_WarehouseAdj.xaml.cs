@@ -743,6 +743,7 @@ namespace Client.Modules._Documents.Wizard
                 if (!_currModel.Confirmed)
                 {
                     _dtgLine.IsReadOnly = false;
+                    _colItemCode.IsReadOnly = false;
                     switch (line.DocLineType)
                     {
                         case DocumentLineType.WarehouseAdjNegative:
@@ -774,8 +775,7 @@ namespace Client.Modules._Documents.Wizard
                             _colExp.IsReadOnly = true;
                             _colQuantity.IsReadOnly = true;
                             _colUnitPrice.IsReadOnly = true;
-                            // Item code is set read-only for label lines but never set back, so it
-                            // stays locked after a label row is selected.
+                            // Item code is read-only for label lines only.
                             _colItemCode.IsReadOnly = true;
                             _colDescription.IsReadOnly = false;
                             break;
@@ -1082,20 +1082,21 @@ namespace Client.Modules._Documents.Wizard
                     line.UnitPrice = 0;
                 }
 
-                // Cost and VAT total are both quantity times unit price. Example: 4 units at 2.50
+                // Cost and both line totals are quantity times unit price. Example: 4 units at 2.50
                 // give 10.00 for each.
                 line.TotalCost = line.Quantity * line.UnitPrice;
                 line.TotalLineVat = line.Quantity * line.UnitPrice;
+                line.TotalLineNoVat = line.Quantity * line.UnitPrice;
 
                 switch (line.DocLineType)
                 {
 
 
-                    // Only the no-VAT total changes sign for negative adjustments; it flips
-                    // whatever value it held before, so running this twice on one line restores
-                    // the original sign.
+                    // Negative adjustments get negative line totals; each run starts again from
+                    // quantity and unit price, so the sign stays the same.
                     case DocumentLineType.WarehouseAdjNegative:
                         line.TotalLineNoVat = -line.TotalLineNoVat;
+                        line.TotalLineVat = -line.TotalLineVat;
                         break;
 
 
@@ -1219,7 +1220,7 @@ namespace Client.Modules._Documents.Wizard
                         cmb.AddSource(resnr.NumerationsModels, "ID", "PrefixSuffix");
 
                         popUp.ShowEx();
-                        if (cmb.SelectedValue == null || cmb.SelectedItem == null)
+                        if (popUp.DialogResult != true || cmb.SelectedValue == null || cmb.SelectedItem == null)
                             return;
 
                         TakeNumerationResponse resNr = _service.TakeNewItemCode(cmb.SelectedItem as NumerationsModel);
@@ -1282,6 +1283,20 @@ namespace Client.Modules._Documents.Wizard
                         _currModel = response.DocumentsModel;
 
                         this._dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
+
+                        // Header controls are bound again to the server's copy.
+                        _txtWarehouseAdjCode.AddBinding("DocumentCode", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null);
+                        _dtpDate.AddBinding("Date", DatePicker.SelectedDateProperty, _currModel, BindingMode.TwoWay, null);
+                        this._cmbWarehouse.AddBinding("_warehouseId", ComboBox.SelectedValueProperty, this._currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+                        this._cmbWarehouseDestination.AddBinding("_warehouseDestinationId", ComboBox.SelectedValueProperty, this._currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+                        _txtInfo.AddBinding("Info", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null);
+                        _chkConfirmed.AddBinding("Confirmed", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay, null);
+                        _chkClose.AddBinding("Closed", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay, null);
+                        _txtTotalRow.AddBinding("TotalRow", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null);
+                        _txtTotal.AddBinding("Total", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, Common.StringFormat.LR_StringFormat.Currency);
+                        this._btnSave.AddBinding("Confirmed", UIElement.VisibilityProperty, this._currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
+                        this._btnDelete.AddBinding("Confirmed", UIElement.VisibilityProperty, this._currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
+                        this._btnConfirm.AddBinding("Confirmed", UIElement.VisibilityProperty, this._currModel, BindingMode.OneWay, new BindConvBoolToVisibility(true));
 
                         _currModel.DataChanged();
                         // Cleared after DataChanged so the reload itself does not mark the
@@ -1519,6 +1534,7 @@ namespace Client.Modules._Documents.Wizard
         {
             try
             {
+                _bufferLoadFailed = false;
                 // Runs on the progress worker thread; the grid and model are touched only inside
                 // the Dispatcher call below.
                 Common.Model.Imports.ImportModel[] resp = _service.GetImportedBuffers(new ImportModelFilter(Common.Enum.ImportType.ImportedWizarWarehouseAdj, false, true) { DocumentCode = _importDocumentModel.DocumentNumber });
@@ -1587,15 +1603,24 @@ namespace Client.Modules._Documents.Wizard
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
 
         }
 
+        private bool _bufferLoadFailed;
+
         private void progressBarRole_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.ERROR, LanguageResource.OperationFailed, this).ShowEx();
+                    return;
+                }
+
                 // The error list is made in the worker; if the worker fails before creating it,
                 // this raises and the catch reports failure.
                 if (_errors.Any())
