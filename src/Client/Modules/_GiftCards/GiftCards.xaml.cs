@@ -215,13 +215,14 @@ namespace Client.Modules._GiftCards
             {
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                // If Refresh throws, this line is skipped and the buttons stay disabled; the
-                // exception is only logged.
+                // If Refresh throws, this line is skipped; the catch logs the exception and
+                // enables the buttons again.
                 ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+                ButtonEnable(true);
             }
         }
 
@@ -293,10 +294,11 @@ namespace Client.Modules._GiftCards
             var gc = _service.GetGiftCard(((Common.Model.Models)_virtualNavigator.CurrentItem).ID)?.GiftCardModel;
             if (gc != null)
             {
-                this.addOrUpdate(new Wizard_GiftCard(gc, _Labels.AddGiftCard, _service, _client), _Labels.Edit_Img.ToBitmap());
-                // The grid is updated with the loaded card, not with what addOrUpdate returns, so
-                // saved edits may not show until the next search.
-                _virtualNavigator.UpdateGrid(gc);
+                var saved = this.addOrUpdate(new Wizard_GiftCard(gc, _Labels.AddGiftCard, _service, _client), _Labels.Edit_Img.ToBitmap());
+                // The grid is updated with the saved card that addOrUpdate returns; nothing
+                // changes when the wizard was cancelled or the save failed.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
