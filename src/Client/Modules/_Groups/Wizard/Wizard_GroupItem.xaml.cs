@@ -322,9 +322,9 @@ namespace Client.Modules._Groups.Wizard
                     CiD.AddSource(cmbNumeration, numerations.NumerationsModels, nameof(Common.Model.NumerationsModel.ID), nameof(Common.Model.NumerationsModel.PrefixSuffix));
                     numerationPopUp.ShowEx();
 
-                    // Closing the chooser without picking a series leaves the current code
-                    // untouched.
-                    if (cmbNumeration.SelectedValue == null || cmbNumeration.SelectedItem == null)
+                    // Answering No, closing the chooser or picking no series leaves the current
+                    // code untouched.
+                    if (numerationPopUp.DialogResult != true || cmbNumeration.SelectedValue == null || cmbNumeration.SelectedItem == null)
                     {
                         return;
                     }
@@ -508,6 +508,7 @@ namespace Client.Modules._Groups.Wizard
                 {
                     if (newForm.SelectedItems != null && newForm.SelectedItems.Any())
                     {
+                        _currModel.GroupLinesModel = ((IEnumerable<GroupLinesModel>)_dtgLine.ItemsSource).Where(w => w != selectedLine || w.ElementID != 0).ToList();
                         for (int i = 0; i < newForm.SelectedItems.Length; i++)
                         {
                             var newItem = newForm.SelectedItems[i];
@@ -634,6 +635,8 @@ namespace Client.Modules._Groups.Wizard
                     // save, such as a new group ID, are kept. The grid is rebound to a copy of its
                     // lines.
                     _currModel = result.GroupsModel;
+                    CiD.AddBinding(_txtGroupCode, "GroupCode", TextBox.TextProperty, this._currModel, BindingMode.TwoWay, null, "", null);
+                    CiD.AddBinding(_txtGroupName, "GroupName", TextBox.TextProperty, this._currModel, BindingMode.TwoWay, null, "", null);
                     _dtgLine.ItemsSource = _currModel.GroupLinesModel.ToList();
                     _currModel.DataChanged();
 
@@ -668,7 +671,7 @@ namespace Client.Modules._Groups.Wizard
         {
             var pp1 = new PopUp(TypePopUp.Type_4, _Labels.ConfirmDeleteGroup, this);
             pp1.ShowEx();
-            if (pp1.DialogResult == false)
+            if (pp1.DialogResult != true)
             {
                 return;
             }
