@@ -573,10 +573,12 @@ namespace Client.Modules._ImportBuffer
 
             // Colours Items rows by price movement. For example, OldPrice 2.50 and Price 2.80
             // gives the IncreasePrice brush; 2.80 to 2.50 gives LineConfirmNotClose; equal prices
-            // give WhiteSmoke. Each branch returns so only one colour applies. Rows with no
-            // OldPrice, and rows of other import types, are not recoloured by this handler.
+            // give WhiteSmoke. Each branch returns so only one colour applies. The background is
+            // cleared first, so rows with no OldPrice, and rows of other import types, get the
+            // grid's default background instead of a recycled row's colour.
             gridView.LoadingRow += new EventHandler<DataGridRowEventArgs>((object ss, DataGridRowEventArgs ee) =>
             {
+                ee.Row.ClearValue(Control.BackgroundProperty);
                 if (ee.Row.Item is ImportItemModel itI)
                 {
 
@@ -775,6 +777,7 @@ namespace Client.Modules._ImportBuffer
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                ButtonEnable(true);
             }
 
         }
@@ -943,8 +946,8 @@ namespace Client.Modules._ImportBuffer
             }
             PopUp popUp = new PopUp(TypePopUp.Question, _Labels.Labels.ConfirmDeleteDoc, this);
             popUp.ShowEx();
-            // Stops only when the dialog result is false.
-            if (popUp.DialogResult == false)
+            // Stops unless the dialog result is true.
+            if (!popUp.DialogResult.GetValueOrDefault())
             {
                 return;
             }
