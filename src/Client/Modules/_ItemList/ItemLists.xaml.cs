@@ -171,15 +171,18 @@ namespace Client.Modules._ItemList
 			try
 			{
 				// Buttons are disabled for the duration of the refresh to stop a second search or
-				// delete from starting while rows are loading; if Refresh throws, the catch only
-				// logs and the buttons stay disabled.
+				// delete from starting while rows are loading; if Refresh throws, the catch logs
+				// and the buttons are enabled again in finally.
 				ButtonEnable(false);
 				_virtualNavigator.Refresh();
-				ButtonEnable(true);
 			}
 			catch (Exception ex)
 			{
 				Logger.Error(ex);
+			}
+			finally
+			{
+				ButtonEnable(true);
 			}
 		}
 		protected override void ButtonEnable(bool enable)
