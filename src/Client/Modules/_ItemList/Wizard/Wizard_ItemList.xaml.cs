@@ -310,7 +310,7 @@ namespace Client.Modules._ItemList.Wizard
         private void priceC_OnLostFocus(object sender, RoutedEventArgs e)
         {
             var curLine = this._dtgItemListLine.CurrentItem as ItemListLineModel;
-            if (curLine != null)
+            if (curLine != null && curLine.Item != null)
             {
                 // A cleared price is sent as 0 because GetValueOrDefault is used.
                 _service.AddOrUpdatePriceTable(curLine.Item.ID, curLine.Price.GetValueOrDefault(), GlobalProperty.Instance().User);
@@ -916,6 +916,10 @@ namespace Client.Modules._ItemList.Wizard
                     // The server's copy replaces the local model so new IDs are kept, and the grid
                     // is rebound to its lines.
                     _currModel = response.ItemListModel;
+                    CiD.AddBinding(_txtItemListCode, "ItemListCode", TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_cmbPriceGroup, "PriceGroupID", System.Windows.Controls.Primitives.Selector.SelectedValueProperty, _currModel);
+                    CiD.AddBinding(_txtItemCount, "ItemCount", TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_txtDescription, "Description", TextBox.TextProperty, _currModel);
                     this._dtgItemListLine.ItemsSource = _currModel.ItemListLine.ToList();
                 }
                 else
@@ -1247,6 +1251,12 @@ namespace Client.Modules._ItemList.Wizard
         {
             try
             {
+                if (e.Cancelled || e.Error != null)
+                {
+                    new PopUp(TypePopUp.Error, Labels.OperationFailed, this).ShowEx();
+                    return;
+                }
+
                 // Any rows not found can be saved as a CSV with a header row inserted first.
                 if (_errors.Any())
                 {
