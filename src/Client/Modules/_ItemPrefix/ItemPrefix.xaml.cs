@@ -189,13 +189,16 @@ namespace Client.Modules._ItemPrefix
             {
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
-                // Exceptions from Refresh are only logged. The buttons stay disabled, since the
-                // re-enable call inside the try is skipped.
+                // Exceptions from Refresh are only logged. The buttons are re-enabled in the
+                // finally block.
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -262,12 +265,13 @@ namespace Client.Modules._ItemPrefix
             
             if (viewModel != null)
             {
-                addOrUpdate(new Wizard_ItemPrefix(viewModel, NerpLabels._Labels.Labels.AddItemPrefix,
+                var saved = addOrUpdate(new Wizard_ItemPrefix(viewModel, NerpLabels._Labels.Labels.AddItemPrefix,
                     _service)
                     , NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
-                // The grid row is updated with the model loaded before the wizard opened. The
-                // model that addOrUpdate returns is not used here.
-                _virtualNavigator.UpdateGrid(viewModel);
+                // The grid row is updated with the saved model that addOrUpdate returns; nothing
+                // changes when the wizard was cancelled or the save failed.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
