@@ -163,6 +163,7 @@ namespace Client.Modules._ItemVariant
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                ButtonEnable(true);
             }
         }
 
