@@ -322,9 +322,15 @@ namespace Client.Modules._ItemVariant.Wizard
                 }
                 _currModel.UpdateDate = DateTime.Now;
                 _currModel.UpdateBy = GlobalProperty.Instance().User;
+                CiD.AddBinding(_txtCode, nameof(_currModel.Code), TextBox.TextProperty, _currModel);
+                CiD.AddBinding(_txtDescription, nameof(_currModel.Description), TextBox.TextProperty, _currModel);
                 // The grid is rebound to the saved lines so later edits apply to rows carrying
                 // their stored IDs.
                 _dtgItemVariantLine.ItemsSource = _currModel.ItemVariantLines.ToList();
+                CollectionViewSource.GetDefaultView(_dtgItemVariantLine.ItemsSource).CollectionChanged += (sender, e) =>
+                {
+                    updateHeader();
+                };
 
                 new PopUp(TypePopUp.INFORMATION, _Labels.SaveDone, null, TextBlockDictionary.TextBlockProductAKASearch, LabelDictionary.BasicLabelWizard).ShowEx();
 
