@@ -419,6 +419,7 @@ public partial class Items : PageAncestralNavigator
 		catch (Exception ex)
 		{
 			Logger.Error(ex);
+			ButtonEnable(true);
 		}
 	}
 
@@ -461,6 +462,7 @@ public partial class Items : PageAncestralNavigator
 			_chkMrp.IsChecked = null;
 			_chkWithStock.IsChecked = null;
 			_cmbSuppliers.SelectedValue = null;
+			_cmbVat.SelectedValue = null;
 			// _cmbWarehouse exists only on a server installation.
 			if (_cmbWarehouse != null)
 			{
@@ -488,9 +490,8 @@ public partial class Items : PageAncestralNavigator
 		ViewItemFilter filter = null;
 		Dispatcher.Invoke(() =>
 		{
-			// The start filter given to the constructor is copied into the controls on every call
-			// until ClearFieldFilter sets it to null. Until then, whatever the user edits is
-			// overwritten on each search.
+			// The start filter given to the constructor is copied into the controls once, on the
+			// first call, and then set to null so that later edits by the user are kept.
 			if (_viewItemStart != null)
 			{
 				_txtItemCode.Text = _viewItemStart.ItemCode;
@@ -543,6 +544,8 @@ public partial class Items : PageAncestralNavigator
 				_txtSuppRef.Text = _viewItemStart.SuppRef;
 
 				_intFamily.Value = _viewItemStart.Family;
+
+				_viewItemStart = null;
 			}
 
 			filter = new ViewItemFilter(false, false)
@@ -1041,7 +1044,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.Multiselect = true;
 					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						_importFilePath = String.Join(",", openFileDialog.FileNames);
+						_importFilePath = String.Join("|", openFileDialog.FileNames);
 					}
 					else
 					{
@@ -1109,9 +1112,9 @@ public partial class Items : PageAncestralNavigator
 		try
 		{
 			_lineImported = 0;
-			// _importFilePath holds the selected file names joined with commas, and it is read as
-			// a single path.
-			string[] lines = File.ReadAllLines(_importFilePath);
+			// _importFilePath holds the selected file names joined with '|', and each file is
+			// read in turn. Only the first file's header is kept, for the skip below.
+			string[] lines = readImportFiles(_importFilePath);
 			ItemModel item;
 			string[] rowItem;
 			int index = -1;
@@ -1307,6 +1310,13 @@ public partial class Items : PageAncestralNavigator
 		}
 	}
 
+	private static string[] readImportFiles(string importFilePath)
+	{
+		var files = importFilePath.Split('|');
+		return files.Take(1).SelectMany(f => File.ReadAllLines(f))
+			.Concat(files.Skip(1).SelectMany(f => File.ReadAllLines(f).Skip(1))).ToArray();
+	}
+
 	private void onImportBarcodes_Click(object sender, RoutedEventArgs e)
 	{
 		try
@@ -1342,7 +1352,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.Multiselect = true;
 					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						_importFilePath = String.Join(",", openFileDialog.FileNames);
+						_importFilePath = String.Join("|", openFileDialog.FileNames);
 					}
 					else
 					{
@@ -1393,7 +1403,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportBarcode_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = File.ReadAllLines(_importFilePath);
+		string[] lines = readImportFiles(_importFilePath);
 		string[] rowItem;
 		BarcodeImportModel barcode;
 		int index = -1;
@@ -1470,6 +1480,8 @@ public partial class Items : PageAncestralNavigator
 			catch (Exception ex)
 			{
 				Logger.Error(ex);
+				_errorLine.Add(line);
+				_errorCount++;
 			}
 			finally
 			{
@@ -1516,7 +1528,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.Multiselect = true;
 					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						_importFilePath = String.Join(",", openFileDialog.FileNames);
+						_importFilePath = String.Join("|", openFileDialog.FileNames);
 					}
 					else
 					{
@@ -1567,7 +1579,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportSuppRef_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = File.ReadAllLines(_importFilePath);
+		string[] lines = readImportFiles(_importFilePath);
 		string[] rowItem;
 		SupplierReferenceModel supplierReferenceModel;
 		int index = -1;
@@ -1684,7 +1696,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.Multiselect = true;
 					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						_importFilePath = String.Join(",", openFileDialog.FileNames);
+						_importFilePath = String.Join("|", openFileDialog.FileNames);
 					}
 					else
 					{
@@ -1735,7 +1747,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportItemPrice_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = File.ReadAllLines(_importFilePath);
+		string[] lines = readImportFiles(_importFilePath);
 		string[] rowItem;
 		PriceImportModel itemPriceModel;
 		int index = -1;
@@ -1851,7 +1863,7 @@ public partial class Items : PageAncestralNavigator
 					openFileDialog.Multiselect = true;
 					if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						_importFilePath = String.Join(",", openFileDialog.FileNames);
+						_importFilePath = String.Join("|", openFileDialog.FileNames);
 					}
 					else
 					{
@@ -1902,7 +1914,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportItemPlu_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = File.ReadAllLines(_importFilePath);
+		string[] lines = readImportFiles(_importFilePath);
 		string[] rowItem;
 		PluImportModel itemPluModel;
 		int index = -1;
@@ -1921,8 +1933,8 @@ public partial class Items : PageAncestralNavigator
 
 				rowItem = line.Split(';');
 				// The unit, the variable-price flag and the PLU type are parsed outside the inner
-				// try. A bad unit here is caught by the outer catch, which logs it but does not
-				// add the line to the error list or the error count.
+				// try. A bad unit here is caught by the outer catch, which logs it and adds the
+				// line to the error list and the error count.
 				var um = Enum.Parse(typeof(UMs), rowItem[3].ToUpper()).ToInt().ToEnum<UMs>(); //3
 				// Only the trimmed text "1" means a variable price. Anything else means false.
 				var varPriceValue = rowItem[4].Trim() == "1"; //4
@@ -1991,6 +2003,8 @@ public partial class Items : PageAncestralNavigator
 			catch (Exception ex)
 			{
 				Logger.Error(ex);
+				_errorLine.Add(line);
+				_errorCount++;
 			}
 			finally
 			{
