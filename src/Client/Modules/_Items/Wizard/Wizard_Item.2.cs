@@ -427,16 +427,17 @@ namespace Client.Modules._Items.Wizard
                 }
             };
             // Recomputes every margin when a price row finishes editing. The loop runs over
-            // _currModel.PriceTable and uses item.Price as it stands, with no VAT division.
+            // _currModel.PriceTable and uses the net price, dividing item.Price by the VAT.
             _dtgPrice.RowEditEnding += (sender, e) =>
             {
                 foreach (PriceTableModel item in _currModel.PriceTable)
                 {
+                    var price = item.Price / (1 + _currModel.VatValue);
                     // Example: price 10 and average cost 6 give (10 - 6) / 10 = 0.4. A zero or
                     // negative price gives 0, which avoids dividing by zero.
-                    item._marginAvg = item.Price <= 0 || _avgCost < 0 ? 0 : (item.Price - _avgCost) / item.Price;
-                    item._marginLast = item.Price <= 0 || _lastCost < 0 ? 0 : (item.Price - _lastCost) / item.Price;
-                    item._marginList = item.Price <= 0 || _listCost < 0 ? 0 : (item.Price - _listCost) / item.Price;
+                    item._marginAvg = price <= 0 || _avgCost < 0 ? 0 : (price - _avgCost) / price;
+                    item._marginLast = price <= 0 || _lastCost < 0 ? 0 : (price - _lastCost) / price;
+                    item._marginList = price <= 0 || _listCost < 0 ? 0 : (price - _listCost) / price;
                     // The margin fields are plain fields, so the grid only refreshes these
                     // read-only cells after DataChanged is raised.
                     item.DataChanged();
