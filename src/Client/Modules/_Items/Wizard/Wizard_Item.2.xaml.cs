@@ -104,8 +104,8 @@ namespace Client.Modules._Items.Wizard
                 _currModel.VatId = _cmbVat.SelectedValue.ToInt();
                 _currModel.UM = _cmbUm.SelectedValue.ToInt().ToEnum<UMs>();
                 _currModel.PxC = _intPxC.Value.Value;
-                _currModel.CxS = _intCxS.Value.Value;
-                _currModel.SxP = _intSxP.Value.Value;
+                _currModel.CxS = _intCxS.Value ?? 1;
+                _currModel.SxP = _intSxP.Value ?? 1;
                 // The brand is stored in upper case, and an empty string is used when the text is
                 // null.
                 _currModel.Brand = _cmbBrands.Text?.ToUpper() ?? "";
