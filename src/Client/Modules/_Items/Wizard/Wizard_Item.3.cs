@@ -108,6 +108,7 @@ namespace Client.Modules._Items.Wizard
             // The draft is rebuilt from the model on every load, so entries from an earlier item
             // do not leak into this one.
             _formatPriceDraft.Clear();
+            _formatPriceFields.Clear();
             foreach (var _row in _currModel.FormatPrices ?? Array.Empty<RestaurantItemFormatPriceModel>())
             {
                 _formatPriceDraft[_row.FormatId] = _row.Price;
