@@ -52,7 +52,7 @@ namespace Client.Modules._Items.Wizard
             var availableModels = allIngredients.Where(w => !assignedIds.Contains(w.ID)).OrderBy(o => o.Description).ToList();
             // Assigned ids with no match among enabled ingredients do not appear in the right
             // list, but their recipe records stay in the overrides dictionary.
-            var assignedModels = assignedIds.Select(id => allIngredients.FirstOrDefault(f => f.ID == id)).Where(w => w != null).OrderBy(o => o.Description).ToList();
+            var assignedModels = assignedIds.Select(id => allIngredients.FirstOrDefault(f => f.ID == id)).Where(w => w != null).ToList();
 
             // ToDictionary throws if the recipe holds the same IngredientId twice.
             _ingredientRecipeOverrides = itemIngredients.ToDictionary(k => k.IngredientId, v => v);
@@ -265,9 +265,9 @@ namespace Client.Modules._Items.Wizard
 
 
                 if (promoType == PromoType.Buy)
-                    OpenWindowsAfterClose(typeof(Wizard_SellPromoSell), new object[] { _client, sellPromoModel, _Labels.Labels.EditSellPromoBuy, _Labels.Labels.SellPromo_Img.ToBitmap(), _service });
-                else
                     OpenWindowsAfterClose(typeof(Wizard_SellPromoBuy), new object[] { _client, sellPromoModel, _Labels.Labels.EditSellPromoBuy, _Labels.Labels.SellPromo_Img.ToBitmap(), _service });
+                else
+                    OpenWindowsAfterClose(typeof(Wizard_SellPromoSell), new object[] { _client, sellPromoModel, _Labels.Labels.EditSellPromoBuy, _Labels.Labels.SellPromo_Img.ToBitmap(), _service });
 
             }
             catch (Exception ex)
