@@ -99,7 +99,7 @@ namespace Client.Modules._ItemsCategories
                     openFileDialog1.Multiselect = true;
                     if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        _importFilePath = string.Join(",", openFileDialog1.FileNames);
+                        _importFilePath = string.Join("|", openFileDialog1.FileNames);
                     }
                     else { return; }
                 }
@@ -145,7 +145,13 @@ namespace Client.Modules._ItemsCategories
             // marshalled through the Dispatcher.
             this.Dispatcher?.Invoke(() =>
             {
-                if (_errorCount > 0)
+                if (e.Error != null)
+                {
+                    Logger.Error(e.Error);
+                    PopUp errorPopup = new PopUp(TypePopUp.adviceError, _Labels.AddOrUpdateError, this);
+                    errorPopup.ShowEx();
+                }
+                else if (_errorCount > 0)
                 {
                     PopUp popup = new PopUp(TypePopUp.Warning, string.Format(_Labels.ErrorImportInLine, _errorCount));
                     popup.ShowEx();
@@ -178,9 +184,11 @@ namespace Client.Modules._ItemsCategories
         }
         private void _progressBarRole_DoWork(object? sender, DoWorkEventArgs e)
         {
-            // Every selected file path is joined with commas into _importFilePath, so a single
-            // ReadAllLines call only reads from one path when exactly one file was chosen.
-            string[] lines = File.ReadAllLines(_importFilePath);
+            // _importFilePath holds the selected file paths joined with '|'. Each file is read in
+            // turn, and only the first file's header is kept, for the skip below.
+            string[] lines = _importFilePath.Split('|')
+                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
+                .ToArray();
             int rigaCorrente = -1;
             // Each line advances the bar by an equal share, so the bar reaches 100 at the last
             // line. For example, 4 lines give 25 per line. An empty file uses 100, though the loop
@@ -202,9 +210,19 @@ namespace Client.Modules._ItemsCategories
 
                ;
                 // The row is split on ';' with no quoting, so a semicolon inside a field moves
-                // every later column over. A row with fewer than five fields throws here, outside
-                // the try block, and stops the whole import instead of being counted as an error.
+                // every later column over. A blank line is skipped, and a row with fewer than five
+                // fields is counted as an error.
                 var values = line.Split(';');
+                if (values.Length < 5)
+                {
+                    if (!string.IsNullOrWhiteSpace(line))
+                    {
+                        _errorLine.Add(line);
+                        _errorCount++;
+                    }
+                    _progressBarRole.Inc(inc);
+                    continue;
+                }
 
                 ItemsCategoryModel itemCategory = new ItemsCategoryModel()
                 {
@@ -465,7 +483,7 @@ namespace Client.Modules._ItemsCategories
 
                 // The entry with ID 0 is treated as the holder of the top-level categories. If it
                 // is missing, only the empty root is shown.
-                var IdModel = _itemsCategoryModels.FirstOrDefault(t => t.ID == 0);
+                var IdModel = _itemsCategoryModels?.FirstOrDefault(t => t.ID == 0);
                 if (IdModel != null)
                 {
                     // Each item is inserted at index 0, so adding them in descending order leaves
@@ -538,7 +556,7 @@ namespace Client.Modules._ItemsCategories
             titem.Unselected += ViewItem_Unselected;
             // Only category items take part in drag and drop. The root is created in search
             // without these handlers.
-            titem.MouseDown += TreeView_MouseDown;
+            titem.AddHandler(UIElement.MouseDownEvent, new MouseButtonEventHandler(TreeView_MouseDown), true);
             titem.MouseMove += treeView_MouseMove;
             titem.DragOver += treeView_DragOver;
             titem.Drop += treeView_Drop;
@@ -785,6 +803,11 @@ namespace Client.Modules._ItemsCategories
                         {
                             PopUp popup = new PopUp(TypePopUp.Warning, _Labels.TargetCategoryIsSubCategory, this);
                             popup.ShowEx();
+                            return false;
+                        }
+                        // A category that has subcategories cannot itself become a subcategory.
+                        if (_sourceItem.Items.Count > 0)
+                        {
                             return false;
                         }
 
