@@ -33,6 +33,7 @@ public partial class Wizard_ItemsCategory : AncestralStepWizard
     private ColorPicker _cpkColor;
     // Printer picker — only rendered for CategoryType == Kitchen.
     private ComboBox _cmbPrinter;
+    private long? _unlistedPrinterId;
     // "Do not print in kitchen" toggle.
     // Only rendered for CategoryType == Kitchen (same gating as _cmbPrinter).
     private CheckBox _ckhSkipKitchenPrint;
@@ -98,8 +99,10 @@ public partial class Wizard_ItemsCategory : AncestralStepWizard
             var printers = _service.GetRestaurantPrinters(new RestaurantPrintersFilter("", null, false, true) { Enabled = true }) ?? [];
             CiD.AddSource(_cmbPrinter, printers, "ID", "Printer");
             // If the stored printer is not among the enabled ones, no item is selected and saving
-            // writes null.
+            // keeps the stored printer.
             _cmbPrinter.SelectedValue = _currModel.PrinterId;
+            if (_cmbPrinter.SelectedValue == null)
+                _unlistedPrinterId = _currModel.PrinterId;
 
             _ckhSkipKitchenPrint = CiD.AddCheckBox(wrapPanel, Labels.SkipKitchenPrint,
                 LabelDictionary.CustomerData, CheckBoxDictionary.CustomerData, true, false, false);
@@ -152,11 +155,11 @@ public partial class Wizard_ItemsCategory : AncestralStepWizard
                 (Color)ColorConverter.ConvertFromString(_currModel.Color);
     }
 
-    // The main category can only be picked for saved rows marked as sub-category.
+    // The main category can only be picked for rows marked as sub-category.
     private void updateMainCategoryEnabled()
     {
-        // New rows (ID 0) never get a main category picked here, even when marked as sub-category.
-        _cmbMainCategory.IsEnabled = _currModel.ID > 0 && _ckhIsSubCategory.IsChecked == true;
+        // New and saved rows alike get a main category picked here when marked as sub-category.
+        _cmbMainCategory.IsEnabled = _ckhIsSubCategory.IsChecked == true;
     }
 
     private void btnImgCategory_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
@@ -222,7 +225,7 @@ public partial class Wizard_ItemsCategory : AncestralStepWizard
             : null;
         // The model is written only after validation passes, so a rejected save leaves it
         // unchanged.
-        if (_cmbPrinter != null) _currModel.PrinterId = _cmbPrinter.SelectedValue.ToLongOrNull();
+        if (_cmbPrinter != null) _currModel.PrinterId = _cmbPrinter.SelectedValue.ToLongOrNull() ?? _unlistedPrinterId;
         if (_ckhSkipKitchenPrint != null) _currModel.SkipKitchenPrint = _ckhSkipKitchenPrint.IsChecked == true;
         if (_cmbAllowHalf    != null) _currModel.AllowHalf    = HalfOption.ValueOf(_cmbAllowHalf.SelectedValue);
         if (_cmbUseFormats   != null) _currModel.FormatGroupId = FormatGroupOption.ValueOf(_cmbUseFormats.SelectedValue);
