@@ -245,8 +245,9 @@ namespace Client.Modules._ItemsLotsAndExpirations
             }
             catch (Exception ex)
             {
-                // On failure the buttons stay disabled, because the re-enable call is skipped.
+                // On failure the buttons are enabled again so the page stays usable.
                 Logger.Error(ex);
+                ButtonEnable(true);
             }
         }
 
