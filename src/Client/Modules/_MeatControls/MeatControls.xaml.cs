@@ -198,17 +198,20 @@ namespace Client.Modules._MeatControls
 
         protected override void Search()
         {
-            // Errors are logged and not shown to the user. If Refresh throws, ButtonEnable(true)
-            // is skipped and the buttons stay disabled.
+            // Errors are logged and not shown to the user. The buttons are enabled again even if
+            // Refresh throws.
             try
             {
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception exc)
             {
                 Logger.Error(exc);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
