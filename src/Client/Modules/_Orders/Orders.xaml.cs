@@ -438,15 +438,18 @@ namespace Client.Modules._Orders
             try
             {
                 // The buttons are disabled around Refresh to stop a second search starting while
-                // one is running; if Refresh throws, the catch logs the error and the buttons stay
-                // disabled.
+                // one is running; if Refresh throws, the catch logs the error and the finally
+                // enables the buttons again.
                 this.ButtonEnable(false);
                 this._virtualNavigator.Refresh();
-                this.ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, 1000);
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
         }
         protected override object GetVirtualNavigator()
