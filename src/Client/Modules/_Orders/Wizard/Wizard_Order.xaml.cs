@@ -1019,7 +1019,7 @@ namespace Client.Modules._Orders.Wizard
                                 if (int.TryParse(_txtPackage.Text, out int pack))
                                 {
                                     _txtPallet.Text = ((double)pack / (double)(orderline.SxP * orderline.CxS)).ToString("0.##");
-                                    _txtLayer.Text = ((double)pack / (double)orderline.SxP).ToString("0.##");
+                                    _txtLayer.Text = ((double)pack / (double)orderline.CxS).ToString("0.##");
                                     _txtQuantity.Text = (pack * orderline.PxC).ToString();
                                 }
                                 else
@@ -1631,8 +1631,21 @@ namespace Client.Modules._Orders.Wizard
                     }
 
                     // Any reference held elsewhere to the old model instance no longer receives
-                    // changes made in this page.
+                    // changes made in this page, so the header controls are bound to the new one.
                     _currModel = response.OrderModel;
+                    CiD.AddBinding(_txtOrderCode, "OrderCode", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_dtpDateOrder, "DateOrder", DatePicker.SelectedDateProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_cmbSupplier, "_suppId", ComboBox.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+                    CiD.AddBinding(_cmbWarehouse, "_warehouseId", ComboBox.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+                    CiD.AddBinding(_chkSent, "Sent", ToggleButton.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkToSend, "ToSend", ToggleButton.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkInError, "InError", ToggleButton.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_txtDateSent, "_DateSent", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_txtDateRecived, "_DateRecived", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_dtpDateRecivedExp, "DateRecivedExp", DatePicker.SelectedDateProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_txtTotalItem, "TotalItems", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_txtTotalNoVat, "TotalNoVat", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency.ToString());
+                    CiD.AddBinding(_txtTotalVat, "TotalVat", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency.ToString());
 
                     _dtgOrderLine.ItemsSource = response.OrderModel.OrderLinesItem.ToList();
 
@@ -2243,6 +2256,7 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
+                _bufferLoadFailed = false;
                 _errors = new List<string>();
 
                 ImportModel[] lines = _service.GetImportedBuffers(new ImportModelFilter(ImportType.ImportOrder, false, true)
@@ -2334,9 +2348,12 @@ namespace Client.Modules._Orders.Wizard
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                _bufferLoadFailed = true;
                 e.Cancel = true;
             }
         }
+
+        private bool _bufferLoadFailed;
 
         /// <summary>
         /// Reports the import result and offers to save the unresolved entries to a text file. It
@@ -2346,6 +2363,11 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
+                if (_bufferLoadFailed)
+                {
+                    new PopUp(TypePopUp.Error, Labels.OperationFailed, this, TextBlockDictionary.Standard).ShowEx();
+                    return;
+                }
 
                 // The device import path does not attach this handler, so there its errors are
                 // collected but not reported.
