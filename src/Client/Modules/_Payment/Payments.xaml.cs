@@ -312,12 +312,14 @@ namespace Client.Modules._Payment
 
                 loadSummary();
 
-                ButtonEnable(true);
-
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -407,6 +409,9 @@ namespace Client.Modules._Payment
         {
 
             PaymentsModel model = _virtualNavigator.CurrentItem as PaymentsModel;
+
+            if (model == null)
+                return;
 
             // The payment is fetched again by ID, so the wizard edits the stored record rather
             // than the grid's copy.
