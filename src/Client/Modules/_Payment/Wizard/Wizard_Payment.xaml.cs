@@ -179,6 +179,7 @@ namespace Client.Modules._Payment.Wizard
 
                             (sender as System.Windows.Controls.ComboBox).SelectedValue = (e.RemovedItems[0] as CustomerModel).ID;
                             new PopUp(TypePopUp.INFORMATION, _Labels.ImpossibleChangeCustomer).ShowEx();
+                            this._handleSelection = true;
                             return;
                         }
                         else
@@ -213,6 +214,7 @@ namespace Client.Modules._Payment.Wizard
                         {
                             (sender as System.Windows.Controls.ComboBox).SelectedValue = (e.RemovedItems[0] as SupplierModel).ID;
                             new PopUp(TypePopUp.INFORMATION, _Labels.ImpossibleChangeSupplier).ShowEx();
+                            this._handleSelection = true;
                             return;
                         }
                         else
@@ -600,7 +602,8 @@ namespace Client.Modules._Payment.Wizard
                                 {
                                     CustomerId = _cmbCustomer.SelectedValue.ToLongOrNull().GetValueOrDefault(),
                                     Paid = false,
-                                    Confirmed = true
+                                    Confirmed = true,
+                                    ExcludeIDs = _currModel.PaymentLines.Select(s=> s.DocumentId).ToArray()
                                 };
                             }
                             else if (_cycleType == CycleType.SUPPLIER)
@@ -745,9 +748,9 @@ namespace Client.Modules._Payment.Wizard
                         var combo = popUp.ControlWrapPanel.AddStackPanel(StackPanelDictionary.Margin0_10_0_0).AddComboBox(_Labels.Numerations);
                         combo.AddSource(response.NumerationsModels, "ID", "PrefixSuffix");
                         popUp.ShowEx();
-                        // If the user closes the numeration chooser without picking one, nothing
-                        // is taken.
-                        if (combo.SelectedValue == null || combo.SelectedItem == null)
+                        // If the user answers No, closes the numeration chooser or picks none,
+                        // nothing is taken.
+                        if (popUp.DialogResult != true || combo.SelectedValue == null || combo.SelectedItem == null)
                         {
                             return;
                         }
@@ -790,6 +793,7 @@ namespace Client.Modules._Payment.Wizard
                             // stored ids. The grid is rebound to it and all change flags are
                             // cleared, so closing does not ask to save again.
                             _currModel = response.PaymentsModel;
+                            rebindHeader();
                             _dtgPaymentLines.ItemsSource = _currModel.PaymentLines.ToList();
                             _currModel.DataChanged();
                             _currModel.IsChanged = false;
@@ -822,6 +826,19 @@ namespace Client.Modules._Payment.Wizard
                 return false;
             }
         }
+        private void rebindHeader()
+        {
+            _txtPaymentCode.AddBinding("PaymentCode", TextBox.TextProperty, _currModel);
+            _dtpDatePayment.AddBinding("PaymentDate", DatePicker.SelectedDateProperty, _currModel);
+            _cmbCustomer?.AddBinding("CustomerId", Selector.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+            _cmbSupplier?.AddBinding("SupplierId", Selector.SelectedValueProperty, _currModel, BindingMode.TwoWay, null, null, UpdateSourceTrigger.LostFocus);
+            _cmbPaymentMethod.AddBinding("PaymentMethodId", Selector.SelectedValueProperty, _currModel);
+            _chkConfirmed.AddBinding("Confirmed", ToggleButton.IsCheckedProperty, _currModel);
+            _chkClose.AddBinding("Closed", ToggleButton.IsCheckedProperty, _currModel);
+            _txtTotal.AddBinding("Total", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency);
+            _txtInfo.AddBinding("Info", TextBox.TextProperty, _currModel);
+        }
+
         private void export_Click(object sender, RoutedEventArgs e)
         {
             try
