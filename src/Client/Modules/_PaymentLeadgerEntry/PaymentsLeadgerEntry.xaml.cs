@@ -146,6 +146,10 @@ namespace Client.Modules._PaymentLeadgerEntry
                     {
                         e.Row.Background = gp.LineConfirmNotClose;
                     }
+                    else
+                    {
+                        e.Row.ClearValue(Control.BackgroundProperty);
+                    }
                 }
             };
         }
@@ -192,13 +196,15 @@ namespace Client.Modules._PaymentLeadgerEntry
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
                 loadSummary();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
-                // After an exception the buttons are not enabled again, because ButtonEnable(true)
-                // is skipped.
+                // After an exception the buttons are still enabled again by the finally block.
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
         // Metodo di disabilitazione dei button come diabilitare la ricerca o altro
