@@ -148,15 +148,18 @@ namespace Client.Modules._PaymentMethods
         {
             try
             {
-                // Buttons are re-enabled only when Refresh returns normally; if it throws, the
-                // error is logged and they stay disabled.
+                // Buttons are re-enabled whether Refresh returns normally or throws; errors are
+                // logged.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, 1000);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
         protected override void ButtonEnable(bool enable)
@@ -242,11 +245,11 @@ namespace Client.Modules._PaymentMethods
             if (currItem != null)
             {
                 
-                // The returned model is not used; the grid is updated below with currItem, which
-                // the wizard edits in place.
-                addOrUpdate(new Wizard_PaymentMethod(_service, currItem, Labels.WizardPaymentMethod), Labels.Edit_Img.ToBitmap());
+                // The grid is updated only with the model saved by the service.
+                PaymentMethodsModel saved = addOrUpdate(new Wizard_PaymentMethod(_service, currItem, Labels.WizardPaymentMethod), Labels.Edit_Img.ToBitmap());
 
-                _virtualNavigator.UpdateGrid(currItem);
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
 
             }
         }
