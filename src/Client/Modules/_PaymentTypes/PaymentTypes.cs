@@ -170,11 +170,14 @@ namespace Client.Modules._PaymentTypes
 
                 _virtualNavigator.Refresh();
 
-                ButtonEnable(true);
             }
             catch (Exception e)
             {
                 Logger.Error(e);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -217,8 +220,9 @@ namespace Client.Modules._PaymentTypes
             
             if (paymentTypesModel != null)
             {
-                addOrUpdate(new _PaymentTipes.Wizard.Wizard_PaymentType(paymentTypesModel, CynerenLabels._Labels.Labels.WizardPaymentType, _service), CynerenLabels._Labels.Labels.Edit_Img.ToBitmap());
-                _virtualNavigator.UpdateGrid(paymentTypesModel);
+                var saved = addOrUpdate(new _PaymentTipes.Wizard.Wizard_PaymentType(paymentTypesModel, CynerenLabels._Labels.Labels.WizardPaymentType, _service), CynerenLabels._Labels.Labels.Edit_Img.ToBitmap());
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
