@@ -205,19 +205,22 @@ namespace Client.Modules._PointFidelityLeadgerEntry
 
                 // Buttons are disabled during the refresh and re-enabled afterwards. ButtonEnable
                 // posts with BeginInvoke, so both changes are queued in order on the UI thread. If
-                // Refresh throws, the catch below only logs and the buttons stay disabled.
+                // Refresh throws, the catch below logs and the finally enables the buttons again.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
                 // The summary is loaded after the grid refresh, but in the background, so the
                 // totals can appear after the rows.
                 loadSummary();
-                ButtonEnable(true);
 
 
             }
             catch (Exception exx)
             {
                 Logger.Error(exx);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
