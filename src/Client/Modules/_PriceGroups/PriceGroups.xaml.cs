@@ -148,15 +148,18 @@ namespace Client.Modules._PriceGroups
             try
             {
                 // The toolbar is disabled for the refresh so a second search or delete cannot
-                // start while one is running; an exception skips the re-enable and leaves the
-                // buttons off.
+                // start while one is running; the buttons are turned back on even if the refresh
+                // throws.
                 this.ButtonEnable(false);                
                 this._virtualNavigator.Refresh();
-                this.ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
         }
         protected override void ClearFieldFilter()
@@ -227,12 +230,11 @@ namespace Client.Modules._PriceGroups
 
             if (priceGroup != null)
             {
-                this.addOrUpdate(new Modules._PriceGroups.Wizard.Wizard_PriceGroups(this._client, this._service, priceGroup, Labels.WizardPriceGroups), Labels.Edit_Img.ToBitmap());
+                var saved = this.addOrUpdate(new Modules._PriceGroups.Wizard.Wizard_PriceGroups(this._client, this._service, priceGroup, Labels.WizardPriceGroups), Labels.Edit_Img.ToBitmap());
 
-                // The grid row is updated with the group as loaded before the wizard, not with the
-                // value addOrUpdate returns, so edits saved in the wizard may not show until the
-                // next search.
-                this._virtualNavigator.UpdateGrid(priceGroup);
+                // The grid row is updated only with the group saved by the service.
+                if (saved != null)
+                    this._virtualNavigator.UpdateGrid(saved);
             }
         }
         void btnExportClick(object sender, RoutedEventArgs e)
