@@ -327,17 +327,19 @@ namespace Client.Modules._Rates
             try
             {
                 // The buttons are disabled while Refresh and loadSummary run. If either throws,
-                // the exception is only logged and the buttons stay disabled.
+                // the exception is logged and the buttons are enabled again.
                 ButtonEnable(false);
 
                 this._virtualNavigator.Refresh();
                 loadSummary();
-
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -415,9 +417,8 @@ namespace Client.Modules._Rates
 
         private void btnGoItem_OnClick(object sender, RoutedEventArgs e)
         {
-            // CurrentItem is dereferenced here before the null check below, so this line throws
-            // when no row is current.
-            Logger.Info(this._virtualNavigator.CurrentItem.OtherLocation ?? "");
+            // CurrentItem is read null-conditionally here, since no row may be current.
+            Logger.Info(this._virtualNavigator.CurrentItem?.OtherLocation ?? "");
             if (this._virtualNavigator.CurrentItem != null)
             {
                 GetDocumentResponse response = _service.GetDocument(id: this._virtualNavigator.CurrentItem.DocumentId, true);
