@@ -183,6 +183,8 @@ namespace Client.Modules._RestaurantCategories
             buttonEnable(false);
             Task.Run(() =>
             {
+              try
+              {
                 // Only the main categories are kept for the wizards, so a category can only be
                 // placed under a main category.
                 _mainItemsCategoryModels = _service.GetItemCategories(new ItemsCategoriesFilter(CategoryType.Restaurant, onlyMain: true));
@@ -212,7 +214,11 @@ namespace Client.Modules._RestaurantCategories
                         costrTreeItem(main!, category);
                     });
                 }
+              }
+              finally
+              {
                 buttonEnable(true);
+              }
             });
         }
 
@@ -266,7 +272,7 @@ namespace Client.Modules._RestaurantCategories
             tvi.DataContext = category;
             tvi.Selected += ViewItem_Selected;
             tvi.Unselected += ViewItem_Unselected;
-            tvi.MouseDown += TreeView_MouseDown;
+            tvi.AddHandler(UIElement.MouseDownEvent, new MouseButtonEventHandler(TreeView_MouseDown), true);
             tvi.MouseMove += treeView_MouseMove;
             tvi.DragOver += treeView_DragOver;
             tvi.Drop += treeView_Drop;
@@ -512,6 +518,11 @@ namespace Client.Modules._RestaurantCategories
                 if (trg.IsSubCategory)
                 {
                     new PopUp(TypePopUp.Alert, _Labels.Labels.TargetCategoryIsSubCategory, this).ShowEx();
+                    return false;
+                }
+                // A category that has subcategories cannot itself become a subcategory.
+                if (_sourceItem.Items.Count > 0)
+                {
                     return false;
                 }
                 if (_sourceItem != null)
