@@ -230,15 +230,18 @@ namespace Client.Modules._RestaurantFormats
             {
                 // Buttons are disabled during the refresh so a second search, delete or export
                 // cannot start while the grid is reloading. Any exception is only logged, and the
-                // buttons then stay disabled.
+                // buttons are enabled again in either case.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
 
             }
             catch (Exception e)
             {
                 Logger.Error(e);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
