@@ -165,6 +165,7 @@ namespace Client.Modules._RestaurantHalls
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                ButtonEnable(true);
             }
         }
 
@@ -229,9 +230,12 @@ namespace Client.Modules._RestaurantHalls
 
             if (row != null)
             {
-                addOrUpdate(new Modules._RestaurantHalls.Wizard.Wizard_RestaurantHall(row, Labels.RestaurantHalls, _service, _client),Labels.Edit_Img.ToBitmap());
-                // Pushes the reloaded instance into the grid in place, without a full Search.
-                _virtualNavigator.UpdateGrid(row);
+                var saved = addOrUpdate(new Modules._RestaurantHalls.Wizard.Wizard_RestaurantHall(row, Labels.RestaurantHalls, _service, _client),Labels.Edit_Img.ToBitmap());
+                // Pushes the saved instance into the grid in place, without a full Search.
+                if (saved != null)
+                {
+                    _virtualNavigator.UpdateGrid(saved);
+                }
             }
         }
 
