@@ -282,6 +282,7 @@ namespace Client.Modules._RestaurantHalls
 
         private void renderCanvas()
         {
+            cancelPendingPlacement();
             _canvas.Children.Clear();
 
             // Wände und Formen liegen hinter den Tischen.
@@ -871,7 +872,7 @@ namespace Client.Modules._RestaurantHalls
             {
                 double x = model.PosX + deltaX;
                 double y = model.PosY + deltaY;
-                clampToCanvas(ref x, ref y, model.Width, model.Height, model.Rotation);
+                clampToCanvas(ref x, ref y, model.Width > 0 ? model.Width : DefaultTableSize, model.Height > 0 ? model.Height : DefaultTableSize, model.Rotation);
                 model.PosX = x;
                 model.PosY = y;
                 Canvas.SetLeft(_draggingElement, model.PosX);
