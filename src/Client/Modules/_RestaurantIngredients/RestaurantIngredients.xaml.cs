@@ -209,11 +209,14 @@ namespace Client.Modules._RestaurantIngredients
                 // export cannot start during the reload.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception e)
             {
                 Logger.Error(e);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -271,12 +274,13 @@ namespace Client.Modules._RestaurantIngredients
             var restaurantIngredient = _service.GetRestaurantIngredient(_virtualNavigator.CurrentItem.ID);
             if (restaurantIngredient != null)
             {
-                addOrUpdate(new Wizard_RestaurantIngredient(restaurantIngredient, _Labels.WizardRestaurantIngredient,
+                var saved = addOrUpdate(new Wizard_RestaurantIngredient(restaurantIngredient, _Labels.WizardRestaurantIngredient,
                         _service, _client),
                     _Labels.Edit_Img.ToBitmap());
-                // The grid row is refreshed from the object the wizard was given, whether or not
-                // the dialog was saved.
-                _virtualNavigator.UpdateGrid(restaurantIngredient);
+                // The grid row is refreshed from the model the service returned, only when the
+                // dialog was saved.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
         private void btnExportClick(object sender, RoutedEventArgs e)
