@@ -135,13 +135,15 @@ namespace Client.Modules._RestaurantKitchenDevices
                 // start meanwhile.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
-                // On a failed refresh the exception is only logged, and the re-enable line above
-                // is skipped.
+                // On a failed refresh the exception is only logged.
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -189,10 +191,11 @@ namespace Client.Modules._RestaurantKitchenDevices
             var rowSelected = _service.GetRestaurantKitchenDevice(_virtualNavigator.CurrentItem.ID);
             if (rowSelected != null)
             {
-                addOrUpdate(new Wizard_RestaurantKitchenDevice(rowSelected, _Labels.RestaurantKitchenDevices, _service, _client), _Labels.Edit_Img.ToBitmap());
-                // The grid is updated from the fetched object, which the wizard changes in place
-                // when it validates.
-                _virtualNavigator.UpdateGrid(rowSelected);
+                var saved = addOrUpdate(new Wizard_RestaurantKitchenDevice(rowSelected, _Labels.RestaurantKitchenDevices, _service, _client), _Labels.Edit_Img.ToBitmap());
+                // The grid is updated with the model the service saved, only when the save
+                // succeeded.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
@@ -261,7 +264,7 @@ namespace Client.Modules._RestaurantKitchenDevices
                 else
                     new PopUp(TypePopUp.ERROR, _Labels.AddOrUpdateError, this).ShowEx();
             }
-            // Null means cancelled or failed; callers here ignore the return value.
+            // Null means cancelled or failed.
             return null;
         }
 
