@@ -25,6 +25,7 @@ namespace Client.Modules._RestaurantKitchenDevices.Wizard
         private TextBox _txtDescription = null;
         private CheckBox _chkEnabled = null;
         private ComboBox _cmbPrinter = null;
+        private long? _unlistedPrinterId = null;
 
         public Wizard_RestaurantKitchenDevice(RestaurantKitchenDeviceModel model, string title, Services.Service service, CR_ClientManagerService.ClientManagerService client)
             : base(model, title, VisualApplicationFramework.Wizard.StepType.SINGLE_FORM | (model.ID != 0 ? VisualApplicationFramework.Wizard.StepType.EDIT : VisualApplicationFramework.Wizard.StepType.NEW))
@@ -69,6 +70,8 @@ namespace Client.Modules._RestaurantKitchenDevices.Wizard
                 // PrinterId is matched against the "ID" values of the listed printers; null leaves
                 // nothing selected.
                 _cmbPrinter.SelectedValue = _currModel.PrinterId;
+                if (_cmbPrinter.SelectedValue == null)
+                    _unlistedPrinterId = _currModel.PrinterId;
             }
             else
             {
@@ -113,9 +116,9 @@ namespace Client.Modules._RestaurantKitchenDevices.Wizard
                 // IsChecked is never null here in practice, since the checkbox is two-state; true
                 // is the fallback.
                 _currModel.Enabled = _chkEnabled.IsChecked.GetValueOrDefault(true);
-                // An empty selection becomes a null PrinterId, so the device has no kitchen
-                // station assigned.
-                _currModel.PrinterId = _cmbPrinter.SelectedValue.ToLongOrNull();
+                // An empty selection keeps a printer that is no longer listed; otherwise it
+                // becomes a null PrinterId, so the device has no kitchen station assigned.
+                _currModel.PrinterId = _cmbPrinter.SelectedValue.ToLongOrNull() ?? _unlistedPrinterId;
 
                 _currModel.UpdateBy = Common.GlobalProperties.GlobalProperty.Instance().User;
                 _currModel.UpdateDate = DateTime.Now;
