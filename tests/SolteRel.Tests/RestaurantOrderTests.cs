@@ -40,14 +40,17 @@ namespace SolteRel.Tests
             DocumentLinesModel[] lines =
             {
                 new DocumentLinesModel { Description = "Cheese", Quantity = 0.5, VatValue = 0.04, TotalLineVat = 7.5 },
+                new DocumentLinesModel { Description = "Cheese", Quantity = -0.5, VatValue = 0.04, TotalLineVat = -7.5 },
             };
 
-            SellRow row = Assert.Single(buildRows("buildSellRows", lines, null, out _));
+            SellRow[] rows = buildRows("buildSellRows", lines, null, out _);
 
-            Assert.Equal(2, row.Department);
-            Assert.Equal(1, row.Quantity);
-            Assert.Equal(7.5, row.Price);
-            Assert.Equal("Cheese " + 0.5.ToString("0.000") + " ", row.Description);
+            Assert.Equal(2, rows[0].Department);
+            Assert.Equal("Cheese " + 0.5.ToString("0.000") + " ", rows[0].Description);
+            // A returned fraction keeps its negative total: one unit, so price times quantity
+            // stays negative like the payment.
+            Assert.Equal(new[] { 1, 1 }, rows.Select(r => r.Quantity));
+            Assert.Equal(new[] { 7.5, -7.5 }, rows.Select(r => r.Price));
         }
 
         [Fact]

@@ -185,9 +185,9 @@ namespace Client.Modules._RestaurantOrder
                     else
                     {
                         description = line.Description + " " + Math.Round(line.Quantity, 3).ToString("0.000") + " ";
-                        // Quantity is ±1 so that Price (the line total) times quantity keeps its
-                        // sign. A negative fractional line therefore prints as -1.
-                        quantity = Math.Sign(line.Quantity);
+                        // Quantity is 1 because Price (the line total) already carries the
+                        // line's sign. A negative fractional line therefore prints as negative.
+                        quantity = 1;
                     }
                 }
 
