@@ -278,7 +278,7 @@ namespace Client.Modules._RestaurantOrder
             model.PosY += e.DeltaManipulation.Translation.Y;
             var clampedX = model.PosX;
             var clampedY = model.PosY;
-            clampToCanvas(ref clampedX, ref clampedY, model.Width, model.Height, model.Rotation);
+            clampToCanvas(ref clampedX, ref clampedY, model.Width > 0 ? model.Width : DefaultTableSize, model.Height > 0 ? model.Height : DefaultTableSize, model.Rotation);
             model.PosX = clampedX;
             model.PosY = clampedY;
             System.Windows.Controls.Canvas.SetLeft(element, model.PosX);
@@ -384,7 +384,7 @@ namespace Client.Modules._RestaurantOrder
             }
             var newX = model.PosX + dx;
             var newY = model.PosY + dy;
-            clampToCanvas(ref newX, ref newY, model.Width, model.Height, model.Rotation);
+            clampToCanvas(ref newX, ref newY, model.Width > 0 ? model.Width : DefaultTableSize, model.Height > 0 ? model.Height : DefaultTableSize, model.Rotation);
             model.PosX = newX;
             model.PosY = newY;
             System.Windows.Controls.Canvas.SetLeft(this._draggingElement, model.PosX);
