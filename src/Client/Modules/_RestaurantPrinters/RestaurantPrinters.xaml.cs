@@ -153,14 +153,17 @@ namespace Client.Modules._RestaurantPrinters
             {
                 // ButtonEnable posts its work through BeginInvoke, so the disable and re-enable
                 // run in order on the UI thread after this method returns. If Refresh throws, the
-                // buttons are left disabled and the error is only logged.
+                // error is logged and the buttons are still re-enabled.
                 this.ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                this.ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex, 1000);
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
         }
 
@@ -224,11 +227,13 @@ namespace Client.Modules._RestaurantPrinters
             RestaurantPrinterModel model = _service.GetRestaurantPrinter(_virtualNavigator.CurrentItem.ID);
             if (model != null)
             {
-                this.addOrUpdate(new Wizard.Wizard_RestaurantPrinter(model, Labels.RestaurantPrinters, _service), Labels.Edit_Img.ToBitmap());
-                // The grid is updated with the model passed to the wizard, not with the value
-                // returned by addOrUpdate. If the save fails, the grid still shows the wizard's
-                // edits.
-                _virtualNavigator.UpdateGrid(model);
+                RestaurantPrinterModel saved = this.addOrUpdate(new Wizard.Wizard_RestaurantPrinter(model, Labels.RestaurantPrinters, _service), Labels.Edit_Img.ToBitmap());
+                // The grid is updated with the value returned by addOrUpdate, and only when the
+                // save succeeded.
+                if (saved != null)
+                {
+                    _virtualNavigator.UpdateGrid(saved);
+                }
             }
         }
         #endregion
