@@ -175,15 +175,18 @@ namespace Client.Modules._RestaurantTotemDevices
             try
             {
                 // The buttons are disabled while the grid reloads so a second search, add or
-                // delete cannot start mid-refresh. An exception skips re-enabling, and the buttons
-                // then stay disabled.
+                // delete cannot start mid-refresh. They are enabled again even when the refresh
+                // throws.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -251,9 +254,10 @@ namespace Client.Modules._RestaurantTotemDevices
 
             if (updatemodel != null)
             {
-                addOrUpdate(new Wizard.Wizard_RestaurantTotemDevice(updatemodel, Labels.RestaurantTotemDevices, _service, _client), Labels.Edit_Img.ToBitmap());
-                // The grid is updated with the reloaded model whether or not the dialog was saved.
-                _virtualNavigator.UpdateGrid(updatemodel);
+                var saved = addOrUpdate(new Wizard.Wizard_RestaurantTotemDevice(updatemodel, Labels.RestaurantTotemDevices, _service, _client), Labels.Edit_Img.ToBitmap());
+                // The grid is updated with the saved model, only when the dialog was saved.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
