@@ -148,15 +148,18 @@ namespace Client.Modules._RestaurantWaiterDevices
             try
             {
                 // The buttons are disabled during the refresh so Search, Add or Delete cannot be
-                // started again while the grid reloads. If Refresh throws, the catch only logs the
-                // error and the buttons stay disabled.
+                // started again while the grid reloads. If Refresh throws, the catch logs the
+                // error and the finally enables the buttons again.
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -214,11 +217,13 @@ namespace Client.Modules._RestaurantWaiterDevices
             var current = _service.GetRestaurantWaiterDevice((_virtualNavigator.CurrentItem as Common.Model.Models).ID);
             if (current != null)
             {
-                addOrUpdate(new Wizard_RestaurantWaiterDevice(current, NerpLabels._Labels.Labels.RestaurantWaiterDevices, _service, _client), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
-                // The grid row is updated from the object the dialog edited. The saved copy
-                // returned by addOrUpdate is ignored, so any values the server sets are not shown
-                // until the next search.
-                _virtualNavigator.UpdateGrid(current);
+                RestaurantWaiterDeviceModel saved = addOrUpdate(new Wizard_RestaurantWaiterDevice(current, NerpLabels._Labels.Labels.RestaurantWaiterDevices, _service, _client), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
+                // The grid row is updated with the saved copy returned by addOrUpdate, only when
+                // the save succeeded.
+                if (saved != null)
+                {
+                    _virtualNavigator.UpdateGrid(saved);
+                }
             }
         }
 
