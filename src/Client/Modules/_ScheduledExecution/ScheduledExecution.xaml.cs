@@ -130,8 +130,8 @@ namespace Client.Modules._ScheduledExecution
         }
 
         /// <summary>
-        /// Errors are logged and swallowed. If Refresh throws, ButtonEnable(true) is skipped and
-        /// the buttons stay disabled.
+        /// Errors are logged and swallowed. The buttons are enabled again whether or not Refresh
+        /// throws.
         /// </summary>
         protected override void Search()
         {
@@ -140,12 +140,14 @@ namespace Client.Modules._ScheduledExecution
                 ButtonEnable(false);
 
                 _virtualNavigator.Refresh();
-
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -240,12 +242,14 @@ namespace Client.Modules._ScheduledExecution
             ScheduledExecutionModel vatModel = _service.GetScheduledExecution(_virtualNavigator.CurrentItem.ID)?.Model;
             if (vatModel != null)
             {
-                this.addOrUpdate(new Wizard.Wizard_ScheduledExecution(_client, _service, vatModel, CynerenLabels._Labels.Labels.WizardScheduledExecution), 
+                ScheduledExecutionModel savedModel = this.addOrUpdate(new Wizard.Wizard_ScheduledExecution(_client, _service, vatModel, CynerenLabels._Labels.Labels.WizardScheduledExecution), 
                     CynerenLabels._Labels.Labels.Edit_Img.ToBitmap());
                 
-                // The grid is updated with the model that was passed to the wizard, whatever
-                // addOrUpdate returns.
-                _virtualNavigator.UpdateGrid(vatModel);
+                // The grid is updated only with the model saved by the service, if any.
+                if (savedModel != null)
+                {
+                    _virtualNavigator.UpdateGrid(savedModel);
+                }
             }
         }
 
