@@ -752,7 +752,7 @@ namespace Client.Modules._ScheduledExecution.Wizard
                                 var brands = _service.GetBrands();
                                 Dispatcher?.Invoke(() =>
                                 {
-                                    _cmbChkGroupingIDs.ItemsSource = brands;
+                                    AddSource(_cmbChkGroupingIDs, brands);
                                 });
                             }
                             break;
@@ -769,7 +769,7 @@ namespace Client.Modules._ScheduledExecution.Wizard
                             {
                                 Dispatcher?.Invoke(() =>
                                 {
-                                    _cmbChkGroupingIDs.ItemsSource = _customers;
+                                    AddSource(_cmbChkGroupingIDs, _customers, "ID", "Customer");
                                 });
                             }
                             break;
@@ -786,7 +786,7 @@ namespace Client.Modules._ScheduledExecution.Wizard
                         case AdvancedStatisticsGrouping.SupplierElements:
                             Dispatcher?.Invoke(() =>
                             {
-                                _cmbChkGroupingIDs.ItemsSource = _suppliers;
+                                AddSource(_cmbChkGroupingIDs, _suppliers, "ID", "Society");
                             });
                             break;
                         case AdvancedStatisticsGrouping.VatElements:
@@ -801,7 +801,7 @@ namespace Client.Modules._ScheduledExecution.Wizard
                         case AdvancedStatisticsGrouping.WarehouseElements:
                             Dispatcher?.Invoke(() =>
                             {
-                                _cmbChkGroupingIDs.ItemsSource = _warehouses;
+                                AddSource(_cmbChkGroupingIDs, _warehouses, "ID", "Warehouse");
                             });
                             break;
                         default:
