@@ -167,7 +167,7 @@ namespace Client.Modules._SellPromo
 
         /// <summary>
         /// The buttons are disabled during the refresh. If Refresh throws, the exception is only
-        /// logged and the re-enable call is skipped.
+        /// logged and the buttons are still re-enabled.
         /// </summary>
         protected override void Search()
         {
@@ -175,11 +175,14 @@ namespace Client.Modules._SellPromo
             {
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
 			}
 			catch(Exception ex)
 			{
 				Logger.Error(ex);
+			}
+			finally
+			{
+				ButtonEnable(true);
 			}
 		}
 
