@@ -626,6 +626,13 @@ namespace Client.Modules._SellPromo.Wizard
                     // assigned. The grid is rebound to the new list, because the old list belongs
                     // to the discarded model.
                     this._currModel = s.SellPromoModel;
+                    this._txtSellPromoCode.AddBinding(nameof(SellPromoModel.SellPromoCode), TextBox.TextProperty, this._currModel, BindingMode.TwoWay);
+                    this._txtDescription.AddBinding(nameof(SellPromoModel.Description), TextBox.TextProperty, this._currModel, BindingMode.TwoWay);
+                    this._dtpFromDatetime.AddBinding(nameof(SellPromoModel.FromDatetime), DatePicker.SelectedDateProperty, this._currModel, BindingMode.TwoWay);
+                    this._dtpToDatetime.AddBinding(nameof(SellPromoModel.ToDatetime), DatePicker.SelectedDateProperty, this._currModel, BindingMode.TwoWay);
+                    this._chkActive.AddBinding(nameof(SellPromoModel.Active), CheckBox.IsCheckedProperty, this._currModel, BindingMode.TwoWay);
+                    this._chkExpired.AddBinding(nameof(SellPromoModel.Expired), CheckBox.IsCheckedProperty, this._currModel, BindingMode.TwoWay);
+                    this._chkConfirmed.AddBinding(nameof(SellPromoModel.Confirmed), CheckBox.IsCheckedProperty, this._currModel, BindingMode.TwoWay);
                     this._dtgDiscount.ItemsSource = this._currModel.SellPromoDiscountModel.ToList();
                     this._currModel.DataChanged();
                     // IsChanged is reset after DataChanged, which may itself mark the model as
