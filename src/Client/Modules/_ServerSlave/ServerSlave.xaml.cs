@@ -142,13 +142,14 @@ namespace Client.Modules._ServerSlave {
     protected override void Search() {
       try {
         // ButtonEnable posts its changes with BeginInvoke, so the disable and re-enable are queued
-        // in order on the dispatcher and do not take effect during Refresh. If Refresh throws, the
-        // buttons stay disabled because the re-enable is skipped.
+        // in order on the dispatcher and do not take effect during Refresh. The re-enable runs in
+        // finally, so the buttons are enabled again even when Refresh throws.
         this.ButtonEnable(false);
         _virtualNavigator.Refresh();
-        this.ButtonEnable(true);
       } catch (Exception ex) {
         Logger.Error(ex);
+      } finally {
+        this.ButtonEnable(true);
       }
     }
 
@@ -206,11 +207,9 @@ namespace Client.Modules._ServerSlave {
       // again from the service, so the wizard edits fresh data and not the cached row.
       var row = _service.GetServerSlave((_virtualNavigator.CurrentItem).ID);
       if (row != null) {
+        // The save in addOrUpdate runs in the background; the refresh queued by a successful save
+        // brings in the stored values, so the edited copy is not pushed into the grid.
         this.addOrUpdate(new Wizard_ServerSlave(row, Labels.WizardServerSlave, _service), (Labels.Edit_Img).ToBitmap());
-        // UpdateGrid runs right after the dialog closes, while the save in addOrUpdate is still
-        // running in the background; the refresh queued by that save brings in the stored values
-        // later.
-        _virtualNavigator.UpdateGrid(row);
       }
     }
     private void btnExportClick(object sender, RoutedEventArgs e) {
