@@ -230,11 +230,14 @@ namespace Client.Modules._Suppliers
             {
                 ButtonEnable(false);
                 _virtualNavigator.Refresh();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -273,8 +276,9 @@ namespace Client.Modules._Suppliers
 
             if (supplier != null)
             {
-                addOrUpdate(new Wizard_Supplier(supplier, Labels.WizardSupplier, _service, _client), Labels.Edit_Img.ToBitmap());
-                _virtualNavigator.UpdateGrid(supplier);
+                SupplierModel saved = addOrUpdate(new Wizard_Supplier(supplier, Labels.WizardSupplier, _service, _client), Labels.Edit_Img.ToBitmap());
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 
@@ -288,7 +292,7 @@ namespace Client.Modules._Suppliers
             // GetSelectedRow(false) gives the checked rows, which are cast to SupplierModel.
             IEnumerable selectedItem = _virtualNavigator.GetSelectedRow(false);
             List<SupplierModel> rolesSelected = selectedItem == null
-                ? null
+                ? new List<SupplierModel>()
                 : selectedItem.Cast<SupplierModel>().ToList();
 
             if (!PopUp.ShowConfirmDelete(rolesSelected.Count))
@@ -416,9 +420,9 @@ namespace Client.Modules._Suppliers
                         files.Multiselect = true;
                         if (files.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
-                            // With several files selected, the names are joined with commas into
-                            // one path string.
-                            _importFilePath = string.Join(",", files.FileNames);
+                            // With several files selected, the names are joined with '|' into
+                            // one string and split again when the import runs.
+                            _importFilePath = string.Join("|", files.FileNames);
                         }
                         else
                         {
@@ -445,7 +449,13 @@ namespace Client.Modules._Suppliers
             {
                 // _errorCount and _lineImported are reset at the start of every DoWork, so they
                 // reflect only the last run.
-                if (_errorCount > 0)
+                if (e.Error != null)
+                {
+                    Common.Helper.Logger.Error(e.Error);
+                    PopUp pop = new PopUp(TypePopUp.Error, e.Error.Message, null, TextBlockDictionary.Col14);
+                    pop.ShowEx();
+                }
+                else if (_errorCount > 0)
                 {
                     /// error imported
                     PopUp pop = new PopUp(TypePopUp.Warning, string.Format(Labels.ErrorImportInLine, _errorCount), null, TextBlockDictionary.Col14);
@@ -482,7 +492,9 @@ namespace Client.Modules._Suppliers
             SupplierModel _supplier = null;
 
             //Read file Line By Line
-            string[] allLine = System.IO.File.ReadAllLines(_importFilePath);
+            string[] allLine = _importFilePath.Split('|')
+                .SelectMany((path, i) => i == 0 ? System.IO.File.ReadAllLines(path) : System.IO.File.ReadAllLines(path).Skip(1))
+                .ToArray();
 
             int nLine = -1;
             // Share of the progress bar each line advances, header included, so a full run adds up
@@ -504,6 +516,15 @@ namespace Client.Modules._Suppliers
                 }
                 // raed columns part
                 var _column = myLine.Split(';');
+                if (_column.Length < 15)
+                {
+                    if (!string.IsNullOrWhiteSpace(myLine))
+                    {
+                        _errorLine.Add(myLine);
+                        _errorCount++;
+                    }
+                }
+                else
                 // save line
                 {
                     // Column indexes 0 to 14 follow the order of getHeader. Both must change
