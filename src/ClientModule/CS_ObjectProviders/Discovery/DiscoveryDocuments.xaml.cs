@@ -97,7 +97,7 @@ namespace ClientModule.CS_ObjectProviders.Discovery {
 			var result = new DocumentsFilter(false, _filter.DocumentType.Value, false, false);
 			// A warehouse fixed by the caller takes precedence over the warehouse combo, and the
 			// combo is ignored in that case.
-			result.WarehouseId = _filter.WarehouseId.HasValue ? _filter.WarehouseId : _cmbWarehouse.SelectedValue.ToLongOrNull();
+			result.WarehouseId = _filter.WarehouseId.HasValue ? _filter.WarehouseId : Dispatcher.Invoke((Func<object>)(() => _cmbWarehouse.SelectedValue)).ToLongOrNull();
 			if (_filter.CustomerId.HasValue) {
 				result.CustomerId = _filter.CustomerId;
 			}
