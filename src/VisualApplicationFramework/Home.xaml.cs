@@ -54,6 +54,7 @@ namespace VisualApplicationFramework
         private PopUp _popUp;
         private Image _connAlarmImg;
         private List<EventModel> _events = new List<EventModel>();
+        private readonly object _eventsLock = new object();
         private bool _continue = true;
         private DataGrid _dtgEvents;
         private bool _updateDashbord = false;
@@ -170,7 +171,10 @@ namespace VisualApplicationFramework
                     {
                         // Asking for events from ID 0 is a full reload, so the list is replaced
                         // first. Otherwise every event already held would be added a second time.
-                        _events = new List<EventModel>();
+                        lock (_eventsLock)
+                        {
+                            _events = new List<EventModel>();
+                        }
                         updateValueMonitor(res);
                     }
                 }
@@ -447,7 +451,10 @@ namespace VisualApplicationFramework
                         // The event is deleted on the server first. If that throws, the local
                         // lists are left unchanged.
                         _service.DeleteEvents(new[] { eventDetail.ID });
-                        _events.Remove(eventDetail);
+                        lock (_eventsLock)
+                        {
+                            _events = _events.Where(t => t != eventDetail).ToList();
+                        }
                         // A new list without the selected row is assigned instead of editing the
                         // bound list, so the grid rebuilds. _events was already updated above.
                         _dtgEvents.ItemsSource = (_dtgEvents.ItemsSource.Cast<EventModel>().Where(t => t != _dtgEvents.SelectedItem).ToList());
@@ -650,9 +657,17 @@ namespace VisualApplicationFramework
                     // newest event ends up at the top. For example, IDs 7, 8, 9 arrive and the
                     // list reads 9, 8, 7 followed by the older rows.
                     var eventDetail = res.EventModels.OrderBy(o => o.Timestamp);
-                    foreach (var eventItm in eventDetail)
+                    lock (_eventsLock)
                     {
-                        _events.Insert(0, eventItm);
+                        var nuovi = new List<EventModel>(_events);
+                        foreach (var eventItm in eventDetail)
+                        {
+                            if (!nuovi.Any(a => a.ID == eventItm.ID))
+                            {
+                                nuovi.Insert(0, eventItm);
+                            }
+                        }
+                        _events = nuovi;
                     }
                     Dispatcher?.BeginInvoke(new Action(() =>
                     {
@@ -660,9 +675,8 @@ namespace VisualApplicationFramework
                         {
                             try
                             {
-                                // Clearing ItemsSource first forces the grid to re-read the same
-                                // _events instance. Assigning the same reference again would not
-                                // refresh the rows.
+                                // Clearing ItemsSource first forces the grid to re-read _events,
+                                // even when the reference has not changed.
                                 _dtgEvents.ItemsSource = null;
                                 _dtgEvents.ItemsSource = _events;
                             }
@@ -1577,7 +1591,7 @@ namespace VisualApplicationFramework
         private void OnPaymentSuppLedgerEntryBtnClick(object sender, RoutedEventArgs e)
         {
             GlobalStaticMethods.MouseStateWait();
-            ShowWindows(typeof(Client.Modules._PaymentLeadgerEntry.PaymentLeadgerEntry), "PaymentLeadgerEntry", _client, CycleType.Passive, NerpLabels._Labels.Labels.PaymentsLedgerEntrySupp, NerpLabels._Labels.Labels.PaymentsLedgerEntry_Img.ToBitmap());
+            ShowWindows(typeof(Client.Modules._PaymentLeadgerEntry.PaymentLeadgerEntry), "PaymentLeadgerEntry_Passive", _client, CycleType.Passive, NerpLabels._Labels.Labels.PaymentsLedgerEntrySupp, NerpLabels._Labels.Labels.PaymentsLedgerEntry_Img.ToBitmap());
             GlobalStaticMethods.MouseStateArrow();
         }
 
@@ -1598,7 +1612,7 @@ namespace VisualApplicationFramework
         private void OnPaymentCustLedgerEntryBtnClick(object sender, RoutedEventArgs e)
         {
             GlobalStaticMethods.MouseStateWait();
-            ShowWindows(typeof(Client.Modules._PaymentLeadgerEntry.PaymentLeadgerEntry), "PaymentLeadgerEntry", _client, CycleType.Active, NerpLabels._Labels.Labels.PaymentsLedgerEntryCust, NerpLabels._Labels.Labels.PaymentsLedgerEntry_Img.ToBitmap());
+            ShowWindows(typeof(Client.Modules._PaymentLeadgerEntry.PaymentLeadgerEntry), "PaymentLeadgerEntry_Active", _client, CycleType.Active, NerpLabels._Labels.Labels.PaymentsLedgerEntryCust, NerpLabels._Labels.Labels.PaymentsLedgerEntry_Img.ToBitmap());
             GlobalStaticMethods.MouseStateArrow();
         }
 
@@ -1990,7 +2004,7 @@ namespace VisualApplicationFramework
         private void onCashCategoriesClick(object sender, RoutedEventArgs e)
         {
             GlobalStaticMethods.MouseStateWait();
-            ShowWindows(typeof(Client.Modules._CashCategories.CashCategories), "Department", _client);
+            ShowWindows(typeof(Client.Modules._CashCategories.CashCategories), "CashCategories", _client);
             GlobalStaticMethods.MouseStateArrow();
         }
 
