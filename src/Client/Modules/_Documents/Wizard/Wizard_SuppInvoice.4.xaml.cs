@@ -232,6 +232,23 @@ namespace Client.Modules._Documents.Wizard
                     // The server's returned model replaces the local one, carrying any IDs it
                     // assigned, and the grid is rebound to a copy of its lines.
                     _currModel = request.DocumentsModel;
+                    // The header controls are bound again to the server's copy, so later edits reach it.
+                    CiD.AddBinding(_txtSuppInvoiceCode, nameof(DocumentsModel.DocumentCode), TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_dtpDate, nameof(DocumentsModel.Date), DatePicker.SelectedDateProperty, _currModel);
+                    CiD.AddBinding(_cmbWarehouse, nameof(DocumentsModel._warehouseId), ComboBox.SelectedValueProperty, _currModel, updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus);
+                    CiD.AddBinding(_cmbSupplier, nameof(DocumentsModel._suppId), ComboBox.SelectedValueProperty, _currModel, updateSourceTrigger: System.Windows.Data.UpdateSourceTrigger.LostFocus);
+                    CiD.AddBinding(_cmbPaimentType, nameof(DocumentsModel.PaymentTypeId), ComboBox.SelectedValueProperty, _currModel);
+                    CiD.AddBinding(_cmbOtherLocation, nameof(DocumentsModel.OtherLocationID), ComboBox.SelectedValueProperty, _currModel);
+                    CiD.AddBinding(_txtInfo, nameof(DocumentsModel.Info), TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_chkPaid, nameof(DocumentsModel.Paid), CheckBox.IsCheckedProperty, _currModel);
+                    CiD.AddBinding(_chkConfirmed, nameof(DocumentsModel.Confirmed), CheckBox.IsCheckedProperty, _currModel);
+                    CiD.AddBinding(_chkClose, nameof(DocumentsModel.Closed), CheckBox.IsCheckedProperty, _currModel);
+                    CiD.AddBinding(_txtTotalToPay, nameof(DocumentsModel.TotalToPaid), TextBox.TextProperty, _currModel, Common.StringFormat.LR_StringFormat.Currency);
+                    CiD.AddBinding(_txtTotalItem, nameof(DocumentsModel.TotalItems), TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_txtTotalRow, nameof(DocumentsModel.TotalRow), TextBox.TextProperty, _currModel);
+                    CiD.AddBinding(_txtTotalNoVat, nameof(DocumentsModel.TotalNoVat), TextBox.TextProperty, _currModel, Common.StringFormat.LR_StringFormat.Currency);
+                    CiD.AddBinding(_txtTotalTax, nameof(DocumentsModel._totalTax), TextBox.TextProperty, _currModel, Common.StringFormat.LR_StringFormat.Currency);
+                    CiD.AddBinding(_txtTotal, nameof(DocumentsModel.Total), TextBox.TextProperty, _currModel, Common.StringFormat.LR_StringFormat.Currency);
                     _dtgLine.ItemsSource = _currModel.DocLinesModel.ToList();
                     _currModel.DataChanged();
                     // Change flags are cleared on the model and each line so closing the window
