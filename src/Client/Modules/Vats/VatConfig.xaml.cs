@@ -169,7 +169,7 @@ namespace Client.Modules.Vats
 
         /// <summary>
         /// Buttons stay disabled while the grid refreshes; if Refresh throws, the exception is
-        /// logged and the buttons are not turned back on.
+        /// logged and the buttons are turned back on in finally.
         /// </summary>
         protected override void Search()
         {
@@ -178,12 +178,14 @@ namespace Client.Modules.Vats
                 ButtonEnable(false);
 
                 _virtualNavigator.Refresh();
-
-                ButtonEnable(true);
             }
             catch (Exception x)
             {
                 Logger.Error(x, (int)App.LoggerEventId.Search);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
 
@@ -261,11 +263,12 @@ namespace Client.Modules.Vats
 
             if (model != null)
             {
-                addOrUpdate(new Wizard.Wizard_Vat(_service, model, NerpLabels._Labels.Labels.WizardVat), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
+                var saved = addOrUpdate(new Wizard.Wizard_Vat(_service, model, NerpLabels._Labels.Labels.WizardVat), NerpLabels._Labels.Labels.Edit_Img.ToBitmap());
 
-                // The grid row is updated with the reloaded model; it does not use the saved
-                // result that addOrUpdate returns.
-                _virtualNavigator.UpdateGrid(model);
+                // The grid row is updated with the saved result that addOrUpdate returns; nothing
+                // changes when the wizard was cancelled or the save failed.
+                if (saved != null)
+                    _virtualNavigator.UpdateGrid(saved);
             }
         }
 

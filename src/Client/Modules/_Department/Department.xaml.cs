@@ -157,12 +157,15 @@ public partial class Department : PageAncestralNavigator
             // on the dispatcher and run in that order after this method returns.
             ButtonEnable(false);
             _virtualNavigator.Refresh();
-            ButtonEnable(true);
 
         }
         catch (Exception ex)
         {
             Logger.Error(ex);
+        }
+        finally
+        {
+            ButtonEnable(true);
         }
     }
 
@@ -242,10 +245,11 @@ public partial class Department : PageAncestralNavigator
         DepartmentModel? department =_service.GetDepartments(new DepartmentFilter("") { ID = ((DepartmentModel)_virtualNavigator.CurrentItem).ID })?.FirstOrDefault();
         if (department != null)
         {
-            addOrUpdate(new Wizard_Department((DepartmentModel)department, Labels.WizardDeparment, _service, _client), Labels.Edit_Img.ToBitmap());
-            // The grid is updated with the reloaded object, not the one returned by addOrUpdate,
-            // so it shows the saved result only if the service returned the same instance.
-            _virtualNavigator.UpdateGrid(department);
+            var saved = addOrUpdate(new Wizard_Department((DepartmentModel)department, Labels.WizardDeparment, _service, _client), Labels.Edit_Img.ToBitmap());
+            // The grid is updated with the saved result only; nothing changes when the wizard was
+            // cancelled or the save failed.
+            if (saved != null)
+                _virtualNavigator.UpdateGrid(saved);
         }
     }
 

@@ -450,8 +450,6 @@ namespace Client.Modules._Groups
                 _virtualNavigator.Refresh();
                 this.loadSummary();
 
-                this.ButtonEnable(true);
-
 
 
             }
@@ -459,6 +457,10 @@ namespace Client.Modules._Groups
             {
                 Common.Helper.Logger.Error(ex, 1000);
 
+            }
+            finally
+            {
+                this.ButtonEnable(true);
             }
         }
 

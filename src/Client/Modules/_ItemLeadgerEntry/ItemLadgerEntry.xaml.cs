@@ -211,11 +211,14 @@ namespace Client.Modules._ItemLeadgerEntry
                 // The summary is queried separately from the grid's pages, so its totals cover the
                 // whole filter and not just the rows loaded so far.
                 loadSummary();
-                ButtonEnable(true);
             }
             catch (Exception ex)
             {
                 Common.Helper.Logger.Error(ex, 1000);
+            }
+            finally
+            {
+                ButtonEnable(true);
             }
         }
         

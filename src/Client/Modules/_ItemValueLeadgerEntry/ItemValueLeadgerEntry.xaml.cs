@@ -416,8 +416,7 @@ public partial class ItemValueLeadgerEntry
 	/// </summary>
 	protected override void Search()
 	{
-		// Any exception skips the re-enable below, so the buttons stay disabled after a failure;
-		// it is only logged.
+		// Any exception is logged and the buttons are enabled again in finally.
 		try
 		{
 			ButtonEnable(false);
@@ -427,12 +426,14 @@ public partial class ItemValueLeadgerEntry
 			// Runs after the grid refresh has been started, so the totals and the rows are built
 			// from the same filter values.
 			loadSummary();
-
-			ButtonEnable(true);
 		}
 		catch (Exception ex)
 		{
 			Logger.Error(ex);
+		}
+		finally
+		{
+			ButtonEnable(true);
 		}
 	}
 

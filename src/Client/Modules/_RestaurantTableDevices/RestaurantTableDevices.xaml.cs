@@ -190,15 +190,18 @@ public partial class RestaurantTableDevices : PageAncestralNavigator
         try
         {
             // Buttons are disabled while Refresh runs so a second search or delete cannot start at
-            // the same time. If Refresh throws, ButtonEnable(true) is skipped and the buttons stay
-            // disabled until another call re-enables them.
+            // the same time. If Refresh throws, the error is logged and the buttons are enabled
+            // again in finally.
             ButtonEnable(false);
             _virtualNavigator.Refresh();
-            ButtonEnable(true);
         }
         catch (Exception ex)
         {
             Logger.Error(ex);
+        }
+        finally
+        {
+            ButtonEnable(true);
         }
     }
 
@@ -244,11 +247,12 @@ public partial class RestaurantTableDevices : PageAncestralNavigator
         var tableDevice = _service.GetRestaurantTableDevice(_virtualNavigator.CurrentItem.ID);
         if (tableDevice != null)
         {
-            addOrUpdate(new Wizard.Wizard_RestaurantTableDevice(tableDevice, Labels.RestaurantTableDevices, _service, _client),
+            var saved = addOrUpdate(new Wizard.Wizard_RestaurantTableDevice(tableDevice, Labels.RestaurantTableDevices, _service, _client),
                 Labels.Edit_Img.ToBitmap());
-            // The grid row is updated from the fetched object whether the dialog was saved or
-            // cancelled; addOrUpdate's return value is not used.
-            _virtualNavigator.UpdateGrid(tableDevice);
+            // The grid row is updated with the saved model only; nothing changes when the dialog
+            // was cancelled or the save failed.
+            if (saved != null)
+                _virtualNavigator.UpdateGrid(saved);
         }
     }
 
