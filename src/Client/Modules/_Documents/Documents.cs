@@ -166,9 +166,11 @@ namespace Client.Modules._Documents
             }
 
             DocumentsModel dm = this._virtualNavigator.CurrentItem as DocumentsModel;
+            if (dm == null)
+            {
+                return;
+            }
 
-            // dm is dereferenced here before the null check further down, so a missing current
-            // item throws at this point.
             if (dm.Confirmed || dm.Closed)
             {
                 new PopUp(TypePopUp.INFO, NerpLabels._Labels.Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this, TextBlockDictionary.TBKDEFAULT, LabelDictionary.LBL_DEFAULT, WindowsDictionary.ALERT_DIALOG_BOX).ShowEx();
