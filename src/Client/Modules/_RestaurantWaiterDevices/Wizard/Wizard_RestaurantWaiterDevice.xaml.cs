@@ -26,6 +26,7 @@ namespace Client.Modules._RestaurantWaiterDevices.Wizard
         private TextBox _txtDescription;
         private CheckBox _chkEnabled;
         private ComboBox _cmbDefaultHall;
+        private long? _unlistedHallId;
         #endregion
 
         /// <summary>
@@ -58,7 +59,7 @@ namespace Client.Modules._RestaurantWaiterDevices.Wizard
             _cmbDefaultHall = CiD.AddComboBox(wrapPanel, NerpLabels._Labels.Labels.DefaultHall, LabelDictionary.TwoLongMargin, ComboboxDictionary.Normal);
             // Only enabled halls are offered. When editing a device whose default hall is now
             // disabled, SelectedValue finds no match, the combo stays empty, and saving then
-            // clears DefaultHallId.
+            // keeps DefaultHallId.
             CiD.AddSource(_cmbDefaultHall, _service.GetRestaurantHalls(new RestaurantHallsFilter("", null, false, true) { Enabled = true }), "ID", "Hall");
 
             if (IsEdit)
@@ -68,6 +69,8 @@ namespace Client.Modules._RestaurantWaiterDevices.Wizard
                 _txtDescription.Text = _currModel.Description;
                 _chkEnabled.IsChecked = _currModel.Enabled;
                 _cmbDefaultHall.SelectedValue = _currModel.DefaultHallId;
+                if (_cmbDefaultHall.SelectedValue == null)
+                    _unlistedHallId = _currModel.DefaultHallId;
             }
             else
             {
@@ -108,8 +111,9 @@ namespace Client.Modules._RestaurantWaiterDevices.Wizard
                 _currModel.Description = _txtDescription.Text;
                 // A null check state is read as enabled, matching the default for new devices.
                 _currModel.Enabled = _chkEnabled.IsChecked.GetValueOrDefault(true);
-                // No hall selected gives a null DefaultHallId.
-                _currModel.DefaultHallId = _cmbDefaultHall.SelectedValue.ToLongOrNull();
+                // No hall selected keeps a hall that is no longer listed; otherwise it gives a
+                // null DefaultHallId.
+                _currModel.DefaultHallId = _cmbDefaultHall.SelectedValue.ToLongOrNull() ?? _unlistedHallId;
                 _currModel.UpdateBy = Common.GlobalProperties.GlobalProperty.Instance().User;
                 _currModel.UpdateDate = DateTime.Now;
                 // The model is only handed to the wizard once every check has passed;
