@@ -1378,6 +1378,19 @@ namespace Client.Modules._SellPromo.Wizard
                     // The model returned by the service replaces the local one, so server-assigned
                     // IDs and codes are used from now on.
                     _currModel = res.SellPromoModel;
+                    CiD.AddBinding(_txtSellPromoCode, "SellPromoCode", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_txtDescription, "Description", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_dtpFromDatetime, "FromDatetime", DatePicker.SelectedDateProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_dtpToDatetime, "ToDatetime", DatePicker.SelectedDateProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkActive, "Active", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkExpired, "Expired", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkConfirmed, "Confirmed", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_chkOnlyFidelity, "OnlyFidelity", CheckBox.IsCheckedProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_intFromAge, "FromAge", IntegerUpDown.ValueProperty, _currModel);
+                    CiD.AddBinding(_intToAge, "ToAge", IntegerUpDown.ValueProperty, _currModel);
+                    CiD.AddBinding(_cmbGender, "_GenderInt", ComboBox.SelectedValueProperty, _currModel, BindingMode.TwoWay);
+                    CiD.AddBinding(_intMinPoint, "MinPoint", IntegerUpDown.ValueProperty, _currModel);
+                    CiD.AddBinding(_txtValidityPeriods, "ValidityPeriods", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
 
                     // The discount grid gets a List copy, while the other grids are bound to the
                     // returned arrays.
