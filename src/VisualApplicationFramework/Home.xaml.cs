@@ -1452,7 +1452,7 @@ namespace VisualApplicationFramework
         private void OnImportBarcodeClick(object sender, RoutedEventArgs e)
         {
             GlobalStaticMethods.MouseStateWait();
-            ShowWindows(typeof(Client.Modules._ImportBuffer.ImportBuffer), "ImportBuffer_Barcode", _client, ImportType.Barcyrde, NerpLabels._Labels.Labels.BufferBarcodes, NerpLabels._Labels.Labels.Barcode_Img.ToBitmap());
+            ShowWindows(typeof(Client.Modules._ImportBuffer.ImportBuffer), "ImportBuffer_Barcode", _client, ImportType.Barcodes, NerpLabels._Labels.Labels.BufferBarcodes, NerpLabels._Labels.Labels.Barcode_Img.ToBitmap());
             GlobalStaticMethods.MouseStateArrow();
         }
 

@@ -8,7 +8,6 @@ namespace Common.Enum
     {
         Items = 1,
         Barcodes = 2,
-        Barcyrde = Barcodes,
         Documents = 3,
         Promos = 4,
         Promo = Promos,

@@ -132,7 +132,7 @@ public partial class Department : PageAncestralNavigator
     {
         string? deparmentName = null;
         bool? enabledticket = default(bool?);
-        bool? enledticketDiscount = default(bool?);
+        bool? enabledTicketDiscount = default(bool?);
 
         // The provider may call GetFilter off the UI thread; the controls can only be read on the
         // dispatcher thread, so the values are copied out synchronously before the filter is
@@ -141,10 +141,10 @@ public partial class Department : PageAncestralNavigator
         {
             deparmentName = _txtDeparmentName?.Text;
             enabledticket = _chkEnabledTicket.IsChecked;
-            enledticketDiscount = _chkEnabledTicketDiscount.IsChecked;
+            enabledTicketDiscount = _chkEnabledTicketDiscount.IsChecked;
         });
 
-        DepartmentFilter filter = new("") { Department = deparmentName, EnabledTicket = enabledticket,EnabledTicketDiscount= enledticketDiscount  };
+        DepartmentFilter filter = new("") { Department = deparmentName, EnabledTicket = enabledticket,EnabledTicketDiscount= enabledTicketDiscount  };
 
         return filter;
     }

@@ -549,7 +549,7 @@ namespace Client.Modules._Documents.Wizard
             Close();
         }
 
-        private void Wizard_Order_Closing(object sender, CancelEventArgs e)
+        private void Wizard_SuppInvoice_Closing(object sender, CancelEventArgs e)
         {
 
         }

@@ -35,8 +35,8 @@ namespace Client.Modules._Documents.Wizard
             try
             {
                 ItemModel item;
-                var newEmpl = new Wizard_Item(new ItemModel(), Labels.NewItem, _client, _service);
-                var w = new PageWizard(this, newEmpl, Labels.Items, Labels.Items_Img,
+                var wizardItem = new Wizard_Item(new ItemModel(), Labels.NewItem, _client, _service);
+                var w = new PageWizard(this, wizardItem, Labels.Items, Labels.Items_Img,
                     UtilityModules.CanSave, false);
 
                 if (w.ShowDialog().Value && w.TryGetModel(out item))

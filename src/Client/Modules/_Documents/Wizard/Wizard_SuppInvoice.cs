@@ -336,15 +336,15 @@ namespace Client.Modules._Documents.Wizard
                             return;
                         // Taking a code uses up a number in the chosen series, so it is called
                         // only after the user has picked one.
-                        TakeNumerationResponse gcabbgetnum = _service.TakeNewItemCode(_cmbNumerations.SelectedItem as NumerationsModel);
+                        TakeNumerationResponse takeNumerationResponse = _service.TakeNewItemCode(_cmbNumerations.SelectedItem as NumerationsModel);
 
-                        if (gcabbgetnum.Result)
+                        if (takeNumerationResponse.Result)
                         {
                             // The code and the series ID are stored together so the document stays
                             // linked to the series its number came from; DataChanged refreshes the
                             // bindings.
-                            _currModel.DocumentCode = gcabbgetnum.NumerationsModel.GetNumerationCode();
-                            _currModel.NumerationID = gcabbgetnum.NumerationsModel.ID;
+                            _currModel.DocumentCode = takeNumerationResponse.NumerationsModel.GetNumerationCode();
+                            _currModel.NumerationID = takeNumerationResponse.NumerationsModel.ID;
                             _currModel.DataChanged();
                         }
                         else

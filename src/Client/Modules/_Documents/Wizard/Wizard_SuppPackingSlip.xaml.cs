@@ -2012,7 +2012,7 @@ namespace Client.Modules._Documents.Wizard
         }
 
 
-        private void Wizard_Order_Closing(object sender, CancelEventArgs e)
+        private void Wizard_SuppPackingSlip_Closing(object sender, CancelEventArgs e)
         {
         }
 

@@ -854,8 +854,8 @@ namespace Client.Modules._Documents.Wizard
                         {
                             if (pageItem.TryGetModel<ItemModel>(out ItemModel itm))
                             {
-                                var responserolModel = _service.AddOrUpdateItem(itm);
-                                if (!responserolModel.Result)
+                                var addOrUpdateItemResponse = _service.AddOrUpdateItem(itm);
+                                if (!addOrUpdateItemResponse.Result)
                                     new PopUp(TypePopUp.ERROR, LanguageResource.AddOrUpdateError, this, TextBlockDictionary.CENTERED).ShowEx();
                             }
                         }
@@ -1494,17 +1494,17 @@ namespace Client.Modules._Documents.Wizard
 
             List<MenuItem> res = new List<MenuItem>();
 
-            MenuItem miWeight = new MenuItem();
+            MenuItem searchItem = new MenuItem();
 
-            miWeight.Header = LanguageResource.DiscoveryItems;
-            miWeight.Click += delegate (object sender, RoutedEventArgs e)
+            searchItem.Header = LanguageResource.DiscoveryItems;
+            searchItem.Click += delegate (object sender, RoutedEventArgs e)
             {
                 this.searchAndPopulateFromItem();
 
             };
 
 
-            res.Add(miWeight);
+            res.Add(searchItem);
 
 
             return res;
@@ -1556,7 +1556,7 @@ namespace Client.Modules._Documents.Wizard
                         // lines already built are still added below.
                         if (!_progressBarRole.CancellationPending)
                         {
-                            var itweming = importDocumentModel.Barcode + " - " + importDocumentModel.Description;
+                            var itemText = importDocumentModel.Barcode + " - " + importDocumentModel.Description;
 
                             var item = new Common.Model.DocumentLinesModel();
                             // The sign of the imported quantity sets the line type, and the line
@@ -1578,10 +1578,10 @@ namespace Client.Modules._Documents.Wizard
                             }
                             else
                             {
-                                _errors.Add(itweming);
+                                _errors.Add(itemText);
                             }
 
-                            _progressBarRole.Inc(percent, itweming);
+                            _progressBarRole.Inc(percent, itemText);
                         }
                         else
                         {

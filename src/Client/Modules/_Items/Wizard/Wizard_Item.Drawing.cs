@@ -378,11 +378,11 @@ namespace Client.Modules._Items.Wizard
             _lastCost = _currModel.ItemCost.Where(w => w.LastCost > 0).Select(s => s.LastCost).DefaultIfEmpty(0).Average();
             // Same rule for list cost: only positive values count, and 0 when none are positive.
             _listCost = _currModel.ItemCost.Where(w => w.ListCost > 0).Select(s => s.ListCost).DefaultIfEmpty(0).Average();
-            var pristableit = _service.GetPriceGroups();
+            var priceGroups = _service.GetPriceGroups();
             // A null result from the service is left as null and passed on to the price-group
             // column unfiltered.
-            if (pristableit != null)
-                pristableit = [.. pristableit.Where(w => w.CardDiscountPercent.GetValueOrDefault(0.0) <= 0 || (_currModel.PriceTable?.Any(a => a.PriceGroupID == w.ID) ?? false))];
+            if (priceGroups != null)
+                priceGroups = [.. priceGroups.Where(w => w.CardDiscountPercent.GetValueOrDefault(0.0) <= 0 || (_currModel.PriceTable?.Any(a => a.PriceGroupID == w.ID) ?? false))];
             foreach (PriceTableModel item in _currModel.PriceTable)
             {
                 // Turns the stored gross price into a net price before computing margins. With
@@ -399,7 +399,7 @@ namespace Client.Modules._Items.Wizard
                 // (100%) whenever the price is positive.
                 item._marginList = price <= 0 || _listCost < 0 ? 0 : (price - _listCost) / price;
             }
-            _dtgPrice.Columns.Add(new DataGridComboBoxColumnCustom("PriceGroupID", NerpLabels._Labels.Labels.PriceGroup, pristableit, "PriceGroup", "ID", new DataGridLength(1, DataGridLengthUnitType.Star), mode: System.Windows.Data.BindingMode.TwoWay));
+            _dtgPrice.Columns.Add(new DataGridComboBoxColumnCustom("PriceGroupID", NerpLabels._Labels.Labels.PriceGroup, priceGroups, "PriceGroup", "ID", new DataGridLength(1, DataGridLengthUnitType.Star), mode: System.Windows.Data.BindingMode.TwoWay));
             _dtgPrice.Columns.Add(new DataGridTextColumnCustom("Price", NerpLabels._Labels.Labels.Price, new DataGridLength(1, DataGridLengthUnitType.Star), LR_StringFormat.CurrencyDateGridColumn, false, BindingMode.TwoWay, UpdateSourceTrigger.LostFocus));
             _dtgPrice.Columns.Add(new DataGridTextColumnCustom("RecommendedPrice", NerpLabels._Labels.Labels.RecommendedPrice, new DataGridLength(1, DataGridLengthUnitType.Star), LR_StringFormat.CurrencyDateGridColumn, true, BindingMode.OneWay, UpdateSourceTrigger.LostFocus));
             _dtgPrice.Columns.Add(new DataGridComboBoxColumnCustom("CurrencyToInt", NerpLabels._Labels.Labels.Currency, CiD.GetSourceEnum(typeof(Currencies)), "Display", "Value", new DataGridLength(1, DataGridLengthUnitType.Star), false, mode: System.Windows.Data.BindingMode.TwoWay));
@@ -668,7 +668,7 @@ namespace Client.Modules._Items.Wizard
             #endregion
 
 
-            #region    HACPC
+            #region    MRP
             _tabMRP = CiD.AddTabItem(_tab, NerpLabels._Labels.Labels.MRP, TabItemDictionary.LATERAL_LEFT);
             var panel1 = CiD.AddWrapPanel(_tabMRP);
             _chkMRP = CiD.AddCheckBox(panel1, NerpLabels._Labels.Labels.MRP);

@@ -2443,7 +2443,7 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
-                string first7 = "";
+                string storeCode = "";
                 string dateTime = "";
                 string suppRef = "";
                 string qta;
@@ -2455,11 +2455,11 @@ namespace Client.Modules._Orders.Wizard
                 // For example "123" becomes "000123" and "12345678" becomes "123456".
                 if (serverConfig.CeDiCode.Length > 6)
                 {
-                    first7 = serverConfig.CeDiCode.Substring(0, 6);
+                    storeCode = serverConfig.CeDiCode.Substring(0, 6);
                 }
                 else
                 {
-                    first7 = serverConfig.CeDiCode.PadLeft(6, '0');
+                    storeCode = serverConfig.CeDiCode.PadLeft(6, '0');
                 }
 
                 // The date field is the constant prefix followed by the day in dd-MM-yy form,
@@ -2477,7 +2477,7 @@ namespace Client.Modules._Orders.Wizard
                     }
                     line = "";
 
-                    line += first7;
+                    line += storeCode;
 
                     // Description is cut or right-padded with spaces to exactly 38 characters, so
                     // every field after it stays at a fixed column.
@@ -2574,7 +2574,7 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
-                string first2 = "";
+                string storeCode = "";
                 string dateTime;
                 string suppRef = "";
                 string qty = "";
@@ -2584,11 +2584,11 @@ namespace Client.Modules._Orders.Wizard
                 // each line.
                 if (serverConfig.CeDiCode.Length > 6)
                 {
-                    first2 = serverConfig.CeDiCode.Substring(0, 6);
+                    storeCode = serverConfig.CeDiCode.Substring(0, 6);
                 }
                 else
                 {
-                    first2 = serverConfig.CeDiCode.PadLeft(6, '0');
+                    storeCode = serverConfig.CeDiCode.PadLeft(6, '0');
                 }
 
                 dateTime = DateTime.Now.ToString("ddMMyy");
@@ -2606,8 +2606,8 @@ namespace Client.Modules._Orders.Wizard
                     // the reference padded to 13, the quantity padded to 6, and "00000". That
                     // makes 1 + 6 + 6 + 6 + 4 + 13 + 6 + 5 = 47 characters.
                     line = "O";
-                    line += first2;
-                    line += first2;
+                    line += storeCode;
+                    line += storeCode;
                     line += dateTime;
                     line += "0000";//Hora
 
@@ -2676,7 +2676,7 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
-                string first7 = "";
+                string storeCode = "";
                 string dateTime = "";
                 string suppRef = "";
                 string line;
@@ -2685,11 +2685,11 @@ namespace Client.Modules._Orders.Wizard
                 // The store code is cut or zero-padded to 5 characters.
                 if (serverConfig.CeDiCode.Length > 5)
                 {
-                    first7 = serverConfig.CeDiCode.Substring(0, 5);
+                    storeCode = serverConfig.CeDiCode.Substring(0, 5);
                 }
                 else
                 {
-                    first7 = serverConfig.CeDiCode.PadLeft(5, '0');
+                    storeCode = serverConfig.CeDiCode.PadLeft(5, '0');
                 }
 
                 dateTime = DateTime.Now.ToString("yyyyMMdd");
@@ -2704,7 +2704,7 @@ namespace Client.Modules._Orders.Wizard
                     }
                     line = "";
 
-                    line += first7;
+                    line += storeCode;
                     line += dateTime;
 
                     // The reference is left-padded with zeros to 9 characters. Longer references
@@ -2780,22 +2780,22 @@ namespace Client.Modules._Orders.Wizard
         {
             try
             {
-                string first5 = "";
+                string storeCode = "";
                 string package = "";
 
                 if (serverConfig.CeDiCode.Length > 5)
                 {
-                    first5 = serverConfig.CeDiCode.Substring(0, 5);
+                    storeCode = serverConfig.CeDiCode.Substring(0, 5);
                 }
                 else
                 {
-                    first5 = serverConfig.CeDiCode.PadLeft(5, '0');
+                    storeCode = serverConfig.CeDiCode.PadLeft(5, '0');
                 }
 
                 List<string> lines = new List<string>();
                 // The header record is "O", the store code cut or padded to 5 characters, and a
                 // fixed marker.
-                lines.Add("O" + first5 + " +++++++++++");
+                lines.Add("O" + storeCode + " +++++++++++");
 
                 foreach (OrderLineItemModel item in order.OrderLinesItem)
                 {

@@ -127,16 +127,16 @@ namespace Client.Modules._Suppliers.Wizard
 			// The lead time cannot go below one day.
 			_tsLeadTime.Minimum = new TimeSpan(1, 0, 0, 0);
 
-			var stpGiconsConsegna = VisualApplicationFramework.CiD.AddStackPanel(wrapPanel, orientation: Orientation.Vertical, spaceBetween: false);
-			stpGiconsConsegna.ToolTip = NerpLabels._Labels.Labels.SupplierDeliveryDaysHint;
-			VisualApplicationFramework.CiD.AddLabel(stpGiconsConsegna, NerpLabels._Labels.Labels.SupplierDeliveryDays + ":");
+			var stpGiorniConsegna = VisualApplicationFramework.CiD.AddStackPanel(wrapPanel, orientation: Orientation.Vertical, spaceBetween: false);
+			stpGiorniConsegna.ToolTip = NerpLabels._Labels.Labels.SupplierDeliveryDaysHint;
+			VisualApplicationFramework.CiD.AddLabel(stpGiorniConsegna, NerpLabels._Labels.Labels.SupplierDeliveryDays + ":");
 
 			_chkGiorniConsegna = new CheckBox[7];
 			for (int ig = 0; ig < 7; ig++)
 			{
 				//sum start at Monday
 				var day = CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedDayName((DayOfWeek)((ig + 1) % 7));
-				_chkGiorniConsegna[ig] = VisualApplicationFramework.CiD.AddCheckBox(stpGiconsConsegna, "", VisualApplicationFramework.LabelDictionary.DefaultMinus, checkBoxDictionary: VisualApplicationFramework.CheckBoxDictionary.ReadOnly | VisualApplicationFramework.CheckBoxDictionary.ReadOnlyBackground);
+				_chkGiorniConsegna[ig] = VisualApplicationFramework.CiD.AddCheckBox(stpGiorniConsegna, "", VisualApplicationFramework.LabelDictionary.DefaultMinus, checkBoxDictionary: VisualApplicationFramework.CheckBoxDictionary.ReadOnly | VisualApplicationFramework.CheckBoxDictionary.ReadOnlyBackground);
 				_chkGiorniConsegna[ig].Content = char.ToUpper(day[0]) + day.Substring(1);
 			}
 
