@@ -60,8 +60,7 @@ namespace VirtualKeyboard.Wpf
                 text.SelectAll();
             };
 
-            string result = window.ShowDialog() == true ? text.Text : null;
-            return Task.FromResult(result);
+            return Task.FromResult(window.ShowDialog() == true ? text.Text : null);
         }
 
         private static string[] keysOf(KeyboardType type)

@@ -34,8 +34,7 @@ namespace Client.ObjectProviders
 
         public int FetchCount()
         {
-            TFilter filter = readFilter();
-            return _count(filter);
+            return _count(readFilter());
         }
 
         public IList<TModel> FetchRange(int startIndex, int count)

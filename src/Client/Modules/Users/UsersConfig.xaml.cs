@@ -244,7 +244,7 @@ namespace Client.Modules.Users
         {
             // The row is re-read from the service by ID so the wizard edits current data instead
             // of the grid copy; if no user comes back, nothing opens.
-            var model = _service.GetUsers(new UsersFilter(false,false) { ID = ((UserModel)this._virtualNavigator.CurrentItem).ID })?.FirstOrDefault() ?? null;
+            var model = _service.GetUsers(new UsersFilter(false,false) { ID = ((UserModel)this._virtualNavigator.CurrentItem).ID })?.FirstOrDefault();
             if (model != null)
             {
                 // The grid is updated with the saved model returned by addOrUpdate; nothing

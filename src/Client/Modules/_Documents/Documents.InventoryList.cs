@@ -148,17 +148,17 @@ namespace Client.Modules._Documents
                 // leaving the filter property unset is what means "any".
                 if (_chkPartialInventory.IsChecked != null)
                 {
-                    filter.PartialInventory = _chkPartialInventory.IsChecked == true ? true : false;
+                    filter.PartialInventory = _chkPartialInventory.IsChecked == true;
                 }
 
                 if (_chkConfirmed.IsChecked != null)
                 {
-                    filter.Confirmed = _chkConfirmed.IsChecked == true ? true : false;
+                    filter.Confirmed = _chkConfirmed.IsChecked == true;
                 }
 
                 if (_chkClose.IsChecked != null)
                 {
-                    filter.Closed = _chkClose.IsChecked == true ? true : false;
+                    filter.Closed = _chkClose.IsChecked == true;
                 }
 
                 if (!string.IsNullOrWhiteSpace(_txtDocumentCode?.Text))

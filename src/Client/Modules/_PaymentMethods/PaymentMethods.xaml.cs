@@ -240,7 +240,7 @@ namespace Client.Modules._PaymentMethods
         {
             // The record is reloaded from the service instead of using the grid row, so the wizard
             // edits current server data.
-            PaymentMethodsModel currItem = _service.GetPaymentMethod(_virtualNavigator.CurrentItem.ID)?.PayemMethod ?? null;
+            PaymentMethodsModel currItem = _service.GetPaymentMethod(_virtualNavigator.CurrentItem.ID)?.PayemMethod;
             
             if (currItem != null)
             {

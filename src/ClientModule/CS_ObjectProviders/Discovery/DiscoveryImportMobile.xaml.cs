@@ -116,8 +116,7 @@ namespace ClientModule.CS_ObjectProviders.Discovery
                 }
             ));
             // The returned filter is built only from the import type.
-            var filt = new ImportModelFilter(_importType, false, false);
-            return filt;
+            return new ImportModelFilter(_importType, false, false);
         }
 
         /// <summary>

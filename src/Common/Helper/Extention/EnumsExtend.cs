@@ -16,8 +16,7 @@ namespace Common.Helper.Extention
 
         public static int? ToIntOrNull(this object value)
         {
-            long? result = value.ToLongOrNull();
-            return (int?)result;
+            return (int?)value.ToLongOrNull();
         }
 
         /// <summary>
