@@ -1,8 +1,8 @@
 namespace Common.Enum
 {
     /// <summary>
-    /// The category of an imported promotion (shown in the import buffer). The first commit
-    /// names none of its values.
+    /// The category of an imported promotion (shown in the import buffer). No caller
+    /// names any of its values.
     /// </summary>
     public enum PromoCategory
     {

@@ -3,8 +3,8 @@ namespace Common.Enum
     /// <summary>
     /// The kind of server the client is connected to (the login token's ServerType) or that a
     /// configuration or a slave entry describes. Stored as its integer value; Both is 2, the value
-    /// the slave lists exclude. The upper-case and short names of the first commit's callers are
-    /// aliases of one member each.
+    /// the slave lists exclude. The upper-case and short names the callers use are aliases of
+    /// one member each.
     /// </summary>
     public enum ServerType
     {

@@ -3,8 +3,8 @@ using System;
 namespace StandardHelper.Enum
 {
     /// <summary>
-    /// What an operator may do at the cash desk, one bit each. The first commit names no
-    /// privilege, so none is listed yet.
+    /// What an operator may do at the cash desk, one bit each. No caller names a
+    /// privilege, so none is listed.
     /// </summary>
     [Flags]
     public enum CashPriviledge

@@ -7,10 +7,9 @@ using CR_ClientManagerService;
 namespace Client.Modules._Documents.Wizard
 {
     /// <summary>
-    /// The customer invoice: the pages open it by this name, and no file of the first commit
-    /// declares it. It is the customer document wizard (Wizard_CustPackingSlip) opened on a
-    /// customer invoice; the document's kind comes with the model it is given, and its code
-    /// with the customer invoices' own numbering series.
+    /// The customer invoice, as the pages open it by this name. It is the customer document
+    /// wizard (Wizard_CustPackingSlip) opened on a customer invoice; the document's kind comes
+    /// with the model it is given, and its code with the customer invoices' own numbering series.
     /// </summary>
     public class Wizard_CustInvoice : Wizard_CustPackingSlip
     {

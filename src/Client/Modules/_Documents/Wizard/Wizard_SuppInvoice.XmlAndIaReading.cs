@@ -439,7 +439,7 @@ namespace Client.Modules._Documents.Wizard
         Dispatcher.BeginInvoke(new Action(() => new LetturaIaDocumento(this).Riprendi(lettura, _letturaIaDa)));
     }
 
-    //EVOLUTION 625 - Colonne informazioni documentali estratte dall'IA
+    //Colonne informazioni documentali estratte dall'IA
     private void creaColonneIa()
     {
       LetturaIaGriglia.CreaColonne(_dtgLine, out _colIaMotivo, out _colIaVerificata);

@@ -70,9 +70,8 @@ namespace Client.Modules._ServerSlave.Wizard
             _txtName = CiD.AddTextBox(panelGeneral, Labels.Name, TextBoxDictionary.FixedFontSize, LabelDictionary.Dark);
             CiD.AddBinding(_txtName, nameof(_currModel.Name), WFControl.TextBox.TextProperty, _currModel);
             _cmbServerType = CiD.AddComboBox(panelGeneral, Labels.ServerType, LabelDictionary.Dark);
-            // The value 2 of ServerType is passed as an exclusion, so that type is not offered in
-            // the list.
-            CiD.AddSourceEnum(_cmbServerType, typeof(ServerType), null, new int[]{ ((ServerType)2).ToInt() });
+            // ServerType.Both is passed as an exclusion, so that type is not offered in the list.
+            CiD.AddSourceEnum(_cmbServerType, typeof(ServerType), null, new int[]{ ServerType.Both.ToInt() });
             CiD.AddBinding(_cmbServerType, nameof(_currModel.ServerType), WFControl.Primitives.Selector.SelectedValueProperty, _currModel, System.Windows.Data.BindingMode.TwoWay, new Common.BindingConverter.BindConvEnumCmb(typeof(ServerType)));
             _txtIp = CiD.AddTextBox(panelGeneral, Labels.Ip, TextBoxDictionary.FixedFontSize, LabelDictionary.Dark);
             CiD.AddBinding(_txtIp, nameof(_currModel.Ip), WFControl.TextBox.TextProperty, _currModel);
