@@ -165,9 +165,9 @@ namespace Client.Services
         /// The brands whose names contain the text (all of them for an empty text); empty when
         /// the call fails.
         /// </summary>
-        public string[] GetBrands(string brand = "")
+        public BrandModel[] GetBrands(string brand = "")
         {
-            return post(new GetBrandsRequest(brand))?.Brands ?? Array.Empty<string>();
+            return post(new GetBrandsRequest(brand))?.Brands ?? Array.Empty<BrandModel>();
         }
 
         /// <summary>

@@ -348,9 +348,7 @@ namespace Client.Modules._AdvancedStatistic
                                 var categoriesBrand = _service.GetBrands();
                                 Dispatcher?.Invoke(() =>
                                 {
-                                    // Brands are plain strings: the null paths drop those left by a
-                                    // previous grouping, so each brand shows as itself.
-                                    _cmbChkGroupingIDs.AddSource(categoriesBrand);
+                                    _cmbChkGroupingIDs.AddSource(categoriesBrand, "ID", "Brand");
                                 });
                                 break;
                         }

@@ -752,7 +752,7 @@ namespace Client.Modules._ScheduledExecution.Wizard
                                 var brands = _service.GetBrands();
                                 Dispatcher?.Invoke(() =>
                                 {
-                                    AddSource(_cmbChkGroupingIDs, brands);
+                                    AddSource(_cmbChkGroupingIDs, brands, "ID", "Brand");
                                 });
                             }
                             break;

@@ -2,6 +2,6 @@ namespace Common.Service.ServiceModel.Items
 {
     public class GetBrandsResponse : ResponseBase
     {
-        public string[] Brands { get; set; }
+        public Common.Model.BrandModel[] Brands { get; set; }
     }
 }
