@@ -1,9 +1,12 @@
+using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 
 namespace Common.Helper
 {
     /// <summary>
-    /// Asks the user for a file or a folder with the system's dialogs.
+    /// Asks the user for a file or a folder with the system's dialogs, and reads the files an
+    /// import was given.
     /// </summary>
     public static class FileHelper
     {
@@ -25,6 +28,17 @@ namespace Common.Helper
         {
             OpenFolderDialog dialog = new OpenFolderDialog();
             return dialog.ShowDialog() == true ? dialog.FolderName : null;
+        }
+
+        /// <summary>
+        /// The lines of the files whose paths are joined with '|', read in turn; only the first
+        /// file keeps its header line, so the importers skip one header for all of them.
+        /// </summary>
+        public static string[] ReadImportFiles(string joinedPaths)
+        {
+            return joinedPaths.Split('|')
+                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
+                .ToArray();
         }
     }
 }

@@ -486,9 +486,7 @@ namespace Client.Modules._Customers
         private void _progressBarRole_DoWork(object sender, DoWorkEventArgs e)
         {
             var allPriceGroups = _service.GetPriceGroups();
-            var lines = _importFilePath.Split('|')
-                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
-                .ToArray();
+            var lines = FileHelper.ReadImportFiles(_importFilePath);
             string[] cols;
             CustomerModel cust;
             var i = -1;

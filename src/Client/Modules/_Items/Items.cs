@@ -1114,7 +1114,7 @@ public partial class Items : PageAncestralNavigator
 			_lineImported = 0;
 			// _importFilePath holds the selected file names joined with '|', and each file is
 			// read in turn. Only the first file's header is kept, for the skip below.
-			string[] lines = readImportFiles(_importFilePath);
+			string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 			ItemModel item;
 			string[] rowItem;
 			int index = -1;
@@ -1310,13 +1310,6 @@ public partial class Items : PageAncestralNavigator
 		}
 	}
 
-	private static string[] readImportFiles(string importFilePath)
-	{
-		var files = importFilePath.Split('|');
-		return files.Take(1).SelectMany(f => File.ReadAllLines(f))
-			.Concat(files.Skip(1).SelectMany(f => File.ReadAllLines(f).Skip(1))).ToArray();
-	}
-
 	private void onImportBarcodes_Click(object sender, RoutedEventArgs e)
 	{
 		try
@@ -1403,7 +1396,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportBarcode_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = readImportFiles(_importFilePath);
+		string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 		string[] rowItem;
 		BarcodeImportModel barcode;
 		int index = -1;
@@ -1579,7 +1572,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportSuppRef_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = readImportFiles(_importFilePath);
+		string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 		string[] rowItem;
 		SupplierReferenceModel supplierReferenceModel;
 		int index = -1;
@@ -1747,7 +1740,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportItemPrice_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = readImportFiles(_importFilePath);
+		string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 		string[] rowItem;
 		PriceImportModel itemPriceModel;
 		int index = -1;
@@ -1914,7 +1907,7 @@ public partial class Items : PageAncestralNavigator
 	private void _progressBarRoleImportItemPlu_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 	{
 		_lineImported = 0;
-		string[] lines = readImportFiles(_importFilePath);
+		string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 		string[] rowItem;
 		PluImportModel itemPluModel;
 		int index = -1;

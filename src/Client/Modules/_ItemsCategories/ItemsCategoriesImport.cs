@@ -184,11 +184,9 @@ namespace Client.Modules._ItemsCategories
         }
         private void _progressBarRole_DoWork(object? sender, DoWorkEventArgs e)
         {
-            // _importFilePath holds the selected file paths joined with '|'. Each file is read in
-            // turn, and only the first file's header is kept, for the skip below.
-            string[] lines = _importFilePath.Split('|')
-                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
-                .ToArray();
+            // _importFilePath holds the selected file paths joined with '|'; only the first file's
+            // header is kept, for the skip below.
+            string[] lines = FileHelper.ReadImportFiles(_importFilePath);
             int rigaCorrente = -1;
             // Each line advances the bar by an equal share, so the bar reaches 100 at the last
             // line. For example, 4 lines give 25 per line. An empty file uses 100, though the loop

@@ -492,9 +492,7 @@ namespace Client.Modules._Suppliers
             SupplierModel _supplier = null;
 
             //Read file Line By Line
-            string[] allLine = _importFilePath.Split('|')
-                .SelectMany((path, i) => i == 0 ? System.IO.File.ReadAllLines(path) : System.IO.File.ReadAllLines(path).Skip(1))
-                .ToArray();
+            string[] allLine = Common.Helper.FileHelper.ReadImportFiles(_importFilePath);
 
             int nLine = -1;
             // Share of the progress bar each line advances, header included, so a full run adds up

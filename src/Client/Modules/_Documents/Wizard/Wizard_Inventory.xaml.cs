@@ -1422,11 +1422,9 @@ namespace Client.Modules._Documents.Wizard
 
         private void processCsv(object sender, DoWorkEventArgs e)
         {
-            // _importFilePath holds the selected files joined with '|'; each is read in turn and
-            // only the first file's header is kept, for the skip below.
-            string[] lines = _importFilePath.Split('|')
-                .SelectMany((path, k) => k == 0 ? File.ReadAllLines(path) : File.ReadAllLines(path).Skip(1))
-                .ToArray();
+            // _importFilePath holds the selected files joined with '|'; only the first file's
+            // header is kept, for the skip below.
+            string[] lines = FileHelper.ReadImportFiles(_importFilePath);
 
             int index = -1;
             // The progress step spreads 100 across all lines, header included. For example, 5
