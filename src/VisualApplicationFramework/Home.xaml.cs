@@ -228,9 +228,9 @@ namespace VisualApplicationFramework
                             {
                                 _licencePopUp = null;
                             };
-                            _licencePopUp.Show();
-                            // Shutdown is called right after Show and does not wait for the user
-                            // to read the message.
+                            // The message is shown modally; the client shuts down once the user
+                            // closes it.
+                            _licencePopUp.ShowEx();
                             Application.Current.Shutdown();
                         });
                     }
