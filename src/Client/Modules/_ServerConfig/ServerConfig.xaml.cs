@@ -1139,9 +1139,8 @@ namespace Client.Modules._ServerConfig
 
         private bool validate()
         {
-            // This reads the model's stored flag, not the checkbox. save() copies the checkbox
-            // into the model only after validation passes.
-            if (_serverConfigModel.CeDiSync)
+            // This reads the checkbox, the value save() stores once validation passes.
+            if (_chkCeDiSync.IsChecked.GetValueOrDefault())
             {
                 if (_cmbCeDiPriceGroup.SelectedValue == null)
                 { 
