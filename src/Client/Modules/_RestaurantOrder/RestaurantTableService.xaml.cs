@@ -156,15 +156,13 @@ namespace Client.Modules._RestaurantOrder
                 System.Windows.Controls.Canvas.SetTop(item, decoration.PosY);
                 this._canvas.Children.Add(item);
             }
-            // IDs that some other table points to through MergedIntoTableId are not drawn, so a
-            // merge shows only the tables that hold no such reference, and the tables that are
-            // referenced disappear from the plan.
-            var mergedIds = new HashSet<long>(this._tables.Where(t => t.MergedIntoTableId.HasValue).Select(t => t.MergedIntoTableId!.Value));
+            // Tables merged into another (MergedIntoTableId set) are not drawn; the table they
+            // point to is, so a merge shows the merged table in place of its parts.
             foreach (var table in this._tables)
             {
                 // Skipping these leaves them in _tables, so they still count in updateDetailPanel
                 // and in the default name offered for a new table.
-                if (mergedIds.Contains(table.ID))
+                if (table.MergedIntoTableId.HasValue)
                 {
                     continue;
                 }
