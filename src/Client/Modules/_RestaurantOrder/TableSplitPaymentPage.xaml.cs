@@ -932,11 +932,15 @@ namespace Client.Modules._RestaurantOrder
 
             _quotas.RemoveAll(q => !q.Paid);
 
-            // The replacement share takes every row not yet covered by a payment, in full. If
-            // there are none, it falls back to printing by amount.
-            var unpaid = (_currModel.DocLinesModel ?? new List<DocumentLinesModel>())
+            // The replacement share takes every row not yet covered by a payment, in full, only
+            // when those rows add up to the rest. Otherwise, or if there are none, it falls back
+            // to printing by amount.
+            var rows = (_currModel.DocLinesModel ?? new List<DocumentLinesModel>())
                 .Where(l => l.SplitPaymentId == null && l.KitchenStatus != RestaurantOrderRowStatus.RowDeleted && l.Quantity > 0)
-                .ToDictionary(l => l.ID, l => l.Quantity);
+                .ToArray();
+            var unpaid = Math.Abs(Math.Round(rows.Sum(l => l.TotalLineVat), 2) - rest) <= 0.01
+                ? rows.ToDictionary(l => l.ID, l => l.Quantity)
+                : new Dictionary<long, double>();
 
             var quota = new Quota
             {
