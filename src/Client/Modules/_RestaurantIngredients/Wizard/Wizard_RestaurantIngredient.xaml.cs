@@ -301,8 +301,8 @@ namespace Client.Modules._RestaurantIngredients.Wizard
                     ComboBox cmbNumeration = CiD.AddComboBox(CiD.AddStackPanel(popUp.ControlWrapPanel), _Labels.Numerations, LabelDictionary.LayoutLvl2);
                     CiD.AddSource(cmbNumeration, result.NumerationsModels, "ID", "PrefixSuffix");
                     popUp.ShowEx();
-                    // Closing the popup without a choice aborts before any code is taken.
-                    if (cmbNumeration.SelectedValue == null || cmbNumeration.SelectedItem == null)
+                    // A code is taken only when the popup was confirmed with a series chosen.
+                    if (popUp.DialogResult != true || cmbNumeration.SelectedValue == null || cmbNumeration.SelectedItem == null)
                     {
                         return;
                     }
