@@ -489,10 +489,11 @@ namespace Client.Modules._Rates
                             {
                                 new PopUp(TypePopUp.Done, _Labels.PaymentRateDone, this).ShowEx();
 
-                                // After a successful payment only the grid is refreshed; the
-                                // summary totals are updated on the next Search.
+                                // After a successful payment the grid and the summary totals
+                                // are refreshed.
                                 ButtonEnable(false);
                                 this._virtualNavigator.Refresh();
+                                loadSummary();
                                 ButtonEnable(true);
                             }
                             else
