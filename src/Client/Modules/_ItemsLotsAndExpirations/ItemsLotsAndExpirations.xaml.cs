@@ -474,8 +474,8 @@ namespace Client.Modules._ItemsLotsAndExpirations
             {
                 if (validate())
                 {
-                    // Sends every row edited since the page was opened; the dictionary is not
-                    // cleared after a successful save, so a later save sends them again.
+                    // Sends every row edited since the last successful save; the dictionary is
+                    // cleared once the save succeeds, so those rows are not sent again.
                     if (!_service.UpdateLotAndExp(_dctToUpdate.Values.Cast<ItemLotsAndExpirationModel>().ToArray()))
                     {
                         new PopUp(TypePopUp.Negative, NerpLabels._Labels.Labels.AddOrUpdateError, this, TextBlockDictionary.TextMedium, LabelDictionary.LabelNormal, WindowsDictionary.Header).ShowEx();
@@ -483,6 +483,7 @@ namespace Client.Modules._ItemsLotsAndExpirations
                     }
                     else
                     {
+                        _dctToUpdate.Clear();
                         new PopUp(TypePopUp.Positive, NerpLabels._Labels.Labels.SaveDone, this, TextBlockDictionary.TextMedium, LabelDictionary.LabelNormal, WindowsDictionary.Header).ShowEx();
                     }
                 }
