@@ -230,9 +230,10 @@ namespace Client.Modules._ScheduledExecution.Wizard
                 // A cancelled dialog returns nothing, and in that case the current path is kept.
                 if (!filePath.IsNullOrEmpties())
                 {
-                    // Writing the text box lets the TextBox binding push the chosen path into the
-                    // model.
-                    _txtFile.Text = filePath;
+                    // The chosen path is written to the model; DataChanged then shows it in the
+                    // text box.
+                    _currModel.BatchFilePath = filePath;
+                    _currModel.DataChanged();
                 }
             };
 
@@ -250,7 +251,8 @@ namespace Client.Modules._ScheduledExecution.Wizard
                 var filePath = FileHelper.GetFileName("SQL files (*.sql)|*.sql| All files (*.*)|*.*");
                 if (!filePath.IsNullOrEmpties())
                 {
-                    _txtFile.Text = filePath;
+                    _currModel.BatchFilePath = filePath;
+                    _currModel.DataChanged();
                 }
             };
         }
