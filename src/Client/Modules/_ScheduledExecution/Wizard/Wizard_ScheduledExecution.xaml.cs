@@ -810,9 +810,9 @@ namespace Client.Modules._ScheduledExecution.Wizard
                             break;
                     }
 
-                    // Saved element IDs are reselected after the new list is set. IDs that belong
-                    // to another grouping match nothing.
-                    if (filter!=null && filter.GroupingIDs.Any())
+                    // Saved element IDs are reselected after the new list is set, only under the
+                    // grouping they were saved with.
+                    if (filter!=null && filter.Grouping == selected.ToIntOrNull().ToEnumOrNull<AdvancedStatisticsGrouping>() && filter.GroupingIDs.Any())
                     {
                         Dispatcher?.Invoke(() =>
                         {
