@@ -600,17 +600,16 @@ namespace Client.Modules._Items.Wizard
                                     labels.Add(key.ToString("d"));
                                 }
 
-                                // Sell quantities are summed into the dictionary feeding serieBuy,
-                                // which appears under the Buy title, and Buy quantities go into
-                                // the Sell series. Entry types other than Sell and Buy create a
-                                // bucket but add nothing to it.
+                                // Sell quantities are summed into the Sell series and Buy
+                                // quantities into the Buy series. Entry types other than Sell and
+                                // Buy create a bucket but add nothing to it.
                                 if (il.EntryType == EntryType.Sell)
                                 {
-                                    buyByDay[key] = buyByDay[key] + il.Quantity;
+                                    sellByDay[key] = sellByDay[key] + il.Quantity;
                                 }
                                 else if (il.EntryType == EntryType.Buy)
                                 {
-                                    sellByDay[key] = sellByDay[key] + il.Quantity;
+                                    buyByDay[key] = buyByDay[key] + il.Quantity;
                                 }
                             }
 
@@ -638,11 +637,11 @@ namespace Client.Modules._Items.Wizard
 
                                 if (il.EntryType == EntryType.Sell)
                                 {
-                                    buyByMonth[key] = buyByMonth[key] + il.Quantity;
+                                    sellByMonth[key] = sellByMonth[key] + il.Quantity;
                                 }
                                 else if (il.EntryType == EntryType.Buy)
                                 {
-                                    sellByMonth[key] = sellByMonth[key] + il.Quantity;
+                                    buyByMonth[key] = buyByMonth[key] + il.Quantity;
                                 }
                             }
 
@@ -668,11 +667,11 @@ namespace Client.Modules._Items.Wizard
 
                                 if (il.EntryType == EntryType.Sell)
                                 {
-                                    buyByYear[key] = buyByYear[key] + il.Quantity;
+                                    sellByYear[key] = sellByYear[key] + il.Quantity;
                                 }
                                 else if (il.EntryType == EntryType.Buy)
                                 {
-                                    sellByYear[key] = sellByYear[key] + il.Quantity;
+                                    buyByYear[key] = buyByYear[key] + il.Quantity;
                                 }
                             }
 
