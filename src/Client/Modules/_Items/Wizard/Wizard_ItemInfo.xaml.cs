@@ -400,33 +400,31 @@ namespace Client.Modules._Items.Wizard
                     serieValues.Add(new KeyString(g.PriceGroupId.ToString(), g.PriceGroup), new Dictionary<DateTime, double>());
                 }
 
-                // Every history row in the date range adds one x-axis label, and every series gets
-                // exactly one point for that row's date. This keeps all series the same length as
-                // the label list, with a single exception for repeated dates described below.
+                // Every date in the range adds one x-axis label, and every series gets exactly one
+                // point for that date. This keeps all series the same length as the label list.
                 foreach (var priceGroup in lstModels)
                 {
-                    // A null picker leaves that side of the range open. SelectedDate carries no
-                    // time of day, so a row from the "to" day with a time after midnight compares
-                    // greater and is dropped.
+                    // A null picker leaves that side of the range open. The "to" day is taken
+                    // whole, whatever the row's time of day.
                     if (_dtpFromPriceChar.SelectedDate != null && priceGroup.DateChanged < _dtpFromPriceChar.SelectedDate) continue;
-                    if (_dtpToPriceChar.SelectedDate != null && priceGroup.DateChanged > _dtpToPriceChar.SelectedDate) continue;
+                    if (_dtpToPriceChar.SelectedDate != null && priceGroup.DateChanged.Date > _dtpToPriceChar.SelectedDate) continue;
 
                     // step is never set to true in this method, so the timeStep branch below never
                     // runs and timeStep keeps its default value.
                     bool step = false; DateTime timeStep = default(DateTime);
-                    // A label is added even when DateChanged is already a key in every series. In
-                    // that case the labels list grows by one more than the series, and later
-                    // labels drift away from their points.
-                    labels.Add(priceGroup.DateChanged.ToString("d"));
+                    // A date gets its label only the first time it is read, so the labels list
+                    // grows in step with the series.
+                    if (!serieValues.Values.Any(v => v.ContainsKey(priceGroup.DateChanged)))
+                    {
+                        labels.Add(priceGroup.DateChanged.ToString("d"));
+                    }
 
-                    // The row's own group records its price for this date. A second row for the
-                    // same group and date is ignored, so the first row read for that date wins.
+                    // The row's own group records its price for this date, replacing the value
+                    // another group's row put there. Of two rows for the same group and date, the
+                    // last one read wins.
                     foreach (var item in serieValues.Where(w => w.Key.Key == priceGroup.PriceGroupId.ToString()))
                     {
-                        if (!item.Value.ContainsKey(priceGroup.DateChanged))
-                        {
-                            item.Value.Add(priceGroup.DateChanged, priceGroup.Price);
-                        }
+                        item.Value[priceGroup.DateChanged] = priceGroup.Price;
                     }
 
                     // Every other group carries a point for this date too, which keeps the step
