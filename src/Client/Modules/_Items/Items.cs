@@ -1416,8 +1416,7 @@ public partial class Items : PageAncestralNavigator
 				// its own import call. _lineImported therefore counts barcodes, not rows, and a
 				// row can appear in the error list once for each failed barcode.
 				var barcodes = rowItem[1].Trim().Split(',');
-				// The individual barcodes are not trimmed, so spaces after the commas stay part of
-				// the barcode.
+				// Each barcode is trimmed, so spaces after the commas do not become part of it.
 				foreach (var barc in barcodes)
 				{
 					try
@@ -1425,7 +1424,7 @@ public partial class Items : PageAncestralNavigator
 						barcode = new BarcodeImportModel()
 						{
 							ItemCode = rowItem[0].Trim(),
-							Barcode = barc,
+							Barcode = barc.Trim(),
 							Multiplier = rowItem[2].ToInt(),
 							CreatedBy = GlobalProperty.Instance().User,
 							CreationDate = DateTime.Now,
