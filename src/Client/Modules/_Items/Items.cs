@@ -1087,9 +1087,8 @@ public partial class Items : PageAncestralNavigator
 
 					if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						// The raw lines are written exactly as they were read, so the saved file
-						// has no header. It has to be given one before re-import, because the
-						// first line is always skipped.
+						// The error list starts with the imported file's header line, so the saved
+						// file can be imported again as it is.
 						File.WriteAllLines(saveFileDialog.FileName, _errorLine);
 					}
 				}
@@ -1134,7 +1133,8 @@ public partial class Items : PageAncestralNavigator
 			}
 			//skip first line
 			_errorCount = 0;
-			_errorLine = new List<string>();
+			// The header line goes first, for the error file.
+			_errorLine = lines.Take(1).ToList();
 			foreach (var line in lines)
 			{
 				try
@@ -1402,7 +1402,8 @@ public partial class Items : PageAncestralNavigator
 		int index = -1;
 		double onePerc = lines.Length == 0 ? 100 : (100d / lines.Length);
 		_errorCount = 0;
-		_errorLine = new List<string>();
+		// The header line goes first, for the error file.
+		_errorLine = lines.Take(1).ToList();
 		foreach (var line in lines)
 		{
 			try
@@ -1577,7 +1578,8 @@ public partial class Items : PageAncestralNavigator
 		int index = -1;
 		double onePerc = lines.Length == 0 ? 100 : (100d / lines.Length);
 		_errorCount = 0;
-		_errorLine = new List<string>();
+		// The header line goes first, for the error file.
+		_errorLine = lines.Take(1).ToList();
 		foreach (var line in lines)
 		{
 			try
@@ -1745,7 +1747,8 @@ public partial class Items : PageAncestralNavigator
 		int index = -1;
 		double onePerc = lines.Length == 0 ? 100 : (100d / lines.Length);
 		_errorCount = 0;
-		_errorLine = new List<string>();
+		// The header line goes first, for the error file.
+		_errorLine = lines.Take(1).ToList();
 		foreach (var line in lines)
 		{
 			try
@@ -1912,7 +1915,8 @@ public partial class Items : PageAncestralNavigator
 		int index = -1;
 		double onePerc = lines.Length == 0 ? 100 : (100d / lines.Length);
 		_errorCount = 0;
-		_errorLine = new List<string>();
+		// The header line goes first, for the error file.
+		_errorLine = lines.Take(1).ToList();
 		foreach (var line in lines)
 		{
 			try
