@@ -776,11 +776,13 @@ public partial class Items : PageAncestralNavigator
 
 			if (itemModel != null)
 			{
-				// Only a successful save refreshes the row. Cancelling or a failure leaves the
-				// grid as it is.
+				// After a successful save the row shows the item's view read back by its ID.
+				// Cancelling or a failure leaves the grid as it is.
 				if (addOrUpdate(new Wizard.Wizard_Item(itemModel, Labels.Item + " - " + itemModel.ItemCode + " - " + itemModel.ShortDescription, _client, _service), Labels.Edit_Img.ToBitmap()))
 				{
-					_virtualNavigator.UpdateGrid(itemRowModel);
+					var savedView = _service.GetViewItem(itemRowModel.ID);
+					if (savedView != null)
+						_virtualNavigator.UpdateGrid(savedView);
 				}
 			}
 		}
