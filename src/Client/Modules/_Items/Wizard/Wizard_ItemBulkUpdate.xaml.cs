@@ -227,8 +227,7 @@ namespace Client.Modules._Items.Wizard
 
         #region Simulate item model evaluated from tabs
         /// <summary>
-        /// Clears the main item from both the model and the screen. This is the path that resets
-        /// _currModel.MainItem to null.
+        /// Clears the main item from both the model and the screen.
         /// </summary>
         private void _btnRemoveMainItem_Click(object sender, RoutedEventArgs e)
         {
@@ -295,7 +294,7 @@ namespace Client.Modules._Items.Wizard
 
         /// <summary>
         /// A non-null item sets the model's main item and shows its code and description. A null
-        /// item only clears the two text boxes. _currModel.MainItem is not touched in that case.
+        /// item clears _currModel.MainItem and the two text boxes.
         /// </summary>
         private void setMainItem(ItemModel item)
         {
@@ -307,6 +306,7 @@ namespace Client.Modules._Items.Wizard
             }
             else
             {
+                _currModel.MainItem = null;
                 _txtMainItem.Text = null;
                 _txtMainItemDesc.Text = null;
             }
