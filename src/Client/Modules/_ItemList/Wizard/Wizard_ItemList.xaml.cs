@@ -234,6 +234,9 @@ namespace Client.Modules._ItemList.Wizard
                 _dtgItemListLine.LoadingRow += (sender, e) =>
                 {
                     ItemListLineModel vRow = e.Row.Item as ItemListLineModel;
+                    // A reused row container is cleared first, so every other row gets the grid's
+                    // default background.
+                    e.Row.ClearValue(Control.BackgroundProperty);
                     if (vRow != null)
                     {
                         // Rows below 15 get the strongest warning brush and rows below 25 the
@@ -263,14 +266,14 @@ namespace Client.Modules._ItemList.Wizard
                     {
                         ((Models)ml).DataChanged();
 
-                        // These thresholds (10 and 20) differ from the ones used when rows load
-                        // (15 and 25), so a row's colour can change after it is edited.
-                        if (ml.MarkUp < 10)
+                        // The same thresholds (15 and 25) as when rows load; other rows get the
+                        // grid's default background.
+                        if (ml.MarkUp < 15)
                             e.Row.Background = (Brush)gl.MarginTooTooLow;
-                        else if (ml.MarkUp < 20)
+                        else if (ml.MarkUp < 25)
                             e.Row.Background = (Brush)gl.MarginTooLow;
                         else
-                            e.Row.Background = Brushes.White;
+                            e.Row.ClearValue(Control.BackgroundProperty);
                     }
                 };
                 this._dtgItemListLine.RowEditEnding += dtgOrderLine_RowEditEnding;
