@@ -313,10 +313,10 @@ namespace Client.Modules._ItemList.Wizard
         private void priceC_OnLostFocus(object sender, RoutedEventArgs e)
         {
             var curLine = this._dtgItemListLine.CurrentItem as ItemListLineModel;
-            if (curLine != null && curLine.Item != null)
+            // A cleared price is not sent; only a price with a value is written.
+            if (curLine != null && curLine.Item != null && curLine.Price != null)
             {
-                // A cleared price is sent as 0 because GetValueOrDefault is used.
-                _service.AddOrUpdatePriceTable(curLine.Item.ID, curLine.Price.GetValueOrDefault(), GlobalProperty.Instance().User);
+                _service.AddOrUpdatePriceTable(curLine.Item.ID, curLine.Price.Value, GlobalProperty.Instance().User);
             }
         }
 
