@@ -63,9 +63,9 @@ namespace Client.Modules._Items.Wizard
                     _cmbNumerations.AddSource(_numerationsResult.NumerationsModels, "ID", "PrefixSuffix");
 
                     _popup.ShowEx();
-                    // A closed popup with nothing selected takes no code, so no number is used
-                    // from the series.
-                    if (_cmbNumerations.SelectedValue != null && _cmbNumerations.SelectedItem != null)
+                    // A code is taken only when the popup was confirmed with a series selected;
+                    // otherwise no number is used from the series.
+                    if (_popup.DialogResult == true && _cmbNumerations.SelectedValue != null && _cmbNumerations.SelectedItem != null)
                     {
                         var _newItemCodeResult = _service.TakeNewItemCode(_cmbNumerations.SelectedItem as NumerationsModel);
                         if (_newItemCodeResult.Result)
