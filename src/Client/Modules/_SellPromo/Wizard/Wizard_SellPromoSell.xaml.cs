@@ -1147,13 +1147,7 @@ namespace Client.Modules._SellPromo.Wizard
                                 var selected = new DiscoveryItem(SelectionMode.Single, _client, currLine.TriggerItemCode);
                                 selected.ShowEx();
 
-                                // The trigger item fields are cleared before the dialog result is
-                                // checked. Cancelling the lookup therefore leaves the line with no
-                                // trigger item, while group and value are kept.
-                                currLine.TriggerItemId = null;
-                                currLine.TriggerItemCode = null;
-                                currLine.TriggerDescription = null;
-
+                                // Cancelling the lookup leaves the line as it was.
                                 if (selected.DialogResult.GetValueOrDefault())
                                 {
                                     // The group and value triggers are dropped only when a new
