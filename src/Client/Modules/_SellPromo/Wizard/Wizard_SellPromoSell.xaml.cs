@@ -1386,12 +1386,12 @@ namespace Client.Modules._SellPromo.Wizard
                     CiD.AddBinding(_intMinPoint, "MinPoint", IntegerUpDown.ValueProperty, _currModel);
                     CiD.AddBinding(_txtValidityPeriods, "ValidityPeriods", TextBox.TextProperty, _currModel, BindingMode.TwoWay);
 
-                    // The discount grid gets a List copy, while the other grids are bound to the
-                    // returned arrays.
+                    // Every grid gets a List copy of the returned lines, so the grids can add rows.
                     _dtgDiscount.ItemsSource = _currModel.SellPromoDiscountModel.ToList();
-                    _dtgExtraPoint.ItemsSource = _currModel.SellPromoExtraPointModel;
-                    _dtgTakeBuy.ItemsSource = _currModel.SellPromoTakeBuyModel;
-                    _dtgTrigger.ItemsSource = _currModel.SellPromoTriggerModel;
+                    _dtgExtraPoint.ItemsSource = _currModel.SellPromoExtraPointModel.ToList();
+                    _dtgTakeBuy.ItemsSource = _currModel.SellPromoTakeBuyModel.ToList();
+                    _dtgTrigger.ItemsSource = _currModel.SellPromoTriggerModel.ToList();
+                    _dtgLastCall.ItemsSource = _currModel.SellPromoLastCallModel.ToList();
                     _currModel.DataChanged();
                     // The change flags are reset after the rebind so that the page counts as clean
                     // right after a successful save.
