@@ -606,10 +606,10 @@ namespace Client.Modules._SellPromo.Wizard
                                     // cost.
                                     var priceDiscount = Math.Round((priceItem - (priceFolder - globalPrice.Value.Value)), 2);
 
-                                    // This check runs after priceDiscount has already been
-                                    // computed but before it is stored. The line keeps its old
-                                    // DiscountPrice when the popup is shown.
-                                    if (priceTrigger < 0 && isSameItem == false)
+                                    // A negative priceDiscount is refused before it is stored,
+                                    // unless the trigger is the promoted item itself. The line
+                                    // keeps its old DiscountPrice when the popup is shown.
+                                    if (priceDiscount < 0 && isSameItem == false)
                                     {
                                         new PopUp(TypePopUp.attention, _Labels.Labels.GlobalPriceInconsistent, this).ShowEx();
                                         return;
