@@ -1498,9 +1498,9 @@ namespace Client.Modules._SellPromo.Wizard
                 //Graphic selection property
                 if (graphicSelectProperty(listExportProprety, listBoxSource))
                 {
-                    // The report name is built from the promotion description, so a null
-                    // Description throws here.
-                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.Discount + "_" + _currModel.Description.ToString();
+                    // The report name is built from the promotion description; a null
+                    // Description adds nothing to it.
+                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.Discount + "_" + _currModel.Description;
                     ExportToExcelHelper.ExportToExcel<SellPromoDiscountModel>(listExportProprety, descrReport, listSellPromoDiscount, "");
                 }
             }
@@ -1512,7 +1512,7 @@ namespace Client.Modules._SellPromo.Wizard
                 //Graphic selection property
                 if (graphicSelectProperty(listExportProprety, listBoxSource))
                 {
-                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.TakeBuy + "_" + _currModel.Description.ToString();
+                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.TakeBuy + "_" + _currModel.Description;
                     ExportToExcelHelper.ExportToExcel<SellPromoTakeBuyModel>(listExportProprety, descrReport, listSellPromoTakeBuy, "");
                 }
             }
@@ -1524,7 +1524,7 @@ namespace Client.Modules._SellPromo.Wizard
                 //Graphic selection property
                 if (graphicSelectProperty(listExportProprety, listBoxSource))
                 {
-                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.ExtraPoint + "_" + _currModel.Description.ToString();
+                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.ExtraPoint + "_" + _currModel.Description;
                     ExportToExcelHelper.ExportToExcel<SellPromoExtraPointModel>(listExportProprety, descrReport, listSellPromoExtraPoint, "");
                 }
             }
@@ -1536,7 +1536,7 @@ namespace Client.Modules._SellPromo.Wizard
                 //Graphic selection property
                 if (graphicSelectProperty(listExportProprety, listBoxSource))
                 {
-                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.Trigger + "_" + _currModel.Description.ToString();
+                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.Trigger + "_" + _currModel.Description;
                     ExportToExcelHelper.ExportToExcel<SellPromoTriggerModel>(listExportProprety, descrReport, listSellPromoTrigger, "");
                 }
             }
@@ -1548,7 +1548,7 @@ namespace Client.Modules._SellPromo.Wizard
                 //Graphic selection property
                 if (graphicSelectProperty(listExportProprety, listBoxSource))
                 {
-                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.LastCall + "_" + _currModel.Description.ToString();
+                    var descrReport = _Labels.Labels.Promo + "_" + _Labels.Labels.LastCall + "_" + _currModel.Description;
                     ExportToExcelHelper.ExportToExcel<SellPromoLastCallModel>(listExportProprety, descrReport, listSellPromoLastCall, "");
                 }
             }
