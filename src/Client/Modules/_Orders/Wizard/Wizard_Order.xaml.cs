@@ -824,9 +824,9 @@ namespace Client.Modules._Orders.Wizard
                     {
                         if (_dtpDateOrder.SelectedDate != null)
                         {
-                            // Here the expected receipt date is counted from now. The date-changed
-                            // handler counts it from the order date instead.
-                            _currModel.DateRecivedExp = DateTime.Now + supp.LeadTime;
+                            // The expected receipt date is the order date plus the supplier's
+                            // lead time, as in the date-changed handler.
+                            _currModel.DateRecivedExp = _dtpDateOrder.SelectedDate + supp.LeadTime;
                         }
 
                         _currModel.Supplier = supp;
