@@ -901,8 +901,13 @@ namespace Client.Modules._Orders.Wizard
                                 }
                                 else if (col.Name == "Packages")
                                 {
-                                    orderLine.Packages = calculatePackage();
-                                    updateRow();
+                                    // A 0 from the calculator (cancelled) leaves the line as it was.
+                                    int packages = calculatePackage();
+                                    if (packages != 0)
+                                    {
+                                        orderLine.Packages = packages;
+                                        updateRow();
+                                    }
                                 }
                             }
                         }
@@ -917,8 +922,8 @@ namespace Client.Modules._Orders.Wizard
 
         /// <summary>
         /// Opens the package calculator and returns the package count the user confirmed. It
-        /// returns 0 on cancel or if the text is not a whole number, and the caller writes that 0
-        /// into the line.
+        /// returns 0 on cancel or if the text is not a whole number, and the caller then keeps the
+        /// line as it was.
         /// </summary>
         private int calculatePackage()
         {
