@@ -939,14 +939,15 @@ namespace Client.Modules._Orders.Wizard
 
             _txtPackage = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Packages, TextBoxDictionary.StandardSingleRow, LabelDictionary.ViewTemplate);
             _txtPackage.TextChanged += updateCalcQuantity;
-            // The calculator starts at one package, and setting it fills in the other boxes at
-            // once.
-            _txtPackage.Text = "1";
             _txtPackage.Name = "Packages";
 
             _txtQuantity = CiD.AddTextBox(popUp.ControlWrapPanel, Labels.Quantity, TextBoxDictionary.StandardSingleRow, LabelDictionary.ViewTemplate);
             _txtQuantity.IsReadOnly = true;
             _txtQuantity.Name = "Quantity";
+
+            // The calculator starts at one package, set once all four boxes exist, so the other
+            // boxes are filled in at once.
+            _txtPackage.Text = "1";
 
             _txtPackage.Focus();
             _txtPackage.Select(0, _txtPackage.Text.Length);
