@@ -1185,9 +1185,10 @@ namespace Client.Modules._Orders.Wizard
                             }
                             else
                             {
-                                // The new model replaces only the local variable. The grid row
-                                // keeps the values it had.
-                                orderLine = new OrderLineItemModel();
+                                // An unknown reference clears the row's reference and item IDs,
+                                // so its row commit refuses it until a known reference is typed.
+                                orderLine.SuppRefID = 0;
+                                orderLine.ItemID = 0;
                             }
 
                             updateTotalRow(orderLine);
