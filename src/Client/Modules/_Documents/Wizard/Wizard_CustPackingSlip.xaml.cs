@@ -1111,7 +1111,8 @@ namespace Client.Modules._Documents.Wizard
             try
             {
                 // F1 on the discount column opens the price calculator and writes the resulting
-                // discount expression. F1 on any other column opens the item search.
+                // discount expression, unless the calculator was not confirmed. F1 on any other
+                // column opens the item search.
                 if (e.Key == Key.F1)
                 {
                     if (sender is DataGrid dataGrid)
@@ -1123,9 +1124,13 @@ namespace Client.Modules._Documents.Wizard
                             {
                                 if (dataGrid.SelectedItem is DocumentLinesModel line)
                                 {
-                                    line.DiscountApplyed = calculateUnitPrice(line.BaseUnitPrice);
-                                    line.DataChanged();
-                                    updateRow();
+                                    string discount = calculateUnitPrice(line.BaseUnitPrice);
+                                    if (discount != null)
+                                    {
+                                        line.DiscountApplyed = discount;
+                                        line.DataChanged();
+                                        updateRow();
+                                    }
                                 }
                             }
                             else
@@ -1145,8 +1150,8 @@ namespace Client.Modules._Documents.Wizard
         /// <summary>
         /// Shows the price calculator popup and builds a discount string from the fields the user
         /// filled. Percentages are joined with "+" and the value discount comes last, for example
-        /// "10%+5%+2". Leading "+" signs are stripped, so a value-only discount gives "2". Whatever
-        /// the user entered is returned even if the popup was cancelled.
+        /// "10%+5%+2". Leading "+" signs are stripped, so a value-only discount gives "2". A popup
+        /// not answered Yes returns null.
         /// </summary>
         private string calculateUnitPrice(double basePrice)
         {
@@ -1181,7 +1186,10 @@ namespace Client.Modules._Documents.Wizard
             _unitPrice.Text = string.Format(LR_StringFormat.Currency, basePrice);
             _unitPrice.Focus();
             _unitPrice.Select(0, _unitPrice.Text.Length);
-            p.ShowEx();
+            if (!p.ShowEx())
+            {
+                return null;
+            }
 
             string appliedDiscount = "";
             if (double.TryParse(_discountPerc1.Text.Replace("%", "").Trim(), NumberStyles.Currency, null, out double percent))

@@ -415,9 +415,13 @@ namespace Client.Modules._Documents.Wizard
                                 var line = dtg.SelectedItem as DocumentLinesModel;
                                 if (line != null)
                                 {
-                                    line.DiscountApplyed = calculateUnitPrice(line.BaseUnitPrice);
-                                    line.DataChanged();
-                                    updateRow();
+                                    string discount = calculateUnitPrice(line.BaseUnitPrice);
+                                    if (discount != null)
+                                    {
+                                        line.DiscountApplyed = discount;
+                                        line.DataChanged();
+                                        updateRow();
+                                    }
                                 }
                             }
                             else

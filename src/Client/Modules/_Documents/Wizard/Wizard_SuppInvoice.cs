@@ -225,9 +225,10 @@ namespace Client.Modules._Documents.Wizard
             _unitPrice.Focus();
             _unitPrice.Select(0, _unitPrice.Text.Length);
 
-            // ShowEx is expected to block until the popup closes, because the fields are read
-            // right after it; the final price box is shown only and is not returned.
-            pop.ShowEx();
+            // ShowEx blocks until the popup closes, because the fields are read right after it;
+            // a popup not answered Yes returns null. The final price box is shown only and is not
+            // returned.
+            if (!pop.ShowEx()) return null;
             string discount = "";
             double d;
             // The result is a discount string such as "10%+5%+2" built from whichever fields

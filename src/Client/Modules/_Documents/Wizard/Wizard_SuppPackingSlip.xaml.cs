@@ -1230,9 +1230,13 @@ namespace Client.Modules._Documents.Wizard
                             {
                                 if (dg.SelectedItem is DocumentLinesModel dlm)
                                 {
-                                    dlm.DiscountApplyed = calculateUnitPrice(dlm.BaseUnitPrice);
-                                    dlm.DataChanged();
-                                    updateRow();
+                                    string discount = calculateUnitPrice(dlm.BaseUnitPrice);
+                                    if (discount != null)
+                                    {
+                                        dlm.DiscountApplyed = discount;
+                                        dlm.DataChanged();
+                                        updateRow();
+                                    }
                                 }
                             }
                             else
@@ -1249,7 +1253,8 @@ namespace Client.Modules._Documents.Wizard
 
         /// <summary>
         /// Returns the discount as text, for example "10%+5%+2": percentages applied in sequence,
-        /// then a value discount. Fields left empty or unparsable are skipped.
+        /// then a value discount. Fields left empty or unparsable are skipped. A popup not answered
+        /// Yes returns null.
         /// </summary>
         private string calculateUnitPrice(double basePrice)
         {
@@ -1286,7 +1291,8 @@ namespace Client.Modules._Documents.Wizard
             _unitPrice.Focus();
             _unitPrice.Select(0, _unitPrice.Text.Length);
 
-            popUp.ShowEx();
+            if (!popUp.ShowEx())
+                return null;
 
             string discount = "";
 
