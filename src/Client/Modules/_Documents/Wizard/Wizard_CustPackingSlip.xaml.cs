@@ -845,6 +845,7 @@ namespace Client.Modules._Documents.Wizard
                     _dtgLine.IsReadOnly = false;
                     _dtgLine.CanUserAddRows = false;
 
+                    _colItemCode.IsReadOnly = true;
                     _colQuantity.IsReadOnly = true;
                     _colUnitPrice.IsReadOnly = false;
                     _colFinalPrice.IsReadOnly = true;
