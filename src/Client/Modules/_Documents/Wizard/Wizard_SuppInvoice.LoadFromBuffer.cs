@@ -319,10 +319,9 @@ namespace Client.Modules._Documents.Wizard
                                     modelloDaAggiornare.Lot = item.Lot;
                                 }
 
-                                // Expiration is replaced only when the invoice line already has
-                                // one and the scan also has one. A line without an expiration
-                                // keeps none.
-                                if (modelloDaAggiornare.Expiration.HasValue)
+                                // An existing expiration is never overwritten, and an empty
+                                // scanned expiration is never written.
+                                if (!modelloDaAggiornare.Expiration.HasValue)
                                 {
                                     if (item.Expiration.HasValue)
                                     {
