@@ -185,8 +185,8 @@ namespace Client.Modules._Documents
         #region Toolbar's Action
         private void btnDeleteTopClickInventory()
         {
-            // The bulk delete does not check Confirmed or Closed on the client; any refusal has to
-            // come back from DeleteDocuments as a false Result.
+            // Confirmed or closed documents among the selected ones block the whole bulk delete
+            // before any ID is sent, as in the row delete.
             List<DocumentsModel> lItemSelecteds = _virtualNavigator.GetSelectedRow(false).Cast<DocumentsModel>().ToList();
 
             // The confirmation is shown even when nothing is selected; with zero rows the delete
@@ -197,6 +197,11 @@ namespace Client.Modules._Documents
             // Passing an empty ID array to the service is avoided here.
             if (lItemSelecteds.Count > 0)
             {
+                if (lItemSelecteds.Any(s => s.Confirmed || s.Closed))
+                {
+                    new PopUp(TypePopUp.ERROR, Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this, TextBlockDictionary.None, LabelDictionary.PopUp).ShowEx();
+                    return;
+                }
                 ResponseModel oDeleteResponse = _service.DeleteDocuments(lItemSelecteds.Select(s => s.ID).ToArray());
                 if (oDeleteResponse.Result)
                     Search();

@@ -237,9 +237,14 @@ namespace Client.Modules._Documents
             // An empty selection skips the server call after the prompt.
             if (idRows.Count > 0)
             {
-                // The bulk delete sends every selected ID in one request and makes no confirmed or
-                // closed check here, unlike the single-row delete. On success it runs a full
-                // Search rather than a navigator refresh.
+                // Confirmed or closed slips block the whole delete before any ID is sent, as in
+                // the single-row delete. Otherwise every selected ID goes in one request, and on
+                // success a full Search runs rather than a navigator refresh.
+                if (idRows.Any(s => s.Confirmed || s.Closed))
+                {
+                    new PopUp(TypePopUp.Error, Labels.ImpossibleDeleteDocumentConfirmedOrClosed, this).ShowEx();
+                    return;
+                }
                 if (((ResponseModel)_service.DeleteDocuments(idRows.Select(s => s.ID).ToArray()))
                                 .Result)
                 {
