@@ -1891,8 +1891,11 @@ namespace Client.Modules._Documents.Wizard
             string path = ConfigurationSetup.Instance().DeviceImportFilePath;
             var deviceType = ConfigurationSetup.Instance().DeviceImportType;
 
-            // Cancelling here still runs the shared completion handler. It rebinds the grid and
-            // reports using the counters left from the previous run.
+            // The counters are reset before either return, so the shared completion handler,
+            // which still runs after a cancel, reports this run and not the previous one.
+            _errorCount = 0;
+            _errorLine = new List<string>();
+            _lineImported = 0;
             if (path.IsNullOrEmpties() || (!File.Exists(path)))
             {
                 e.Cancel = true;
@@ -1908,9 +1911,6 @@ namespace Client.Modules._Documents.Wizard
 
             double step = lines.Length == 0 ? 100 : 100d / lines.Length;
             var msgDictionary = MessageDictonaryManager.Instance();
-            _errorCount = 0;
-            _errorLine = new List<string>();
-            _lineImported = 0;
 
             foreach (string line in lines)
             {
