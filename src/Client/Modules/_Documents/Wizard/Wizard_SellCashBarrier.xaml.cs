@@ -719,12 +719,13 @@ namespace Client.Modules._Documents.Wizard
                     var currLine = _dtgLine.SelectedItem as DocumentLinesModel;
                     if ((currLine != null))
                     {
-                        // The line grid excludes receipt-level lines at load, so this branch is
-                        // reached only after a save has reloaded the grid with all lines.
-                        if (currLine.DocLineType == DocumentLineType.SellCashBarrierTickets)
+                        // A sale line opens the receipt it belongs to: the receipt-level line
+                        // whose ID is the sale line's DocLineTicketId, with that receipt's lines.
+                        var ticket = _currModel.DocLinesModel.FirstOrDefault(w => w.DocLineType == DocumentLineType.SellCashBarrierTickets && w.ID == currLine.DocLineTicketId);
+                        if (ticket != null)
                         {
-                            var array = _currModel.DocLinesModel.Where(w => w.DocLineTicketId == currLine.ID).ToArray();
-                            ShowWindowsAsDialog(typeof(Wizard_SellCashBarrierTicket), "Wizard_SellCashBarrierTicket_Dialog", WindowsDictionary.Standard, currLine, array,
+                            var array = _currModel.DocLinesModel.Where(w => w.DocLineTicketId == ticket.ID).ToArray();
+                            ShowWindowsAsDialog(typeof(Wizard_SellCashBarrierTicket), "Wizard_SellCashBarrierTicket_Dialog", WindowsDictionary.Standard, ticket, array,
                                 Labels.SellTicket, Labels.SellCashBarrier_Img.ToBitmap(), _client, _service);
                         }
                     }
