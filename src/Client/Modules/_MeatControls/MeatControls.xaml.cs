@@ -244,12 +244,12 @@ namespace Client.Modules._MeatControls
                             switch (document.DocumentType)
                             {
                                 case DocumentType.SuppInvoice:
-                                    // The window key is the wizard name followed by 0, so every
-                                    // document of one type uses the same key.
-                                    ShowWindows(typeof(Wizard_SuppInvoice), $"{"Wizard_SuppInvoice"}{0}", document, NerpLabels._Labels.Labels.EditSuppInvoice, NerpLabels._Labels.Labels.SuppInvoice_Img.ToBitmap(), _client, _service);
+                                    // The window key is the wizard name followed by the document
+                                    // ID, so each document gets its own window.
+                                    ShowWindows(typeof(Wizard_SuppInvoice), $"{"Wizard_SuppInvoice"}{document.ID}", document, NerpLabels._Labels.Labels.EditSuppInvoice, NerpLabels._Labels.Labels.SuppInvoice_Img.ToBitmap(), _client, _service);
                                     break;
                                 case DocumentType.SuppPackingSlip:
-                                    ShowWindows(typeof(Wizard_SuppPackingSlip), $"{"Wizard_SuppPackingSlip"}{0}", document, NerpLabels._Labels.Labels.EditSuppPackingSlip, NerpLabels._Labels.Labels.SuppPackingSlip_Img.ToBitmap(), _client, _service);
+                                    ShowWindows(typeof(Wizard_SuppPackingSlip), $"{"Wizard_SuppPackingSlip"}{document.ID}", document, NerpLabels._Labels.Labels.EditSuppPackingSlip, NerpLabels._Labels.Labels.SuppPackingSlip_Img.ToBitmap(), _client, _service);
                                     break;
                             }
                         }
