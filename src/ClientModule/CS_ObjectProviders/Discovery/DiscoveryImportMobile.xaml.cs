@@ -115,8 +115,9 @@ namespace ClientModule.CS_ObjectProviders.Discovery
                     }
                 }
             ));
-            // The returned filter is built only from the import type.
-            return new ImportModelFilter(_importType, false, false);
+            // The lowercased search text is sent as the document-code match; an empty box leaves
+            // it null, which filters on the import type only.
+            return new ImportModelFilter(_importType, false, false) { DocumentCode = s };
         }
 
         /// <summary>
