@@ -35,6 +35,8 @@ namespace Common.Model
 
         public bool? BlockedUpdate { get; set; }
 
+        public bool? Trasmitted { get; set; }
+
         public double? Volume { get; set; }
 
         public double? Weight { get; set; }

@@ -353,6 +353,7 @@ namespace Client.Modules._Items.Wizard
                 // IsChecked is nullable. An indeterminate check box passes null through to the
                 // model.
                 _currModel.BlockedUpdate = _chkBlocked.IsChecked;
+                _currModel.Trasmitted = _chkTrasmitted.IsChecked;
                 _currModel.Volume = _dblVolume.Value;
                 _currModel.Weight = _dblWeight.Value;
                 _currModel.Height = _dblHeight.Value;
