@@ -603,7 +603,7 @@ namespace Client.Modules._Rates
 
                     reportParameters.Add(new ReportParameter("Header", _Labels.RatesSuppliers));
 
-                    reportDataSources.Add(new ReportDataSource(Datasets.RatesCustomers.ToString(), result));
+                    reportDataSources.Add(new ReportDataSource(Datasets.RatesSuppliers.ToString(), result));
                 }
 
                 ReportForm reportForm = new ReportForm(currentReport, reportParameters, [.. reportDataSources]);

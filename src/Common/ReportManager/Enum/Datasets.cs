@@ -28,6 +28,7 @@ namespace ReportManager.Enum
         Owner,
         PluReportModel,
         RatesCustomers,
+        RatesSuppliers,
         ReportPaymentLineModel,
         ReportPaymentModel,
         ReportsDataDocumentLinesReportModel,
