@@ -1085,8 +1085,8 @@ namespace Client.Modules._Documents.Wizard
 
             PopUp popUp = new PopUp(TypePopUp.YesOrNo, CynerenLabels._Labels.Labels.ConfirmDeleteDoc, this);
             popUp.ShowEx();
-            // Only an explicit "no" cancels. A popup closed without an answer goes on to delete.
-            if (popUp.DialogResult == false)
+            // Only an explicit "yes" deletes; "no" or a popup closed without an answer cancels.
+            if (popUp.DialogResult != true)
             {
                 return;
             }
