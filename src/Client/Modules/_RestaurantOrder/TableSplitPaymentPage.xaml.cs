@@ -804,6 +804,7 @@ namespace Client.Modules._RestaurantOrder
             var lines = _currModel.DocLinesModel ?? new List<DocumentLinesModel>();
             var rowIds = new List<long>();
             var partialClones = new List<DocumentLinesModel>();
+            var reducedLines = new List<DocumentLinesModel>();
 
             foreach (var entry in quota.RowQuantities)
             {
@@ -827,6 +828,7 @@ namespace Client.Modules._RestaurantOrder
 
                 lines.Add(clone);
                 partialClones.Add(clone);
+                reducedLines.Add(line);
             }
 
             _currModel.DocLinesModel = lines;
@@ -847,6 +849,14 @@ namespace Client.Modules._RestaurantOrder
                 var synced = syncResponse?.Result == true ? syncResponse.DocumentModel : null;
                 if (synced?.DocLinesModel == null)
                 {
+                    // The service did not take the split, so it is undone here: each chosen part
+                    // goes back to its source line, and collecting again splits the same lines once.
+                    for (int i = 0; i < partialClones.Count; i++)
+                    {
+                        reducedLines[i].Quantity = Math.Round(reducedLines[i].Quantity + partialClones[i].Quantity, 2);
+                        recalcLine(reducedLines[i]);
+                        lines.Remove(partialClones[i]);
+                    }
                     new PopUp(TypePopUp.Error, syncResponse?.Ex?.Message ?? Labels.AddOrUpdateError, this).ShowEx();
                     return false;
                 }
@@ -877,6 +887,9 @@ namespace Client.Modules._RestaurantOrder
             }
 
             quota.RowIds = rowIds.ToArray();
+            // The share now claims its own rows in full, so collecting it again after a failed
+            // print or record takes these rows as they are and splits nothing a second time.
+            quota.RowQuantities = _currModel.DocLinesModel.Where(l => rowIds.Contains(l.ID)).ToDictionary(l => l.ID, l => l.Quantity);
             renderQuotas();
             // Returning false when no row was resolved makes collectQuota stop before printing.
             return quota.RowIds.Length > 0;
