@@ -300,13 +300,13 @@ namespace Client.Modules._RestaurantOrder
             await Task.CompletedTask;
         }
 
-        /// <summary>(DC17) Quantity still free for splitting: unpaid quotas already claim part of it.</summary>
+        /// <summary>(DC17) Quantity still free for splitting: quotas, paid or not, already claim part of it.</summary>
         private double availableQuantity(DocumentLinesModel line)
         {
-            // Only unpaid shares claim quantity. Rows already covered by a recorded payment are
-            // excluded by the caller through SplitPaymentId.
+            // Paid shares keep claiming their rows, because a payment recorded here does not set
+            // the local rows' SplitPaymentId. Rows covered by a payment stored before the page
+            // opened are excluded by the caller through SplitPaymentId.
             double claimed = _quotas
-                .Where(q => !q.Paid)
                 .Sum(q => q.RowQuantities.TryGetValue(line.ID, out double qty) ? qty : 0);
 
             return Math.Round(line.Quantity - claimed, 2);
@@ -949,7 +949,7 @@ namespace Client.Modules._RestaurantOrder
             // when those rows add up to the rest. Otherwise, or if there are none, it falls back
             // to printing by amount.
             var rows = (_currModel.DocLinesModel ?? new List<DocumentLinesModel>())
-                .Where(l => l.SplitPaymentId == null && l.KitchenStatus != RestaurantOrderRowStatus.RowDeleted && l.Quantity > 0)
+                .Where(l => l.SplitPaymentId == null && l.KitchenStatus != RestaurantOrderRowStatus.RowDeleted && availableQuantity(l) > 0)
                 .ToArray();
             var unpaid = Math.Abs(Math.Round(rows.Sum(l => l.TotalLineVat), 2) - rest) <= 0.01
                 ? rows.ToDictionary(l => l.ID, l => l.Quantity)
