@@ -282,9 +282,14 @@ namespace Client.Modules._SellPromo.Wizard
             btnDelete.OnClick += (object sender, RoutedEventArgs e) =>
             {
                 // Lines of a confirmed promotion and the placeholder row for new entries cannot be
-                // deleted.
+                // deleted. A deletion reaches the model at once and marks it changed, as a row
+                // commit does, so closing asks to save it.
                 if (_dtgDiscount.SelectedItem != null && !_currModel.Confirmed && _dtgDiscount.SelectedItem != System.Windows.Data.CollectionView.NewItemPlaceholder)
+                {
                     _dtgDiscount.ItemsSource = (_dtgDiscount.ItemsSource as IEnumerable<SellPromoDiscountModel>).Where((t) => t != _dtgDiscount.SelectedItem).ToList();
+                    _currModel.SellPromoDiscountModel = (_dtgDiscount.ItemsSource as IEnumerable<SellPromoDiscountModel>).ToArray();
+                    _currModel.DataChanged();
+                }
             };
 
             // The grid is bound to a List copy rather than the model array, so the grid can add
@@ -380,7 +385,11 @@ namespace Client.Modules._SellPromo.Wizard
             btnDelete.OnClick += (object sender, RoutedEventArgs e) =>
             {
                 if (_dtgTakeBuy.SelectedItem != null && !_currModel.Confirmed && _dtgTakeBuy.SelectedItem != System.Windows.Data.CollectionView.NewItemPlaceholder)
+                {
                     _dtgTakeBuy.ItemsSource = (_dtgTakeBuy.ItemsSource as IEnumerable<SellPromoTakeBuyModel>).Where((t) => t != _dtgTakeBuy.SelectedItem).ToList();
+                    _currModel.SellPromoTakeBuyModel = (_dtgTakeBuy.ItemsSource as IEnumerable<SellPromoTakeBuyModel>).ToArray();
+                    _currModel.DataChanged();
+                }
             };
 
             _dtgTakeBuy.ItemsSource = _currModel.SellPromoTakeBuyModel.ToList();
@@ -438,7 +447,11 @@ namespace Client.Modules._SellPromo.Wizard
             btnDelete.OnClick += (object sender, RoutedEventArgs e) =>
             {
                 if (_dtgExtraPoint.SelectedItem != null && !_currModel.Confirmed && _dtgExtraPoint.SelectedItem != System.Windows.Data.CollectionView.NewItemPlaceholder)
+                {
                     _dtgExtraPoint.ItemsSource = (_dtgExtraPoint.ItemsSource as IEnumerable<SellPromoExtraPointModel>).Where((t) => t != _dtgExtraPoint.SelectedItem).ToList();
+                    _currModel.SellPromoExtraPointModel = (_dtgExtraPoint.ItemsSource as IEnumerable<SellPromoExtraPointModel>).ToArray();
+                    _currModel.DataChanged();
+                }
             };
 
             _dtgExtraPoint.ItemsSource = _currModel.SellPromoExtraPointModel.ToList();
@@ -530,7 +543,11 @@ namespace Client.Modules._SellPromo.Wizard
             btnDelete.OnClick += (object sender, RoutedEventArgs e) =>
                 {
                     if (_dtgTrigger.SelectedItem != null && !_currModel.Confirmed && _dtgTrigger.SelectedItem != System.Windows.Data.CollectionView.NewItemPlaceholder)
+                    {
                         _dtgTrigger.ItemsSource = (_dtgTrigger.ItemsSource as IEnumerable<SellPromoTriggerModel>).Where((t) => t != _dtgTrigger.SelectedItem).ToList();
+                        _currModel.SellPromoTriggerModel = (_dtgTrigger.ItemsSource as IEnumerable<SellPromoTriggerModel>).ToArray();
+                        _currModel.DataChanged();
+                    }
                 };
 
             _dtgTrigger.MouseDoubleClick += new MouseButtonEventHandler((sender, e) =>
@@ -724,7 +741,11 @@ namespace Client.Modules._SellPromo.Wizard
             btnDelete.OnClick += (object sender, RoutedEventArgs e) =>
             {
                 if (_dtgLastCall.SelectedItem != null && !_currModel.Confirmed && _dtgLastCall.SelectedItem != System.Windows.Data.CollectionView.NewItemPlaceholder)
+                {
                     _dtgLastCall.ItemsSource = (_dtgLastCall.ItemsSource as IEnumerable<SellPromoLastCallModel>).Where((t) => t != _dtgLastCall.SelectedItem).ToList();
+                    _currModel.SellPromoLastCallModel = (_dtgLastCall.ItemsSource as IEnumerable<SellPromoLastCallModel>).ToArray();
+                    _currModel.DataChanged();
+                }
             };
 
             _dtgLastCall.ItemsSource = _currModel.SellPromoLastCallModel.ToList();
