@@ -995,6 +995,14 @@ namespace Client.Modules._SellPromo.Wizard
                         if (itemTaked == null)
                             itemTaked = _service.GetItems(new ItemsFilter() { WithPricingInfo = true, LoadAllSlave = false, LoadImage = false, ItemCode = code })?.ItemModels?.FirstOrDefault();
 
+                        // The item is looked up by barcode first and by item code second. If
+                        // neither matches, the user is told and the line keeps its triggers.
+                        if (itemTaked == null)
+                        {
+                            new PopUp(TypePopUp.attention, _Labels.Labels.ItemCodeNotValid).ShowEx();
+                            return;
+                        }
+
                         // Item and group triggers exclude each other, and a trigger value is
                         // reset, so a line always carries exactly one kind of trigger after a
                         // lookup.
@@ -1002,9 +1010,6 @@ namespace Client.Modules._SellPromo.Wizard
                         entityTmp.TriggerGroupCode = null;
                         entityTmp.TriggerValue = 0;
 
-                        // The item is looked up by barcode first and by item code second. If
-                        // neither matches, itemTaked is null and this line throws. The catch then
-                        // only logs, leaving the group fields already cleared.
                         entityTmp.TriggerItemId = itemTaked.ID;
                         entityTmp.TriggerItemCode = itemTaked.ItemCode;
                         entityTmp.TriggerDescription = itemTaked.Description;
