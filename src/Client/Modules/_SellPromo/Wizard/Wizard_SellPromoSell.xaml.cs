@@ -1038,14 +1038,19 @@ namespace Client.Modules._SellPromo.Wizard
                     {
                         var itemTaked = _service.GetGroups(new GroupsFilter() { GroupCode = code })?.FirstOrDefault();
 
+                        // An unknown group code is reported and the line keeps its triggers.
+                        if (itemTaked == null)
+                        {
+                            new PopUp(TypePopUp.attention, _Labels.Labels.GroupCodeNotValid).ShowEx();
+                            return;
+                        }
+
                         // Setting a group trigger removes any item trigger and trigger value on
                         // the same line.
                         entityTmp.TriggerItemId = null;
                         entityTmp.TriggerItemCode = null;
                         entityTmp.TriggerValue = 0;
 
-                        // An unknown group code makes itemTaked null. The exception is logged
-                        // after the item trigger fields have already been cleared.
                         entityTmp.TriggerGroupId = itemTaked.ID;
                         entityTmp.TriggerGroupCode = itemTaked.GroupCode;
                         entityTmp.TriggerDescription = itemTaked.GroupName;
