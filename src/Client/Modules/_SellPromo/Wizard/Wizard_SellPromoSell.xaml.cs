@@ -578,8 +578,9 @@ namespace Client.Modules._SellPromo.Wizard
 
                                 var isSameItem = false;
                                 // The trigger is the promoted item itself. Only in this case does
-                                // the negative-price check below let the line through, and the row
-                                // commit also accepts a non-positive DiscountPrice for such lines.
+                                // the price check below let a non-positive price through, and the
+                                // row commit also accepts a non-positive DiscountPrice for such
+                                // lines.
                                 if (currentLine.TriggerItemId != null && currentLine.ItemId == currentLine.TriggerItemId)
                                     isSameItem = true;
 
@@ -623,10 +624,11 @@ namespace Client.Modules._SellPromo.Wizard
                                     // cost.
                                     var priceDiscount = Math.Round((priceItem - (priceFolder - globalPrice.Value.Value)), 2);
 
-                                    // A negative priceDiscount is refused before it is stored,
-                                    // unless the trigger is the promoted item itself. The line
-                                    // keeps its old DiscountPrice when the popup is shown.
-                                    if (priceDiscount < 0 && isSameItem == false)
+                                    // A zero or negative priceDiscount is refused before it is
+                                    // stored, as the row commit refuses it, unless the trigger is
+                                    // the promoted item itself. The line keeps its old
+                                    // DiscountPrice when the popup is shown.
+                                    if (priceDiscount <= 0 && isSameItem == false)
                                     {
                                         new PopUp(TypePopUp.attention, _Labels.Labels.GlobalPriceInconsistent, this).ShowEx();
                                         return;
