@@ -996,6 +996,7 @@ namespace Client.Modules._ServerConfig
                     _serverConfigModel.SocietyAddressNo = _txtSocietyAddressNo.Text;
                     _serverConfigModel.SocietyPostalCode = _txtSocietyPostalCode.Text;
                     _serverConfigModel.SocietySdiCodeTrasmission = _txtSocietySdiCodeTrasmission.Text;
+                    _serverConfigModel.SocietySdiTrasmissionFormat = _txtSocietySdiTrasmissionFormat.Text;
                     _serverConfigModel.SocietyIBAN = _txtSocietyIBAN.Text;
 
                     _serverConfigModel.DefaultWarehouse = _cmbDefaultWarehouse.SelectedValue.ToLongOrNull();
