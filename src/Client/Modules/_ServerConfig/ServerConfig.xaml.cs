@@ -1057,8 +1057,9 @@ namespace Client.Modules._ServerConfig
 
 
 
-                    // The server's reply replaces the local model. Later reads of IsChanged and
-                    // the bound controls refer to that returned instance.
+                    // The server's reply replaces the local model. Once it is stored, the fiscal
+                    // regime combo is bound to it again, so later reads of IsChanged and the bound
+                    // control refer to that returned instance.
                     _serverConfigModel = _service.AddOrUpdateServerConfig(_serverConfigModel);
 
                     // A null reply means the server refused or failed the update. The error popup
@@ -1068,6 +1069,7 @@ namespace Client.Modules._ServerConfig
                         new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, this).ShowEx();
                         return false;
                     }
+                    AddBinding(_cmbSocietySdiFiscalFormat, "_SocietySdiFiscalFormatInt", System.Windows.Controls.Primitives.Selector.SelectedValueProperty, _serverConfigModel);
                     // The server configuration is already stored at this point. A failure here
                     // reports only the alert error and returns false, leaving the configuration
                     // saved but the alerts not.
