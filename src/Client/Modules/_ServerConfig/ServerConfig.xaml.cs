@@ -1060,15 +1060,17 @@ namespace Client.Modules._ServerConfig
                     // The server's reply replaces the local model. Once it is stored, the fiscal
                     // regime combo is bound to it again, so later reads of IsChanged and the bound
                     // control refer to that returned instance.
-                    _serverConfigModel = _service.AddOrUpdateServerConfig(_serverConfigModel);
+                    ServerConfigModel saved = _service.AddOrUpdateServerConfig(_serverConfigModel);
 
                     // A null reply means the server refused or failed the update. The error popup
-                    // is shown and alerts are not attempted.
-                    if (_serverConfigModel == null)
+                    // is shown, the page keeps its model for another save or close, and alerts
+                    // are not attempted.
+                    if (saved == null)
                     {
                         new PopUp(TypePopUp.Error, _Labels.AddOrUpdateError, this).ShowEx();
                         return false;
                     }
+                    _serverConfigModel = saved;
                     AddBinding(_cmbSocietySdiFiscalFormat, "_SocietySdiFiscalFormatInt", System.Windows.Controls.Primitives.Selector.SelectedValueProperty, _serverConfigModel);
                     // The server configuration is already stored at this point. A failure here
                     // reports only the alert error and returns false, leaving the configuration
