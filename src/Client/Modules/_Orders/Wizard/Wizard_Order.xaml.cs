@@ -1654,6 +1654,27 @@ namespace Client.Modules._Orders.Wizard
                     CiD.AddBinding(_txtTotalNoVat, "TotalNoVat", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency.ToString());
                     CiD.AddBinding(_txtTotalVat, "TotalVat", TextBox.TextProperty, _currModel, BindingMode.TwoWay, null, LR_StringFormat.Currency.ToString());
 
+                    // The send, undo, abort, load and line-delete buttons and the grid's read-only
+                    // state follow the new model's Sent, ToSend and InError flags as well.
+                    Func<IMultiValueConverter, MultiBinding> flags = converter =>
+                    {
+                        MultiBinding b = new MultiBinding { Converter = converter, Mode = BindingMode.OneWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged };
+                        b.Bindings.Add(new Binding("Sent") { Source = _currModel });
+                        b.Bindings.Add(new Binding("ToSend") { Source = _currModel });
+                        b.Bindings.Add(new Binding("InError") { Source = _currModel });
+                        return b;
+                    };
+                    foreach (FrameworkElement flagged in new FrameworkElement[] { _btnSend, _btnLoadPreorder, _btnLoadFromDevice, _btnLoadBuffer, _btnColDelete.ButtonElement })
+                    {
+                        if (flagged != null && BindingOperations.IsDataBound(flagged, Button.VisibilityProperty))
+                        {
+                            flagged.SetBinding(Button.VisibilityProperty, flags(new MultiBindConvBoolToVisibility(true, false)));
+                        }
+                    }
+                    _btnUndoSend?.SetBinding(Button.VisibilityProperty, new Binding("Sent") { Source = _currModel, Converter = new BindConvBoolToVisibility(false), UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+                    _btnAbortSend?.SetBinding(Button.VisibilityProperty, new Binding("InError") { Source = _currModel, Converter = new BindConvBoolToVisibility(false), UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+                    _dtgOrderLine.SetBinding(DataGrid.IsReadOnlyProperty, flags(new MultiBindConvBoolToBool(false, false)));
+
                     _dtgOrderLine.ItemsSource = response.OrderModel.OrderLinesItem.ToList();
 
                     _currModel.DataChanged();
